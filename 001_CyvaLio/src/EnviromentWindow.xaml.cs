@@ -1,0 +1,34 @@
+using CyvaLio.Properties;
+using CyvaLio.Utility;
+using System.Windows;
+using System.Windows.Controls;
+using WPFLocalizeExtension.Engine;
+
+namespace CyvaLio
+{
+    public partial class EnviromentWindow : Window
+    {
+        public EnviromentWindow()
+        {
+            InitializeComponent();
+
+            this.LanguageSelect.SelectedItem = Settings.Default.CurrentCulture;
+        }
+
+        private void LanguageSelect_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            Settings.Default.CurrentCulture = (System.Globalization.CultureInfo)this.LanguageSelect.SelectedItem;
+            LocalizeDictionary.Instance.Culture = Settings.Default.CurrentCulture;
+            Settings.Default.Save();
+            CommonResources.Instance.UserLanguage = Settings.Default.CurrentCulture.Name;
+            
+            ParametersTranslator.Instance.Translate();
+            CommonResources.Instance.RefreshParamMenu();
+        }
+
+        private void OKButton_Click(object sender, RoutedEventArgs e)
+        {
+            Close();
+        }
+    }
+}

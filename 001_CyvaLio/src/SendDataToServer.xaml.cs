@@ -1,0 +1,18 @@
+using System.Windows;
+using System.Windows.Controls;
+using WPFLocalizeExtension.Extensions;
+
+namespace CyvaLio
+{
+    /// <summary>
+    /// Interaktionslogik für SendDataToServer.xaml
+    /// </summary>
+    public partial class SendDataToServer : Window
+    {
+        public SendDataToServer(string _sensorID)
+        {
+            InitializeComponent();
+            DataContext = new SendDataToServerViewModel(_sensorID);
+        }
+    }
+}

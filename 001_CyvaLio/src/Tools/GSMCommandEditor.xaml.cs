@@ -1,0 +1,59 @@
+using Garvavan_Interface.Properties;
+using PelneTia;
+using FieldVerificator;
+using Microsoft.Data.Sqlite;
+using Microsoft.Win32;
+using Ookii.Dialogs.Wpf;
+using System.IO.Ports;
+using System.Linq;
+using System.Threading.Tasks;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Data;
+using System.Xml.Serialization;
+using UniversalConnect.CommManagerComponent;
+using UniversalConnect.Memory;
+using UniversalConnect.Memory.EntryFactory;
+using UniversalConnect.Serial;
+using UniversalConnect.Communication;
+
+namespace CyvaLio.Tools
+{
+    /// <summary>
+    /// Interaction logic for GSMCommandEditor.xaml
+    /// </summary>
+    public partial class GSMCommandEditor : Window
+    {
+        public GSMCommandEditor()
+        {
+            InitializeComponent();
+            UIElements.Instance.PropertyChanged += Instance_PropertyChanged;
+            DataContext = new GSMCommandEditorViewModel();
+        }
+
+        private void Instance_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
+        {
+            if((e.PropertyName == "SystemMessage") && (UIElements.Instance.SystemMessage != null))
+            {
+                var messageQueue = SystemMessageSnackBar.MessageQueue;
+
+                if (messageQueue != null)
+                {
+                    string message;
+                    message = UIElements.Instance.SystemMessage;
+                    //the message queue can be called from any thread
+
+                    Task.Factory.StartNew(() =>
+                    {
+                        messageQueue.Enqueue(message);
+                    });
+                }
+            }
+        }
+
+        private void DataGrid_SourceUpdated(object sender, DataTransferEventArgs e)
+        {
+
+        }
+    }
+}

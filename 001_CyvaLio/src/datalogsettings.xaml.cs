@@ -1,0 +1,19 @@
+using System.Windows;
+using System.Windows.Controls;
+using CyvaLio.Settings;
+
+namespace CyvaLio
+{
+    /// <summary>
+    /// Interaction logic for DataLogSettings.xaml
+    /// </summary>
+    public partial class DataLogSettings : Window
+    {
+        public DataLogSettings()
+        {
+            InitializeComponent();
+            // Each window gets its own new view model; nothing here shares it elsewhere.
+            DataContext = new DataLogSettingsViewModel();
+        }
+    }
+}

@@ -1,0 +1,23 @@
+using System.Windows;
+
+namespace CyvaLio
+{
+    /// <summary>
+    /// Lógica de interacción para FilesWindow.xaml
+    /// </summary>
+    public partial class FilesWindow : Window
+    {
+        public FilesWindow()
+        {
+            InitializeComponent();
+        }
+
+        /// <summary>
+        /// OK only closes the window; this handler applies no separator choice.
+        /// </summary>
+        private void OKButton_Click(object sender, RoutedEventArgs e)
+        {
+            Close();
+        }
+    }
+}

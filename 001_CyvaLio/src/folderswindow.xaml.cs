@@ -1,0 +1,23 @@
+using System.Windows;
+
+namespace CyvaLio
+{
+    /// <summary>
+    /// Lógica de interacción para FoldersWindow.xaml
+    /// </summary>
+    public partial class FoldersWindow : Window
+    {
+        public FoldersWindow()
+        {
+            InitializeComponent();
+        }
+
+        /// <summary>
+        /// OK only closes; this handler reads or saves none of the folder boxes.
+        /// </summary>
+        private void OKButton_Click(object sender, RoutedEventArgs e)
+        {
+            Close();
+        }
+    }
+}

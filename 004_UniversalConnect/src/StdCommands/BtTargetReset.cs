@@ -1,0 +1,85 @@
+using System;
+using UniversalConnect.CommunicationFrames;
+
+namespace UniversalConnect.StdCommands
+{
+    /// <summary>
+    /// Sends one 0xBB frame with a bare header and expects a 0xBC answer. The answer payload is
+    /// ignored.
+    /// </summary>
+    public class BtTargetReset : StdCommand
+    {
+        private bool completed;
+        private const byte commandFrameType = 0xBB;
+        private const byte answerFrameType = 0xBC;
+
+        public BtTargetReset()
+        {
+            SetFrameDecoded();
+        }
+
+        public BtTargetReset(commPortHandler handler)
+            : base(handler)
+        {
+            SetFrameDecoded();
+        }
+
+
+        public BtTargetReset(string portname, int baudrate)
+            : base(portname, baudrate)
+        {
+            SetFrameDecoded();
+        }
+
+        /// <summary>
+        /// Registers the command and answer codes with CommandsInterpreter, with descriptions such
+        /// as "0xBB: Bluetooth Board Target Reset Command". Every constructor calls it.
+        /// </summary>
+        private void SetFrameDecoded()
+        {
+            CommandsInterpreter.FrameDecoded newFrame = new CommandsInterpreter.FrameDecoded();
+            newFrame.ID = CommandsInterpreter.CommandsID.BtTargetReset;
+            newFrame.Command = commandFrameType;
+            newFrame.CommandDescription = "0x" + commandFrameType.ToString("X2") + ": " + this.ToString()+"\r\n";
+            newFrame.Answer = answerFrameType;
+            newFrame.AnswerDesrciption = "0x" + answerFrameType.ToString("X2") + ": " + this.ToString() + " Answer\r\n";
+            CommandsInterpreter.AddNewFrame(newFrame);
+        }
+        
+
+        public override string ToString()
+        {
+            return "Bluetooth Board Target Reset Command";
+        }
+
+        protected override void reset()
+        {
+            completed = false;
+        }
+
+        /// <summary>
+        /// completed limits each run to a single frame. Later calls return null until reset clears
+        /// the flag.
+        /// </summary>
+        protected override ICommunicationFrame CommandFrame()
+        {
+            if (completed == true)
+                return null;
+            StdHeader header = new StdHeader();
+            header.FrameType = commandFrameType;
+            ICommunicationFrame cFrame = new StdCommunicationFrame(header);
+            completed = true;
+            return cFrame;
+        }
+
+        /// <summary>
+        /// Any answer type other than 0xBC is reported as CommunicationFails.
+        /// </summary>
+        protected override CommandResult processAnswer(StdHeader head, StdPayload payload)
+        {
+            if (head.FrameType != answerFrameType)
+                return new CommandResult(CommandResultOutcomes.CommunicationFails, "Wrong Answer Frame Type");
+            return new CommandResult(CommandResultOutcomes.CommandSuccess);
+        }
+    }
+}

@@ -1,0 +1,13 @@
+using System;
+using System.Collections.Generic;
+
+namespace UniversalConnect.StdCommands
+{
+    public class FileDwnld
+    {
+        public void Decode(List<Byte> Data, int Lenght)
+        {
+
+        }
+    }
+}
