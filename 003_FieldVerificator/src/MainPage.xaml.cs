@@ -1,5 +1,4 @@
 using PelneTia;
-using GarvavanUniConnect;
 using MaterialDesignThemes.Wpf;
 using Microsoft.Data.Sqlite;
 using System.IO.Ports;

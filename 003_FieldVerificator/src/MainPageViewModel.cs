@@ -22,6 +22,7 @@ using UniversalConnect.StdCommands;
 using System.Windows.Threading;
 using Microsoft.Data.Sqlite;
 using System.Security.Cryptography;
+using CyvaLio.Utility;
 
 namespace FieldVerificator
 {
@@ -842,7 +843,7 @@ namespace FieldVerificator
 
             GetFVInfo _GetFVInfo = sender as GetFVInfo;
 
-            if (e.Error == null && ((CommandResult)e.Result).Outcome == CommandResultOutcomes.Success)
+            if (e.Error == null && ((CommandResult)e.Result).Outcome == CommandResultOutcomes.CommandSuccess)
             {
                 // Unsubscribe first so this command instance can't call back again after the state
                 // below is set.
@@ -910,7 +911,7 @@ namespace FieldVerificator
 
             SetFVdacValue _SetFVdacValue = sender as SetFVdacValue;
 
-            if (e.Error == null && ((CommandResult)e.Result).Outcome == CommandResultOutcomes.Success)
+            if (e.Error == null && ((CommandResult)e.Result).Outcome == CommandResultOutcomes.CommandSuccess)
             {
                 DacValue = _SetFVdacValue.DacValue;
             }
@@ -931,7 +932,7 @@ namespace FieldVerificator
 
             SetFVSimulationValue _SetFVsimulationValue = sender as SetFVSimulationValue;
 
-            if (e.Error == null && ((CommandResult)e.Result).Outcome == CommandResultOutcomes.Success)
+            if (e.Error == null && ((CommandResult)e.Result).Outcome == CommandResultOutcomes.CommandSuccess)
             {
                 SimulationValue = _SetFVsimulationValue.SimulationValue;
             }
@@ -951,7 +952,7 @@ namespace FieldVerificator
 
             GetFVadcValues _GetFVadcValues = sender as GetFVadcValues;
 
-            if (e.Error == null && ((CommandResult)e.Result).Outcome == CommandResultOutcomes.Success)
+            if (e.Error == null && ((CommandResult)e.Result).Outcome == CommandResultOutcomes.CommandSuccess)
             {
                 ADC1_Value = _GetFVadcValues.FV_Adc.RecievedFVAdcValues.ADC1_Value;
                 ADC2_Value = _GetFVadcValues.FV_Adc.RecievedFVAdcValues.ADC2_Value;
@@ -973,7 +974,7 @@ namespace FieldVerificator
 
             GetFVads1115Values _GetFVads1115Values = sender as GetFVads1115Values;
 
-            if (e.Error == null && ((CommandResult)e.Result).Outcome == CommandResultOutcomes.Success)
+            if (e.Error == null && ((CommandResult)e.Result).Outcome == CommandResultOutcomes.CommandSuccess)
             {
                 FieldVerificatorShared.ADS_420mA_RawValue		= _GetFVads1115Values.FV_ADS1115.RecievedFVads1115Values.CH0_RawValue;
                 FieldVerificatorShared.ADS_420mA_VoltageValue	= _GetFVads1115Values.FV_ADS1115.RecievedFVads1115Values.CH0_VoltageValue;
@@ -1296,7 +1297,7 @@ namespace FieldVerificator
             switch(STestStep)
             {
                 case SensorTestStep.Standby:
-                    // In Standby the board is pinged only while it is offline. Once RSP_READY
+                    // In Standby the board is pinged only while it is offline. Once Standby
                     // marks it online, the idle ticks do nothing.
                     if (!SensorBoardOnline)
                     {
@@ -1371,7 +1372,7 @@ namespace FieldVerificator
         private void SendSensorTestPing()
         {
             SensorTestFV SensorTestFV = new SensorTestFV(portHandler);
-            SensorTestFV.CommandType = SensorTestFV.SensorTestCmd.CMD_PING;
+            SensorTestFV.CommandType = SensorTestFV.SensorTestCmd.Ping;
             SensorTestFV.Completed += SensorTestFV_Completed;
             SensorTestFV.send();
         }
@@ -1379,7 +1380,7 @@ namespace FieldVerificator
 		private void SendSensorTestWet()
 		{
 			SensorTestFV SensorTestFV = new SensorTestFV(portHandler);
-			SensorTestFV.CommandType = SensorTestFV.SensorTestCmd.CMD_WET;
+			SensorTestFV.CommandType = SensorTestFV.SensorTestCmd.WetTest;
 			SensorTestFV.Completed += SensorTestFV_Completed;
 			SensorTestFV.send();
 		}
@@ -1387,7 +1388,7 @@ namespace FieldVerificator
 		private void SendSensorTestDry()
         {
             SensorTestFV SensorTestFV = new SensorTestFV(portHandler);
-            SensorTestFV.CommandType = SensorTestFV.SensorTestCmd.CMD_DRY;
+            SensorTestFV.CommandType = SensorTestFV.SensorTestCmd.DryTest;
             SensorTestFV.Completed += SensorTestFV_Completed;
             SensorTestFV.send();
         }
@@ -1395,14 +1396,14 @@ namespace FieldVerificator
         private void SendSensorTestGetResults()
         {
             SensorTestFV SensorTestFV = new SensorTestFV(portHandler);
-            SensorTestFV.CommandType = SensorTestFV.SensorTestCmd.CMD_GET_RESULTS;
+            SensorTestFV.CommandType = SensorTestFV.SensorTestCmd.GetResults;
             SensorTestFV.Completed += SensorTestFV_Completed;
             SensorTestFV.send();
         }
 
         /// <summary>
         /// Each answer from the board sets the step for the next tick. READY leads to Standby, BUSY
-        /// to Wait (ping again), COMPLETED to GetResults, and ERROR or TIMEOUT to Error. A
+        /// to Wait (ping again), COMPLETED to GetResults (to End after GetResults), and ERROR or TIMEOUT to Error. A
         /// transport failure or non-success result leads to VerificatorOffline.
         /// </summary>
         private void SensorTestFV_Completed(object sender, CommandCompletedEventArgs e)
@@ -1412,11 +1413,11 @@ namespace FieldVerificator
 
             SensorTestFV _SensorTestFV = sender as SensorTestFV;
 
-            if (e.Error == null && ((CommandResult)e.Result).Outcome == CommandResultOutcomes.Success)
+            if (e.Error == null && ((CommandResult)e.Result).Outcome == CommandResultOutcomes.CommandSuccess)
             {
                 switch (_SensorTestFV.CommandAnswer)
                 {
-                    case SensorTestFV.SensorTestAnswer.RSP_READY:
+                    case SensorTestFV.SensorTestAnswer.Standby:
                         EnableSensorTest();
                         SensorBoardState = new SolidColorBrush(Colors.LimeGreen);
                         SensorTestStatus = "Standby";
@@ -1424,21 +1425,21 @@ namespace FieldVerificator
                         STestStep = SensorTestStep.Standby;
                         break;
 
-                    case SensorTestFV.SensorTestAnswer.RSP_BUSY:
+                    case SensorTestFV.SensorTestAnswer.TestInProgress:
                         SensorTestStatus = "In Progress";
                         STestStep = SensorTestStep.Wait;
                         break;
 
-                    case SensorTestFV.SensorTestAnswer.RSP_ERROR:
+                    case SensorTestFV.SensorTestAnswer.TestError:
                         SensorBoardState = new SolidColorBrush(Colors.YellowGreen);
                         SensorTestStatus = "Error";
                         STestStep = SensorTestStep.Error;
                         break;
 
-                    case SensorTestFV.SensorTestAnswer.RSP_COMPLETED:
+                    case SensorTestFV.SensorTestAnswer.TestCompleted:
 
-                        // The raw readings are copied into the shared results on COMPLETED, before
-                        // the GetResults step runs. RisultatoSensorTest later grades only R_Coil.
+                        // The readings are copied on every COMPLETED; the answer to GetResults carries
+                        // them and leads to End, where RisultatoSensorTest grades only R_Coil.
                         RisultatiTest.Sensore.R_Coil =    _SensorTestFV.R_Coil;
                         RisultatiTest.Sensore.RL_DC =     _SensorTestFV.RL_DC;
                         RisultatiTest.Sensore.RL_EC =     _SensorTestFV.RL_EC;
@@ -1450,17 +1451,17 @@ namespace FieldVerificator
                         RisultatiTest.Sensore.RH_TC =     _SensorTestFV.RH_TC;
 
 						SensorTestStatus = "Completed";
-                        STestStep = SensorTestStep.GetResults;
+                        STestStep = _SensorTestFV.CommandType == SensorTestFV.SensorTestCmd.GetResults ? SensorTestStep.End : SensorTestStep.GetResults;
                         break;
 
-                    case SensorTestFV.SensorTestAnswer.RSP_OFFLINE:
+                    case SensorTestFV.SensorTestAnswer.Offline:
                         DisableSensorTest();
                         SensorBoardState = new SolidColorBrush(Colors.Red);
                         SensorTestStatus = "Offline";
                         STestStep = SensorTestStep.Offline;
                         break;
 
-                    case SensorTestFV.SensorTestAnswer.RSP_TIMEOUT:
+                    case SensorTestFV.SensorTestAnswer.TimeOut:
                         SensorBoardState = new SolidColorBrush(Colors.YellowGreen);
                         SensorTestStatus = "Time Out";
                         STestStep = SensorTestStep.Error;
@@ -1713,13 +1714,13 @@ namespace FieldVerificator
             settings.I4_20mA_Offset_max = Parametri.Para4_20mA.Offset_max;
             settings.I4_20mA_Offset_limit = Parametri.Para4_20mA.Offset_limit;
             settings.I4_20mA_I4mA_min = Parametri.Para4_20mA.I4mA_min;
-            settings.I4_20mA_I4mA_min = Parametri.Para4_20mA.I4mA_min;
+            settings.I4_20mA_I4mA_max = Parametri.Para4_20mA.I4mA_max;
             settings.I4_20mA_I4mA_limit = Parametri.Para4_20mA.I4mA_limit;
             settings.I4_20mA_I12mA_min = Parametri.Para4_20mA.I12mA_min;
-            settings.I4_20mA_I12mA_min = Parametri.Para4_20mA.I12mA_min;
+            settings.I4_20mA_I12mA_max = Parametri.Para4_20mA.I12mA_max;
             settings.I4_20mA_I12mA_limit = Parametri.Para4_20mA.I12mA_limit;
             settings.I4_20mA_I20mA_min = Parametri.Para4_20mA.I20mA_min;
-            settings.I4_20mA_I20mA_min = Parametri.Para4_20mA.I20mA_min;
+            settings.I4_20mA_I20mA_max = Parametri.Para4_20mA.I20mA_max;
             settings.I4_20mA_I20mA_limit = Parametri.Para4_20mA.I20mA_limit;
 
             settings.ParaICoil_Offset_min = Parametri.ICoil.Offset_min;
@@ -1737,7 +1738,7 @@ namespace FieldVerificator
             settings.ParaICoil_Tolleranza_MinPerc = Parametri.ICoil.Tolleranza_MinPerc;
             settings.ParaICoil_Tolleranza_MaxPerc = Parametri.ICoil.Tolleranza_MaxPerc;
 
-            string settingsFolder = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + DataSolutionPath + "settings";
+            string settingsFolder = FieldVerificatorShared.DatabaseFolder;
             string settingsPath = settingsFolder + VerificatorSettingsFile;
 
             if (Directory.Exists(settingsFolder))
@@ -1781,7 +1782,7 @@ namespace FieldVerificator
         {
             if (FieldVerificatorShared.ViewReport != null)
             {
-                ReportViewer viewer = new ReportViewer();
+                Window viewer = FieldVerificatorShared.ReportViewer();
                 viewer.WindowStartupLocation = WindowStartupLocation.CenterOwner;
                 viewer.Show();
             }
