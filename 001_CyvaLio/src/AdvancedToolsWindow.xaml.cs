@@ -8,7 +8,6 @@ using System.Resources;
 
 using UniversalConnect.Memory;
 using UniversalConnect.StdCommands;
-using UniversalConnect.Instructions;
 using DevParams = UniversalConnect.Memory.Parameters;
 using CyvaLio.Utility;
 

@@ -1,4 +1,3 @@
-using CyvaLio.Classes;
 using System;
 
 namespace CyvaLio

@@ -6,7 +6,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using static CyvaLio.MainWindow;
-using static Ookii.Dialogs.Wpf.TaskDialogButton;
 
 namespace CyvaLio
 {

@@ -16,7 +16,6 @@ namespace CyvaLio
         /// PropertyChanged is raised only when the new value differs, so re-assigning an equal
         /// value never notifies bindings.
         /// </summary>
-        private string _comPortSelectionHint;
         public string ComPortSelectionHint
         {
             get { return _comPortSelectionHint; }
@@ -29,7 +28,6 @@ namespace CyvaLio
             }
         }
 
-        private bool _comPortSelectionEnabled;
         public bool ComPortSelectionEnabled
         {
             get { return _comPortSelectionEnabled; }
@@ -40,7 +38,6 @@ namespace CyvaLio
             }
         }
 
-        private bool _appMode;
         public bool AppMode
         {
             get { return _appMode; }
@@ -51,7 +48,6 @@ namespace CyvaLio
             }
         }
 
-        private string _appModeInfo;
         public string AppModeInfo
         {
             get { return _appModeInfo; }
@@ -62,7 +58,6 @@ namespace CyvaLio
             }
         }
 
-        private Visibility _appModeMidVisibility;
         public Visibility AppModeMidVisibility
         {
             get { return _appModeMidVisibility; }
@@ -73,7 +68,6 @@ namespace CyvaLio
             }
         }
 
-        private Visibility _midWritableComVisibility;
         public Visibility MidWritableComVisibility
         {
             get { return _midWritableComVisibility; }
@@ -84,7 +78,6 @@ namespace CyvaLio
             }
         }
 
-        private Visibility _midWritable420mAVisibility;
         public Visibility MidWritable420mAVisibility
         {
             get { return _midWritable420mAVisibility; }
@@ -99,7 +92,6 @@ namespace CyvaLio
         /// DataChanged is raised by many setters but never cleared in this class, so resetting it
         /// is up to whoever consumes it.
         /// </summary>
-        private bool _dataChanged;
         public bool DataChanged
         {
             get { return _dataChanged; }
@@ -110,7 +102,6 @@ namespace CyvaLio
             }
         }
 
-        private bool _goToSuspendMode;
         public bool GoToSuspendMode
         {
             get { return _goToSuspendMode; }
@@ -125,7 +116,6 @@ namespace CyvaLio
         /// The last-connected device type, address and name are separate properties with no shared
         /// update, so listeners may see them change one at a time.
         /// </summary>
-        private RunningKeys _lastDeviceConnectedType;
         public RunningKeys LastDeviceConnectedType
         {
             get { return _lastDeviceConnectedType; }
@@ -136,7 +126,6 @@ namespace CyvaLio
             }
         }
 
-        private string _lastDeviceConnected;
         public string LastDeviceConnected
         {
             get { return _lastDeviceConnected; }
@@ -147,7 +136,6 @@ namespace CyvaLio
             }
         }
 
-        private string _lastDeviceConnectedName;
         public string LastDeviceConnectedName
         {
             get { return _lastDeviceConnectedName; }
@@ -158,11 +146,6 @@ namespace CyvaLio
             }
         }
 
-        /// <summary>
-        /// Disconnected is the first member and therefore the default of a new instance.
-        /// </summary>
-        public enum RestoreMode { Disconnected, Connect, Change, Browse, SelectProtocol }
-        private RestoreMode _appRestoreMode;
         public RestoreMode AppRestoreMode
         {
             get { return _appRestoreMode; }
@@ -173,7 +156,6 @@ namespace CyvaLio
             }
         }
 
-        private bool _appRestoreButtonEnable;
         public bool AppRestoreButtonEnable
         {
             get { return _appRestoreButtonEnable; }
@@ -187,28 +169,24 @@ namespace CyvaLio
         /// <summary>
         /// The graph flags are independent. Setting one never changes the others.
         /// </summary>
-        bool _graphRecording;
         public bool GraphRecording
         {
             get { return _graphRecording; }
             set { if (value != _graphRecording) { _graphRecording = value; OnPropertyChanged(nameof(GraphRecording)); } }
         }
 
-        bool _graphInizialized;
         public bool GraphInizialized
         {
             get { return _graphInizialized; }
             set { if (value != _graphInizialized) { _graphInizialized = value; OnPropertyChanged(nameof(GraphInizialized)); } }
         }
 
-        bool _graphOn;
         public bool GraphOn
         {
             get { return _graphOn; }
             set { if (value != _graphOn) { _graphOn = value; OnPropertyChanged(nameof(GraphOn)); } }
         }
 
-        string _userCommPort;
         public string UserCommPort
         {
             get { return _userCommPort; }
@@ -229,7 +207,6 @@ namespace CyvaLio
         /// The baud rate does not set DataChanged, while UserCommPort does. Changing only the rate
         /// does not mark the settings as modified.
         /// </summary>
-        int _portBaudRate;
         public int PortBaudRate
         {
             get { return _portBaudRate; }
@@ -240,7 +217,6 @@ namespace CyvaLio
         /// Doubles are compared exactly, so any difference in the value, however small, counts as a
         /// change and sets DataChanged.
         /// </summary>
-        double _connectionPingInterval;
         public double ConnectionPingInterval
         {
             get { return _connectionPingInterval; }
@@ -255,7 +231,6 @@ namespace CyvaLio
             }
         }
 
-        double _connectionWorkingInterval;
         public double ConnectionWorkingInterval
         {
             get { return _connectionWorkingInterval; }
@@ -270,7 +245,6 @@ namespace CyvaLio
             }
         }
 
-        double _restartBTDelay;
         public double RestartBTDelay
         {
             get { return _restartBTDelay; }
@@ -279,14 +253,12 @@ namespace CyvaLio
             set { if (_restartBTDelay != value) { _restartBTDelay = value; OnPropertyChanged(nameof(RestartBTDelay)); } }
         }
 
-        double _resetBTDelay;
         public double ResetBTDelay
         {
             get { return _resetBTDelay; }
             set { if (_resetBTDelay != value) { _resetBTDelay = value; OnPropertyChanged(nameof(ResetBTDelay)); } }
         }
 
-        bool _tempUnit;
         public bool TempUnit
         {
             get { return _tempUnit; }
@@ -305,7 +277,6 @@ namespace CyvaLio
 
         #region User Modes
 
-        bool _commExcEnable;
         public bool CommExcEnable
         {
             get { return _commExcEnable; }
@@ -320,7 +291,6 @@ namespace CyvaLio
             }
         }
 
-        bool _bootloadEnable;
         public bool BootloadEnable
         {
             get { return _bootloadEnable; }
@@ -335,7 +305,6 @@ namespace CyvaLio
             }
         }
 
-        RunningKeys _bootloadRunningKey;
         public RunningKeys BootloadRunningKey
         {
             get { return _bootloadRunningKey; }
@@ -349,12 +318,6 @@ namespace CyvaLio
             }
         }
 
-        /// <summary>
-        /// The leading underscore in _4_20 is required because a C# identifier cannot start with a
-        /// digit.
-        /// </summary>
-        public enum BootModeType { CommLoss, AMR, _4_20}
-        BootModeType _bootMode;
         public BootModeType BootMode
         {
             get { return _bootMode; }
@@ -369,7 +332,6 @@ namespace CyvaLio
         }
 
 
-        bool _basicMode;
         public bool BasicMode
         {
             get { return _basicMode; }
@@ -383,7 +345,6 @@ namespace CyvaLio
             }
         }
 
-        bool _advancedMode;
         public bool AdvancedMode
         {
             get { return _advancedMode; }
@@ -404,7 +365,6 @@ namespace CyvaLio
             }
         }
 
-        bool _factoryMode;
         public bool FactoryMode
         {
             get { return _factoryMode; }
@@ -427,7 +387,6 @@ namespace CyvaLio
             }
         }
 
-        bool _readOnlyMode;
         public bool ReadOnlyMode
         {
             get { return _readOnlyMode; }
@@ -444,7 +403,6 @@ namespace CyvaLio
             }
         }
 
-        bool _debugMode;
         public bool DebugMode
         {
             get { return _debugMode; }
@@ -474,7 +432,6 @@ namespace CyvaLio
             }
         }
 
-        bool _readWriteMode;
         public bool ReadWriteMode
         {
             get { return _readWriteMode; }
@@ -488,7 +445,6 @@ namespace CyvaLio
             }
         }
 
-        Visibility _readOnlyModeVisibility;
         public Visibility ReadOnlyModeVisibility
         {
             get { return _readOnlyModeVisibility; }
@@ -502,7 +458,6 @@ namespace CyvaLio
             }
         }
 
-        Visibility _readWriteModeVisibility;
         public Visibility ReadWriteModeVisibility
         {
             get { return _readWriteModeVisibility; }
@@ -516,7 +471,6 @@ namespace CyvaLio
             }
         }
 
-        Visibility _newsCardVisibility;
         public Visibility NewsCardVisibility
         {
             get { return _newsCardVisibility; }
@@ -531,7 +485,6 @@ namespace CyvaLio
         }
 
 
-        bool _simulationEnabled;
         public bool SimulationEnabled
         {
             get { return _simulationEnabled; }
@@ -545,7 +498,6 @@ namespace CyvaLio
             }
         }
 
-        bool _changeDeviceNameEnabled;
         public bool ChangeDeviceNameEnabled
         {
             get { return _changeDeviceNameEnabled; }
@@ -559,7 +511,6 @@ namespace CyvaLio
             }
         }
 
-        bool _monitorMode;
         public bool MonitorMode
         {
             get { return _monitorMode; }
@@ -584,7 +535,6 @@ namespace CyvaLio
         /// <summary>
         /// A byte holds values 0 to 255. A larger count cannot be represented here.
         /// </summary>
-        byte _zeroStabilitySNumber;
         public byte ZeroStabilitySNumber
         {
             get { return _zeroStabilitySNumber; }
@@ -599,7 +549,6 @@ namespace CyvaLio
             }
         }
 
-        float _zeroStabilityDevMax;
         public float ZeroStabilityDevMax
         {
             get { return _zeroStabilityDevMax; }
@@ -614,7 +563,6 @@ namespace CyvaLio
             }
         }
 
-        float _offsetMax;
         public float OffsetMax
         {
             get { return _offsetMax; }
@@ -633,7 +581,6 @@ namespace CyvaLio
 
         #region Temp View Modes
 
-        bool _tempViewMode;
         public bool TempViewMode
         {
             get { return _tempViewMode; }
@@ -647,7 +594,6 @@ namespace CyvaLio
             }
         }
 
-        Visibility _tempViewModeVisibility;
         public Visibility TempViewModeVisibility
         {
             get { return _tempViewModeVisibility; }
@@ -661,7 +607,6 @@ namespace CyvaLio
             }
         }
 
-        Visibility _tempViewRWVisibility;
         public Visibility TempViewRWVisibility
         {
             get { return _tempViewRWVisibility; }
@@ -675,7 +620,6 @@ namespace CyvaLio
             }
         }
 
-        Visibility _tempViewRVisibility;
         public Visibility TempViewRVisibility
         {
             get { return _tempViewRVisibility; }
@@ -694,7 +638,6 @@ namespace CyvaLio
 
         #region Data Management
         // ---> RTC Adjustment
-        private DateTime _targetDateTime;
         /// <summary>
         /// Compared by ticks like any DateTime, so a change in Kind alone does not raise the
         /// notification.
@@ -732,7 +675,6 @@ namespace CyvaLio
             }
         }
 
-        bool _downloadRowEnabled;
         public bool DownloadRowEnabled
         {
             get { return _downloadRowEnabled; }
@@ -746,7 +688,6 @@ namespace CyvaLio
             }
         }
 
-        bool _confirmChangeLogNumberEnabled;
         public bool ConfirmChangeLogNumberEnabled
         {
             get { return _confirmChangeLogNumberEnabled; }
@@ -760,7 +701,6 @@ namespace CyvaLio
             }
         }
 
-        bool _manualDownloadOk;
         public bool ManualDownloadOk
         {
             get { return _manualDownloadOk; }
@@ -776,19 +716,6 @@ namespace CyvaLio
         // ---> END > EVENTS MANAGEMENT
         //
         // ---> START > DATA MANAGEMENT 
-        public enum DataSyncMode { Disabled, 
-                                    /// <summary>
-                                    /// Disabled is the first member and therefore the default sync
-                                    /// mode.
-                                    /// </summary>
-                                    Realtime, 
-                                    Delay10s,
-                                    Delay30s,
-                                    Delay60s,
-                                    Daily,
-                                    Monthly
-        }
-        DataSyncMode _autoSyncMode;
         public DataSyncMode AutoSyncMode
         {
             get { return _autoSyncMode; }
@@ -803,7 +730,6 @@ namespace CyvaLio
         /// <summary>
         /// Runtime-only completion flag. It does not set DataChanged, unlike AutoSyncMode.
         /// </summary>
-        private bool _autoSyncCompleted;
         public bool AutoSyncCompleted
         {
             get { return _autoSyncCompleted; }
@@ -819,22 +745,6 @@ namespace CyvaLio
         // ---> END > DATA MANAGEMENT
         //
         // ---> START > TEMP LICENCE
-        public class TempLicenza
-        {
-            public TempLicenzaState LicenceState { get; set; }
-
-            /// <summary>
-            /// All result flags start false, so a new instance reports neither activated, expired
-            /// nor any error until they are set.
-            /// </summary>
-            public bool Attivata { get; set; } = false;
-            public bool Scaduta { get; set; } = false;
-
-            public bool ErroreVerificaDati { get; set; } = false;
-            public bool ErroreVerificaLicenza { get; set; } = false;
-            public bool ErroreVerificaGarvavan { get; set; } = false;
-            public bool ErroreConnessione { get; set; } = false;
-        }
 
         TempLicenza _runningLicence;
         public TempLicenza RunningLicence
@@ -852,7 +762,6 @@ namespace CyvaLio
             }
         }
 
-        string _runningTempLicenceKey;
         public string RunningTempLicenceKey
         {
             get { return _runningTempLicenceKey; }
@@ -860,7 +769,6 @@ namespace CyvaLio
             set { if (value != _runningTempLicenceKey) { _runningTempLicenceKey = value; OnPropertyChanged(nameof(RunningTempLicenceKey)); } }
         }
 
-        string _runningTempLicenceExpiringStr;
         public string RunningTempLicenceExpiringStr
         {
             get { return _runningTempLicenceExpiringStr; }
@@ -872,7 +780,6 @@ namespace CyvaLio
 
         #region Bluetooth Management
 
-        private byte _bluetoothRS485_HW_Version_Mem;
         public byte BluetoothRS485_HW_Version_Mem
         {
             get
@@ -889,7 +796,6 @@ namespace CyvaLio
             }
         }
 
-        private string _oldFWBt;
         public string OldFWBt
         {
             get
@@ -910,7 +816,6 @@ namespace CyvaLio
         /// The lower-case property name is used as it stands in the change notification, so
         /// bindings must use the same spelling.
         /// </summary>
-        PowerModes _memPowerMode;
         public PowerModes memPowerMode
         {
             get { return _memPowerMode; }
@@ -926,7 +831,6 @@ namespace CyvaLio
 
         #endregion Bluetooth Management
 
-        Visibility _factoryModeVisibility;
         public Visibility FactoryModeVisibility 
         { 
             get { return _factoryModeVisibility; } 
@@ -934,13 +838,11 @@ namespace CyvaLio
         }
 
         #region User level
-        string _userLevelTxt;
         public string UserLevelTxt { 
             get { return _userLevelTxt ; } 
             set { if (value != _userLevelTxt) { _userLevelTxt = value; OnPropertyChanged(nameof(UserLevelTxt)); } } 
         }
 
-        private PackIconKind _userLevelIcon;
         public PackIconKind UserLevelIcon
         {
             get
@@ -1027,7 +929,6 @@ namespace CyvaLio
         }
 
        
-        Visibility _debugModeVisibility;
         public Visibility DebugModeVisibility
         {
             get { return _debugModeVisibility; }
@@ -1041,7 +942,6 @@ namespace CyvaLio
             }
         }
 
-        bool _viewEvents;
         public bool ViewEvents
         {
             get { return _viewEvents; }
@@ -1056,7 +956,6 @@ namespace CyvaLio
             }
         }
 
-        string _userLanguage;
         public string UserLanguage
         {
             get { return _userLanguage; }
@@ -1075,7 +974,6 @@ namespace CyvaLio
         /// The log unit, flow unit and timebase are stored as byte codes, so each holds 0 to 255.
         /// Every change marks the settings as changed.
         /// </summary>
-        byte _logsUnit;
         public byte LogsUnit
         {
             get { return _logsUnit; }
@@ -1090,7 +988,6 @@ namespace CyvaLio
             }
         }
 
-        bool _logsEnFlowConv;
         public bool LogsEnFlowConv
         {
             get { return _logsEnFlowConv; }
@@ -1105,7 +1002,6 @@ namespace CyvaLio
             }
         }
 
-        byte _logsFlowUnit;
         public byte LogsFlowUnit
         {
             get { return _logsFlowUnit; }
@@ -1120,7 +1016,6 @@ namespace CyvaLio
             }
         }
 
-        byte _logsFlowTimebase;
         public byte LogsFlowTimebase
         {
             get { return _logsFlowTimebase; }
@@ -1137,7 +1032,6 @@ namespace CyvaLio
 
 
 
-        bool _logsXml;
         public bool LogsXml
         {
             get { return _logsXml; }
@@ -1156,7 +1050,6 @@ namespace CyvaLio
         /// Despite holding a Visibility, this is bound under this exact name. Renaming it would
         /// silently break any binding that uses it.
         /// </summary>
-        Visibility _changeDEviceEnabled;
         public Visibility ChangeDEviceEnabled
         {
             get { return _changeDEviceEnabled; }
@@ -1170,7 +1063,6 @@ namespace CyvaLio
             }
         }
 
-        Visibility _mainUserInterfaceOnVisibility;
         public Visibility MainUserInterfaceOnVisibility
         {
             get
@@ -1189,7 +1081,6 @@ namespace CyvaLio
 
         #endregion User level
 
-        private ConnType _connectionType;
         public ConnType ConnectionType
         {
             get
@@ -1226,7 +1117,6 @@ namespace CyvaLio
             }
         }
         
-        Visibility _pairedDeviceVisibility;
         public Visibility PairedDeviceVisibility
         {
             get
@@ -1243,7 +1133,6 @@ namespace CyvaLio
             }
         }
 
-        Visibility _baudrateVisibility;
         public Visibility BaudrateVisibility
         {
             get
@@ -1260,7 +1149,6 @@ namespace CyvaLio
             }
         }
 
-        Visibility _addressVisibility;
         public Visibility AddressVisibility
         {
             get
@@ -1277,7 +1165,6 @@ namespace CyvaLio
             }
         }
 
-        Visibility _btIconVisibility;
         public Visibility BTIconVisibility
         {
             get
@@ -1298,7 +1185,6 @@ namespace CyvaLio
         /// Stored as int with no unit conversion in this class, so the value is passed on exactly
         /// as set.
         /// </summary>
-        int _btScanDuration;
         public int BTScanDuration
         {
             get { return _btScanDuration; }
@@ -1315,7 +1201,6 @@ namespace CyvaLio
             }
         }
 
-        int _btConnectionTime;
         public int BTConnectionTime
         {
             get { return _btConnectionTime; }
@@ -1336,7 +1221,6 @@ namespace CyvaLio
         /// <summary>
         /// TestStatus is runtime state read from the device and does not set DataChanged.
         /// </summary>
-        test_mode _testStatus;
         public test_mode TestStatus
         {
             get
@@ -1355,7 +1239,6 @@ namespace CyvaLio
 
         #region app data
 
-        string _backupFolder;
         public string BackupFolder
         {
             get { return _backupFolder; }
@@ -1364,21 +1247,18 @@ namespace CyvaLio
             set { if (value != _backupFolder) { _backupFolder = value; DataChanged = true; OnPropertyChanged(nameof(BackupFolder)); } }
         }
 
-        string _confFolder;
         public string ConfFolder
         {
             get { return _confFolder; }
             set { if (value != _confFolder) { _confFolder = value; DataChanged = true; OnPropertyChanged(nameof(ConfFolder)); } }
         }
 
-        string _logsFolder;
         public string LogsFolder
         {
             get { return _logsFolder; }
             set { if (value != _logsFolder) { _logsFolder = value; DataChanged = true; OnPropertyChanged(nameof(LogsFolder)); } }
         }
 
-        string _sessionLogsFolder;
         public string SessionLogsFolder
         {
             get { return _sessionLogsFolder; }
@@ -1386,42 +1266,36 @@ namespace CyvaLio
             set { if (value != _sessionLogsFolder) { _sessionLogsFolder = value; OnPropertyChanged(nameof(SessionLogsFolder)); } }
         }
 
-        string _eventsFolder;
         public string EventsFolder
         {
             get { return _eventsFolder; }
             set { if (value != _eventsFolder) { _eventsFolder = value; DataChanged = true; OnPropertyChanged(nameof(EventsFolder)); } }
         }
 
-        string _graphFolder;
         public string GraphFolder
         {
             get { return _graphFolder; }
             set { if (value != _graphFolder) { _graphFolder = value; DataChanged = true; OnPropertyChanged(nameof(GraphFolder)); } }
         }
 
-        string _firmwareFolder;
         public string FirmwareFolder
         {
             get { return _firmwareFolder; }
             set { if (value != _firmwareFolder) { _firmwareFolder = value; DataChanged = true; OnPropertyChanged(nameof(FirmwareFolder)); } }
         }
 
-        string _downloadFolder;
         public string DownloadFolder
         {
             get { return _downloadFolder; }
             set { if (value != _downloadFolder) { _downloadFolder = value; DataChanged = true; OnPropertyChanged(nameof(DownloadFolder)); } }
         }
 
-        string _settingsFolder;
         public string SettingsFolder
         {
             get { return _settingsFolder; }
             set { if (value != _settingsFolder) { _settingsFolder = value; DataChanged = true; OnPropertyChanged(nameof(SettingsFolder)); } }
         }
 
-        string _dataFolder;
         public string DataFolder
         {
             get { return _dataFolder; }
@@ -1429,21 +1303,18 @@ namespace CyvaLio
             set { if (value != _dataFolder) { _dataFolder = value; OnPropertyChanged(nameof(DataFolder)); } }
         }
 
-        string _logsFileType;
         public string LogsFileType
         {
             get { return _logsFileType; }
             set { if (value != _logsFileType) { _logsFileType = value; DataChanged = true; OnPropertyChanged(nameof(LogsFileType)); } }
         }
 
-        string _eventsFileType;
         public string EventsFileType
         {
             get { return _eventsFileType; }
             set { if (value != _eventsFileType) { _eventsFileType = value; DataChanged = true; OnPropertyChanged(nameof(EventsFileType)); } }
         }
 
-        string _GraphFileType;
         public string GraphFileType
         {
             get { return _GraphFileType; }
@@ -1454,21 +1325,18 @@ namespace CyvaLio
         /// A char holds exactly one separator character, so multi-character separators cannot be
         /// set.
         /// </summary>
-        char _logsSeparator;
         public char LogsSeparator
         {
             get { return _logsSeparator; }
             set { if (value != _logsSeparator) { _logsSeparator = value; DataChanged = true; OnPropertyChanged(nameof(LogsSeparator)); } }
         }
 
-        char _eventsSeparator;
         public char EventsSeparator
         {
             get { return _eventsSeparator; }
             set { if (value != _eventsSeparator) { _eventsSeparator = value; DataChanged = true; OnPropertyChanged(nameof(EventsSeparator)); } }
         }
 
-        char _graphSeparator;
         public char GraphSeparator
         {
             get { return _graphSeparator; }
@@ -1479,14 +1347,12 @@ namespace CyvaLio
         /// The graph hours, minutes and unit do not set DataChanged. They are treated as view state
         /// rather than saved settings.
         /// </summary>
-        double _graphTimeHours;
         public double GraphTimeHours
         {
             get { return _graphTimeHours; }
             set { if (_graphTimeHours != value) { _graphTimeHours = value; OnPropertyChanged(nameof(GraphTimeHours)); } }
         }
 
-        double _graphTimeMinutes;
         public double GraphTimeMinutes
         {
             get { return _graphTimeMinutes; }
@@ -1497,7 +1363,6 @@ namespace CyvaLio
         /// Byte-coded unit selection. The meaning of each code is defined where the graph is drawn,
         /// not here.
         /// </summary>
-        byte _graphUnitSelected;
         public byte GraphUnitSelected
         {
             get { return _graphUnitSelected; }
@@ -1511,7 +1376,6 @@ namespace CyvaLio
         /// AdvancedModeEnabled is independent of AdvancedMode. Setting it does not change the user
         /// level or call UserLevelChange.
         /// </summary>
-        bool _advancedModeEnabled;
         public bool AdvancedModeEnabled
         {
             get { return _advancedModeEnabled; }
@@ -1527,7 +1391,6 @@ namespace CyvaLio
 
         #region 808 Converter
 
-        bool _converter_808_Type;
         public bool Converter_808_Type
         {
             // Two converter kinds are told apart by a single bool. There is no room for a third
@@ -1545,7 +1408,6 @@ namespace CyvaLio
 
         #endregion 808 Converter
 
-        private string _flowrateTechUnitStr;
         public string FlowrateTechUnitStr
         {
             get { return _flowrateTechUnitStr; }
@@ -1559,7 +1421,6 @@ namespace CyvaLio
             }
         }
 
-        private string _flowrateTimeBaseStr;
         public string FlowrateTimeBaseStr
         {
             get { return _flowrateTimeBaseStr; }
@@ -1573,7 +1434,6 @@ namespace CyvaLio
             }
         }
 
-        private string _flowPERStr;
         public string FlowPERStr
         {
             get { return _flowPERStr; }
@@ -1587,7 +1447,6 @@ namespace CyvaLio
             }
         }
 
-        private string _flowMSStr;
         public string FlowMSStr
         {
             get { return _flowMSStr; }
@@ -1601,7 +1460,6 @@ namespace CyvaLio
             }
         }
 
-        private string _flowMaxStr;
         public string FlowMaxStr
         {
             get { return this._flowMaxStr; }
@@ -1615,7 +1473,6 @@ namespace CyvaLio
             }
         }
 
-        private string _flowMinStr;
         public string FlowMinStr
         {
             get { return this._flowMinStr; }
@@ -1629,7 +1486,6 @@ namespace CyvaLio
             }
         }
 
-        private string _flowDeltaStr;
         public string FlowDeltaStr
         {
             get { return this._flowDeltaStr; }
@@ -1645,7 +1501,6 @@ namespace CyvaLio
 
         #region import Data for Graph
 
-        string _importGraphFileName;
         public string ImportGraphFileName
         { 
             get { return this._importGraphFileName; }
@@ -1657,12 +1512,6 @@ namespace CyvaLio
             }
         }
 
-        /// <summary>
-        /// The leading underscore in _4_20mA is required because an identifier cannot start with a
-        /// digit. None is the default for a new instance.
-        /// </summary>
-        public enum GraphImportType { None, AMR, _4_20mA };
-        GraphImportType _importGraphDataType;
         public GraphImportType ImportGraphDataType
         {
             get { return this._importGraphDataType; }
@@ -1674,7 +1523,6 @@ namespace CyvaLio
             }
         }
 
-        bool _importGraphDataOk;
         public bool ImportGraphDataOk
         {
             get { return this._importGraphDataOk; }
@@ -1686,7 +1534,6 @@ namespace CyvaLio
             }
         }
 
-        bool _importTotNeg;
         public bool ImportTotNeg
         {
             get { return this._importTotNeg; }
@@ -1704,7 +1551,6 @@ namespace CyvaLio
         /// DateTime equality compares ticks only. Two values at the same instant with different
         /// Kind count as equal and do not notify.
         /// </summary>
-        private DateTime _startGraphTime;
         public DateTime StartGraphTime
         {
             get

@@ -1,12 +1,8 @@
-using DatalogManager;
 using PelneTia;
 using FieldVerificator;
 using MaterialDesignThemes.Wpf;
 using Microsoft.Data.Sqlite;
-using ModbusSensorMemory;
-using ModbusSensorUserControl;
 using Ookii.Dialogs.Wpf;
-using SqLiteDataAccess;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -832,7 +828,6 @@ namespace CyvaLio
         private Visibility _tempViewRWVisibility;
         private Visibility _tempViewRVisibility;
 
-        private uint _logsToExportUser;
         private bool _downloadRowEnabled;
         private bool _confirmChangeLogNumberEnabled;
         private bool _manualDownloadOk;
@@ -840,10 +835,9 @@ namespace CyvaLio
         private bool _autoSyncCompleted;
 
         /// <summary>
-        /// Both start in a defined state, LIC_NULL and an empty key rather than null, so string
-        /// operations on the key do not throw before a licence is loaded.
+        /// The key starts empty rather than null, so string operations on it do not throw before a
+        /// licence is loaded.
         /// </summary>
-        private TempLicenza _runningLicence = TempLicenza.LIC_NULL;
         private string _runningTempLicenceKey = "";
         private string _runningTempLicenceExpiringStr;
         private byte _bluetoothRS485_HW_Version_Mem;

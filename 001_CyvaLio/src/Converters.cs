@@ -1,4 +1,3 @@
-using ConnectionManager;
 using System;
 using System.Globalization;
 using System.Windows;

@@ -1,8 +1,4 @@
-using CyvaLio.Services;
-using CyvaLio.UserControls;
 using CyvaLio.ViewModels;
-using CyvaLio.Views;
-using CyvaLio.Views.Settings;
 using System.Windows;
 
 namespace CyvaLio

@@ -8,7 +8,7 @@ using Microsoft.Data.Sqlite;
 using UniversalConnect;
 using UniversalConnect.StdCommands;
 using UniversalConnect.Memory.Parameters;
-using UniversalConnect.Modbus.Protocol;
+using static UniversalConnect.Modbus.Protocol;
 using static UniversalConnect.StdCommands.DataLogLine;
 
 namespace CyvaLio

@@ -1,5 +1,4 @@
 using CyvaLio.Utility;
-using CyvaLio.Utility.ValidateRules;
 using CyvaLio.ViewModels;
 using System;
 using System.Windows.Controls;

@@ -1,26 +1,18 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using static CyvaLio.CommPort;
 using Timer = System.Timers.Timer;
 using System.Xml.Serialization;
 using System.Threading;
-using static CyvaLio.Procedures;
-using static CyvaLio.Dictionaries;
-using static CyvaLio.GetBoardIcon;
 using System.Windows.Controls.Primitives;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
 using CyvaLio.ViewModels;
-using static CyvaLio.LicenseService;
-using static CyvaLio.DatabaseAdapter;
-using CyvaLio.Models;
 using System.Windows.Data;
 using ZedGraph;
 using UniversalConnect;
 using WPFLocalizeExtension.Engine;
 using Color = System.Windows.Media.Color;
-using CyvaLio.Class_Library;
 
 namespace CyvaLio
 {

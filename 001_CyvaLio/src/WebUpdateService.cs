@@ -25,9 +25,7 @@ using UniversalConnect.Memory;
 using PelneTia;
 using System.ComponentModel.DataAnnotations;
 using System.Reflection;
-using UniversalConnect.COM;
 using System.Windows.Media;
-using CyvaLio.Pages;
 using System.Windows.Controls.Primitives;
 
 

@@ -3,11 +3,6 @@ using MaterialDesignThemes.Wpf;
 using UniversalConnect;
 using System; 
 using System.Windows.Controls;
-using GarvavanPrinting.Synchronization;
-using GarvavanPrinting.Basic;
-using NMEA;
-using NMEA.FirstApi;
-using Parameters;
 
 namespace CyvaLio
 {

@@ -7,7 +7,6 @@ using System.Security.Cryptography;
 using System.IO.Ports;
 using System.Windows.Threading;
 using System.ComponentModel.Design;
-using CyvaLio.windows;
 namespace CyvaLio
 {
     /// <summary>

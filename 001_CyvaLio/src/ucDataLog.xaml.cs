@@ -17,7 +17,7 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
-using UniversalConnect.Modbus.Protocol;
+using static UniversalConnect.Modbus.Protocol;
 using UniversalConnect.StdCommands;
 using ZedGraph;
 using static ZedGraph.Axis;

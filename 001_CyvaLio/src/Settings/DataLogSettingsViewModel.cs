@@ -5,7 +5,7 @@ using System.Windows;
 using System.Windows.Input;
 using UniversalConnect.Memory;
 
-namespace CyvaLio.Settings
+namespace CyvaLio
 {
     /// <summary>
     /// View Model for the MC608 DataLog Settings window

@@ -2,7 +2,7 @@ using CyvaLio.Utility;
 using PelneTia;
 using System.Windows.Input;
 
-namespace CyvaLio.Settings
+namespace CyvaLio
 {
     /// <summary>
     /// View Model for the MC608 Magic Settings window

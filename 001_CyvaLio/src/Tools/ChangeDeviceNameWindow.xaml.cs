@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Animation;
 using MaterialDesignThemes.Wpf;
-using Data;
 using System.Windows.Baml2006;
 
 namespace CyvaLio.Tools

@@ -9,9 +9,6 @@ using UniversalConnect.StdCommands;
 using UniversalConnect;
 using CyvaLio.Utility;
 using CyvaLio.Modbus;
-using CyvaLio.Modbus.StdCommands;
-using CyvaLio.DownloadFirmwareService;
-using CyvaLio.UploadDataService; 
 
 namespace CyvaLio.Tools
 {

@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Media.Animation;
 using MaterialDesignThemes.Wpf;
-using Data;
 
 namespace CyvaLio.Tools
 {

@@ -6,9 +6,6 @@ using UniversalConnect.Memory;
 using UniversalConnect.StdCommands;
 using CyvaLio.Utility;
 using CyvaLio.Modbus;
-using CyvaLio.Modbus.StdCommands;
-using CyvaLio.DownloadFirmwareService;
-using CyvaLio.UploadDataService; 
 
 namespace CyvaLio.Tools
 {

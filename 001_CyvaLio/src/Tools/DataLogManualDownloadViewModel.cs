@@ -1,5 +1,3 @@
-using CyvaLio.DataLog;
-using CyvaLio.Driver;
 using CyvaLio.Utility;
 using CyvaLio.ViewModels;
 using CyvaLio.Modbus;
@@ -10,7 +8,6 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using PelneTia;
 using UniversalConnect;
-using UniversalConnect.File;
 using FieldVerificator;
 using System.Drawing.Imaging;
 

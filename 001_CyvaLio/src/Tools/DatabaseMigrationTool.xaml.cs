@@ -11,8 +11,6 @@ using CyvaLio.Utility;
 using PelneTia;
 using FieldVerificator;
 using UniversalConnect;
-using UniversalConnect.Files;
-using UniversalConnect.General;
 using UniversalConnect.Memory;
 using UniversalConnect.Modbus;
 using UniversalConnect.StdCommands;

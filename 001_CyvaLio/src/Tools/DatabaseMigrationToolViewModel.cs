@@ -4,20 +4,15 @@ using System.Xml.Serialization;
 
 using PelneTia;
 using UniversalConnect;
-using UniversalConnect.File;
-using UniversalConnect.CustomCommands;
 using UniversalConnect.Modbus;
 using UniversalConnect.Memory;
 using UniversalConnect.StdCommands;
-using UniversalConnect.Calibration;
 
-using CyvaLio.DataLog;
 using CyvaLio.Utility;
 using CyvaLio.Modbus;
 using CyvaLio.Tools;
 using FieldVerificator;
 using System.Windows.Controls;
-using CyvaLio.Preamplificator;
 using Microsoft.Data.Sqlite;
 
 using static CyvaLio.Utility.MessageTool;

@@ -9,7 +9,6 @@ using UniversalConnect;
 using UniversalConnect.StdCommands;
 using UniversalConnect.Modbus;
 using UniversalConnect.Memory;
-using UniversalConnect.Communication;
 using CyvaLio.Modbus;
 using CyvaLio.Utility;
 using PelneTia;

@@ -1,4 +1,3 @@
-using Garvavan_Interface.Properties;
 using PelneTia;
 using FieldVerificator;
 using Microsoft.Data.Sqlite;
@@ -11,11 +10,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using System.Xml.Serialization;
-using UniversalConnect.CommManagerComponent;
 using UniversalConnect.Memory;
-using UniversalConnect.Memory.EntryFactory;
-using UniversalConnect.Serial;
-using UniversalConnect.Communication;
 
 namespace CyvaLio.Tools
 {

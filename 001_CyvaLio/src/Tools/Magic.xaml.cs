@@ -1,4 +1,3 @@
-using CyvaLio.Settings;
 using System.Windows;                       // Используется для Window
 
 namespace CyvaLio.Tools

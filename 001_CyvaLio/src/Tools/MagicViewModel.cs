@@ -1,4 +1,3 @@
-using CommonResources;
 using CyvaLio.Utility;
 using PelneTia;
 using System;

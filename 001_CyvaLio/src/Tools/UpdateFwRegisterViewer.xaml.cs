@@ -1,5 +1,4 @@
 using System.Windows;
-using PelneTia.Backup.View_Models;
 
 namespace CyvaLio.Tools
 {

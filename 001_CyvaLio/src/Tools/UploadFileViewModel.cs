@@ -12,7 +12,6 @@ namespace CyvaLio.Tools
     using System.Xml.Serialization;
     using UniversalConnect;
     using UniversalConnect.Memory;
-    using UniversalConnect.Protocols;
     using UniversalConnect.StdCommands;
     using WPFLocalizeExtension.Engine;
     using ParameterInfo = CyvaLio.Utility.FileCfgManager.ParameterInfo;

@@ -2,7 +2,6 @@ using FieldVerificator;
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using PelneTia.Parameters;
 using PelneTia;
 using System.Linq;
 

@@ -6,7 +6,6 @@ using System.Windows;
 using System.Windows.Input;
 using System.Xml.Serialization;
 using PelneTia;
-using FileCfgManager;
 using Microsoft.Win32;
 using UniversalConnect;
 

@@ -6,7 +6,6 @@ using System.Printing;
 using System.Security.Policy;
 using System.Windows;
 using UniversalConnect;
-using static CyvaLio.Utility.CommonResources;
 
 namespace CyvaLio.Utility
 {

@@ -3,11 +3,8 @@ using MaterialDesignThemes.Wpf;
 using System;
 using System.Windows;
 using UniversalConnect;
-using UniversalConnect.Backups;
-using UniversalConnect.Locations;
 using UniversalConnect.Memory;
 using UniversalConnect.StdCommands;
-using UniversalConnect.StdCommands.Communication;
 using WPFLocalizeExtension.Engine;
 
 namespace CyvaLio.Utility {

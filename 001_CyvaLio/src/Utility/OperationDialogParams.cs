@@ -3,7 +3,6 @@ using System;
 using System.Windows;
 using System.Windows.Threading;
 using UniversalConnect;
-using UniversalConnect.Locations;
 using UniversalConnect.Memory;
 using UniversalConnect.StdCommands;
 using WPFLocalizeExtension.Engine;

@@ -1,5 +1,4 @@
 using PelneTia;
-using UniversalConnect.Data;
 using CyvaLio.ViewModels;
 using CyvaLio.Utility;
 

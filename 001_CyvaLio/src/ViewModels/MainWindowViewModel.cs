@@ -9,7 +9,6 @@ using UniversalConnect.Memory;
 using UniversalConnect;
 using PelneTia;
 using CyvaLio.Utility;
-using UniversalConnect.Data;
 using UniversalConnect.StdCommands;
 using FieldVerificator;
 using CyvaLio.Tools;

@@ -14,7 +14,7 @@ using System.Windows.Media;
 using UniversalConnect;
 using UniversalConnect.Memory;
 using UniversalConnect.Modbus;
-using UniversalConnect.Modbus.Protocol;
+using static UniversalConnect.Modbus.Protocol;
 using UniversalConnect.StdCommands;
 
 namespace CyvaLio.ViewModels

@@ -129,7 +129,7 @@ namespace CyvaLio.ViewModels
                                 CommResources.GSM_LastEventLine.Message = "Board Not Ready";
                             }
 
-                            SqlDataAccess.AddGsmEvent(UserInterface.ConverterId.Value, UserInterface.SensorId.Value, CommResources.GSM_LastEventLine);
+                            SqLiteDataAccess.Instance.AddGsmEvent(UserInterface.ConverterId.Value, UserInterface.SensorId.Value, CommResources.GSM_LastEventLine);
                             CommResources.GSM_EventLogViewEnabled = true;
                         }
                     }

@@ -1,8 +1,4 @@
-using CyvaLio.Models;
-using CyvaLio.Models.Database;
-using CyvaLio.Traceability;
 using CyvaLio.Utility;
-using CyvaLio.Views;
 using UniversalConnect;
 using System;
 using System.Windows;
@@ -11,7 +7,6 @@ using System.Windows.Threading;
 using UniversalConnect.StdCommands;
 using System.Windows.Media.Animation;
 using System.Data.Common;
-using GarvavanAppCommon;
 using WPFLocalizeExtension.Engine;
 
 namespace CyvaLio.ViewModels
@@ -20,10 +15,6 @@ namespace CyvaLio.ViewModels
     {
         #region Tab GSM Date Time
 
-        private string _loc_GsmDate;
-        private string _loc_GsmTime;
-        private string _loc_GsmDateTime;
-        private DateTime _targetDateTime;
         
         public string Loc_GsmDate
         {

@@ -1,4 +1,3 @@
-using CyvaLio.Helpers;
 using System;
 using System.Windows;
 using System.Windows.Input;
@@ -152,7 +151,6 @@ namespace CyvaLio.ViewModels
         /// SMS_SetScheduleDayOfWeek runs. The cell setters it triggers OR their bit back into this
         /// property, find the value unchanged, and stop, so there is no recursion.
         /// </summary>
-        private byte _loc_SMS_DayOfWeek = 0;
 		public byte Loc_SMS_DayOfWeek
 		{
 			get { return _loc_SMS_DayOfWeek; }
@@ -172,7 +170,6 @@ namespace CyvaLio.ViewModels
 		/// 0x40000000, and 0x7FFFFFFF covers all 31 days. It uses the same store-first order as the
 		/// weekday mask, so the day cells can write back into it without recursing.
 		/// </summary>
-		private uint _loc_SMS_DayOfMonth = 0;
 		public uint Loc_SMS_DayOfMonth
 		{
 			get { return _loc_SMS_DayOfMonth; }
@@ -191,7 +188,6 @@ namespace CyvaLio.ViewModels
 		/// Hour mask, or the hourly interval value when that schedule type is added. Every real
 		/// change is pushed to SMS_Schedule.Hours through SMS_SetScheduleHour.
 		/// </summary>
-		private UInt32 _loc_SMS_Hour = 0;
 		public UInt32 Loc_SMS_Hour
 		{
 			get { return _loc_SMS_Hour; }
@@ -206,7 +202,6 @@ namespace CyvaLio.ViewModels
 			}
 		}
 
-		private Visibility _SMS_add_Schedule_Visibility;
 		public Visibility SMS_Add_Schedule_Visibility
 		{
 			get { return _SMS_add_Schedule_Visibility; }
@@ -426,7 +421,6 @@ namespace CyvaLio.ViewModels
             SMS_Sunday_cell_select = false;
         }
 
-		private Brush _SMS_sunday_cell_bkg;
         public Brush SMS_Sunday_cell_bkg
         {
             get { return _SMS_sunday_cell_bkg; }
@@ -445,7 +439,6 @@ namespace CyvaLio.ViewModels
         /// restores the stripe colour and clears the bit. The other weekday cells follow the same
         /// pattern with their own bit and stripe colour.
         /// </summary>
-        private bool _SMS_sunday_cell_select = false;
         public bool SMS_Sunday_cell_select
         {
             get { return _SMS_sunday_cell_select; }
@@ -471,7 +464,6 @@ namespace CyvaLio.ViewModels
             }
         }
 
-        private Brush _SMS_monday_cell_bkg;
         public Brush SMS_Monday_cell_bkg
         {
             get { return _SMS_monday_cell_bkg; }
@@ -485,7 +477,6 @@ namespace CyvaLio.ViewModels
             }
         }
 
-        private bool _SMS_monday_cell_select = false;
         public bool SMS_Monday_cell_select
         {
             get { return _SMS_monday_cell_select; }
@@ -509,7 +500,6 @@ namespace CyvaLio.ViewModels
             }
         }
 
-        private Brush _SMS_tuesday_cell_bkg;
         public Brush SMS_Tuesday_cell_bkg
         {
             get { return _SMS_tuesday_cell_bkg; }
@@ -523,7 +513,6 @@ namespace CyvaLio.ViewModels
             }
         }
 
-        private bool _SMS_tuesday_cell_select = false;
         public bool SMS_Tuesday_cell_select
         {
             get { return _SMS_tuesday_cell_select; }
@@ -547,7 +536,6 @@ namespace CyvaLio.ViewModels
             }
         }
 
-        private Brush _SMS_wednesday_cell_bkg;
         public Brush SMS_Wednesday_cell_bkg
         {
             get { return _SMS_wednesday_cell_bkg; }
@@ -561,7 +549,6 @@ namespace CyvaLio.ViewModels
             }
         }
 
-        private bool _SMS_wednesday_cell_select = false;
         public bool SMS_Wednesday_cell_select
         {
             get { return _SMS_wednesday_cell_select; }
@@ -585,7 +572,6 @@ namespace CyvaLio.ViewModels
             }
         }
 
-        private Brush _SMS_thursday_cell_bkg;
         public Brush SMS_Thursday_cell_bkg
         {
             get { return _SMS_thursday_cell_bkg; }
@@ -599,7 +585,6 @@ namespace CyvaLio.ViewModels
             }
         }
 
-        private bool _SMS_thursday_cell_select = false;
         public bool SMS_Thursday_cell_select
         {
             get { return _SMS_thursday_cell_select; }
@@ -623,7 +608,6 @@ namespace CyvaLio.ViewModels
             }
         }
 
-        private Brush _SMS_friday_cell_bkg;
         public Brush SMS_Friday_cell_bkg
         {
             get { return _SMS_friday_cell_bkg; }
@@ -637,7 +621,6 @@ namespace CyvaLio.ViewModels
             }
         }
 
-        private bool _SMS_friday_cell_select = false;
         public bool SMS_Friday_cell_select
         {
             get { return _SMS_friday_cell_select; }
@@ -661,7 +644,6 @@ namespace CyvaLio.ViewModels
             }
         }
 
-        private Brush _SMS_saturday_cell_bkg;
         public Brush SMS_Saturday_cell_bkg
         {
             get { return _SMS_saturday_cell_bkg; }
@@ -675,7 +657,6 @@ namespace CyvaLio.ViewModels
             }
         }
 
-        private bool _SMS_saturday_cell_select = false;
         public bool SMS_Saturday_cell_select
         {
             get { return _SMS_saturday_cell_select; }
@@ -904,7 +885,6 @@ namespace CyvaLio.ViewModels
             SMS_Day31_cell_select = false;
         }
 
-        private Brush _SMS_Day1_cell_bkg;
         public Brush SMS_Day1_cell_bkg
         {
             get { return _SMS_Day1_cell_bkg; }

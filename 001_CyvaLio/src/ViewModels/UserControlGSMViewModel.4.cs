@@ -1,4 +1,3 @@
-using CyvaLio.Models;
 using MaterialDesignThemes.Wpf;
 using Microsoft.Win32;
 using System.Drawing.Printing;

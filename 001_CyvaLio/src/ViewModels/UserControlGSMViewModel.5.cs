@@ -2,18 +2,12 @@ using System;
 using System.Windows.Controls;
 using System.Windows;
 using System.Windows.Media;
-using UniversalDevice;
-using CyvaLioSendMessage;
 using WPFLocalizeExtension.Engine;
 using System.IO.Ports;
 using UniversalConnect;
-using CyvaLio.Logs;
 using Ookii.Dialogs.Wpf;
 using MaterialDesignThemes.Wpf;
-using CyvaLio.Dialogs;
 using System.Windows.Threading;
-using CyvaLioWifi;
-using CyvaLio.UserControls;
 
 namespace CyvaLio.ViewModels
 {

@@ -2,11 +2,8 @@ using System.Windows;
 using System.Windows.Media;
 using System.Windows.Threading;
 using System.Xml.Serialization;
-using UniversalConnect.CableCommunication;
-using UniversalConnect.CableCommunication.UsbSerialPort;
 using CyvaLio.Properties;
 using PelneTia;
-using static CyvaLio.ViewModels.WindowMainViewModel;
 
 namespace CyvaLio.ViewModels
 {

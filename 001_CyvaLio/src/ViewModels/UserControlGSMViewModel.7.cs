@@ -4,7 +4,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media;
-using CyvaLio.Windows;
 using WPFLocalizeExtension.Engine;
 using PelneTia;
 

@@ -1,16 +1,4 @@
-using CyvaLio.Extensions;
-using CyvaLio.Models;
-using CyvaLio.Validations;
-using CyvaLio.Views;
 using PelneTia;
-using PelneTia.FTP_Files;
-using PelneTia.FTP_Files.DataFileTypes;
-using PelneTia.FTP_Files.IniFileTypes;
-using PelneTia.FTP_Files.ProgramFileTypes;
-using PelneTia.FTP_Files.RegFileTypes;
-using PelneTia.FTP_Files.RS485FileTypes;
-using PelneTia.Ini;
-using FieldVerificator.DependencyInjection;
 using MaterialDesignThemes.Wpf;
 using Microsoft.Win32;
 using Ookii.Dialogs.Wpf;
@@ -21,10 +9,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using UniversalConnect;
-using UniversalConnect.GSM;
-using UniversalConnect.GSM.Diag;
-using UniversalConnect.GSM.ModBus;
-using ViewModelBase = CyvaLio.Extensions.ViewModelBase;
 
 namespace CyvaLio.ViewModels;
 

@@ -1,6 +1,5 @@
 using System.Net.Security;
 using System.Windows.Media;
-using CyvaLio.Class;
 using MaterialDesignThemes.Wpf;
 
 namespace CyvaLio.ViewModels

@@ -6,7 +6,6 @@ using System.Windows;
 using System.Windows.Input;
 using System.Threading.Tasks;
 using WPFLocalizeExtension.Engine;
-using GarvavanAppCommon;
 using UniversalConnect.StdCommands;
 
 namespace CyvaLio.ViewModels
@@ -445,7 +444,7 @@ namespace CyvaLio.ViewModels
                         case CommandDialogParams.CommandDialogOutcomes.OK:
 
                             UIElements.Instance.ShowSystemMSG("Please reconnect the GSM module after 30 seconds");
-                            SqlDataAccess.RemoveGsmEvents(UserInterface.ConverterId.Value);
+                            SqLiteDataAccess.Instance.RemoveGsmEvents(UserInterface.ConverterId.Value);
                             CommResources.GSM_NewEventsBadge = string.Empty;
                             await Task.Delay(2000);
                             GsmDisconnect();

@@ -1,9 +1,5 @@
-using CyvaLio.ConfigurationGSM;
-using CyvaLio.ConfigurationGSM.Utility;
-using CyvaLio.Definitions;
 using CyvaLio.Utility;
 using FieldVerificator;
-using LogXpert.VIEWMODELS;
 using Ookii.Dialogs.Wpf;
 using System;
 using System.Collections.Generic;

@@ -23,7 +23,7 @@ using System.Windows.Threading;
 using UniversalConnect;
 using UniversalConnect.Memory;
 using UniversalConnect.Modbus;
-using UniversalConnect.Modbus.Protocol;
+using static UniversalConnect.Modbus.Protocol;
 using UniversalConnect.StdCommands;
 using static CyvaLio.Utility.CommandDialogParams;
 using static CyvaLio.Utility.OperationDialog;
