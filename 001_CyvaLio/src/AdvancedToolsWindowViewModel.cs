@@ -89,7 +89,7 @@ namespace CyvaLio
 
                 // Both conditions must hold: the BT build over a non-Bluetooth link still allows
                 // suspend.
-                if (DeviceParameters.RunningKey == RunningKeyType.BtVersion && CommResources.ConnectionType == CommonResources.ConnType.Bluetooth)
+                if (DeviceParameters.RunningKey == DevParams.RunningKeys.MC7000 && CommResources.ConnectionType == CommonResources.ConnType.Bluetooth)
                 {
                     SuspendEnabled = false;
                 }
@@ -220,7 +220,7 @@ namespace CyvaLio
         /// </summary>
         private void SuspendModeConfirm()
         {
-            if (DeviceParameters.RunningKey == RunningKeyType.BtVersion)
+            if (DeviceParameters.RunningKey == DevParams.RunningKeys.MC7000)
             {
                 if (DeviceMeasures.BluetoothRS485_HW_Version.Value > 0)
                 {

@@ -7,7 +7,7 @@ using System.Windows;
 using System.Windows.Input;
 using System.Xml.Serialization;
 using UniversalConnect;
-using UniversalConnect.Memory.Parameters;
+using static UniversalConnect.Memory.Parameters;
 using static System.Net.Mime.MediaTypeNames;
 using PelneTia;
 

@@ -16,7 +16,7 @@ using PelneTia;
 using System.Windows.Controls;
 using Ookii.Dialogs.Wpf;
 using UniversalConnect;
-using UniversalConnect.Memory.Parameters;
+using static UniversalConnect.Memory.Parameters;
 using ComboBox = System.Windows.Controls.ComboBox;
 using DataGrid = System.Windows.Controls.DataGrid;
 using Window = System.Windows.Window;

@@ -15,7 +15,7 @@ using System.Xml.Linq;
 using System.Xml.Serialization;
 using UniversalConnect;
 using UniversalConnect.Memory;
-using UniversalConnect.Memory.Parameters;
+using static UniversalConnect.Memory.Parameters;
 using static UniversalConnect.Modbus.Protocol;
 using UniversalConnect.StdCommands;
 using UniversalConnect.Utility;

@@ -159,5 +159,38 @@ namespace CyvaLio
             public string ModoLicenzaStr;
             public string ChiaveLicenza;
         }
+
+        /// <summary>
+        /// Codes of the GSM report schedulers: days and hours are bit masks (Sunday is bit 0, day n
+        /// is bit n-1, hour h is bit h); an hourly interval is the mask of the hours it fires at.
+        /// </summary>
+        public struct DeviceSchedulerStruct
+        {
+            public enum TypeOfScheduler : byte { NoneWeb, HourlyInterval, DailyAtHour, DayOfWeek, DayOfMonth }
+            public enum HourlyInterval : uint
+            {
+                HourlyIntervalWeb_01h = 0xFFFFFF, HourlyIntervalWeb_02h = 0x555555, HourlyIntervalWeb_04h = 0x111111,
+                HourlyIntervalWeb_08h = 0x010101, HourlyIntervalWeb_12h = 0x001001
+            }
+            public enum DayOfWeek : byte { Sunday = 1, Monday = 2, Tuesday = 4, Wednesday = 8, Thursday = 16, Friday = 32, Saturday = 64 }
+            public enum DayOfMonth : uint
+            {
+                DayOfMonth_1 = 1u << 0, DayOfMonth_2 = 1u << 1, DayOfMonth_3 = 1u << 2, DayOfMonth_4 = 1u << 3, DayOfMonth_5 = 1u << 4,
+                DayOfMonth_6 = 1u << 5, DayOfMonth_7 = 1u << 6, DayOfMonth_8 = 1u << 7, DayOfMonth_9 = 1u << 8, DayOfMonth_10 = 1u << 9,
+                DayOfMonth_11 = 1u << 10, DayOfMonth_12 = 1u << 11, DayOfMonth_13 = 1u << 12, DayOfMonth_14 = 1u << 13, DayOfMonth_15 = 1u << 14,
+                DayOfMonth_16 = 1u << 15, DayOfMonth_17 = 1u << 16, DayOfMonth_18 = 1u << 17, DayOfMonth_19 = 1u << 18, DayOfMonth_20 = 1u << 19,
+                DayOfMonth_21 = 1u << 20, DayOfMonth_22 = 1u << 21, DayOfMonth_23 = 1u << 22, DayOfMonth_24 = 1u << 23, DayOfMonth_25 = 1u << 24,
+                DayOfMonth_26 = 1u << 25, DayOfMonth_27 = 1u << 26, DayOfMonth_28 = 1u << 27, DayOfMonth_29 = 1u << 28, DayOfMonth_30 = 1u << 29,
+                DayOfMonth_31 = 1u << 30
+            }
+            public enum HourOfDays : uint
+            {
+                HourOfDay_00 = 1u << 0, HourOfDay_01 = 1u << 1, HourOfDay_02 = 1u << 2, HourOfDay_03 = 1u << 3, HourOfDay_04 = 1u << 4,
+                HourOfDay_05 = 1u << 5, HourOfDay_06 = 1u << 6, HourOfDay_07 = 1u << 7, HourOfDay_08 = 1u << 8, HourOfDay_09 = 1u << 9,
+                HourOfDay_10 = 1u << 10, HourOfDay_11 = 1u << 11, HourOfDay_12 = 1u << 12, HourOfDay_13 = 1u << 13, HourOfDay_14 = 1u << 14,
+                HourOfDay_15 = 1u << 15, HourOfDay_16 = 1u << 16, HourOfDay_17 = 1u << 17, HourOfDay_18 = 1u << 18, HourOfDay_19 = 1u << 19,
+                HourOfDay_20 = 1u << 20, HourOfDay_21 = 1u << 21, HourOfDay_22 = 1u << 22, HourOfDay_23 = 1u << 23
+            }
+        }
     }
 }

@@ -1,3 +1,4 @@
+using static CyvaLio.DatalogManager;
 using PelneTia;
 using FieldVerificator;
 using MaterialDesignThemes.Wpf;

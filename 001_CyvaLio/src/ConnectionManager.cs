@@ -11,6 +11,10 @@ namespace CyvaLio
 {
     public partial class ConnectionManager : ObservableObject
     {
+        // Order as the status converters list them; offline (0) is the idle link.
+        public enum ConnectionStatus { offline, monitor, detect, ping, working, gsm_mode, oneshot, bt_connection, bt_reconnection, Bootloader, ModbusConnection, Closed }
+        public enum MBReadPhases { StartModbusConnection, ReadRegisters, ReadInfo, ReadCalibration, ReadErrors, Run }
+
         void UpdateDateTime() 
         {
             try

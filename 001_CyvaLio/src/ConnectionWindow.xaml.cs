@@ -622,7 +622,7 @@ namespace CyvaLio
                     }
                 }
 
-                if (CommResources.ConnectionType == CommonResources.ConnType.Ir)
+                if (CommResources.ConnectionType == CommonResources.ConnType.IrCom)
                 {
                     BaudLabel.Visibility = Visibility.Hidden;
                     BaudRateSelection.Visibility = Visibility.Hidden;
@@ -790,7 +790,7 @@ namespace CyvaLio
         /// </summary>
         private void BaudRateSelection_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            if(CommResources.ConnectionType == CommonResources.ConnType.Ir || CommResources.ConnectionType == CommonResources.ConnType.Rs485)
+            if(CommResources.ConnectionType == CommonResources.ConnType.IrCom || CommResources.ConnectionType == CommonResources.ConnType.Rs485)
             {
                 if (CommResources.UserBaudrate != memUserBaudrate && memUserBaudrate != 0)
                 {
@@ -898,7 +898,7 @@ namespace CyvaLio
                     }
                 }
 
-                if (CommResources.ConnectionType == CommonResources.ConnType.Ir ||
+                if (CommResources.ConnectionType == CommonResources.ConnType.IrCom ||
                     CommResources.ConnectionType == CommonResources.ConnType.Rs485)
                 {
                     Connection.OpenIrCom();

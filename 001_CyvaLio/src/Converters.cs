@@ -1,3 +1,4 @@
+using static CyvaLio.ConnectionManager;
 using System;
 using System.Globalization;
 using System.Windows;

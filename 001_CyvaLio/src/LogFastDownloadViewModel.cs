@@ -849,6 +849,9 @@ namespace CyvaLio
             writer.WriteLine(String.Join(Convert.ToString(CommonResources.Instance.LogsSeparator), fieldNames.ToArray()));
         }
 
+        // Column indexes of a data log row, in the order of fieldNames.
+        public enum WinLogColumns { Timestamp, LogType, Flow, TotalPositive, TotalNegative, BatteryVoltage, PCBtemperature, Pressure, AuxFloat1, AuxFloat2, BatteryEnergy, Errors }
+
         /// <summary>
         /// Built once and kept in a static field, so all instances share the list. Its order is the
         /// header's column order.

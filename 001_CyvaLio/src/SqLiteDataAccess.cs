@@ -7,7 +7,7 @@ using System.Data.Common;
 using Microsoft.Data.Sqlite;
 using UniversalConnect;
 using UniversalConnect.StdCommands;
-using UniversalConnect.Memory.Parameters;
+using static UniversalConnect.Memory.Parameters;
 using static UniversalConnect.Modbus.Protocol;
 using static UniversalConnect.StdCommands.DataLogLine;
 

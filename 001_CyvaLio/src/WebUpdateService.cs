@@ -805,4 +805,15 @@ namespace CyvaLio
 
     }
     #endregion
+
+    /// <summary>
+    /// Tells whether the machine has a network connection that is up.
+    /// </summary>
+    public static class InternetAvailability
+    {
+        public static bool IsInternetAvailable()
+        {
+            return NetworkInterface.GetIsNetworkAvailable();
+        }
+    }
 }

@@ -32,7 +32,7 @@ namespace CyvaLio.Tools
         /// </summary>
         public DiameterSetViewModel()
         {
-            if(DeviceParameters.RunningKey == RunningKeyStates.MainApplication4NewModbusDevice)
+            if(DeviceParameters.RunningKey == Parameters.RunningKeys.Running)
             {
                 NewDiameterTxt = MC608_Device.SensorDiameter.ValAsString;
                 Connection.MBWorkingTimerStop();
@@ -160,7 +160,7 @@ namespace CyvaLio.Tools
         private void SetNewDiameter()
         {
             //Detect the firmware running
-            if(DeviceParameters.RunningKey == RunningKeyStates.MainApplication4NewModbusDevice)
+            if(DeviceParameters.RunningKey == Parameters.RunningKeys.Running)
             {
                 //The Diameter is a Holding Register of Modbus Communcation
                 //Set the new diameter value to MC.608 device instance

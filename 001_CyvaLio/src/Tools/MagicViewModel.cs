@@ -1,3 +1,4 @@
+using static CyvaLio.CommonResources;
 using CyvaLio.Utility;
 using PelneTia;
 using System;

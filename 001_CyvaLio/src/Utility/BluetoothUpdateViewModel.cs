@@ -441,7 +441,7 @@ namespace CyvaLio.Utility
         private void FirmwareDownload()
         {
             UpdateBaudrate = CommResources.UserBaudrate;
-            if (CommResources.ConnectionType == CommonResources.ConnType.Uart || CommResources.ConnectionType == CommonResources.ConnType.Rs485)
+            if (CommResources.ConnectionType == CommonResources.ConnType.IrCom || CommResources.ConnectionType == CommonResources.ConnType.Rs485)
             {
                 // Over UART or RS485 with running key 0xB5, the fixed rate below replaces the user
                 // rate.

@@ -41,7 +41,7 @@ namespace CyvaLio.Utility
                     CommandSet.PortHandler.ReadTimeout = 15000;
                 }
 
-                if (CommonResources.Instance.ConnectionType == CommonResources.ConnType.Cellular || CommonResources.Instance.ConnectionType == CommonResources.ConnType.Rs485)
+                if (CommonResources.Instance.ConnectionType == CommonResources.ConnType.IrCom || CommonResources.Instance.ConnectionType == CommonResources.ConnType.Rs485)
                 {
                     CommandSet.PortHandler.ReadTimeout = CommandSet.PortHandler.PortDefaultTimeout;
                 }

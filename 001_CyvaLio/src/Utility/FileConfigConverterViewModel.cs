@@ -6,6 +6,7 @@ using System.Windows;
 using System.Windows.Input;
 using System.Xml.Serialization;
 using PelneTia;
+using static CyvaLio.Utility.FileCfgManager;
 using Microsoft.Win32;
 using UniversalConnect;
 
