@@ -1,4 +1,4 @@
-using ConnectionManager;
+using static CyvaLio.ConnectionManager;
 using System;
 using System.Globalization;
 using System.Windows;

@@ -25,9 +25,7 @@ using UniversalConnect.Memory;
 using PelneTia;
 using System.ComponentModel.DataAnnotations;
 using System.Reflection;
-using UniversalConnect.COM;
 using System.Windows.Media;
-using CyvaLio.Pages;
 using System.Windows.Controls.Primitives;
 
 
@@ -807,4 +805,15 @@ namespace CyvaLio
 
     }
     #endregion
+
+    /// <summary>
+    /// Tells whether the machine has a network connection that is up.
+    /// </summary>
+    public static class InternetAvailability
+    {
+        public static bool IsInternetAvailable()
+        {
+            return NetworkInterface.GetIsNetworkAvailable();
+        }
+    }
 }

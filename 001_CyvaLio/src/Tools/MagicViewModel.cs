@@ -1,4 +1,4 @@
-using CommonResources;
+using static CyvaLio.CommonResources;
 using CyvaLio.Utility;
 using PelneTia;
 using System;
