@@ -82,6 +82,11 @@ namespace UniversalConnect
         {
 
         }
+
+        /// <summary>
+        /// The command's result (like the base Result, it throws when Error is set or cancelled).
+        /// </summary>
+        public new CommandResult Result => base.Result as CommandResult;
     }
 
     /// <summary>
@@ -244,6 +249,14 @@ namespace UniversalConnect
             // Restores the default of 10 retries, since go lowers Retry to 1 for 115200-baud
             // transfers.
             portHandler.Retry = portHandler.DefaultRetry;
+        }
+
+        /// <summary>
+        /// The first frame the command will send.
+        /// </summary>
+        public ICommunicationFrame GetCommandFrame()
+        {
+            return getCommandFrame();
         }
 
         /// <summary>

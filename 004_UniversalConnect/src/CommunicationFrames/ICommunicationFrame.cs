@@ -10,6 +10,10 @@ public interface ICommunicationFrame
 {
     void send(dataSender sender);
     CommandResult receive(dataReceiver receiver);
+    /// <summary>
+    /// The frame's bytes as hex text, e.g. "55 AA CA 00 ...".
+    /// </summary>
+    string getFrameStr();
 }
 
 //these are delegates because the payload and values may be huge and it wouldn't be efficient

@@ -1,7 +1,8 @@
 namespace UniversalConnect.CommunicationFrames;
 
 /// <summary>
-/// Both constructors defer entirely to the base frame.
+/// Every constructor defers entirely to the base frame; the one-argument one makes a frame without
+/// payload.
 /// </summary>
 public class StdCommunicationFrame : CommunicationFrame<StdHeader, StdPayload>
 {
@@ -9,6 +10,9 @@ public class StdCommunicationFrame : CommunicationFrame<StdHeader, StdPayload>
     {
     }
     public StdCommunicationFrame(StdHeader anHeader, StdPayload aPayload) : base(anHeader, aPayload)
+    {
+    }
+    public StdCommunicationFrame(StdHeader anHeader) : base(anHeader, null)
     {
     }
 }

@@ -5,7 +5,7 @@ using System.ComponentModel;
 using System.Runtime.CompilerServices;
 
 
-using UniversalConnect.Protocol;
+using static UniversalConnect.Modbus.Protocol;
 using UniversalConnect.Utility;
 
 namespace UniversalConnect.Modbus

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.ComponentModel;
 
-using UniversalConnect.Protocol;
+using static UniversalConnect.Modbus.Protocol;
 using UniversalConnect.Utility;
 using System.Runtime.CompilerServices;
 

@@ -1,6 +1,6 @@
 using System;
 using UniversalConnect.CommunicationFrames;
-using UniversalConnect.Memory.Parameters;
+using static UniversalConnect.Memory.Parameters;
 
 namespace UniversalConnect.StdCommands
 {

@@ -206,6 +206,8 @@ namespace UniversalConnect.StdCommands
             GetLogPagesInfo,
             SetFVSimulationValue,
             GetFVads1115Values,
+            GetBTboardSN,
+            SetBTboardSN,
 
         }
 

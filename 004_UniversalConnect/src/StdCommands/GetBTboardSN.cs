@@ -35,7 +35,7 @@ namespace UniversalConnect.StdCommands
         {
             CommandsInterpreter.FrameDecoded item = new CommandsInterpreter.FrameDecoded();
 
-            item.ID = CommandsInterpreter.CommandsID.Get420mATestFlowLev;
+            item.ID = CommandsInterpreter.CommandsID.GetBTboardSN;
             item.Command = commandFrameType;
             item.CommandDescription = "0x" + commandFrameType.ToString("X2") + ": " + this.ToString() + "\r\n";
             item.Answer = answerFrameType;

@@ -32,7 +32,7 @@ namespace UniversalConnect.StdCommands
         private void SetFrameDecoded()
         {
             CommandsInterpreter.FrameDecoded F = new CommandsInterpreter.FrameDecoded();
-            F.ID = CommandsInterpreter.CommandsID.SetFVdacValue;
+            F.ID = CommandsInterpreter.CommandsID.GetLogFastStart;
             F.Command = commandFrameType;
             F.CommandDescription = "0x" + commandFrameType.ToString("X2") + ": " + ToString() + "\r\n";
             F.Answer = answerFrameType;

@@ -36,7 +36,7 @@ namespace UniversalConnect.StdCommands
         private void SetFrameDecoded()
         {
             CommandsInterpreter.FrameDecoded decoded = new CommandsInterpreter.FrameDecoded {
-                ID = CommandsInterpreter.CommandsID.GetFVadcValues,
+                ID = CommandsInterpreter.CommandsID.GetLogPagesInfo,
                 Command = 0x4e,
                 CommandDescription = $"0x{((byte) 'N').ToString("X2")}: {this.ToString()}\r\n"
             };

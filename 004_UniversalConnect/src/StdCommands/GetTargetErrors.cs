@@ -1,7 +1,7 @@
 namespace UniversalConnect.StdCommands
 {
     using CommunicationFrames;
-    using Memory.Parameters;
+    using static UniversalConnect.Memory.Parameters;
     using System;
 
     /// <summary>

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using UniversalConnect.Connections;
 using UniversalConnect.CommunicationFrames;
 
 namespace UniversalConnect.StdCommands

@@ -1,7 +1,7 @@
 using UniversalConnect;
 using UniversalConnect.CommunicationFrames;
 using UniversalConnect.Memory;
-using static UniversalConnect.CommandsInterpreter;
+using static UniversalConnect.StdCommands.CommandsInterpreter;
 
 
 

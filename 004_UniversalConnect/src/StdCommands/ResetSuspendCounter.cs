@@ -1,6 +1,6 @@
 using UniversalConnect;
 using UniversalConnect.CommunicationFrames;
-using static UniversalConnect.CommandsInterpreter;
+using static UniversalConnect.StdCommands.CommandsInterpreter;
 
 
 namespace UniversalConnect.StdCommands

@@ -4,7 +4,7 @@ using System.Linq;
 
 using UniversalConnect.CommunicationFrames;
 using UniversalConnect;
-using static UniversalConnect.CommandsInterpreter;
+using static UniversalConnect.StdCommands.CommandsInterpreter;
 
 namespace UniversalConnect.StdCommands
 {

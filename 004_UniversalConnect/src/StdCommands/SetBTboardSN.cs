@@ -1,6 +1,6 @@
 using UniversalConnect;
 using UniversalConnect.CommunicationFrames;
-using static UniversalConnect.CommandsInterpreter;
+using static UniversalConnect.StdCommands.CommandsInterpreter;
 using System;
 using System.Collections.Generic;
 
@@ -34,7 +34,7 @@ namespace UniversalConnect.StdCommands
         {
             CommandsInterpreter.FrameDecoded frame = new CommandsInterpreter.FrameDecoded();
 
-            frame.ID = CommandsID.Set420mATestFlowLev;
+            frame.ID = CommandsID.SetBTboardSN;
 
             frame.Command = commandFrameType;
             frame.CommandDescription = "0x" + commandFrameType.ToString("X2") + ": " + ToString() + "\r\n";

@@ -1,6 +1,6 @@
 namespace UniversalConnect.StdCommands
 {
-    using Memory.Parameters;
+    using static UniversalConnect.Memory.Parameters;
     using System;
     using System.Collections.Generic;
     using UniversalConnect;

@@ -704,4 +704,87 @@ namespace UniversalConnect.StdCommands
         /// </summary>
         public RAMAddresses Address { get { return RAMAddresses.SYSTEM_TASK_ERRORS_ADDR; } }
     }
+    // ///////////////////////////////////////////////////
+    public class WEB_IP_ADDRESS : StringTargetVariable, IRAMvariable
+    {
+        public WEB_IP_ADDRESS() : base()
+        {
+        }
+        public override string ToString() { return "IO board IP address"; }
+        public RAMAddresses Address { get { return RAMAddresses.WEB_IP_ADDRESS_ADDR; } }
+        /// <summary>
+        /// Text of 16 bytes, zero padded.
+        /// </summary>
+        public override int Size
+        {
+            get
+            {
+                return 16;
+            }
+        }
+    }
+    // ///////////////////////////////////////////////////
+    public class WEB_MAC_ADDRESS : StringTargetVariable, IRAMvariable
+    {
+        public WEB_MAC_ADDRESS() : base()
+        {
+        }
+        public override string ToString() { return "IO board MAC address"; }
+        public RAMAddresses Address { get { return RAMAddresses.WEB_MAC_ADDRESS_ADDR; } }
+        /// <summary>
+        /// Text of 18 bytes, zero padded.
+        /// </summary>
+        public override int Size
+        {
+            get
+            {
+                return 18;
+            }
+        }
+    }
+    // ///////////////////////////////////////////////////
+    public class DAC161_OUT_mA : FloatTargetVariable, IRAMvariable
+    {
+        public DAC161_OUT_mA() : base()
+        {
+        }
+        public override string ToString() { return "4-20 mA Driver Output [mA]"; }
+        public RAMAddresses Address { get { return RAMAddresses.DAC161_OUT_mA_ADDR; } }
+    }
+    // ///////////////////////////////////////////////////
+    public class SYSTEM_MB_LOGS : UInt32TargetVariable, IRAMvariable
+    {
+        public SYSTEM_MB_LOGS() : base()
+        {
+        }
+        public override string ToString() { return "Modbus data log rows"; }
+        public RAMAddresses Address { get { return RAMAddresses.SYSTEM_MB_LOGS_ADDR; } }
+    }
+    // ///////////////////////////////////////////////////
+    public class SYSTEM_MB_EVENTS : UInt32TargetVariable, IRAMvariable
+    {
+        public SYSTEM_MB_EVENTS() : base()
+        {
+        }
+        public override string ToString() { return "Modbus events count"; }
+        public RAMAddresses Address { get { return RAMAddresses.SYSTEM_MB_EVENTS_ADDR; } }
+    }
+    // ///////////////////////////////////////////////////
+    public class FILE_SYSTEM_SAVED_LOGS : UInt32TargetVariable, IRAMvariable
+    {
+        public FILE_SYSTEM_SAVED_LOGS() : base()
+        {
+        }
+        public override string ToString() { return "Data log rows saved on uSD"; }
+        public RAMAddresses Address { get { return RAMAddresses.FILE_SYSTEM_SAVED_LOGS_ADDR; } }
+    }
+    // ///////////////////////////////////////////////////
+    public class FILE_SYSTEM_SAVED_EVENTS : UInt32TargetVariable, IRAMvariable
+    {
+        public FILE_SYSTEM_SAVED_EVENTS() : base()
+        {
+        }
+        public override string ToString() { return "Events saved on uSD"; }
+        public RAMAddresses Address { get { return RAMAddresses.FILE_SYSTEM_SAVED_EVENTS_ADDR; } }
+    }
 }

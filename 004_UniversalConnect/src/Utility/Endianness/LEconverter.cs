@@ -4,7 +4,7 @@ using System.Text;
 
 namespace UniversalConnect.Utility.Endianness
 {
-    public class LEconverter
+    public static class LEconverter
     {
         /// <summary>
         /// BitConverter.GetBytes gives host byte order, so the result is always little-endian. For
@@ -30,7 +30,7 @@ namespace UniversalConnect.Utility.Endianness
             return (checkSystemEndianness(BitConverter.GetBytes(value)));
         }
 
-        public static byte[] toLEArray(uint value)
+        public static byte[] toLEArray(this uint value)
         {
             return (checkSystemEndianness(BitConverter.GetBytes(value)));
         }
@@ -79,7 +79,7 @@ namespace UniversalConnect.Utility.Endianness
             return (BitConverter.ToInt64(array, pos));
         }
 
-        public static UInt32 LEArrayToUInt32(byte[] array, int pos=0)
+        public static UInt32 LEArrayToUInt32(this byte[] array, int pos=0)
         {
             array= checkSystemEndianness(array);
             return (BitConverter.ToUInt32(array,pos));
@@ -94,7 +94,7 @@ namespace UniversalConnect.Utility.Endianness
         /// <summary>
         /// Needs two bytes from pos. For example, 34 12 reads as 0x1234.
         /// </summary>
-        public static UInt16 LEArrayToUInt16(byte[] array, int pos = 0)
+        public static UInt16 LEArrayToUInt16(this byte[] array, int pos = 0)
         {
             array = checkSystemEndianness(array);
             return (BitConverter.ToUInt16(array, pos));
