@@ -1,0 +1,322 @@
+// Device stand-in: plays a flow-meter converter together with its Bluetooth dongle on the device end of
+// a serial pseudo-terminal pair (socat). It answers std frames, Modbus RTU (function codes 3, 4, 16, 20)
+// and the dongle's AT text commands, all from its own state: the options it was started with and what
+// was written to it since. Frames it does not know, or with a wrong CRC, get no answer.
+//   dotnet DeviceStandIn.dll <port> [--option value]...   (options: see Device's constructor)
+using System.IO.Ports;
+using System.Text;
+
+new Device(args).Run();
+
+class Device
+{
+    readonly SerialPort port;
+    readonly List<byte> buf = new();
+    readonly Dictionary<string, List<string>> opt = new();
+
+    // Converter (std frames). Variables by ID; a read asks for a size (0: as stored).
+    readonly Dictionary<uint, byte[]> eeprom = new(), ram = new(), gsmPar = new(), gsmTest = new();
+    uint errors, btSerial, files;
+    bool btBootloader;
+    readonly float[] speeds;
+    readonly ushort firstPage, lastPage;
+    readonly string[] fvInfo;
+    readonly uint[] fvAdc;
+    readonly ushort[] fvAds;
+    readonly float[] fvRes;
+    byte fvStatus;
+    DateTime fvTestEnd;
+
+    // Modbus: register tables and a data log of logRows hourly rows at a constant flow.
+    readonly byte mbAddress;
+    readonly int fw, logRows;
+    readonly float logFlow;
+    readonly DateTime logStart;
+    readonly ushort[] holding = new ushort[65536], input = new ushort[65536];
+
+    // Bluetooth dongle.
+    string dongleName, connectedTo;
+    int scanSeconds = 1;
+    readonly List<string[]> btDevices;
+
+    public Device(string[] args)
+    {
+        for (int i = 1; i + 1 < args.Length; i += 2)
+        {
+            if (!opt.TryGetValue(args[i], out List<string> l)) opt[args[i]] = l = new();
+            l.Add(args[i + 1]);
+        }
+        port = new SerialPort(args[0], 9600, Parity.None, 8, StopBits.One) { ReadTimeout = 100 };
+        errors = Num("--errors", 0);                                   // error word, e.g. 0x5
+        btSerial = Num("--bt-sn", 0);
+        files = Num("--files", 0);                                     // files on the uSD card
+        speeds = Floats("--speeds", 10);                               // last 10 speed measures [m/s]
+        ushort[] pages = Get("--log-pages", "0,0").Split(',').Select(ushort.Parse).ToArray();
+        (firstPage, lastPage) = (pages[0], pages[1]);
+        fvInfo = Get("--fv-info", "FV100,01.00,00000001,01/01/2024").Split(',');
+        fvAdc = Get("--fv-adc", "0,0,0").Split(',').Select(uint.Parse).ToArray();
+        fvAds = Get("--fv-ads", "0,0,0,0").Split(',').Select(ushort.Parse).ToArray();
+        fvRes = Floats("--fv-res", 8);                                 // Coil, RL_DC, RL_EC, RL_TC, RH_AC, RH_DC, RH_EC, RH_TC
+        mbAddress = (byte)Num("--modbus-address", 1);
+        fw = (int)Num("--fw", 308);                                    // firmware number: data log row size
+        logRows = (int)Num("--log-rows", 0);
+        logFlow = Floats("--flow", 1)[0];
+        logStart = DateTime.Parse(Get("--log-start", "2024-01-01T00:00"));
+        dongleName = Get("--dongle-name", "BT_DONGLE");
+        btDevices = All("--bt").Select(s => s.Split(',')).ToList();    // ADDRESS,RSSI,NAME
+        foreach (var (store, key) in new[] { (eeprom, "--var"), (ram, "--ram"), (gsmPar, "--gsm") })
+            foreach (string v in All(key))
+                store[Convert.ToUInt32(v.Split('=')[0])] = Convert.FromHexString(v.Split('=')[1]);
+        foreach (string v in All("--hreg")) holding[ushort.Parse(v.Split('=')[0])] = ushort.Parse(v.Split('=')[1]);
+        foreach (string v in All("--ireg")) input[ushort.Parse(v.Split('=')[0])] = ushort.Parse(v.Split('=')[1]);
+    }
+
+    string Get(string key, string def) => opt.TryGetValue(key, out List<string> l) ? l[^1] : def;
+    IEnumerable<string> All(string key) => opt.TryGetValue(key, out List<string> l) ? l : Enumerable.Empty<string>();
+    uint Num(string key, uint def) => opt.ContainsKey(key) ? Convert.ToUInt32(Get(key, ""), Get(key, "").StartsWith("0x") ? 16 : 10) : def;
+    float[] Floats(string key, int n) => opt.ContainsKey(key)
+        ? Get(key, "").Split(',').Select(s => float.Parse(s, System.Globalization.CultureInfo.InvariantCulture)).ToArray()
+        : new float[n];
+
+    public void Run()
+    {
+        port.Open();
+        Console.WriteLine("ready");
+        byte[] chunk = new byte[4096];
+        DateTime last = DateTime.Now;
+        while (true)
+        {
+            int n = 0;
+            try { n = port.Read(chunk, 0, chunk.Length); } catch (TimeoutException) { }
+            if (n > 0) { buf.AddRange(chunk[..n]); last = DateTime.Now; }
+            else if (buf.Count > 0 && DateTime.Now - last > TimeSpan.FromMilliseconds(500)) buf.Clear();
+            int used;
+            while (buf.Count > 0 && (used = Handle()) > 0) buf.RemoveRange(0, used);
+        }
+    }
+
+    /// <summary>Bytes taken from the front of buf; 0 while the message is incomplete.</summary>
+    int Handle()
+    {
+        if (buf[0] == 0x55) return buf.Count < 2 ? 0 : buf[1] == 0xAA ? StdFrame() : 1;
+        if (buf[0] == mbAddress) return buf.Count < 2 ? 0 : buf[1] is 3 or 4 or 16 or 20 ? ModbusFrame() : 1;
+        if (buf[0] is (byte)'+' or (byte)'A' or (byte)'a') return Text();
+        return 1;
+    }
+
+    void Write(byte[] data) { lock (port) port.Write(data, 0, data.Length); }
+    void Write(string text) => Write(Encoding.ASCII.GetBytes(text));
+
+    static ushort Crc16(IList<byte> data, int count)
+    {
+        ushort crc = 0xFFFF;
+        for (int i = 0; i < count; i++)
+        {
+            crc ^= data[i];
+            for (int j = 0; j < 8; j++) crc = (crc & 1) != 0 ? (ushort)((crc >> 1) ^ 0xA001) : (ushort)(crc >> 1);
+        }
+        return crc;
+    }
+
+    static byte[] WithCrc(List<byte> f)
+    {
+        ushort crc = Crc16(f, f.Count);
+        f.Add((byte)crc);
+        f.Add((byte)(crc >> 8));
+        return f.ToArray();
+    }
+
+    // ---- std frames: 55 AA, type, 0, payload length (2), address (4), payload, CRC16 ----
+
+    int StdFrame()
+    {
+        if (buf.Count < 10) return 0;
+        int len = 12 + (buf[4] | buf[5] << 8);
+        if (buf.Count < len) return 0;
+        byte[] f = buf.GetRange(0, len).ToArray();
+        if (Crc16(f, len - 2) != (f[len - 2] | f[len - 1] << 8)) return len;
+        var answer = Std(f[2], BitConverter.ToUInt32(f, 6), f[10..(len - 2)]);
+        if (answer is (byte type, uint address, byte[] payload))
+            Write(WithCrc([0x55, 0xAA, type, 0, (byte)payload.Length, (byte)(payload.Length >> 8), .. BitConverter.GetBytes(address), .. payload]));
+        return len;
+    }
+
+    (byte, uint, byte[])? Std(byte type, uint id, byte[] p)
+    {
+        if (btBootloader && type is not (0xBB or 0xCE)) return null;   // the BT board waits for firmware
+        switch (type)
+        {
+            case 0x10: return (0x11, id, Read(eeprom, id, p));                 // ReadEEPROM
+            case 0x12: eeprom[id] = p; return (0x13, id, []);                  // WriteEEPROM
+            case 0x14: return (0x15, id, Read(ram, id, p));                    // ReadRAM
+            case 0x16: return (0x17, id, Bundle(p));                           // ReadVarBundle
+            case 0x18: return (0x19, id, Read(gsmPar, id, p));                 // ReadGSMPar
+            case 0x1A: gsmPar[id] = p; return (0x1B, id, []);                  // WriteGSMPar
+            case 0x1C: return (0x1D, id, Read(gsmTest, id, p));                // ReadGSMTest
+            case 0x1E: gsmTest[id] = p; return (0x1F, id, []);                 // WriteGSMTest
+            case (byte)'N': return ((byte)'O', 0, [.. BitConverter.GetBytes(firstPage), .. BitConverter.GetBytes(lastPage)]);
+            case 0x4A:                                                         // GetLogFastStart: the range it has
+                ushort from = Math.Max(BitConverter.ToUInt16(p, 0), firstPage), to = Math.Min(BitConverter.ToUInt16(p, 2), lastPage);
+                return (0x4B, 0, [.. BitConverter.GetBytes(from), .. BitConverter.GetBytes(to)]);
+            case 0x4C: return (0x4D, 0, []);                                   // GetLogFastStop
+            case 0xAE: return (0xAF, 0, speeds.SelectMany(BitConverter.GetBytes).ToArray());
+            case 0xB3: connectedTo = null; return (0xB4, 0, []);               // ForceCloseBTConn
+            case 0xBB: btBootloader = false; return (0xBC, 0, []);             // BtTargetReset
+            case 0xBD: btBootloader = true; return (0xBE, 0, []);              // BtBootloaderMode
+            case 0xBF: return (0xC0, 0, BitConverter.GetBytes(btSerial));      // GetBTboardSN
+            case 0xC1: btSerial = BitConverter.ToUInt32(p); return (0xC2, 0, []);
+            case 0xCA: return (0xCB, 0, BitConverter.GetBytes(errors));        // GetTargetErrors
+            case 0xCC: errors = 0; return (0xCD, 0, []);                       // ErrorsReset
+            case 0xCE: btBootloader = false; connectedTo = null; return (0xCF, 0, []); // ResetCOMBoard
+            case 0xE0: return (0xE1, 0, FvInfo());
+            case 0xE4: return (0xE5, 0, fvAdc.SelectMany(BitConverter.GetBytes).ToArray());
+            case 0xE6: return (0xE7, 0, SensorTest(p[0]));
+            case 0xEA: return (0xEB, 0, Ads1115());
+            case 0xFF: if (id < files) files--; return (0xFB, id, []);         // FileDelete
+            default: return null;
+        }
+    }
+
+    static byte[] Read(Dictionary<uint, byte[]> store, uint id, byte[] p)
+    {
+        byte[] v = store.GetValueOrDefault(id, []);
+        int size = p.Length >= 2 ? BitConverter.ToUInt16(p) : 0;
+        if (size == 0) return v;
+        byte[] r = new byte[size];
+        Array.Copy(v, r, Math.Min(size, v.Length));
+        return r;
+    }
+
+    /// <summary>Payload: (ID UInt32, size UInt16) per variable; answer: their values one after another.</summary>
+    byte[] Bundle(byte[] p)
+    {
+        List<byte> r = new();
+        for (int i = 0; i + 6 <= p.Length; i += 6)
+        {
+            uint id = BitConverter.ToUInt32(p, i);
+            r.AddRange(Read(eeprom.ContainsKey(id) ? eeprom : ram, id, p[(i + 4)..(i + 6)]));
+        }
+        return r.ToArray();
+    }
+
+    byte[] FvInfo()
+    {
+        int[] widths = [8, 5, 8, 10];
+        return widths.SelectMany((w, i) => Encoding.ASCII.GetBytes(fvInfo[i].PadRight(w)[..w])).ToArray();
+    }
+
+    /// <summary>Per channel: raw count, volts (125 uV per count), mA through a 100 ohm shunt.</summary>
+    byte[] Ads1115() => fvAds.SelectMany(raw => (byte[])[.. BitConverter.GetBytes(raw),
+        .. BitConverter.GetBytes(raw * 0.000125f), .. BitConverter.GetBytes(raw * 0.000125f * 10)]).ToArray();
+
+    /// <summary>Dry/wet test runs 1 s; Ping reports the state, GetResults gives the resistances once done.</summary>
+    byte[] SensorTest(byte cmd)
+    {
+        if (fvStatus == 1 && DateTime.Now >= fvTestEnd) fvStatus = 3;
+        if (cmd is 2 or 3) { fvStatus = 1; fvTestEnd = DateTime.Now.AddSeconds(1); }
+        if (cmd == 4 && fvStatus == 3) { fvStatus = 0; return fvRes.SelectMany(BitConverter.GetBytes).ToArray(); }
+        return [fvStatus];
+    }
+
+    // ---- Modbus RTU ----
+
+    int ModbusFrame()
+    {
+        int len = buf[1] == 16 ? (buf.Count < 7 ? int.MaxValue : 9 + buf[6]) : 8;
+        if (buf.Count < len) return 0;
+        byte[] f = buf.GetRange(0, len).ToArray();
+        if (Crc16(f, len - 2) != (f[len - 2] | f[len - 1] << 8)) return len;
+        int start = f[2] << 8 | f[3], count = f[4] << 8 | f[5];
+        List<byte> r = [f[0], f[1]];
+        if (f[1] != 20 && start + count > 65536) r = [f[0], (byte)(f[1] | 0x80), 2];
+        else if (f[1] is 3 or 4)
+        {
+            ushort[] table = f[1] == 3 ? holding : input;
+            r.Add((byte)(count * 2));
+            for (int i = 0; i < count; i++) r.AddRange([(byte)(table[start + i] >> 8), (byte)table[start + i]]);
+        }
+        else if (f[1] == 16)
+        {
+            for (int i = 0; i < count; i++) holding[start + i] = (ushort)(f[7 + 2 * i] << 8 | f[8 + 2 * i]);
+            r.AddRange(f[2..6]);
+        }
+        else
+        {
+            byte[] page = LogPage(start * 10);
+            r.Add((byte)page.Length);
+            r.AddRange(page);
+        }
+        Write(WithCrc(r));
+        return len;
+    }
+
+    /// <summary>One FC20 page from row firstRow; rows past the log read as erased (FF).</summary>
+    byte[] LogPage(int firstRow)
+    {
+        int rows = fw < 300 ? 27 : 100, size = fw < 300 ? 19 : fw < 308 ? 20 : 32;
+        List<byte> page = new();
+        for (int n = firstRow; n < firstRow + rows; n++)
+        {
+            byte[] row = Enumerable.Repeat((byte)0xFF, 32).ToArray();
+            if (n < logRows)
+            {
+                DateTime t = logStart.AddHours(n);
+                byte[] data = [.. BitConverter.GetBytes(logFlow), .. BitConverter.GetBytes(logFlow * n), .. BitConverter.GetBytes(0f),
+                    (byte)t.Hour, (byte)t.Minute, (byte)t.Day, (byte)t.Month, (byte)(t.Year - 2000), 25 + 50, 36, (byte)errors,
+                    0, 0, .. BitConverter.GetBytes(0f), .. BitConverter.GetBytes(0f), 100, 0];
+                row = data;
+            }
+            page.AddRange(row[..size]);
+        }
+        return page.ToArray();
+    }
+
+    // ---- Bluetooth dongle: commands are echoed, then answered ----
+
+    int Text()
+    {
+        if (buf[0] == '+')
+        {
+            if (buf.Count < 3) return 0;
+            if (buf[1] != '+' || buf[2] != '+') return 1;
+            Write("\r\nOK\r\n");
+            return 3;
+        }
+        int end = buf.FindIndex(b => b == '\r' || b == '\n');
+        if (end < 0) return buf.Count > 256 ? buf.Count : 0;
+        int len = end + (buf[end] == '\r' && buf.Count > end + 1 && buf[end + 1] == '\n' ? 2 : 1);
+        Dongle(Encoding.ASCII.GetString(buf.GetRange(0, end).ToArray()), Encoding.ASCII.GetString(buf.GetRange(0, len).ToArray()));
+        return len;
+    }
+
+    void Dongle(string cmd, string echo)
+    {
+        string u = cmd.ToUpperInvariant();
+        if (u.StartsWith("AT+LESCAN="))
+        {
+            Write(echo);
+            string found = string.Concat(btDevices.Select(d => $"{d[0]},t2 RSSI:{d[1]}\r\n  NAME:{d[2]}\r\n"));
+            Task.Delay(scanSeconds * 1000).ContinueWith(_ => Write(found + "OK\r\n"));
+            return;
+        }
+        if (u.StartsWith("ATD"))
+        {
+            string address = cmd[3..].Split(',')[0];
+            bool inRange = btDevices.Any(d => d[0] == address);
+            Write(echo);
+            Task.Delay(300).ContinueWith(_ =>
+            {
+                if (inRange) connectedTo = address;
+                Write(inRange ? "\r\nCONNECT TIO\r\n" : "\r\nNO CARRIER\r\n");
+            });
+            return;
+        }
+        string reply = "OK";
+        if (u == "AT+BNAME?") reply = dongleName + "\r\nOK";
+        else if (u.StartsWith("AT+BNAME=")) dongleName = cmd[9..];
+        else if (u.StartsWith("AT+LESCANDURATION=")) scanSeconds = int.Parse(cmd[18..]);
+        else if (u == "ATH") { reply = connectedTo != null ? "OK" : "ERROR"; connectedTo = null; }
+        else if (u is not ("AT" or "AT+RESET" or "AT&W")) reply = "ERROR";
+        Write(echo + "\r\n" + reply + "\r\n");
+    }
+}
