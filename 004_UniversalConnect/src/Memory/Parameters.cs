@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using UniversalConnect.StdCommands;
 
 namespace UniversalConnect.Memory;
@@ -52,7 +53,10 @@ public class Parameters
 
     private Parameters()
     {
-        foreach (Type t in typeof(Parameters).Assembly.GetTypes().Where(t => !t.IsAbstract && t.GetConstructor(Type.EmptyTypes) != null))
+        Type[] types;
+        try { types = typeof(Parameters).Assembly.GetTypes(); }
+        catch (ReflectionTypeLoadException e) { types = e.Types.Where(t => t != null).ToArray(); }   // where WPF is absent
+        foreach (Type t in types.Where(t => !t.IsAbstract && t.GetConstructor(Type.EmptyTypes) != null))
         {
             if (typeof(IEEPROMvariable).IsAssignableFrom(t))
             {
