@@ -64,10 +64,10 @@ class Device
         logStart = DateTime.Parse(Get("--log-start", "2024-01-01T00:00"));
         dongleName = Get("--dongle-name", "BT_DONGLE");
         btDevices = All("--bt").Select(s => s.Split(',')).ToList();    // ADDRESS,RSSI,NAME
-        foreach (var (store, key) in new[] { (eeprom, "--var"), (ram, "--ram"), (gsmPar, "--gsm") })
+        foreach (var (store, key) in new[] { (eeprom, "--var"), (ram, "--ram"), (gsmPar, "--gsm") })   // ID=hex bytes
             foreach (string v in All(key))
                 store[Convert.ToUInt32(v.Split('=')[0])] = Convert.FromHexString(v.Split('=')[1]);
-        foreach (string v in All("--hreg")) holding[ushort.Parse(v.Split('=')[0])] = ushort.Parse(v.Split('=')[1]);
+        foreach (string v in All("--hreg")) holding[ushort.Parse(v.Split('=')[0])] = ushort.Parse(v.Split('=')[1]);   // register=value
         foreach (string v in All("--ireg")) input[ushort.Parse(v.Split('=')[0])] = ushort.Parse(v.Split('=')[1]);
     }
 
