@@ -1,5 +1,6 @@
 using System.Diagnostics;
 using System.Globalization;
+using System.IO.Ports;
 using System.Reflection;
 using Xunit;
 
@@ -14,6 +15,7 @@ public sealed class DeviceFixture : IDisposable
     public static readonly float[] Speeds = { 0.1f, 0.2f, 0.3f, 0.4f, 0.5f, 0.6f, 0.7f, 0.8f, 0.9f, 1.0f };
 
     readonly List<Process> processes = new();
+    readonly List<SerialPort> holders = new();
     readonly string dir = Path.Combine(Path.GetTempPath(), "uc-" + Guid.NewGuid().ToString("N")[..8]);
     int pairs;
 
@@ -32,13 +34,19 @@ public sealed class DeviceFixture : IDisposable
     }
 
     /// <summary>
-    /// A new linked pair of pseudo-terminals: (device end, program end).
+    /// A new linked pair of pseudo-terminals: (device end, program end). Both ends are held open, as
+    /// socat stops reading an end for a while when nothing has it open.
     /// </summary>
     public (string dev, string app) NewPair()
     {
         string dev = $"{dir}/dev{pairs}", app = $"{dir}/app{pairs++}";
         Run("socat", $"pty,raw,echo=0,link={dev} pty,raw,echo=0,link={app}");
         for (int i = 0; i < 50 && !(File.Exists(dev) && File.Exists(app)); i++) Thread.Sleep(100);
+        foreach (string end in new[] { dev, app })
+        {
+            holders.Add(new SerialPort(end));
+            holders[^1].Open();
+        }
         return (dev, app);
     }
 
@@ -51,6 +59,7 @@ public sealed class DeviceFixture : IDisposable
 
     public void Dispose()
     {
+        holders.ForEach(h => h.Close());
         foreach (Process p in processes) { p.Kill(); p.WaitForExit(); }
         Directory.Delete(dir, true);
     }
