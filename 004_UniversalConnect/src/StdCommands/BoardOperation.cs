@@ -19,5 +19,19 @@ namespace UniversalConnect.StdCommands
         operationResetNegativeTotalizer,
         operationEnterGSMConfigurationMode,
         operationExitGSMConfigurationMode,
+
+        // The names the program uses.
+        ZEROFIND = operationZeroFinder,
+        ResetPartialPositive = operationResetPositiveAccumulator,
+        ResetPartialNegative = operationResetNegativeAccumulator,
+        SaveUserConfig = operationSaveUserParameters,
+        LoadUserConfig = operationLoadUserParameters,
+        RestoreFactoryConfig = operationLoadFactParameters,
+        SaveFactoryConfig = operationSaveFactParameters,
+        FactoryReset = operationInitParametersToDefault,
+        ResetTotalPositive = operationResetPositiveTotalizer,
+        ResetTotalNegative = operationResetNegativeTotalizer,
+        GSMConnect = operationEnterGSMConfigurationMode,
+        GSMDisconnect = operationExitGSMConfigurationMode,
     }
 }

@@ -208,7 +208,9 @@ namespace UniversalConnect.StdCommands
             GetFVads1115Values,
             GetBTboardSN,
             SetBTboardSN,
-
+            ResetSuspendCounter,
+            WriteGSMPar,
+            WriteGSMTest,
         }
 
     }

@@ -32,7 +32,7 @@ namespace UniversalConnect.StdCommands
         {
             CommandsInterpreter.FrameDecoded frame = new CommandsInterpreter.FrameDecoded();
 
-            frame.ID = CommandsID.EnterSuspendMode;
+            frame.ID = CommandsID.ResetSuspendCounter;
 
             frame.Command = commandFrameType;
             frame.CommandDescription = "0x" + commandFrameType.ToString("X2") + ": " + ToString() + "\r\n";
