@@ -94,7 +94,7 @@ namespace CyvaLio
                     SuspendEnabled = false;
                 }
 
-                if (DeviceParameters.RunningKey == RunningKeyType.Simulate)
+                if (DeviceParameters.RunningKey == DevParams.RunningKeys.Simulate)
                 {
                     SuspendEnabled = false;
                 }

@@ -20,7 +20,7 @@ namespace CyvaLio
 
         private void ConverterCalculator_Closed(object sender, EventArgs e)
         {
-            if (Parameters.Instance.RunningKey == 255)
+            if (Parameters.Instance.RunningKey == Parameters.RunningKeys.Running)
                 ConnectionManager.Instance.MBWorkingTimerStart();
         }
     }

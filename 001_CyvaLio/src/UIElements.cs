@@ -167,7 +167,7 @@ namespace CyvaLio
                 }
                 // This only ever shows the device change entry. Nothing in this method hides it
                 // again.
-                if (DeviceParameters.RunningKey == 0xB5 && CommResources.FactoryMode)
+                if (DeviceParameters.RunningKey == Parameters.RunningKeys.MC7000 && CommResources.FactoryMode)
                 {
                     CommResources.ChangeDEviceEnabled = Visibility.Visible;
                 }
@@ -188,7 +188,7 @@ namespace CyvaLio
                     ChangePasswordEnabled = false;
                 if (CommResources.ReadWriteMode)
                     ChangePasswordEnabled = true;
-                if (DeviceParameters.RunningKey == 0xB5)
+                if (DeviceParameters.RunningKey == Parameters.RunningKeys.MC7000)
                 {
                     // The firmware is compared as version·100 + revision. For example, 1.09 gives
                     // 109 and 1.10 gives 110, which assumes the revision stays below 100. For key
@@ -211,7 +211,7 @@ namespace CyvaLio
                 else CommResources.SimulationEnabled = true;
                 // For key 0xA5, renaming needs firmware code 140 or above. For keys other than
                 // 0xB5 and 0xA5, the renaming flag is left as it was.
-                if(DeviceParameters.RunningKey == 0xA5)
+                if(DeviceParameters.RunningKey == Parameters.RunningKeys.MC406)
                 {
                     if (DeviceMeasures.FwVersion.Value * 100 + DeviceMeasures.FwRevision.Value < 140)
                         CommResources.ChangeDeviceNameEnabled = false;
@@ -859,7 +859,7 @@ namespace CyvaLio
 
             // Only keys 0xB5 and 0xA5 have the Bluetooth and RS485 on-intervals. For other keys
             // these keep the objects from a previous read.
-            if (DeviceParameters.RunningKey == 0xB5 || DeviceParameters.RunningKey == 0xA5)
+            if (DeviceParameters.RunningKey == Parameters.RunningKeys.MC7000 || DeviceParameters.RunningKey == Parameters.RunningKeys.MC406)
             {
                 BTOnInterval = DeviceParameters.GetEnumParameter("BT_ON_INTERVAL");
                 RS485OnInterval = DeviceParameters.GetEnumParameter("RS485_ON_INTERVAL");
@@ -867,7 +867,7 @@ namespace CyvaLio
 
             // Keys 0xC5 and 0xA5 carry the option boards. Key 0xA5 also passes through the
             // interval block above.
-            if (DeviceParameters.RunningKey == 0xC5 || DeviceParameters.RunningKey == 0xA5)
+            if (DeviceParameters.RunningKey == Parameters.RunningKeys.MC808 || DeviceParameters.RunningKey == Parameters.RunningKeys.MC406)
             {
                 EnergyOption = DeviceParameters.GetEnumParameter("ENERGY_OPTION");
                 // Both checks are called before the OR, so both always run. Each one sets its own
@@ -926,7 +926,7 @@ namespace CyvaLio
             }
             // Key 0xB5 has no option boards, so it overrides the board panels that earlier
             // defaults may have shown.
-            if (DeviceParameters.RunningKey == 0xB5)
+            if (DeviceParameters.RunningKey == Parameters.RunningKeys.MC7000)
             {
                 NSamplesZero = DeviceParameters.GetUint16Parameter("NSAMPLES_ZERO");
                 PressAndTempVis = Visibility.Collapsed;
@@ -1069,13 +1069,13 @@ namespace CyvaLio
                 {
                     // The Bluetooth device entry is only ever shown here, never hidden. It needs
                     // factory mode and either an enabled communication board or key 0xB5.
-                    if (EnableBoardBTRS485.Value > 0 || DeviceParameters.RunningKey == 0xB5)//Bluetooh Visible only if Board Enabled
+                    if (EnableBoardBTRS485.Value > 0 || DeviceParameters.RunningKey == Parameters.RunningKeys.MC7000)//Bluetooh Visible only if Board Enabled
                     {
                         CommResources.BluetoothDeviceVisibility = Visibility.Visible;
                     }
                 }
                 //FW Update not available for bluetooth connected device
-                if (DeviceParameters.RunningKey == 0xA5 && CommResources.ConnectionType == CommonResources.ConnType.Bluetooth)
+                if (DeviceParameters.RunningKey == Parameters.RunningKeys.MC406 && CommResources.ConnectionType == CommonResources.ConnType.Bluetooth)
                     FWUpdateEnabled = false;
                 else
                     FWUpdateEnabled = true;
@@ -1179,7 +1179,7 @@ namespace CyvaLio
         {
             if (CommResources.ConnectionType == CommonResources.ConnType.Bluetooth)
             {
-                if (DeviceParameters.RunningKey == 0xB5)
+                if (DeviceParameters.RunningKey == Parameters.RunningKeys.MC7000)
                 {
                     int _minutes;
                     int _hours;

@@ -357,7 +357,7 @@ namespace CyvaLio
         /// </summary>
         private async void AddGraphDataTimer_Tick(object? sender, EventArgs e)
         {
-            if (DeviceParameters.RunningKey == 0xFF)
+            if (DeviceParameters.RunningKey == Parameters.RunningKeys.Running)
             {
                 // The MC608 rows are stored only after a download has finished, and the flag is
                 // cleared first so one update is handled once.

@@ -222,7 +222,7 @@ namespace CyvaLio.Tools
                 Int32 LogTime;
                 // With RunningKey 0xff the log interval comes from MC608_Device.LogLineInterval,
                 // otherwise from PlogTime. Either way it is taken as minutes.
-                if (DeviceParameters.RunningKey == 0xff)
+                if (DeviceParameters.RunningKey == UniversalConnect.Memory.Parameters.RunningKeys.Running)
                 {
                     LogTime = (Int32)LogsToExportUserLoc * (Int32)MC608_Device.LogLineInterval.Value;
                 }

@@ -23,7 +23,7 @@ namespace CyvaLio.Tools
         {
             // Closing restarts polling. With RunningKey 0xff the Modbus working timer restarts,
             // otherwise Start is called.
-            if(UniversalConnect.Memory.Parameters.Instance.RunningKey == 0xff)
+            if(UniversalConnect.Memory.Parameters.Instance.RunningKey == UniversalConnect.Memory.Parameters.RunningKeys.Running)
             {
                 ConnectionManager.Instance.MBWorkingTimerStart();
             }else

@@ -172,7 +172,7 @@ namespace CyvaLio.Tools
         {
             // Both branches decide which write path the Set command will use later, and they must
             // match the checks in CheckNewFullScale and SetNewFullScale.
-            if (DeviceParameters.RunningKey == 0xff)
+            if (DeviceParameters.RunningKey == Parameters.RunningKeys.Running)
             {
                 // Stops the polling in this branch; the other branch uses OneshotMode instead.
                 this.Connection.MBWorkingTimerStop();
@@ -220,7 +220,7 @@ namespace CyvaLio.Tools
         /// </summary>
         private void CheckNewFullScale()
         {
-            if (DeviceParameters.RunningKey == 0xff)
+            if (DeviceParameters.RunningKey == Parameters.RunningKeys.Running)
             {
                 // visualizza fondoscala     aggiorna fondoscala ms;
                 try
@@ -265,7 +265,7 @@ namespace CyvaLio.Tools
 
         private void SetNewFullScale()
         {
-            if (DeviceParameters.RunningKey == 0xff)
+            if (DeviceParameters.RunningKey == Parameters.RunningKeys.Running)
             {
               // On this path the enable write must succeed before the full scale is written.
               // UpdateFS runs only from its completion handler.

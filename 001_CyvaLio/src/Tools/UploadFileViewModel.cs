@@ -855,7 +855,7 @@ namespace CyvaLio.Tools
             else if (par.Name.Contains("EE_GSM"))
                 return false;
 
-            if (DeviceParameters.RunningKey == 165) //MC808
+            if (DeviceParameters.RunningKey == UniversalConnect.Memory.Parameters.RunningKeys.MC406)
             {
                 switch (par.Name)
                 {
@@ -901,7 +901,7 @@ namespace CyvaLio.Tools
                 }
             }            
             
-            if (DeviceParameters.RunningKey == 181) //MC530
+            if (DeviceParameters.RunningKey == UniversalConnect.Memory.Parameters.RunningKeys.MC7000)
             {
                 switch (par.Name)
                 {

@@ -445,7 +445,7 @@ namespace CyvaLio.Utility
             {
                 // Over UART or RS485 with running key 0xB5, the fixed rate below replaces the user
                 // rate.
-                if (Parameters.Instance.RunningKey == 0xB5)
+                if (Parameters.Instance.RunningKey == Parameters.RunningKeys.MC7000)
                 {
                     UpdateBaudrate = 57600; //M2100
                 }
@@ -492,7 +492,7 @@ namespace CyvaLio.Utility
                         cmdDlg.Show();
                         CommandDialogParams.AutoExec();
                     }
-                    else if (CommandDialogParams.Result == CommandDialogParams.CommandDialogOutcomes.ChId && Parameters.Instance.RunningKey == 0xB5)
+                    else if (CommandDialogParams.Result == CommandDialogParams.CommandDialogOutcomes.ChId && Parameters.Instance.RunningKey == Parameters.RunningKeys.MC7000)
                     {
                         CommandDialogParams.PropertyChanged -= FirmwareUpdate_PropertyChanged;
                         FirmwareDownloadChangeId();
@@ -557,7 +557,7 @@ namespace CyvaLio.Utility
                             {
                                 // Over Bluetooth the register is written only when the running key
                                 // is 0xA5, and the old version comes from CommResources.OldFWBt.
-                                if (Parameters.Instance.RunningKey == 0xA5)
+                                if (Parameters.Instance.RunningKey == Parameters.RunningKeys.MC406)
                                 {
                                     OldFW = CommResources.OldFWBt;
                                     CommonResources.Instance.WriteFwUpdateRegister(OldFW, FileFW, FileCRC);

@@ -446,7 +446,7 @@ namespace CyvaLio.ViewModels
             // When the running key is 0xff, every input is read from the MC608 register image.
             // Otherwise it comes from the generic UI parameters, where the full scale is divided
             // by 10 before use.
-            if (DeviceParameters.RunningKey == 0xff)
+            if (DeviceParameters.RunningKey == Parameters.RunningKeys.Running)
             {
                 pulseVol = ConvertToL(MC608_Device.PulseOutputVolume.Value);
 
@@ -736,7 +736,7 @@ namespace CyvaLio.ViewModels
         {
             double pulseVol = _pulseVol;
 
-            if (DeviceParameters.RunningKey == 0xff)
+            if (DeviceParameters.RunningKey == Parameters.RunningKeys.Running)
             {
                 switch ((ConverterCalculatorUtilities.FlowUnit608)MC608_Device.PulseOutputTechUnit.Value)
                 {
@@ -1085,7 +1085,7 @@ namespace CyvaLio.ViewModels
 
             // For running key 0xa5 over Bluetooth, the fast view shows "---" instead of a number.
             // The full view converts the values with TotalizerConverter instead.
-            if ((DeviceParameters.RunningKey == 0xa5) && (CommResources.ConnectionType == CommonResources.ConnType.Bluetooth))
+            if ((DeviceParameters.RunningKey == Parameters.RunningKeys.MC406) && (CommResources.ConnectionType == CommonResources.ConnType.Bluetooth))
             {
                 UserInterface.AccumulatorView_str = "---";
             }
@@ -1115,7 +1115,7 @@ namespace CyvaLio.ViewModels
             double lTotN;
             double lParP;
             double lParN;
-            if ((DeviceParameters.RunningKey == 0xa5) && (CommResources.ConnectionType == CommonResources.ConnType.Bluetooth))
+            if ((DeviceParameters.RunningKey == Parameters.RunningKeys.MC406) && (CommResources.ConnectionType == CommonResources.ConnType.Bluetooth))
             {
                 lTotP = CommResources.TotalizerConverter(DeviceMeasures.TotalPositiveM3.Value, UserInterface.AccumulatorsTechUnit.Value);
                 lTotN = CommResources.TotalizerConverter(DeviceMeasures.TotalNegativeM3.Value, UserInterface.AccumulatorsTechUnit.Value);
