@@ -1,7 +1,8 @@
 // Device stand-in: plays a flow-meter converter together with its Bluetooth dongle on the device end of
 // a serial pseudo-terminal pair (socat). It answers std frames, Modbus RTU (function codes 3, 4, 16, 20)
 // and the dongle's AT text commands, all from its own state: the options it was started with and what
-// was written to it since. Frames it does not know, or with a wrong CRC, get no answer.
+// was written to it since. Frames it does not know, or with a wrong CRC, get no answer; a std request it
+// refuses gets frame 0x7F with the reason.
 //   dotnet DeviceStandIn.dll <port> [--option value]...   (options: see Device's constructor)
 using System.IO.Ports;
 using System.Text;
@@ -15,11 +16,27 @@ class Device
     readonly Dictionary<string, List<string>> opt = new();
 
     // Converter (std frames). Variables by ID; a read asks for a size (0: as stored).
-    readonly Dictionary<uint, byte[]> eeprom = new(), ram = new(), gsmPar = new(), gsmTest = new();
+    Dictionary<uint, byte[]> eeprom = new(), userCopy, factoryCopy;
+    readonly Dictionary<uint, byte[]> ram = new(), gsmPar = new(), gsmTest = new(), startEeprom;
+    readonly HashSet<uint> readOnly;
     uint errors, btSerial, files;
     bool btBootloader;
     readonly float[] speeds;
     readonly ushort firstPage, lastPage;
+    volatile bool streaming;
+    ushort lastPageSent;
+    Action afterAnswer;                                                // runs once the answer is written
+    TimeSpan clockOffset;
+    byte testMode, opCode;
+    float testFlow;
+    DateTime opEnd;
+    readonly double opSeconds;
+    readonly byte boardId;
+    SortedDictionary<uint, byte[]> fwBlocks;                           // firmware being received, by address
+    uint fwCrc;
+    byte[] firmware, fwVersion;                                        // the image stored; version, revision announced
+    uint fvDac;
+    ushort fvSimulation;
     readonly string[] fvInfo;
     readonly uint[] fvAdc;
     readonly ushort[] fvAds;
@@ -64,9 +81,13 @@ class Device
         logStart = DateTime.Parse(Get("--log-start", "2024-01-01T00:00"));
         dongleName = Get("--dongle-name", "BT_DONGLE");
         btDevices = All("--bt").Select(s => s.Split(',')).ToList();    // ADDRESS,RSSI,NAME
-        foreach (var (store, key) in new[] { (eeprom, "--var"), (ram, "--ram"), (gsmPar, "--gsm") })   // ID=hex bytes
+        foreach (var (store, key) in new[] { (eeprom, "--var"), (ram, "--ram"), (gsmPar, "--gsm"), (gsmTest, "--gsm-test") })   // ID=hex bytes
             foreach (string v in All(key))
                 store[Convert.ToUInt32(v.Split('=')[0])] = Convert.FromHexString(v.Split('=')[1]);
+        startEeprom = new(eeprom);
+        readOnly = All("--read-only").Select(uint.Parse).ToHashSet();  // EEPROM IDs whose writes are refused
+        opSeconds = opt.ContainsKey("--op-seconds") ? Floats("--op-seconds", 1)[0] : 1;   // how long a board operation runs
+        boardId = (byte)Num("--board-id", 3);                          // firmware for another board is refused
         foreach (string v in All("--hreg")) holding[ushort.Parse(v.Split('=')[0])] = ushort.Parse(v.Split('=')[1]);   // register=value
         foreach (string v in All("--ireg")) input[ushort.Parse(v.Split('=')[0])] = ushort.Parse(v.Split('=')[1]);
     }
@@ -138,6 +159,8 @@ class Device
         var answer = Std(f[2], BitConverter.ToUInt32(f, 6), f[10..(len - 2)]);
         if (answer is (byte type, uint address, byte[] payload))
             Write(WithCrc([0x55, 0xAA, type, 0, (byte)payload.Length, (byte)(payload.Length >> 8), .. BitConverter.GetBytes(address), .. payload]));
+        afterAnswer?.Invoke();
+        afterAnswer = null;
         return len;
     }
 
@@ -147,18 +170,38 @@ class Device
         switch (type)
         {
             case 0x10: return (0x11, id, Read(eeprom, id, p));                 // ReadEEPROM
-            case 0x12: eeprom[id] = p; return (0x13, id, []);                  // WriteEEPROM
+            case 0x12:                                                         // WriteEEPROM
+                if (readOnly.Contains(id)) return Refuse(id, "Read-only variable");
+                eeprom[id] = p; return (0x13, id, []);
             case 0x14: return (0x15, id, Read(ram, id, p));                    // ReadRAM
             case 0x16: return (0x17, id, Bundle(p));                           // ReadVarBundle
             case 0x18: return (0x19, id, Read(gsmPar, id, p));                 // ReadGSMPar
             case 0x1A: gsmPar[id] = p; return (0x1B, id, []);                  // WriteGSMPar
             case 0x1C: return (0x1D, id, Read(gsmTest, id, p));                // ReadGSMTest
             case 0x1E: gsmTest[id] = p; return (0x1F, id, []);                 // WriteGSMTest
+            case 0x20: return (0x21, 0, Clock(DateTime.Now + clockOffset));    // GetTargetDateTime
+            case 0x22:                                                         // SetDateTime
+                clockOffset = new DateTime(p[6] | p[7] << 8, p[5], p[4], p[2], p[1], p[0]) - DateTime.Now;
+                return (0x23, 0, []);
+            case 0x24: testMode = 0; opCode = 0; streaming = false; return (0x25, 0, []);   // TargetReset
+            case 0x26: return (0x27, 0, []);                                   // EnterSuspendMode
+            case 0x28: return Operation(p[0]);
+            case 0x30: testMode = p[0]; return (0x31, 0, []);                  // TestMode420mA
+            case 0x32: return (0x33, 0, [testMode]);                           // GetTestMode420mAStatus
+            case 0x34: return (0x35, 0, BitConverter.GetBytes(testFlow));      // Get420mATestFlowLev
+            case 0x36:                                                         // Set420mATestFlowLev
+                if (testMode == 0) return Refuse(0, "Not in 4-20mA test mode");
+                testFlow = BitConverter.ToSingle(p); return (0x37, 0, BitConverter.GetBytes(testFlow));
+            case 0x38:                                                         // FirmwareUpdate: version, revision, day, month, year, board id, hw mask, CRC32, length
+                if (p[5] != boardId && p[5] != 0) return Refuse(0, "Board Id doesn't match");
+                fwVersion = p[..2]; fwCrc = BitConverter.ToUInt32(p, 8); fwBlocks = new(); return (0x39, 0, []);
+            case 0x3A: return FirmwareBlock(id, p);
             case (byte)'N': return ((byte)'O', 0, [.. BitConverter.GetBytes(firstPage), .. BitConverter.GetBytes(lastPage)]);
-            case 0x4A:                                                         // GetLogFastStart: the range it has
+            case 0x4A:                                                         // GetLogFastStart: the range it has, then its raw pages
                 ushort from = Math.Max(BitConverter.ToUInt16(p, 0), firstPage), to = Math.Min(BitConverter.ToUInt16(p, 2), lastPage);
+                if (p.Length > 4 && p[4] == 1) { streaming = true; afterAnswer = () => Task.Run(() => StreamLog(from, to)); }
                 return (0x4B, 0, [.. BitConverter.GetBytes(from), .. BitConverter.GetBytes(to)]);
-            case 0x4C: return (0x4D, 0, []);                                   // GetLogFastStop
+            case 0x4C: streaming = false; return (0x4D, 0, BitConverter.GetBytes(lastPageSent));   // GetLogFastStop
             case 0xAE: return (0xAF, 0, speeds.SelectMany(BitConverter.GetBytes).ToArray());
             case 0xB3: connectedTo = null; return (0xB4, 0, []);               // ForceCloseBTConn
             case 0xBB: btBootloader = false; return (0xBC, 0, []);             // BtTargetReset
@@ -169,12 +212,99 @@ class Device
             case 0xCC: errors = 0; return (0xCD, 0, []);                       // ErrorsReset
             case 0xCE: btBootloader = false; connectedTo = null; return (0xCF, 0, []); // ResetCOMBoard
             case 0xE0: return (0xE1, 0, FvInfo());
+            case 0xE2: fvDac = BitConverter.ToUInt32(p); return (0xE3, 0, BitConverter.GetBytes(fvDac));   // SetFVdacValue
             case 0xE4: return (0xE5, 0, fvAdc.SelectMany(BitConverter.GetBytes).ToArray());
+            case 0xE8: fvSimulation = BitConverter.ToUInt16(p); return (0xE9, 0, BitConverter.GetBytes(fvSimulation));   // SetFVSimulationValue
             case 0xE6: return (0xE7, 0, SensorTest(p[0]));
             case 0xEA: return (0xEB, 0, Ads1115());
             case 0xFF: if (id < files) files--; return (0xFB, id, []);         // FileDelete
             default: return null;
         }
+    }
+
+    static (byte, uint, byte[]) Refuse(uint id, string reason) => (0x7F, id, Encoding.ASCII.GetBytes(reason));
+
+    static byte[] Clock(DateTime t) => [(byte)t.Second, (byte)t.Minute, (byte)t.Hour, (byte)t.DayOfWeek, (byte)t.Day, (byte)t.Month, (byte)t.Year, (byte)(t.Year >> 8)];
+
+    /// <summary>
+    /// A board operation starts on its first request and runs opSeconds; a request for it meanwhile gets
+    /// state 1 (running), the first one after that state 0 (done). Its effect takes place at the start.
+    /// </summary>
+    (byte, uint, byte[])? Operation(byte code)
+    {
+        if (code is 0 or > 12) return Refuse(0, "Unknown operation");
+        if (opCode != 0 && opCode != code) return Refuse(0, "Another operation is running");
+        if (opCode == 0)
+        {
+            opCode = code;
+            opEnd = DateTime.Now.AddSeconds(opSeconds);
+            switch (code)
+            {
+                case 2: case 3: case 9: case 10:                                   // accumulator/totalizer reset: RAM PPACC, PNACC, TPACC, TNACC
+                    ram[code switch { 2 => 6u, 3 => 7u, 9 => 4u, _ => 5u }] = new byte[4]; break;
+                case 4: userCopy = new(eeprom); break;
+                case 5: if (userCopy != null) eeprom = new(userCopy); break;
+                case 6: if (factoryCopy != null) eeprom = new(factoryCopy); break;
+                case 7: factoryCopy = new(eeprom); break;
+                case 8: eeprom = new(startEeprom); break;
+            }
+        }
+        if (DateTime.Now < opEnd) return (0x29, 0, [1]);
+        opCode = 0;
+        return (0x29, 0, [0]);
+    }
+
+    /// <summary>
+    /// Blocks are stored by address; an empty one (Address: the image length) ends the image, which must
+    /// end with the CRC32 of the rest, the one announced. The stored image's version then runs.
+    /// </summary>
+    (byte, uint, byte[])? FirmwareBlock(uint address, byte[] p)
+    {
+        if (fwBlocks == null) return Refuse(address, "No firmware update started");
+        if (p.Length > 0) { fwBlocks[address] = p; return (0x3B, address, []); }
+        byte[] image = fwBlocks.Values.SelectMany(b => b).ToArray();
+        fwBlocks = null;
+        if (image.Length != address || image.Length < 4 || Crc32(image[..^4]) != BitConverter.ToUInt32(image, image.Length - 4)
+            || fwCrc != Crc32(image[..^4]))
+            return Refuse(address, "CRC error");
+        firmware = image;
+        (ram[10], ram[11]) = ([fwVersion[0]], [fwVersion[1]]);             // RAM FW_VER, FW_REV
+        return (0x3B, address, []);
+    }
+
+    /// <summary>CRC-32 (reflected 0x04C11DB7, init and final xor FFFFFFFF).</summary>
+    static uint Crc32(byte[] data)
+    {
+        uint crc = 0xFFFFFFFF;
+        foreach (byte b in data)
+        {
+            crc ^= b;
+            for (int j = 0; j < 8; j++) crc = (crc & 1) != 0 ? (crc >> 1) ^ 0xEDB88320 : crc >> 1;
+        }
+        return ~crc;
+    }
+
+    /// <summary>Raw log pages from..to until GetLogFastStop: marker DE BC, then 8 rows of 30 bytes.</summary>
+    void StreamLog(ushort from, ushort to)
+    {
+        for (int page = from; page <= to && streaming; page++)
+        {
+            List<byte> b = [0xDE, 0xBC];
+            for (int n = page * 8; n < page * 8 + 8; n++) b.AddRange(StdLogRow(n));
+            while (b.Count < 256) b.Add(0xFF);
+            Write(b.ToArray());
+            lastPageSent = (ushort)page;
+        }
+    }
+
+    /// <summary>A data log row as a page holds it (see LogRecords.cs); rows past the log read as erased (FF).</summary>
+    byte[] StdLogRow(int n)
+    {
+        if (n >= logRows) return Enumerable.Repeat((byte)0xFF, 30).ToArray();
+        DateTime t = logStart.AddHours(n);
+        uint time = (uint)(t.Hour | t.Minute << 5 | t.Day << 11 | t.Month << 16 | (t.Year - 2000) << 20 | 4 << 27);
+        return [.. BitConverter.GetBytes(time), .. BitConverter.GetBytes(logFlow), .. BitConverter.GetBytes(logFlow * n), .. BitConverter.GetBytes(0f),
+            36, 25, 0, 0, .. BitConverter.GetBytes(0f), .. BitConverter.GetBytes(0f), 100, (byte)errors];
     }
 
     static byte[] Read(Dictionary<uint, byte[]> store, uint id, byte[] p)

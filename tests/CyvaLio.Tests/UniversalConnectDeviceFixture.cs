@@ -28,7 +28,8 @@ public sealed class DeviceFixture : IDisposable
         string dll = typeof(DeviceFixture).Assembly.GetCustomAttributes<AssemblyMetadataAttribute>().First(a => a.Key == "DeviceStandIn").Value;
         Process standIn = Run("dotnet", $"{dll} {dev} --errors 0x5 --speeds {string.Join(",", Speeds.Select(v => v.ToString(CultureInfo.InvariantCulture)))} --files 4 " +
             "--bt 001122AABBCC,-62,@MC_406_0001 --bt 0A0B0C0D0E0F,-80,#MC_7000_0002 --bt 112233445566,-50,PHONE " +
-            $"--ireg 20=1234 --ireg 21=5678 --log-rows 5 --flow 2.5 --log-start {Start}");
+            $"--ireg 20=1234 --ireg 21=5678 --log-rows 5 --flow 2.5 --log-start {Start} --log-pages 0,1 " +
+            "--read-only 56 --ram 0=0000C03F --ram 13=2A00 --ram 12=05000000");
         if (standIn.StandardOutput.ReadLine() != "ready")
             throw new InvalidOperationException("Device stand-in did not start: " + standIn.StandardError.ReadToEnd());
     }
