@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO.Ports;
-using System.Management;
 using MaterialDesignThemes.Wpf;
 using CyvaLio.Modbus;
 using CyvaLio.Modbus.Map;
@@ -51,7 +49,7 @@ namespace CyvaLio
                      CommResources.UserMbAddress,
                      Registri_CMD4.Measure_m_s,
                      Registri_CMD4.ExpPression,
-                     3, UniversalConnect.Modbus.Commands.SendMode.Send);
+                     3, UniversalConnect.Modbus.Commands.SendMode.Normal);
 
                 MBCommands.ReadRegistersCompleted += MBCommands_ReadRegistersCompleted;
                 MBCommands.ReadRegistersSend();
@@ -68,7 +66,7 @@ namespace CyvaLio
                      CommResources.UserMbAddress,
                      Registri_CMD3_16.Release_ModBus,
                      Registri_CMD3_16.ResetTotN,
-                     3, UniversalConnect.Modbus.Commands.SendMode.Send);
+                     3, UniversalConnect.Modbus.Commands.SendMode.Normal);
 
                 MBCommands.ReadRegistersCompleted += MBCommands_ReadRegistersCompleted;
                 MBCommands.ReadRegistersSend();
@@ -84,7 +82,7 @@ namespace CyvaLio
                      CommResources.UserMbAddress,
                      Registri_CMD3_16.DLoggerPage,
                      Registri_CMD3_16.CALIBR_VOLTAGE,
-                     3, UniversalConnect.Modbus.Commands.SendMode.Send);
+                     3, UniversalConnect.Modbus.Commands.SendMode.Normal);
 
                 MBCommands.ReadRegistersCompleted += MBCommands_ReadInfoCompleted;
                 MBCommands.ReadRegistersSend();
@@ -97,13 +95,13 @@ namespace CyvaLio
             // Completion can be raised while the result is still Idle. Only a final result
             // (Success or anything other than Idle) detaches the handler, so an Idle notification
             // leaves it waiting for the real outcome.
-            if (commandsSender.ReadRegisters_CommandResult.Result == UniversalConnect.Modbus.Protocol.ModbusTransferResult.Success)
+            if (commandsSender.ReadRegisters_CommandResult.Result == UniversalConnect.Modbus.Protocol.ModbusTransferResult.success)
             {
                 MBReadState = MBReadPhases.ReadCalibration;
                 ModbusDataUpdated = true;
                 MBCommands.ReadRegistersCompleted -= MBCommands_ReadInfoCompleted;
             }
-            else if (commandsSender.ReadRegisters_CommandResult.Result != UniversalConnect.Modbus.Protocol.ModbusTransferResult.Idle)
+            else if (commandsSender.ReadRegisters_CommandResult.Result != UniversalConnect.Modbus.Protocol.ModbusTransferResult.running)
             {
                 ModbusDataUpdated = true;
                 MBCommands.ReadRegistersCompleted -= MBCommands_ReadInfoCompleted;
@@ -119,7 +117,7 @@ namespace CyvaLio
                      CommResources.UserMbAddress,
                      Registri_CMD3_16.COIL_ON_1_WAIT,
                      Registri_CMD3_16.GSM_Enable,
-                     3, UniversalConnect.Modbus.Commands.SendMode.Send);
+                     3, UniversalConnect.Modbus.Commands.SendMode.Normal);
 
                 MBCommands.ReadRegistersCompleted += MBCommands_ReadCalibrationCompleted1;
                 MBCommands.ReadRegistersSend();
@@ -128,13 +126,13 @@ namespace CyvaLio
         private void MBCommands_ReadCalibrationCompleted1(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
             var commandsSender = (UniversalConnect.Modbus.Commands)sender;
-            if (commandsSender.ReadRegisters_CommandResult.Result == UniversalConnect.Modbus.Protocol.ModbusTransferResult.Success)
+            if (commandsSender.ReadRegisters_CommandResult.Result == UniversalConnect.Modbus.Protocol.ModbusTransferResult.success)
             {
                 MBReadState = MBReadPhases.ReadErrors;
                 ModbusDataUpdated = true;
                 MBCommands.ReadRegistersCompleted -= MBCommands_ReadCalibrationCompleted1;
             }
-            else if (commandsSender.ReadRegisters_CommandResult.Result != UniversalConnect.Modbus.Protocol.ModbusTransferResult.Idle)
+            else if (commandsSender.ReadRegisters_CommandResult.Result != UniversalConnect.Modbus.Protocol.ModbusTransferResult.running)
             {
                 // Unlike the info read, a failed calibration read still advances to ReadErrors, so
                 // one bad block cannot stall the start-up sequence.
@@ -153,7 +151,7 @@ namespace CyvaLio
                      CommResources.UserMbAddress,
                      Registri_CMD4.ErrorState,
                      Registri_CMD4.ErrorState,
-                     3, UniversalConnect.Modbus.Commands.SendMode.Send);
+                     3, UniversalConnect.Modbus.Commands.SendMode.Normal);
 
                 MBCommands.ReadRegistersCompleted += MBCommands_ReadErrorsCompleted;
                 MBCommands.ReadRegistersSend();
@@ -162,7 +160,7 @@ namespace CyvaLio
         void MBCommands_ReadErrorsCompleted(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
             var commandsSender = (UniversalConnect.Modbus.Commands)sender;
-            if (commandsSender.ReadRegisters_CommandResult.Result == UniversalConnect.Modbus.Protocol.ModbusTransferResult.Success)
+            if (commandsSender.ReadRegisters_CommandResult.Result == UniversalConnect.Modbus.Protocol.ModbusTransferResult.success)
             {
                 MBCommands.ReadRegistersCompleted -= MBCommands_ReadErrorsCompleted;
                 MBReadState = MBReadPhases.Run;
@@ -179,7 +177,7 @@ namespace CyvaLio
                 ReadErrorTimer = 0;
                 ReadErrorInterval = 10;
             }
-            else if (commandsSender.ReadRegisters_CommandResult.Result != UniversalConnect.Modbus.Protocol.ModbusTransferResult.Idle)
+            else if (commandsSender.ReadRegisters_CommandResult.Result != UniversalConnect.Modbus.Protocol.ModbusTransferResult.running)
             {
                 ModbusDataUpdated = true;
                 MBCommands.ReadRegistersCompleted -= MBCommands_ReadErrorsCompleted;
@@ -193,7 +191,9 @@ namespace CyvaLio
         private void MBCommands_ReadRegistersCompleted(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
             var commandsSender = (UniversalConnect.Modbus.Commands)sender;
-            if (commandsSender.ReadRegisters_CommandResult.Result == UniversalConnect.Modbus.Protocol.ModbusTransferResult.Success)
+            if (commandsSender.ReadRegisters_CommandResult.Result != UniversalConnect.Modbus.Protocol.ModbusTransferResult.running)
+                MBCommands.ReadRegistersCompleted -= MBCommands_ReadRegistersCompleted;
+            if (commandsSender.ReadRegisters_CommandResult.Result == UniversalConnect.Modbus.Protocol.ModbusTransferResult.success)
             {
                 //Gestione Connessione: Errore Connessione Seriale Locale e connessione Modbus OK
                 if (Status == ConnectionStatus.ping)
@@ -243,7 +243,7 @@ namespace CyvaLio
                     DeviceParameters.RunningKey = UniversalConnect.Memory.Parameters.RunningKeys.Running;
                 }
             }
-            else if (commandsSender.ReadRegisters_CommandResult.Result != UniversalConnect.Modbus.Protocol.ModbusTransferResult.Idle)
+            else if (commandsSender.ReadRegisters_CommandResult.Result != UniversalConnect.Modbus.Protocol.ModbusTransferResult.running)
             {
                 // Failures are counted only while the step is still pending. This keeps a late or
                 // duplicate failure from adding to the offline count.
@@ -281,7 +281,7 @@ namespace CyvaLio
                      CommResources.UserMbAddress,
                      Registri_CMD4.Last_Row_Datalog,
                      Registri_CMD4.Last_Row_Datalog,
-                     3, UniversalConnect.Modbus.Commands.SendMode.Send);
+                     3, UniversalConnect.Modbus.Commands.SendMode.Normal);
 
                 MBCommands.ReadRegistersCompleted += MBCommands_ReadRegistersCompleted;
                 MBCommands.ReadRegistersSend();
@@ -334,7 +334,7 @@ namespace CyvaLio
         private void MBCommands_ReadDataLogCompleted(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
             var commandsSender = (UniversalConnect.Modbus.Commands)sender;
-            if (commandsSender.ReadDataLog_CommandResult.Result == UniversalConnect.Modbus.Protocol.ModbusTransferResult.Success)
+            if (commandsSender.ReadDataLog_CommandResult.Result == UniversalConnect.Modbus.Protocol.ModbusTransferResult.success)
             {
                 MBCommands.ReadDataLogCompleted -= MBCommands_ReadDataLogCompleted;
                 // Downloaded rows are appended to DataRecordsMB, never replaced. DataLogUpdated
@@ -344,7 +344,7 @@ namespace CyvaLio
                 portHandler.ReadTimeout = portHandler.PortDefaultTimeout;
                 ModbusDataUpdated = true;
             }
-            else if (commandsSender.ReadDataLog_CommandResult.Result != UniversalConnect.Modbus.Protocol.ModbusTransferResult.Idle)
+            else if (commandsSender.ReadDataLog_CommandResult.Result != UniversalConnect.Modbus.Protocol.ModbusTransferResult.running)
             {
                 portHandler.ReadTimeout = portHandler.PortDefaultTimeout;
                 ModbusDataUpdated = true;
@@ -364,7 +364,7 @@ namespace CyvaLio
                      CommResources.UserMbAddress,
                      Registri_CMD3_16.RS485_BaudRate,
                      Registri_CMD3_16.Tubo_Vuoto,
-                     30, UniversalConnect.Modbus.Commands.SendMode.Send);
+                     30, UniversalConnect.Modbus.Commands.SendMode.Normal);
 
                 MBCommands.WriteRegistersCompleted += MBCommands_WriteRegistersCompleted;
                 MBCommands.WriteRegistersSend();
@@ -379,7 +379,7 @@ namespace CyvaLio
                      CommResources.UserMbAddress,
                      Registri_CMD3_16.FullScale_m3,
                      Registri_CMD3_16.LOW_FLOW_ALARM,
-                     30, UniversalConnect.Modbus.Commands.SendMode.Send);
+                     30, UniversalConnect.Modbus.Commands.SendMode.Normal);
 
                 MBCommands.WriteRegistersCompleted += MBCommands_WriteRegistersCompleted2;
                 MBCommands.WriteRegistersSend();
@@ -391,12 +391,12 @@ namespace CyvaLio
             var commandsSender = (UniversalConnect.Modbus.Commands)sender;
             // Write handlers advance on Success and abort only on Failure. Any other non-Idle
             // result leaves the handler attached and the sequence waiting.
-            if (commandsSender.WriteRegisters_CommandResult.Result == UniversalConnect.Modbus.Protocol.ModbusTransferResult.Success)
+            if (commandsSender.WriteRegisters_CommandResult.Result == UniversalConnect.Modbus.Protocol.ModbusTransferResult.success)
             {
                 MBCommands.WriteRegistersCompleted -= MBCommands_WriteRegistersCompleted2;
                 UpdateInfoRegisters();
             }
-            else if (commandsSender.WriteRegisters_CommandResult.Result == UniversalConnect.Modbus.Protocol.ModbusTransferResult.Failure)
+            else if (commandsSender.WriteRegisters_CommandResult.Result == UniversalConnect.Modbus.Protocol.ModbusTransferResult.failed)
             {
                 UserInterface.RefreshData = true;
                 MBCommands.WriteRegistersCompleted -= MBCommands_WriteRegistersCompleted2;
@@ -414,7 +414,7 @@ namespace CyvaLio
                      CommResources.UserMbAddress,
                      Registri_CMD3_16.LogInterval,
                      Registri_CMD3_16.LogInterval,
-                     30, UniversalConnect.Modbus.Commands.SendMode.Send);
+                     30, UniversalConnect.Modbus.Commands.SendMode.Normal);
 
                 MBCommands.WriteRegistersCompleted += MBCommands_UpdateInfoRegistersCompleted1;
                 MBCommands.WriteRegistersSend();
@@ -423,7 +423,7 @@ namespace CyvaLio
         private void MBCommands_UpdateInfoRegistersCompleted1(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
             var commandsSender = (UniversalConnect.Modbus.Commands)sender;
-            if (commandsSender.WriteRegisters_CommandResult.Result == UniversalConnect.Modbus.Protocol.ModbusTransferResult.Success)
+            if (commandsSender.WriteRegisters_CommandResult.Result == UniversalConnect.Modbus.Protocol.ModbusTransferResult.success)
             {
                 MBCommands.WriteRegistersCompleted -= MBCommands_UpdateInfoRegistersCompleted1;
                 // In BackupRestore mode the chain continues into the unlock command and the
@@ -440,7 +440,7 @@ namespace CyvaLio
                     MBWorkingTimerStart();
                 }
             }
-            else if (commandsSender.WriteRegisters_CommandResult.Result == UniversalConnect.Modbus.Protocol.ModbusTransferResult.Failure)
+            else if (commandsSender.WriteRegisters_CommandResult.Result == UniversalConnect.Modbus.Protocol.ModbusTransferResult.failed)
             {
                 UserInterface.RefreshData = true;
                 MBCommands.WriteRegistersCompleted -= MBCommands_UpdateInfoRegistersCompleted1;
@@ -451,12 +451,12 @@ namespace CyvaLio
         private void MBCommands_WriteRegistersCompleted(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
             var commandsSender = (UniversalConnect.Modbus.Commands)sender;
-            if (commandsSender.WriteRegisters_CommandResult.Result == UniversalConnect.Modbus.Protocol.ModbusTransferResult.Success)
+            if (commandsSender.WriteRegisters_CommandResult.Result == UniversalConnect.Modbus.Protocol.ModbusTransferResult.success)
             {
                 MBCommands.WriteRegistersCompleted -= MBCommands_WriteRegistersCompleted;
                 UpdateRegisters2();
             }
-            else if (commandsSender.WriteRegisters_CommandResult.Result == UniversalConnect.Modbus.Protocol.ModbusTransferResult.Failure)
+            else if (commandsSender.WriteRegisters_CommandResult.Result == UniversalConnect.Modbus.Protocol.ModbusTransferResult.failed)
             {
                 UserInterface.RefreshData = true;
                 MBCommands.WriteRegistersCompleted -= MBCommands_WriteRegistersCompleted;
@@ -473,7 +473,7 @@ namespace CyvaLio
             ushort[] data = { 0xD685 };                 // Sblocco
 
             MBCommands.SendFunction(portHandler, CommResources.UserMbAddress, 0x0682, data, 3,
-                UniversalConnect.Modbus.Commands.SendMode.Send);
+                UniversalConnect.Modbus.Commands.SendMode.Normal);
             MBCommands.SendFunctionCompleted += FactoryWriteEbnableCompleted;
             MBCommands.SendFunctionSend();
         }
@@ -483,7 +483,7 @@ namespace CyvaLio
             {
                 var commandsSender = (UniversalConnect.Modbus.Commands)sender;
 
-                if (commandsSender.SendFunction_CommandResult.Result == UniversalConnect.Modbus.Protocol.ModbusTransferResult.Success)
+                if (commandsSender.SendFunction_CommandResult.Result == UniversalConnect.Modbus.Protocol.ModbusTransferResult.success)
                 {
                     MBCommands.SendFunctionCompleted -= FactoryWriteEbnableCompleted;
                     // A factory request jumps straight to the block for the chosen save mode. The
@@ -501,7 +501,7 @@ namespace CyvaLio
                     else
                         UpdateKA();
                 }
-                else if (commandsSender.SendFunction_CommandResult.Result == UniversalConnect.Modbus.Protocol.ModbusTransferResult.Failure)
+                else if (commandsSender.SendFunction_CommandResult.Result == UniversalConnect.Modbus.Protocol.ModbusTransferResult.failed)
                 {
                     UserInterface.RefreshData = true;
                     MBCommands.SendFunctionCompleted -= FactoryWriteEbnableCompleted;
@@ -517,7 +517,7 @@ namespace CyvaLio
                 CommResources.UserMbAddress,
                 Registri_CMD3_16.ManualOffset,
                 Registri_CMD3_16.KA6_soglia,
-                30, UniversalConnect.Modbus.Commands.SendMode.Send);
+                30, UniversalConnect.Modbus.Commands.SendMode.Normal);
             MBCommands.WriteRegistersCompleted += MBCommands_UpdateKACompleted;
             MBCommands.WriteRegistersSend();
         }
@@ -525,7 +525,7 @@ namespace CyvaLio
         private void MBCommands_UpdateKACompleted(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
             var commandsSender = (UniversalConnect.Modbus.Commands)sender;
-            if (commandsSender.WriteRegisters_CommandResult.Result == UniversalConnect.Modbus.Protocol.ModbusTransferResult.Success)
+            if (commandsSender.WriteRegisters_CommandResult.Result == UniversalConnect.Modbus.Protocol.ModbusTransferResult.success)
             {
                 MBCommands.WriteRegistersCompleted -= MBCommands_UpdateKACompleted;
                 // On a factory request, Sensor and Recovery continue with the insertion register
@@ -543,7 +543,7 @@ namespace CyvaLio
                 else
                     UpdateConverter();
             }
-            else if (commandsSender.WriteRegisters_CommandResult.Result == UniversalConnect.Modbus.Protocol.ModbusTransferResult.Failure)
+            else if (commandsSender.WriteRegisters_CommandResult.Result == UniversalConnect.Modbus.Protocol.ModbusTransferResult.failed)
             {
                 UserInterface.RefreshData = true;
                 MBCommands.WriteRegistersCompleted -= MBCommands_UpdateKACompleted;
@@ -558,7 +558,7 @@ namespace CyvaLio
              CommResources.UserMbAddress,
              Registri_CMD3_16.Inserzione,
              Registri_CMD3_16.Inserzione,
-             3, UniversalConnect.Modbus.Commands.SendMode.Send);
+             3, UniversalConnect.Modbus.Commands.SendMode.Normal);
 
             MBCommands.WriteRegistersCompleted += MBCommands_UpdateInsertionCompleted;
             MBCommands.WriteRegistersSend();
@@ -566,7 +566,7 @@ namespace CyvaLio
         private void MBCommands_UpdateInsertionCompleted(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
             var commandsSender = (UniversalConnect.Modbus.Commands)sender;
-            if (commandsSender.WriteRegisters_CommandResult.Result == UniversalConnect.Modbus.Protocol.ModbusTransferResult.Success)
+            if (commandsSender.WriteRegisters_CommandResult.Result == UniversalConnect.Modbus.Protocol.ModbusTransferResult.success)
             {
                 UIElements.Instance.RefreshData = true;
                 MBCommands.WriteRegistersCompleted -= MBCommands_UpdateInsertionCompleted;
@@ -576,7 +576,7 @@ namespace CyvaLio
                 CommResources.SensorEnabled = true;
                 MBWorkingTimerStart();
             }
-            else if (commandsSender.WriteRegisters_CommandResult.Result == UniversalConnect.Modbus.Protocol.ModbusTransferResult.Failure)
+            else if (commandsSender.WriteRegisters_CommandResult.Result == UniversalConnect.Modbus.Protocol.ModbusTransferResult.failed)
             {
                 UIElements.Instance.RefreshData = true;
                 MBCommands.WriteRegistersCompleted -= MBCommands_UpdateInsertionCompleted;
@@ -593,7 +593,7 @@ namespace CyvaLio
                    CommResources.UserMbAddress,
                    Registri_CMD3_16.Convertitore,
                    Registri_CMD3_16.Serial_convert,
-                   10, UniversalConnect.Modbus.Commands.SendMode.Send);
+                   10, UniversalConnect.Modbus.Commands.SendMode.Normal);
 
             MBCommands.WriteRegistersCompleted += MBCommands_UpdateConverterCompleted;
             MBCommands.WriteRegistersSend();
@@ -601,7 +601,7 @@ namespace CyvaLio
         private void MBCommands_UpdateConverterCompleted(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
             var commandsSender = (UniversalConnect.Modbus.Commands)sender;
-            if (commandsSender.WriteRegisters_CommandResult.Result == UniversalConnect.Modbus.Protocol.ModbusTransferResult.Success)
+            if (commandsSender.WriteRegisters_CommandResult.Result == UniversalConnect.Modbus.Protocol.ModbusTransferResult.success)
             {
                 MBCommands.WriteRegistersCompleted -= MBCommands_UpdateConverterCompleted;
                 // On a factory request, Converter and Recovery continue with the power-mode block.
@@ -619,7 +619,7 @@ namespace CyvaLio
                 // converter write, whatever the save mode.
                 CommResources.FactoryWriteEnabled = true;
             }
-            else if (commandsSender.WriteRegisters_CommandResult.Result == UniversalConnect.Modbus.Protocol.ModbusTransferResult.Failure)
+            else if (commandsSender.WriteRegisters_CommandResult.Result == UniversalConnect.Modbus.Protocol.ModbusTransferResult.failed)
             {
                 UserInterface.RefreshData = true;
                 MBCommands.WriteRegistersCompleted -= MBCommands_UpdateConverterCompleted;
@@ -638,7 +638,7 @@ namespace CyvaLio
                    CommResources.UserMbAddress,
                    Registri_CMD3_16.power_mode,
                    Registri_CMD3_16.Tubo_Vuoto,
-                   3, UniversalConnect.Modbus.Commands.SendMode.Send);
+                   3, UniversalConnect.Modbus.Commands.SendMode.Normal);
 
             MBCommands.WriteRegistersCompleted += MBCommands_UpdatepowerModeCompleted;
             MBCommands.WriteRegistersSend();
@@ -646,12 +646,12 @@ namespace CyvaLio
         private void MBCommands_UpdatepowerModeCompleted(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
             var commandsSender = (UniversalConnect.Modbus.Commands)sender;
-            if (commandsSender.WriteRegisters_CommandResult.Result == UniversalConnect.Modbus.Protocol.ModbusTransferResult.Success)
+            if (commandsSender.WriteRegisters_CommandResult.Result == UniversalConnect.Modbus.Protocol.ModbusTransferResult.success)
             {
                 MBCommands.WriteRegistersCompleted -= MBCommands_UpdatepowerModeCompleted;
                 UpdateRicaricabileEN();
             }
-            else if (commandsSender.WriteRegisters_CommandResult.Result == UniversalConnect.Modbus.Protocol.ModbusTransferResult.Failure)
+            else if (commandsSender.WriteRegisters_CommandResult.Result == UniversalConnect.Modbus.Protocol.ModbusTransferResult.failed)
             {
                 UIElements.Instance.RefreshData = true;
                 MBCommands.WriteRegistersCompleted -= MBCommands_UpdatepowerModeCompleted;
@@ -666,7 +666,7 @@ namespace CyvaLio
                  CommResources.UserMbAddress,
                  Registri_CMD3_16.Ricaricabile_EN,
                  Registri_CMD3_16.Ricaricabile_EN,
-                 3, UniversalConnect.Modbus.Commands.SendMode.Send);
+                 3, UniversalConnect.Modbus.Commands.SendMode.Normal);
 
             MBCommands.WriteRegistersCompleted += MBCommands_UpdateRicaricabileECompleted;
             MBCommands.WriteRegistersSend();
@@ -674,12 +674,12 @@ namespace CyvaLio
         private void MBCommands_UpdateRicaricabileECompleted(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
             var commandsSender = (UniversalConnect.Modbus.Commands)sender;
-            if (commandsSender.WriteRegisters_CommandResult.Result == UniversalConnect.Modbus.Protocol.ModbusTransferResult.Success)
+            if (commandsSender.WriteRegisters_CommandResult.Result == UniversalConnect.Modbus.Protocol.ModbusTransferResult.success)
             {
                 MBCommands.WriteRegistersCompleted -= MBCommands_UpdateRicaricabileECompleted;
                 UpdateICoil();
             }
-            else if (commandsSender.WriteRegisters_CommandResult.Result == UniversalConnect.Modbus.Protocol.ModbusTransferResult.Failure)
+            else if (commandsSender.WriteRegisters_CommandResult.Result == UniversalConnect.Modbus.Protocol.ModbusTransferResult.failed)
             {
                 UIElements.Instance.RefreshData = true;
                 MBCommands.WriteRegistersCompleted -= MBCommands_UpdateRicaricabileECompleted;

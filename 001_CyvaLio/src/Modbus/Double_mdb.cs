@@ -44,11 +44,11 @@ namespace CyvaLio.Modbus
             B3 = BitConverter.ToUInt16(d_1, 4);
             B4 = BitConverter.ToUInt16(d_1, 6);
 
-            // Map.Reverse_mdb sets the word order and Leggi_double_ModBus mirrors it, so a written
+            // UniversalConnect.Modbus.Info.Reverse_mdb sets the word order and Leggi_double_ModBus mirrors it, so a written
             // value reads back unchanged only while the flag stays the same. Example: 1.0 gives
             // bytes 00 00 00 00 00 00 F0 3F, so B4 = 0x3FF0, stored at address+3, or at address
             // when reversed.
-            if (Map.Reverse_mdb)
+            if (UniversalConnect.Modbus.Info.Reverse_mdb)
             {
                 mdb_array[cmd, address + 3] = B1;
                 mdb_array[cmd, address + 2] = B2;
@@ -66,10 +66,10 @@ namespace CyvaLio.Modbus
         }
         private double Leggi_double_ModBus(ushort[,] mdb_array, ushort address)
         {
-            byte[] value_1 = Map.Reverse_mdb ? BitConverter.GetBytes(mdb_array[cmd, address + 3]) : BitConverter.GetBytes(mdb_array[cmd, address]);
-            byte[] value_2 = Map.Reverse_mdb ? BitConverter.GetBytes(mdb_array[cmd, address + 2]) : BitConverter.GetBytes(mdb_array[cmd, address + 1]);
-            byte[] value_3 = Map.Reverse_mdb ? BitConverter.GetBytes(mdb_array[cmd, address + 1]) : BitConverter.GetBytes(mdb_array[cmd, address + 2]);
-            byte[] value_4 = Map.Reverse_mdb ? BitConverter.GetBytes(mdb_array[cmd, address]) : BitConverter.GetBytes(mdb_array[cmd, address + 3]);
+            byte[] value_1 = UniversalConnect.Modbus.Info.Reverse_mdb ? BitConverter.GetBytes(mdb_array[cmd, address + 3]) : BitConverter.GetBytes(mdb_array[cmd, address]);
+            byte[] value_2 = UniversalConnect.Modbus.Info.Reverse_mdb ? BitConverter.GetBytes(mdb_array[cmd, address + 2]) : BitConverter.GetBytes(mdb_array[cmd, address + 1]);
+            byte[] value_3 = UniversalConnect.Modbus.Info.Reverse_mdb ? BitConverter.GetBytes(mdb_array[cmd, address + 1]) : BitConverter.GetBytes(mdb_array[cmd, address + 2]);
+            byte[] value_4 = UniversalConnect.Modbus.Info.Reverse_mdb ? BitConverter.GetBytes(mdb_array[cmd, address]) : BitConverter.GetBytes(mdb_array[cmd, address + 3]);
 
             // Reassembles the bytes lowest word first, the same order GetBytes produced when
             // writing.
