@@ -290,7 +290,7 @@ namespace CyvaLio
                 return;
             }
 
-            if (e.Error == null && ((CommandResult)e.Result).Outcome == CommandResultOutcomes.Complete)
+            if (e.Error == null && ((CommandResult)e.Result).Outcome == CommandResultOutcomes.CommandSuccess)
             {
 
                 await Task.Delay(1000);
@@ -322,7 +322,7 @@ namespace CyvaLio
                 return;
             }
 
-            if (e.Error == null && ((CommandResult)e.Result).Outcome == CommandResultOutcomes.Complete)
+            if (e.Error == null && ((CommandResult)e.Result).Outcome == CommandResultOutcomes.CommandSuccess)
             {
                 SetMBOff();
             }
@@ -353,7 +353,7 @@ namespace CyvaLio
                 return;
             }
 
-            if (e.Error == null && ((CommandResult)e.Result).Outcome == CommandResultOutcomes.Complete)
+            if (e.Error == null && ((CommandResult)e.Result).Outcome == CommandResultOutcomes.CommandSuccess)
             {
 
                 // The one-second pause lets the device settle after the EEPROM write before the

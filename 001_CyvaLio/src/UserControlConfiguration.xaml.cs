@@ -5,6 +5,7 @@ using System.Windows.Controls;
 using System.Windows.Data;
 using UniversalConnect;
 using UniversalConnect.StdCommands;
+using Memory = UniversalConnect.Memory;
 using WPFLocalizeExtension.Engine;
 
 namespace CyvaLio

@@ -330,7 +330,7 @@ namespace CyvaLio
             {
                 return;
             }
-            if (e.Error == null && ((UniversalConnect.CommandResult)e.Result).Outcome == UniversalConnect.CommandResultOutcomes.OK)
+            if (e.Error == null && ((UniversalConnect.CommandResult)e.Result).Outcome == UniversalConnect.CommandResultOutcomes.CommandSuccess)
             {
                 ZeroFinderTimer.Stop();
                 ZeroFinderTimer.Tick -= ZeroFinderTimer_Tick;
@@ -498,7 +498,7 @@ namespace CyvaLio
                 return;
             }
 
-            if (e.Error == null && ((UniversalConnect.CommandResult)e.Result).Outcome == UniversalConnect.CommandResultOutcomes.OK)
+            if (e.Error == null && ((UniversalConnect.CommandResult)e.Result).Outcome == UniversalConnect.CommandResultOutcomes.CommandSuccess)
             {
                 //Redmine #5594
                 ZeroFinderOffsetDelta = PreZeroOffset - UserInterface.SensorOffset.Value;
@@ -545,7 +545,7 @@ namespace CyvaLio
             // Register 1665 gets the one-word start code; the subscription follows the setup call
             // and comes before SendFunctionSend, so the completion cannot be missed.
             MBCommands.SendFunction(this.Connection.portHandler, CommResources.UserMbAddress, 1665, param_Register, 3,
-            UniversalConnect.Modbus.Commands.SendMode.Write);
+            UniversalConnect.Modbus.Commands.SendMode.Normal);
             MBCommands.SendFunctionCompleted += new PropertyChangedEventHandler(MBCommands_StartZeroFinderCompleted);
 
             MBCommands.SendFunctionSend();
@@ -557,7 +557,7 @@ namespace CyvaLio
 
             // Only Success and FailTimeout detach the handler; any other result leaves it
             // subscribed, and the next call adds another one.
-            if (com.SendFunction_CommandResult.Result == UniversalConnect.Modbus.Protocol.ModbusTransferResult.Success)
+            if (com.SendFunction_CommandResult.Result == UniversalConnect.Modbus.Protocol.ModbusTransferResult.success)
             {
                 MBCommands.SendFunctionCompleted -= new PropertyChangedEventHandler(MBCommands_StartZeroFinderCompleted);
 
@@ -565,7 +565,7 @@ namespace CyvaLio
                 // whether or not the start was acknowledged.
                 ZeroFindProgressRunning = true;
             }
-            else if (com.SendFunction_CommandResult.Result == UniversalConnect.Modbus.Protocol.ModbusTransferResult.FailTimeout)
+            else if (com.SendFunction_CommandResult.Result == UniversalConnect.Modbus.Protocol.ModbusTransferResult.failed)
             {
                 MBCommands.SendFunctionCompleted -= new PropertyChangedEventHandler(MBCommands_StartZeroFinderCompleted);
 
@@ -575,7 +575,7 @@ namespace CyvaLio
         }
         private void CheckZeroRunning()
         {
-            MBCommands.ReadRegisters(this.Connection.portHandler, MC608_Device.Registers, CommResources.UserMbAddress, Registri_CMD4.MenuPos, Registri_CMD4.MenuPos, 3, UniversalConnect.Modbus.Commands.SendMode.Write);
+            MBCommands.ReadRegisters(this.Connection.portHandler, MC608_Device.Registers, CommResources.UserMbAddress, Registri_CMD4.MenuPos, Registri_CMD4.MenuPos, 3, UniversalConnect.Modbus.Commands.SendMode.Normal);
             MBCommands.ReadRegistersCompleted += new PropertyChangedEventHandler(MBCommands_CheckZeroRunningCompleted);
 
             MBCommands.ReadRegistersSend();
@@ -584,7 +584,7 @@ namespace CyvaLio
         {
             UniversalConnect.Modbus.Commands com = sender as UniversalConnect.Modbus.Commands;
 
-            if (com.ReadRegisters_CommandResult.Result == UniversalConnect.Modbus.Protocol.ModbusTransferResult.Success)
+            if (com.ReadRegisters_CommandResult.Result == UniversalConnect.Modbus.Protocol.ModbusTransferResult.success)
             {
                 MBCommands.ReadRegistersCompleted -= new PropertyChangedEventHandler(MBCommands_CheckZeroRunningCompleted);
 
@@ -602,7 +602,7 @@ namespace CyvaLio
                 }
 
             }
-            else if (com.ReadRegisters_CommandResult.Result == UniversalConnect.Modbus.Protocol.ModbusTransferResult.FailTimeout)
+            else if (com.ReadRegisters_CommandResult.Result == UniversalConnect.Modbus.Protocol.ModbusTransferResult.failed)
             {
                 MBCommands.ReadRegistersCompleted -= new PropertyChangedEventHandler(MBCommands_CheckZeroRunningCompleted);
 
@@ -616,7 +616,7 @@ namespace CyvaLio
 
         private void CheckOffset()
         {
-            MBCommands.ReadRegisters(this.Connection.portHandler, MC608_Device.Registers, CommResources.UserMbAddress, Registri_CMD3_16.ManualOffset, Registri_CMD3_16.ManualOffset, 3, UniversalConnect.Modbus.Commands.SendMode.Write);
+            MBCommands.ReadRegisters(this.Connection.portHandler, MC608_Device.Registers, CommResources.UserMbAddress, Registri_CMD3_16.ManualOffset, Registri_CMD3_16.ManualOffset, 3, UniversalConnect.Modbus.Commands.SendMode.Normal);
             MBCommands.ReadRegistersCompleted += new PropertyChangedEventHandler(MBCommands_CheckOffsetCompleted);
 
             MBCommands.ReadRegistersSend();
@@ -625,7 +625,7 @@ namespace CyvaLio
         {
             UniversalConnect.Modbus.Commands com = sender as UniversalConnect.Modbus.Commands;
 
-            if (com.ReadRegisters_CommandResult.Result == UniversalConnect.Modbus.Protocol.ModbusTransferResult.Success)
+            if (com.ReadRegisters_CommandResult.Result == UniversalConnect.Modbus.Protocol.ModbusTransferResult.success)
             {
                 MBCommands.ReadRegistersCompleted -= new PropertyChangedEventHandler(MBCommands_CheckOffsetCompleted);
 
@@ -643,7 +643,7 @@ namespace CyvaLio
                 // restarted.
                 ProgressBarValue = ProgressBarMax;
             }
-            else if (com.ReadRegisters_CommandResult.Result == UniversalConnect.Modbus.Protocol.ModbusTransferResult.FailTimeout)
+            else if (com.ReadRegisters_CommandResult.Result == UniversalConnect.Modbus.Protocol.ModbusTransferResult.failed)
             {
                 MBCommands.ReadRegistersCompleted -= new PropertyChangedEventHandler(MBCommands_CheckOffsetCompleted);
 

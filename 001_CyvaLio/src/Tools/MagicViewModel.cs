@@ -152,7 +152,7 @@ namespace CyvaLio.Tools
                     {
                         TestNumber--;
                     }
-                    OnPropertyChanged(to: "FactoryCfgTestEnable");
+                    OnPropertyChanged("FactoryCfgTestEnable");
                 }
             }
         }
@@ -167,7 +167,7 @@ namespace CyvaLio.Tools
                 if (value != _factoryCfgTestStatus)
                 {
                     _factoryCfgTestStatus = value;
-                    OnPropertyChanged(to: "FactoryCfgTestStatus");
+                    OnPropertyChanged("FactoryCfgTestStatus");
                 }
             }
         }
@@ -182,7 +182,7 @@ namespace CyvaLio.Tools
                 if (value != _factoryCfgTestVisibility)
                 {
                     _factoryCfgTestVisibility = value;
-                    OnPropertyChanged(to: "FactoryCfgTestVisibility");
+                    OnPropertyChanged("FactoryCfgTestVisibility");
                 }
             }
         }
@@ -251,7 +251,7 @@ namespace CyvaLio.Tools
                     {
                         TestNumber--;
                     }
-                    OnPropertyChanged(to: "ZeroStabTestEnable");
+                    OnPropertyChanged("ZeroStabTestEnable");
                 }
             }
         }
@@ -266,7 +266,7 @@ namespace CyvaLio.Tools
                 if (value != _zeroStabTestStatus)
                 {
                     _zeroStabTestStatus = value;
-                    OnPropertyChanged(to: "ZeroStabTestStatus");
+                    OnPropertyChanged("ZeroStabTestStatus");
                 }
             }
         }
@@ -281,7 +281,7 @@ namespace CyvaLio.Tools
                 if (value != _zeroStabTestVisibility)
                 {
                     _zeroStabTestVisibility = value;
-                    OnPropertyChanged(to: "ZeroStabTestVisibility");
+                    OnPropertyChanged("ZeroStabTestVisibility");
                 }
             }
         }
@@ -488,7 +488,7 @@ namespace CyvaLio.Tools
                 {
                     _startTestIsEnabled = value;
 
-                    OnPropertyChanged(to: "StartTestIsEnabled");
+                    OnPropertyChanged("StartTestIsEnabled");
                 }
             }
         }
@@ -503,7 +503,7 @@ namespace CyvaLio.Tools
                 if (value != _resultBtnEnabled)
                 {
                     _resultBtnEnabled = value;
-                    OnPropertyChanged(to: "ResultBtnEnabled");
+                    OnPropertyChanged("ResultBtnEnabled");
                 }
             }
         }
@@ -518,7 +518,7 @@ namespace CyvaLio.Tools
                 if (value != _settingsVisibility)
                 {
                     _settingsVisibility = value;
-                    OnPropertyChanged(to: "SettingsVisibility");
+                    OnPropertyChanged("SettingsVisibility");
                 }
             }
         }
@@ -830,7 +830,7 @@ namespace CyvaLio.Tools
             }
 
             if (e.Error == null
-                && e.Result.Outcome == CommandResultOutcomes.Success)
+                && e.Result.Outcome == CommandResultOutcomes.CommandSuccess)
             {
                 Connection.Start();
                 Connection.RefreshParams();
@@ -863,7 +863,7 @@ namespace CyvaLio.Tools
                 return;
             }
             if (e.Error == null
-                && e.Result.Outcome == CommandResultOutcomes.Success)
+                && e.Result.Outcome == CommandResultOutcomes.CommandSuccess)
             {
                 TryCounter = 0;
                 // Writes one item per successful reply, 500 ms apart, and stops after the last
@@ -926,7 +926,7 @@ namespace CyvaLio.Tools
                 return;
             }
             if (e.Error == null
-                && e.Result.Outcome == CommandResultOutcomes.Success)
+                && e.Result.Outcome == CommandResultOutcomes.CommandSuccess)
             {
                 TryCounter = 0;
                 CutoffOk = true;
@@ -970,7 +970,7 @@ namespace CyvaLio.Tools
                 return;
             }
             if (e.Error == null
-                && e.Result.Outcome == CommandResultOutcomes.Success)
+                && e.Result.Outcome == CommandResultOutcomes.CommandSuccess)
             {
                 ZeroSample Sample = new ZeroSample();
                 Sample.SampleNumber = ZeroStabTestCounter.ToString();

@@ -156,7 +156,7 @@ namespace CyvaLio.Tools
                     }
                     else
                     {
-                        UploadInfo = "Converter Part Number is incorrect!\r\nRequired " + FileInfo.Name;
+                        UploadInfo = "Converter Part Number is incorrect!\r\nRequired " + FileInfo?.Name;
                         UploadBtnIsEnabled = false;
                     }
                 }
@@ -184,7 +184,7 @@ namespace CyvaLio.Tools
                             ButtonContent = "Apply";
                         }
                         else
-                            this.UploadInfo = "Converter Part Number is incorrect!\r\nRequired " + FileInfo.Name;
+                            this.UploadInfo = "Converter Part Number is incorrect!\r\nRequired " + FileInfo?.Name;
                         this.UploadBtnIsEnabled = false;
                     }
                 }
@@ -570,7 +570,7 @@ namespace CyvaLio.Tools
             string MessageBoxTitle = "File Upload";
             string MessageBoxSuccessTitle = WPFLocalizeExtension.Engine.LocalizeDictionary.Instance.GetLocalizedObject("updateValueOk", null, LocalizeDictionary.Instance.Culture).ToString();
             string MessageBoxFailTitle = WPFLocalizeExtension.Engine.LocalizeDictionary.Instance.GetLocalizedObject("updateValueFail", null, LocalizeDictionary.Instance.Culture).ToString();
-            if ((e.Error == null) && (e.Result.Outcome == CommandResultOutcomes.Success))
+            if ((e.Error == null) && (e.Result.Outcome == CommandResultOutcomes.CommandSuccess))
             {
                 TryCounter = 0;
                 if (UploadCounter < ListaToUpload.Count - 1)

@@ -452,7 +452,7 @@ namespace CyvaLio.Utility
             if (sender == null || WritingTimer == null)
                 return;
 
-            if ((e.Error == null) && (((CommandResult)e.Result).Outcome == CommandResultOutcomes.NoError))
+            if ((e.Error == null) && (((CommandResult)e.Result).Outcome == CommandResultOutcomes.CommandSuccess))
             {
                 SuccessCounter++;
                 AddTestResult(SendPar, "OK");

@@ -284,7 +284,7 @@ namespace CyvaLio.ViewModels
             // Unlocks factory parameter writing with one register write before any factory
             // register is written. The sequence after this is enable, then sensor, then KA, then
             // insertion, and each step starts only when the previous one is Accepted.
-            MBCommands.SendFunction(Connection.portHandler, CommResources.UserMbAddress, (ushort)1666, data, 3, Commands.SendMode.asynchronous);
+            MBCommands.SendFunction(Connection.portHandler, CommResources.UserMbAddress, (ushort)1666, data, 3, Commands.SendMode.Normal);
             // The handler is attached after SendFunction but before SendFunctionSend, so the
             // completion of this request is the first one it sees.
             MBCommands.SendFunctionCompleted += MBCommands_FactoryWriteEbnable;
@@ -297,12 +297,12 @@ namespace CyvaLio.ViewModels
         private void MBCommands_FactoryWriteEbnable(object sender, PropertyChangedEventArgs e)
         {
             var cmd = sender as Commands;
-            if (cmd?.SendFunction_CommandResult.Result == ModbusTransferResult.Accepted)
+            if (cmd?.SendFunction_CommandResult.Result == ModbusTransferResult.success)
             {
                 MBCommands.SendFunctionCompleted -= MBCommands_FactoryWriteEbnable;
                 UpdateSensor();
             }
-            else if (cmd?.SendFunction_CommandResult.Result == ModbusTransferResult.Failed_NoResponse)
+            else if (cmd?.SendFunction_CommandResult.Result == ModbusTransferResult.failed)
             {
                 MBCommands.SendFunctionCompleted -= MBCommands_FactoryWriteEbnable;
                 FailUploadingShow();
@@ -316,19 +316,19 @@ namespace CyvaLio.ViewModels
         {
             // Writes the register span from Serial_convert through Diametro_sensore in one
             // request. The result decides whether UpdateKA runs next.
-            MBCommands.WriteRegisters(Connection.portHandler, MC608.Instance.Registers, CommResources.UserMbAddress, (ModbusRegister)Registri_CMD3_16.Serial_convert, (ModbusRegister)Registri_CMD3_16.Diametro_sensore, 3, Commands.SendMode.asynchronous);
+            MBCommands.WriteRegisters(Connection.portHandler, MC608.Instance.Registers, CommResources.UserMbAddress, (ModbusRegister)Registri_CMD3_16.Serial_convert, (ModbusRegister)Registri_CMD3_16.Diametro_sensore, 3, Commands.SendMode.Normal);
             MBCommands.WriteRegistersCompleted += MBCommands_UpdateSensorCompleted;
             MBCommands.WriteRegistersSend();
         }
         private void MBCommands_UpdateSensorCompleted(object sender, PropertyChangedEventArgs e)
         {
             var cmd = sender as Commands;
-            if (cmd?.WriteRegisters_CommandResult.Result == ModbusTransferResult.Accepted)
+            if (cmd?.WriteRegisters_CommandResult.Result == ModbusTransferResult.success)
             {
                 MBCommands.WriteRegistersCompleted -= MBCommands_UpdateSensorCompleted;
                 UpdateKA();
             }
-            else if (cmd?.WriteRegisters_CommandResult.Result == ModbusTransferResult.Failed_NoResponse)
+            else if (cmd?.WriteRegisters_CommandResult.Result == ModbusTransferResult.failed)
             {
                 // Setting RefreshData asks for a fresh read, so the screen shows what the
                 // converter actually holds after a partial write.
@@ -343,19 +343,19 @@ namespace CyvaLio.ViewModels
         {
             // Writes from KA_main onward. Start and end are the same register here, so the count
             // argument controls how much is sent.
-            MBCommands.WriteRegisters(Connection.portHandler, MC608.Instance.Registers, CommResources.UserMbAddress, (ModbusRegister)Registri_CMD3_16.KA_main, (ModbusRegister)Registri_CMD3_16.KA_main, 30, Commands.SendMode.asynchronous);
+            MBCommands.WriteRegisters(Connection.portHandler, MC608.Instance.Registers, CommResources.UserMbAddress, (ModbusRegister)Registri_CMD3_16.KA_main, (ModbusRegister)Registri_CMD3_16.KA_main, 30, Commands.SendMode.Normal);
             MBCommands.WriteRegistersCompleted += MBCommands_UpdateKACompleted;
             MBCommands.WriteRegistersSend();
         }
         private void MBCommands_UpdateKACompleted(object sender, PropertyChangedEventArgs e)
         {
             var cmd = sender as Commands;
-            if (cmd?.WriteRegisters_CommandResult.Result == ModbusTransferResult.Accepted)
+            if (cmd?.WriteRegisters_CommandResult.Result == ModbusTransferResult.success)
             {
                 MBCommands.WriteRegistersCompleted -= MBCommands_UpdateKACompleted;
                 UpdateInsertion();
             }
-            else if (cmd?.WriteRegisters_CommandResult.Result == ModbusTransferResult.Failed_NoResponse)
+            else if (cmd?.WriteRegisters_CommandResult.Result == ModbusTransferResult.failed)
             {
                 UserInterface.RefreshData = true;
                 MBCommands.WriteRegistersCompleted -= MBCommands_UpdateKACompleted;
@@ -366,14 +366,14 @@ namespace CyvaLio.ViewModels
 
         private void UpdateInsertion()
         {
-            MBCommands.WriteRegisters(Connection.portHandler, MC608.Instance.Registers, CommResources.UserMbAddress, (ModbusRegister)Registri_CMD3_16.Inserzione, (ModbusRegister)Registri_CMD3_16.Inserzione, 3, Commands.SendMode.asynchronous);
+            MBCommands.WriteRegisters(Connection.portHandler, MC608.Instance.Registers, CommResources.UserMbAddress, (ModbusRegister)Registri_CMD3_16.Inserzione, (ModbusRegister)Registri_CMD3_16.Inserzione, 3, Commands.SendMode.Normal);
             MBCommands.WriteRegistersCompleted += MBCommands_UpdateInsertionCompleted;
             MBCommands.WriteRegistersSend();
         }
         private void MBCommands_UpdateInsertionCompleted(object sender, PropertyChangedEventArgs e)
         {
             var cmd = sender as Commands;
-            if (cmd?.WriteRegisters_CommandResult.Result == ModbusTransferResult.Accepted)
+            if (cmd?.WriteRegisters_CommandResult.Result == ModbusTransferResult.success)
             {
                 // This is the last step of the chain. Only here is a full factory write reported
                 // as a success.
@@ -382,7 +382,7 @@ namespace CyvaLio.ViewModels
                 SuccessUploadingShow();
                 Connection.MBWorkingTimerStart();
             }
-            else if (cmd?.WriteRegisters_CommandResult.Result == ModbusTransferResult.Failed_NoResponse)
+            else if (cmd?.WriteRegisters_CommandResult.Result == ModbusTransferResult.failed)
             {
                 UserInterface.RefreshData = true;
                 MBCommands.WriteRegistersCompleted -= MBCommands_UpdateInsertionCompleted;

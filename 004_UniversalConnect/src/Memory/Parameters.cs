@@ -90,7 +90,7 @@ public class Parameters
 
     public ConverterModels RunningDevice { get; set; }
 
-    /// <summary>Parameter file of the running model, as last given to LoadXmlFile.</summary>
+    /// <summary>File name (e.g. MC406.xml) of the running model's parameter file, as last given to LoadXmlFile.</summary>
     public string RunningXmlFile { get; private set; } = "";
 
     /// <summary>The running model's parameters; each Info is the live variable that reads and writes use.</summary>
@@ -113,7 +113,7 @@ public class Parameters
                 list.Add(new ParameterView { Info = v, Name = def.Name, Description = def.Description, Index = list.Count, ValAsString = v.ValAsString });
         }
         DeviceParametersViewList = list;
-        RunningXmlFile = file;
+        RunningXmlFile = Path.GetFileName(file);
         return list;
     }
 
