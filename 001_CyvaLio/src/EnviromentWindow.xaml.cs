@@ -12,6 +12,7 @@ namespace CyvaLio
         {
             InitializeComponent();
 
+            this.LanguageSelect.ItemsSource = LocalizeDictionary.Instance.MergedAvailableCultures;
             this.LanguageSelect.SelectedItem = Settings.Default.CurrentCulture;
         }
 

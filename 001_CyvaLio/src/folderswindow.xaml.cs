@@ -10,6 +10,7 @@ namespace CyvaLio
         public FoldersWindow()
         {
             InitializeComponent();
+            DataContext = CommonResources.Instance;
         }
 
         /// <summary>
@@ -18,6 +19,12 @@ namespace CyvaLio
         private void OKButton_Click(object sender, RoutedEventArgs e)
         {
             Close();
+        }
+
+        /// <summary>Writes the settings file with the values shown.</summary>
+        private void ApplyButton_Click(object sender, RoutedEventArgs e)
+        {
+            CommonResources.Instance.SaveCfgFilesCmd();
         }
     }
 }

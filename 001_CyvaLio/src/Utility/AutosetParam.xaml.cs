@@ -1,4 +1,3 @@
-using FieldVerificator;
 using System;
 using System.Windows;
 using System.Windows.Controls;

@@ -80,7 +80,7 @@ namespace CyvaLio.Utility
         [Serializable]
         public class VariableImage
         {
-            public uint Address;
+            public string Address;
             public UniversalConnect.StdCommands.TargetDataType DataType;
             public string Name;
             public string ValAsString;
