@@ -1,10 +1,3 @@
-using System.Windows.Controls;
-using System.Windows;
-
-
-using FieldVerificator;
-using CyvaLio.Properties;
-using Microsoft.Win32;
 using CyvaLio.ViewModels;
 
 namespace CyvaLio

@@ -291,9 +291,9 @@ namespace CyvaLio
 
         private void VisualizationOptionList_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            if (CyvaLio.CurrentItem != null)
+            if (VisualizationOptionList.CurrentItem != null)
             {
-                DestinationParam = CyvaLio.CurrentItem as ParameterView;
+                DestinationParam = VisualizationOptionList.CurrentItem as ParameterView;
                 CommResources.SelectedGroup = "VisualizationOption";
 
                 if (DestinationParam.Name == "SelectToAdd")

@@ -41,6 +41,7 @@ namespace CyvaLio
             NewVerisonAvaiable = 1,
             Unavaiabled = 2,
             Error = 3,
+            NoVersionAvaiableEmbeddedNewer = 4,
         }
 
         static private WebUpdateService _instance;
@@ -436,6 +437,8 @@ namespace CyvaLio
                 int DeviceVer = (((TargetVariable<byte>)DeviceMeasures.FwVersion).Value * 100) + ((TargetVariable<byte>)DeviceMeasures.FwRevision).Value;
                 if (ServerVer > DeviceVer)
                     return UpdateState.NewVerisonAvaiable;
+                else if (ServerVer < DeviceVer)
+                    return UpdateState.NoVersionAvaiableEmbeddedNewer;
                 else
                     return UpdateState.Updated;
             }

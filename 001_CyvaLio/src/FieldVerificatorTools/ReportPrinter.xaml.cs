@@ -2,7 +2,6 @@ using FieldVerificator;
 using Ookii.Dialogs.Wpf;
 using System;
 using System.IO;
-using System.Printing;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;

@@ -1,6 +1,4 @@
 using FieldVerificator;
-using System.Windows;
-using System.Windows.Controls;
 
 namespace CyvaLio.FieldVerificatorTools;
 

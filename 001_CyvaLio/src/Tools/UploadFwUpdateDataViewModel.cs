@@ -134,8 +134,7 @@ namespace CyvaLio.Tools
 
                 CommonResources.UpdateRegister? register;
 
-                // A register passed in has already been taken from the list by the completion
-                // handler. Fetching again here would skip that record.
+                // A register passed in has already been fetched by the completion handler.
                 if (_updateReg == null)
                 {
                     register = CommonResources.Instance.GetFwUpdateRegister();
@@ -188,6 +187,7 @@ namespace CyvaLio.Tools
         {
             if (e.Error == null)
             {
+                CommonResources.Instance.UpdateFwUpdateRegister();
                 CommonResources.UpdateRegister? register = CommonResources.Instance.GetFwUpdateRegister();
 
                 if (register != null)

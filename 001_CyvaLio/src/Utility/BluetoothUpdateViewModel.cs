@@ -321,7 +321,7 @@ namespace CyvaLio.Utility
         /// </summary>
         private async void RestartBT()
         {
-            if (await Connection.CloseBluetoothConnection(Utility.ConnectionManager.DisconnectionMode.Update))
+            if (await Connection.CloseBluetoothConnection(ConnectionManager.DisconnectionMode.Update))
             {
                 UpdateMessageTxt = "Restart Connection...";
                 BTConnect();
@@ -354,13 +354,13 @@ namespace CyvaLio.Utility
                 if (!Connection.OpenBluetoothCom())
                 {
                     MessageBox.Show(dongleErrorTrShMsg, dongleErrorTitleMsg, MessageBoxButton.OK, MessageBoxImage.Hand, MessageBoxResult.OK);
-                    await Connection.CloseBluetoothConnection(Utility.ConnectionManager.DisconnectionMode.Restart);
+                    await Connection.CloseBluetoothConnection(ConnectionManager.DisconnectionMode.Restart);
                     return;
                 }
             }
             // Any status other than zero or oneshot is stopped and closed first, so programming
             // mode is set on an idle link.
-            if (Connection.Status != 0 && Connection.Status != Utility.ConnectionManager.ConnectionStatus.oneshot)
+            if (Connection.Status != 0 && Connection.Status != ConnectionManager.ConnectionStatus.oneshot)
             {
                 Connection.Stop();
                 Connection.Close();
@@ -399,8 +399,8 @@ namespace CyvaLio.Utility
                     AbortBtnEnable = false;
                     FirmwareDownload();
                     break;
-                case ConnectionState.Busy_NotConnected:
-                case ConnectionState.Error_NotConnected:
+                case ConnectionState.NoCarrier:
+                case ConnectionState.Error:
                     // The first failure arms ConnectionRunning. While the counter stays below 5,
                     // the method returns without a message. The sixth failure in a row, with the
                     // counter at 5, is reported and clears the counter.
@@ -410,11 +410,11 @@ namespace CyvaLio.Utility
                         return;
                     ConnectionRetryCount = 0;
                     Connection.BluetoothAbortConnection();
-                    if (res == ConnectionState.Busy_NotConnected)
+                    if (res == ConnectionState.NoCarrier)
                     {
                         MessageBox.Show(connectionFailMsg, connectFailMsg, MessageBoxButton.OK, MessageBoxImage.Warning);
                     }
-                    if (res == ConnectionState.Error_NotConnected)
+                    if (res == ConnectionState.Error)
                     {
                         MessageBox.Show(connectionErrorMsg, connectFailMsg, MessageBoxButton.OK, MessageBoxImage.Warning);
                     }
@@ -466,14 +466,14 @@ namespace CyvaLio.Utility
         }
 
         /// <summary>
-        /// Handles only final results; Undefined is ignored. Each branch unsubscribes first, so a
+        /// Handles only final results; None is ignored. Each branch unsubscribes first, so a
         /// result from the next command does not reach this handler.
         /// </summary>
         private void FirmwareUpdate_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             if (e.PropertyName == "Result")
             {
-                if (CommandDialogParams.Result != CommandDialogParams.CommandDialogOutcomes.Undefined)
+                if (CommandDialogParams.Result != CommandDialogParams.CommandDialogOutcomes.None)
                 {
                     if (CommandDialogParams.Result == CommandDialogParams.CommandDialogOutcomes.OK)
                     {
@@ -534,7 +534,7 @@ namespace CyvaLio.Utility
             string inf = null;
             if (e.PropertyName == "Result")
             {
-                if (CommandDialogParams.Result != CommandDialogParams.CommandDialogOutcomes.Undefined)
+                if (CommandDialogParams.Result != CommandDialogParams.CommandDialogOutcomes.None)
                 {
                     if (CommandDialogParams.Result == CommandDialogParams.CommandDialogOutcomes.OK)
                     {
@@ -546,7 +546,7 @@ namespace CyvaLio.Utility
                             if (CommResources.ConnectionType == CommonResources.ConnType.Bluetooth)
                             {
                                 UpdateMessageTxt = "Closing Bluetooth connection...";
-                                await Connection.CloseBluetoothConnection(Utility.ConnectionManager.DisconnectionMode.Forced);
+                                await Connection.CloseBluetoothConnection(ConnectionManager.DisconnectionMode.Forced);
                             }
                             UpdateMessageTxt = "Updated\r\n Please Close This Window";
                             AbortBtnVisibility = Visibility.Collapsed;
@@ -594,7 +594,7 @@ namespace CyvaLio.Utility
                         MessageBox.Show("Fail", "Firmware Download", MessageBoxButton.OK, MessageBoxImage.Hand);
                     }
                 }
-                // This is set on every Result notification, including Undefined and failed
+                // This is set on every Result notification, including None and failed
                 // outcomes.
                 CommonResources.Instance.FWUpdated = true;
             }

@@ -1,0 +1,177 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.IO;
+using System.Linq;
+using System.Windows;
+using System.Windows.Input;
+using CyvaLio.Utility;
+using UniversalConnect;
+using UniversalConnect.Memory;
+using UniversalConnect.StdCommands;
+
+namespace CyvaLio.ViewModels
+{
+    /// <summary>
+    /// Factory page: parameter list export, debug commands to the converter and the update
+    /// server's data. The menu editor and the licence editor live in the page's code-behind.
+    /// </summary>
+    public class UserControlFactoryViewModel : ObservableObject
+    {
+        private uint _btSerialN;
+        private List<TargetErrors.ErrorCode> _targetErrorsList;
+        private Action _commandOk;
+        private ICommand _exportParamsCmd, _exportUpdatesCmd, _downloadUpdatesCmd, _targetResetCmd, _loadDefaultCmd,
+            _enableSleepCmd, _disableSleepCmd, _forceCloseBTConnCmd, _resetPowerInterruptInfoCmd, _checkEepromJumperCmd,
+            _checkCertificationCmd, _saveFactoryDataCmd, _getBTSerialNCmd, _setBTSerialNCmd, _getTargetErrorsCmd,
+            _resetTargetErrorsCmd, _resetCOMBoardCmd, _resetSuspendCmd, _readNSamplesZeroCmd, _readStdDevZeroCmd;
+
+        public CommonResources CommResources => CommonResources.Instance;
+        public ConnectionManager Connection => ConnectionManager.Instance;
+        public Parameters DeviceParameters => Parameters.Instance;
+        public CommandDialogParams CommandDialogParams => CommandDialogParams.Instance;
+
+        private Parameters.RunningKeys Key => (Parameters.RunningKeys)DeviceParameters.RunningKey;
+
+        public uint BTSerialN
+        {
+            get { return _btSerialN; }
+            set { if (value != _btSerialN) { _btSerialN = value; OnPropertyChanged(nameof(BTSerialN)); } }
+        }
+
+        public List<TargetErrors.ErrorCode> TargetErrorsList
+        {
+            get { return _targetErrorsList; }
+            set { if (value != _targetErrorsList) { _targetErrorsList = value; OnPropertyChanged(nameof(TargetErrorsList)); } }
+        }
+
+        #region Parameters and server data
+
+        public ICommand ExportParamsCmd => _exportParamsCmd ??= new RelayCommand(param => SaveCsv("Parameters",
+            CommResources.DeviceParametersViewFiltered.Select(p => p.Index + ";" + p.Name + ";" + p.Description + ";" + p.ValAsString)));
+
+        public ICommand ExportUpdatesCmd => _exportUpdatesCmd ??= new RelayCommand(param => SaveCsv("FwUpdates",
+            CommResources.ListaDeviceUpdatesViewFiltered.Select(u => u.Update_Time.ToString("yyyy-MM-dd HH:mm:ss") + ";" + u.DeviceType + ";" +
+                u.ConverterID + ";" + u.Old_FW + ";" + u.New_FW + ";" + u.New_FW_CRC32 + ";" + u.PowerMode)));
+
+        public ICommand DownloadUpdatesCmd => _downloadUpdatesCmd ??= new RelayCommand(param => DownloadUpdates());
+
+        private async void DownloadUpdates()
+        {
+            CommResources.DownloadUpdateDataVisibility = Visibility.Visible;
+            await WebUpdateService.Instance.GetGarvavanServerUpdateLogDataAsync();
+            CommResources.DownloadUpdateDataVisibility = Visibility.Collapsed;
+        }
+
+        /// <summary>
+        /// Saves the lines as a ';'-separated file the user names, under the configuration folder.
+        /// </summary>
+        private void SaveCsv(string _name, IEnumerable<string> _lines)
+        {
+            Microsoft.Win32.SaveFileDialog dlg = new Microsoft.Win32.SaveFileDialog();
+            dlg.InitialDirectory = CommResources.ConfFolder;
+            dlg.OverwritePrompt = true;
+            dlg.FileName = _name + "_" + DateTime.Now.ToString("yyyyMMddHHmmss");
+            dlg.DefaultExt = ".csv";
+            dlg.Filter = "CSV file (*.csv)|*.csv|All files (*.*)|*.*";
+            if (dlg.ShowDialog() == true)
+                File.WriteAllLines(dlg.FileName, _lines);
+        }
+
+        #endregion
+
+        #region Debug commands
+
+        public ICommand TargetResetCmd => _targetResetCmd ??= new RelayCommand(param => RunCommand(new TargetReset(Connection.portHandler)));
+
+        public ICommand LoadDefaultCmd => _loadDefaultCmd ??= new RelayCommand(param =>
+            RunCommand(new Operation(Connection.portHandler) { OperationCode = BoardOperation.FactoryReset }));
+
+        public ICommand SaveFactoryDataCmd => _saveFactoryDataCmd ??= new RelayCommand(param =>
+            RunCommand(new Operation(Connection.portHandler) { OperationCode = BoardOperation.SaveFactoryConfig }));
+
+        public ICommand EnableSleepCmd => _enableSleepCmd ??= new RelayCommand(param =>
+            RunCommand(new GoToSleepMode(Connection.portHandler) { Status = GoToSleepMode.status.Enabled }));
+
+        public ICommand DisableSleepCmd => _disableSleepCmd ??= new RelayCommand(param =>
+            RunCommand(new GoToSleepMode(Connection.portHandler) { Status = GoToSleepMode.status.Disabled }));
+
+        public ICommand ForceCloseBTConnCmd => _forceCloseBTConnCmd ??= new RelayCommand(param => RunCommand(new ForceCloseBTConn(Connection.portHandler)));
+
+        public ICommand ResetPowerInterruptInfoCmd => _resetPowerInterruptInfoCmd ??= new RelayCommand(param =>
+            RunCommand(new ResetPowerInterruptInfo(Connection.portHandler, Key)));
+
+        public ICommand CheckEepromJumperCmd => _checkEepromJumperCmd ??= new RelayCommand(param =>
+        {
+            CheckEepromJumper cmd = new CheckEepromJumper(Connection.portHandler, Key);
+            RunCommand(cmd, () => CommandDialogParams.SubMessage = cmd.Status ? "EEPROM jumper fitted" : "EEPROM jumper not fitted");
+        });
+
+        public ICommand CheckCertificationCmd => _checkCertificationCmd ??= new RelayCommand(param =>
+        {
+            CheckCertificationMode cmd = new CheckCertificationMode(Connection.portHandler, Key);
+            RunCommand(cmd, () => CommandDialogParams.SubMessage = "Certification: " + cmd.Certification);
+        });
+
+        public ICommand GetBTSerialNCmd => _getBTSerialNCmd ??= new RelayCommand(param =>
+        {
+            GetBTboardSN cmd = new GetBTboardSN(Connection.portHandler);
+            RunCommand(cmd, () => BTSerialN = cmd.SerialNumber);
+        });
+
+        public ICommand SetBTSerialNCmd => _setBTSerialNCmd ??= new RelayCommand(param =>
+            RunCommand(new SetBTboardSN(Connection.portHandler) { SerialNumber = BTSerialN }));
+
+        public ICommand GetTargetErrorsCmd => _getTargetErrorsCmd ??= new RelayCommand(param =>
+        {
+            GetTargetErrors cmd = new GetTargetErrors(Connection.portHandler, Key);
+            RunCommand(cmd, () => TargetErrorsList = cmd.Params.ErrorCodeList);
+        });
+
+        public ICommand ResetTargetErrorsCmd => _resetTargetErrorsCmd ??= new RelayCommand(param => RunCommand(new ErrorsReset(Connection.portHandler)));
+
+        public ICommand ResetCOMBoardCmd => _resetCOMBoardCmd ??= new RelayCommand(param => RunCommand(new ResetCOMBoard(Connection.portHandler)));
+
+        public ICommand ResetSuspendCmd => _resetSuspendCmd ??= new RelayCommand(param => RunCommand(new ResetSuspendCounter(Connection.portHandler)));
+
+        public ICommand ReadNSamplesZeroCmd => _readNSamplesZeroCmd ??= new RelayCommand(param => ReadVariable(new ReadRAM(Connection.portHandler), new NSAMP_ZERO()));
+
+        public ICommand ReadStdDevZeroCmd => _readStdDevZeroCmd ??= new RelayCommand(param => ReadVariable(new ReadEEPROM(Connection.portHandler), new SAVED_STD_DEV()));
+
+        /// <summary>
+        /// Reads one variable and shows its value in the command dialog.
+        /// </summary>
+        private void ReadVariable(ReadVariableCommand _cmd, ITargetVariable _var)
+        {
+            _cmd.Variable = _var;
+            RunCommand(_cmd, () => CommandDialogParams.SubMessage = _var.Name + " = " + _var.ValAsString);
+        }
+
+        /// <summary>
+        /// Runs the command through the command dialog (sent when the user confirms) and restarts
+        /// the connection on its result; _onOk runs first when it succeeded.
+        /// </summary>
+        private void RunCommand(Command _cmd, Action _onOk = null)
+        {
+            _commandOk = _onOk;
+            CommandDialogParams.PropertyChanged += CommandDialogParams_PropertyChanged;
+            CommandDialogParams.AllowCancelOperation = true;
+            CommandDialogParams.OutMsgLevel = CommandDialogParams.outMsgLevels.all;
+            CommandDialogParams.ProgressBarEnabled = false;
+            CommandDialogParams.SetCommand(_cmd);
+            new CommandDialog(CommandDialog.OnclosingMode.Start) { WindowStartupLocation = WindowStartupLocation.CenterScreen }.Show();
+        }
+
+        private void CommandDialogParams_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            if (e.PropertyName != "Result" || CommandDialogParams.Result == CommandDialogParams.CommandDialogOutcomes.None)
+                return;
+            CommandDialogParams.PropertyChanged -= CommandDialogParams_PropertyChanged;
+            if (CommandDialogParams.Result == CommandDialogParams.CommandDialogOutcomes.OK)
+                _commandOk?.Invoke();
+            Connection.Start();
+        }
+
+        #endregion
+    }
+}
