@@ -1325,7 +1325,7 @@ namespace CyvaLio
                 FileNameLbl.Text = "Loading...";
                 string DecryptedFile = FileCrypt.Instance.DecryptFile(openFileDialog.FileName);
                 LoadLicenceFile(DecryptedFile);
-                File.Delete(DecryptedFile);
+                if (File.Exists(DecryptedFile)) File.Delete(DecryptedFile);
                 int I = openFileDialog.FileName.LastIndexOf("\\") + 1;
                 string FileName = openFileDialog.FileName.Substring(I);
                 FileNameLbl.Text = FileName;

@@ -1,10 +1,5 @@
 using System.Windows;
-using System.Windows.Controls;
-using UniversalConnect;
-using CyvaLio.Properties;
-using System.IO.Compression;
 using UniversalConnect.Memory;
-using System.Net.Http;
 
 namespace CyvaLio.Utility
 {

@@ -9,8 +9,6 @@ using UniversalConnect.Memory;
 using UniversalConnect.StdCommands;
 using System.Windows.Threading;
 using WPFLocalizeExtension.Engine;
-using System.Windows.Controls;
-using System.Runtime.CompilerServices;
 using static UniversalConnect.commPortHandler;
 
 namespace CyvaLio.Utility

@@ -23,6 +23,7 @@ namespace CyvaLio.ViewModels
         public UIElements UserInterface => UIElements.Instance;
         public Parameters DeviceParameters => Parameters.Instance;
         public ReadOnlyParameters DeviceMeasures => ReadOnlyParameters.Instance;
+        public ConnectionManager Connection => ConnectionManager.Instance;
 
         /// <summary>
         /// The board the file is for; a file read for the other board is dropped.
@@ -118,8 +119,9 @@ namespace CyvaLio.ViewModels
         /// <summary>
         /// Opens the update window, which sends the image and writes the update register. The
         /// converter firmware is not updated where UIElements disallows it (MC406 over Bluetooth).
+        /// Where the window sends at once (not over a Bluetooth link it restarts), polling stops first.
         /// </summary>
-        private void StartUpdate()
+        private async void StartUpdate()
         {
             if (_fwImage == null)
                 return;
@@ -130,6 +132,8 @@ namespace CyvaLio.ViewModels
             }
             if (BtBoardUpdate)
                 CommResources.OldFWBt = DeviceMeasures.BluetoothRS485_FW_Version.ValAsString + "." + DeviceMeasures.BluetoothRS485_FW_Revision.ValAsString;
+            if (CommResources.ConnectionType != CommonResources.ConnType.Bluetooth || CommResources.BootloadEnable)
+                await Connection.OneshotMode(ConnectionManager.OneshotDelayTime.Command);
             new BluetoothUpdate(_fwImage, _memImage) { Owner = Application.Current.MainWindow }.Show();
         }
     }
