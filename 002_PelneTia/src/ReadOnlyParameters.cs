@@ -2,7 +2,8 @@ using System;
 using System.Windows;
 using UniversalConnect;
 using UniversalConnect.StdCommands;
-namespace CyvaLio
+using UniversalConnect.Modbus;
+namespace PelneTia
 {
     /// <summary>
     /// Shared store behind the measurement, I/O and GSM screens. Reading values are grouped into
@@ -10,7 +11,7 @@ namespace CyvaLio
     /// by that id for reading over a port. Log collections and download-panel state are kept here
     /// as well, so every view bound to Instance sees the same data.
     /// </summary>
-    public class TargetVariablesFields : ObservableObject
+    public class ReadOnlyParameters : ObservableObject
     {
         #region Singleton
 
@@ -18,13 +19,13 @@ namespace CyvaLio
         /// Stays null until Instance is first read. From then on every caller of Instance gets this
         /// same object.
         /// </summary>
-        private static TargetVariablesFields _instance = null;
+        private static ReadOnlyParameters _instance = null;
         /// <summary>
         /// Creation is lazy and the check has no lock. Two threads that read Instance together the
         /// very first time could each see null. Each would then construct its own object, and one
         /// of those objects would be discarded.
         /// </summary>
-        public static TargetVariablesFields Instance
+        public static ReadOnlyParameters Instance
         {
             get
             {
@@ -32,7 +33,7 @@ namespace CyvaLio
                 // is never replaced through this property.
                 if (_instance == null)
                 {
-                    _instance = new TargetVariablesFields();
+                    _instance = new ReadOnlyParameters();
                 }
                 return _instance;
             }
@@ -1533,6 +1534,116 @@ namespace CyvaLio
                 return _gsm_Status;
             }
         }
+        // GSM board values read with ReadGSMTest; the payload layout is decoded by the callers.
+        private WritableDataTargetVariable _gsm_system_info = null;
+        public WritableDataTargetVariable GSM_System_Info
+        {
+            get
+            {
+                if (_gsm_system_info == null)
+                {
+                    _gsm_system_info = new WritableDataTargetVariable();
+                }
+                return _gsm_system_info;
+            }
+        }
+        private WritableDataTargetVariable _gsm_modeminfo = null;
+        public WritableDataTargetVariable GSM_ModemInfo
+        {
+            get
+            {
+                if (_gsm_modeminfo == null)
+                {
+                    _gsm_modeminfo = new WritableDataTargetVariable();
+                }
+                return _gsm_modeminfo;
+            }
+        }
+        private WritableDataTargetVariable _gsm_ip_address = null;
+        public WritableDataTargetVariable GSM_IP_Address
+        {
+            get
+            {
+                if (_gsm_ip_address == null)
+                {
+                    _gsm_ip_address = new WritableDataTargetVariable();
+                }
+                return _gsm_ip_address;
+            }
+        }
+        private WritableDataTargetVariable _gsm_lastevent = null;
+        public WritableDataTargetVariable GSM_LastEvent
+        {
+            get
+            {
+                if (_gsm_lastevent == null)
+                {
+                    _gsm_lastevent = new WritableDataTargetVariable();
+                }
+                return _gsm_lastevent;
+            }
+        }
+        private WritableDataTargetVariable _gsm_lastlog = null;
+        public WritableDataTargetVariable GSM_LastLog
+        {
+            get
+            {
+                if (_gsm_lastlog == null)
+                {
+                    _gsm_lastlog = new WritableDataTargetVariable();
+                }
+                return _gsm_lastlog;
+            }
+        }
+        private WritableDataTargetVariable _gsm_datalogmemoryinfo = null;
+        public WritableDataTargetVariable GSM_DataLogMemoryInfo
+        {
+            get
+            {
+                if (_gsm_datalogmemoryinfo == null)
+                {
+                    _gsm_datalogmemoryinfo = new WritableDataTargetVariable();
+                }
+                return _gsm_datalogmemoryinfo;
+            }
+        }
+        private ObservableRangeCollection<NetworkInfo> _gsm_AvaiableNetworks = null;
+        public ObservableRangeCollection<NetworkInfo> GSM_AvaiableNetworks
+        {
+            get
+            {
+                if (_gsm_AvaiableNetworks == null)
+                {
+                    _gsm_AvaiableNetworks = new ObservableRangeCollection<NetworkInfo>();
+                }
+                return _gsm_AvaiableNetworks;
+            }
+        }
+        private ObservableRangeCollection<ILogRecord> _gsm_LogRecords = null;
+        public ObservableRangeCollection<ILogRecord> GSM_LogRecords
+        {
+            get
+            {
+                if (_gsm_LogRecords == null)
+                {
+                    _gsm_LogRecords = new ObservableRangeCollection<ILogRecord>();
+                }
+                return _gsm_LogRecords;
+            }
+        }
+        private ILogRecord _gsm_LastSavedLogLine;
+        public ILogRecord GSM_LastSavedLogLine
+        {
+            get { return _gsm_LastSavedLogLine; }
+            set
+            {
+                if (value != _gsm_LastSavedLogLine)
+                {
+                    _gsm_LastSavedLogLine = value;
+                    OnPropertyChanged("GSM_LastSavedLogLine");
+                }
+            }
+        }
         #endregion
         /// <summary>
         /// Event log lines for the download view. The collection is created on first access and
@@ -1566,6 +1677,38 @@ namespace CyvaLio
                     _dataRecords = new BeginInvokeOC<DataLogLine>(Application.Current.Dispatcher);
                 }
                 return _dataRecords;
+            }
+        }
+        private ObservableRangeCollection<DataLogLine> _dataLogRecords = null;
+        public ObservableRangeCollection<DataLogLine> DataLogRecords
+        {
+            get
+            {
+                if (_dataLogRecords == null)
+                {
+                    _dataLogRecords = new ObservableRangeCollection<DataLogLine>();
+                }
+                return _dataLogRecords;
+            }
+            set
+            {
+                if (value != _dataLogRecords)
+                {
+                    _dataLogRecords = value;
+                    OnPropertyChanged("DataLogRecords");
+                }
+            }
+        }
+        private ObservableRangeCollection<Protocol.MBDataLogLine> _dataLogRecordsMB = null;
+        public ObservableRangeCollection<Protocol.MBDataLogLine> DataLogRecordsMB
+        {
+            get
+            {
+                if (_dataLogRecordsMB == null)
+                {
+                    _dataLogRecordsMB = new ObservableRangeCollection<Protocol.MBDataLogLine>();
+                }
+                return _dataLogRecordsMB;
             }
         }
 
@@ -1885,20 +2028,43 @@ namespace CyvaLio
                 }
             }
         }
-        /// <summary>
-        /// Third log collection, with the same creation rule as Events. It needs
-        /// Application.Current on first access and is bound to the UI dispatcher.
-        /// </summary>
-        private BeginInvokeOC<BslLogLine> _BsdlRecords = null;
-        public BeginInvokeOC<BslLogLine> BsdlRecords
+        private bool _binExportEnabled;
+        public bool BinExportEnabled
         {
-            get
+            get { return _binExportEnabled; }
+            set
             {
-                if (_BsdlRecords == null)
+                if (value != _binExportEnabled)
                 {
-                    _BsdlRecords = new BeginInvokeOC<BslLogLine>(Application.Current.Dispatcher);
+                    _binExportEnabled = value;
+                    OnPropertyChanged("BinExportEnabled");
                 }
-                return _BsdlRecords;
+            }
+        }
+        private string _lowestDownloadedRowDateTime;
+        public string LowestDownloadedRowDateTime
+        {
+            get { return _lowestDownloadedRowDateTime; }
+            set
+            {
+                if (value != _lowestDownloadedRowDateTime)
+                {
+                    _lowestDownloadedRowDateTime = value;
+                    OnPropertyChanged("LowestDownloadedRowDateTime");
+                }
+            }
+        }
+        private string _highestDownloadedRowDateTime;
+        public string HighestDownloadedRowDateTime
+        {
+            get { return _highestDownloadedRowDateTime; }
+            set
+            {
+                if (value != _highestDownloadedRowDateTime)
+                {
+                    _highestDownloadedRowDateTime = value;
+                    OnPropertyChanged("HighestDownloadedRowDateTime");
+                }
             }
         }
         /// <summary>
