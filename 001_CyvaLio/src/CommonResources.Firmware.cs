@@ -59,7 +59,7 @@ namespace CyvaLio
             UpdateRegister reg = new UpdateRegister
             {
                 Update_Time = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"),
-                DeviceType = BtBoardUpdate ? Parameters.ConverterModels.BT_RS485.ToString() : $"{DeviceParameters.RunningDevice}",
+                DeviceType = BtBoardUpdate ? Parameters.ConverterModels.BT_RS485.ToString() : DeviceParameters.RunningDevice.ToString(),
                 ConverterID = UserInterface.ConverterId.ValAsString,
                 SensorID = UserInterface.SensorId.ValAsString,
                 Old_FW = _oldFw,

@@ -64,7 +64,7 @@ namespace CyvaLio.ViewModels
             get
             {
                 if (BtBoardUpdate) return Parameters.ConverterModels.BT_RS485;
-                Parameters.RunningKeys key = CommResources.BootloadEnable ? CommResources.BootloadRunningKey : (Parameters.RunningKeys)DeviceParameters.RunningKey;
+                Parameters.RunningKeys key = CommResources.BootloadEnable ? CommResources.BootloadRunningKey : DeviceParameters.RunningKey;
                 switch (key)
                 {
                     case Parameters.RunningKeys.MC7000: return Parameters.ConverterModels.MC7000;

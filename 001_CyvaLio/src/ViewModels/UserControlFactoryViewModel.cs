@@ -31,8 +31,6 @@ namespace CyvaLio.ViewModels
         public Parameters DeviceParameters => Parameters.Instance;
         public CommandDialogParams CommandDialogParams => CommandDialogParams.Instance;
 
-        private Parameters.RunningKeys Key => (Parameters.RunningKeys)DeviceParameters.RunningKey;
-
         public uint BTSerialN
         {
             get { return _btSerialN; }
@@ -99,17 +97,17 @@ namespace CyvaLio.ViewModels
         public ICommand ForceCloseBTConnCmd => _forceCloseBTConnCmd ??= new RelayCommand(param => RunCommand(new ForceCloseBTConn(Connection.portHandler)));
 
         public ICommand ResetPowerInterruptInfoCmd => _resetPowerInterruptInfoCmd ??= new RelayCommand(param =>
-            RunCommand(new ResetPowerInterruptInfo(Connection.portHandler, Key)));
+            RunCommand(new ResetPowerInterruptInfo(Connection.portHandler, DeviceParameters.RunningKey)));
 
         public ICommand CheckEepromJumperCmd => _checkEepromJumperCmd ??= new RelayCommand(param =>
         {
-            CheckEepromJumper cmd = new CheckEepromJumper(Connection.portHandler, Key);
+            CheckEepromJumper cmd = new CheckEepromJumper(Connection.portHandler, DeviceParameters.RunningKey);
             RunCommand(cmd, () => CommandDialogParams.SubMessage = cmd.Status ? "EEPROM jumper fitted" : "EEPROM jumper not fitted");
         });
 
         public ICommand CheckCertificationCmd => _checkCertificationCmd ??= new RelayCommand(param =>
         {
-            CheckCertificationMode cmd = new CheckCertificationMode(Connection.portHandler, Key);
+            CheckCertificationMode cmd = new CheckCertificationMode(Connection.portHandler, DeviceParameters.RunningKey);
             RunCommand(cmd, () => CommandDialogParams.SubMessage = "Certification: " + cmd.Certification);
         });
 
@@ -124,7 +122,7 @@ namespace CyvaLio.ViewModels
 
         public ICommand GetTargetErrorsCmd => _getTargetErrorsCmd ??= new RelayCommand(param =>
         {
-            GetTargetErrors cmd = new GetTargetErrors(Connection.portHandler, Key);
+            GetTargetErrors cmd = new GetTargetErrors(Connection.portHandler, DeviceParameters.RunningKey);
             RunCommand(cmd, () => TargetErrorsList = cmd.Params.ErrorCodeList);
         });
 
