@@ -1,11 +1,7 @@
 using System;
-using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.IO;
-using System.Linq;
 using System.Windows;
-using System.Xml.Serialization;
-using UniversalConnect;
 
 namespace CyvaLio
 {
@@ -117,73 +113,16 @@ namespace CyvaLio
                 if (backup.ConverterID != null && backup.ConverterID.Contains(BackupListFilter ?? "", StringComparison.OrdinalIgnoreCase))
                     BackupFileListFiltered.Add(backup);
         }
-    
-
-        /// <summary>Lets the user pick a menu file (MenuCfg_*.xml), makes it the running menu and fills the groups.</summary>
-        public void LoadMenuFile()
-        {
-            Microsoft.Win32.OpenFileDialog dlg = new Microsoft.Win32.OpenFileDialog();
-            dlg.InitialDirectory = SettingsFolder;
-            dlg.DefaultExt = ".xml";
-            dlg.Filter = "Xml file (*.xml)|*.xml|All files (*.*)|*.*";
-            if (dlg.ShowDialog() == true)
-            {
-                RunningMenu = ReadMenuFile(dlg.FileName);
-                RefreshParamMenu();
-            }
-        }
 
         /// <summary>
-        /// Takes the running device's menu file (settings folder, MenuCfg_&lt;device&gt;.xml) when
-        /// there is one, and fills each group with the parameters of the running model it names.
+        /// Loads the running device's menu file (settings folder, MenuCfg_&lt;device&gt;.xml) when
+        /// there is one, which fills each group with the parameters of the running model it names.
         /// </summary>
         public void RefreshParamMenu()
         {
             string file = SettingsFolder + MenuFileName(DeviceParameters.RunningDevice.ToString());
             if (File.Exists(file))
-                RunningMenu = ReadMenuFile(file);
-            if (RunningMenu == null)
-                return;
-            FillGroup(MidWritableParams, RunningMenu.MidWritableParams);
-            FillGroup(MidWritableCom, RunningMenu.MidWritableCom);
-            FillGroup(MidWritable420mA, RunningMenu.MidWritable420mA);
-            FillGroup(FlowrateMeasOption, RunningMenu.FlowrateMeasOption);
-            FillGroup(VisualizationOption, RunningMenu.VisualizationOption);
-            FillGroup(FlowMeasAcquisitionSetup, RunningMenu.FlowMeasAcquisitionSetup);
-            FillGroup(FlowMeasConditioning, RunningMenu.FlowMeasConditioning);
-            FillGroup(Sensor, RunningMenu.Sensor);
-            FillGroup(Linearization, RunningMenu.Linearization);
-            FillGroup(PulseOutput, RunningMenu.PulseOutput);
-            FillGroup(Out420mA, RunningMenu.Out420mA);
-            FillGroup(EmptyPipeDetection, RunningMenu.EmptyPipeDetection);
-            FillGroup(PressureMeasure, RunningMenu.PressureMeasure);
-            FillGroup(TemperatureAndEnergyMeter, RunningMenu.TemperatureAndEnergyMeter);
-            FillGroup(TimeoutAndPassword, RunningMenu.TimeoutAndPassword);
-            FillGroup(GsmParams, RunningMenu.GsmParams);
-            FillGroup(Bluetooth, RunningMenu.Bluetooth);
-            FillGroup(Modbus, RunningMenu.Modbus);
-            FillGroup(Utility, RunningMenu.Utility);
-            FillGroup(Advanced, RunningMenu.Advanced);
-        }
-
-        private static ParametersMenu ReadMenuFile(string file)
-        {
-            using StreamReader reader = new StreamReader(file);
-            return (ParametersMenu)new XmlSerializer(typeof(ParametersMenu)).Deserialize(reader);
-        }
-
-        /// <summary>An empty group keeps the "SelectToAdd" row that the menu editor works with.</summary>
-        private void FillGroup(ObservableCollection<ParameterView> group, List<string> names)
-        {
-            group.Clear();
-            foreach (string name in names ?? new List<string>())
-            {
-                ParameterView par = DeviceParametersView.FirstOrDefault(p => p.Name == name);
-                if (par != null)
-                    group.Add(par);
-            }
-            if (group.Count == 0)
-                group.Add(new ParameterView { Index = 0, Name = "SelectToAdd", Description = "Select This Row To Add New Param", Info = new UniversalConnect.Memory.Parameters.TypeByte() });
+                LoadMenu(file);
         }
     }
 }

@@ -297,12 +297,12 @@ namespace CyvaLio
     {
         /// <summary>
         /// EnergyOption values 1 and 2 both show the field, 0 hides it, and anything else returns
-        /// null. The cast throws if EnergyOption is not a WritableByteTargetVariable.
+        /// null.
         /// </summary>
         public object Convert(object value, System.Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
             if (UIElements.Instance.EnergyOption != null)
-                switch (((WritableByteTargetVariable)UIElements.Instance.EnergyOption).Value)
+                switch (((WritableEnumTargetVariable)UIElements.Instance.EnergyOption).Value)
                 {
                     case 0:
                         return Visibility.Hidden;
@@ -335,7 +335,7 @@ namespace CyvaLio
         public object Convert(object value, System.Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
             if (UIElements.Instance.EnergyOption != null)
-                switch (((WritableByteTargetVariable)UIElements.Instance.EnergyOption).Value)
+                switch (((WritableEnumTargetVariable)UIElements.Instance.EnergyOption).Value)
                 {
                     case 0:
                         return Visibility.Hidden;

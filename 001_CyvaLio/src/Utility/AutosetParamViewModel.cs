@@ -386,10 +386,10 @@ namespace CyvaLio.Utility
                     {
                         // Flips the unit between 1 and 2, and the volume between 100 and 200, so
                         // every write changes the stored value.
-                        if (((WritableByteTargetVariable)UserInterface.PulseOutputTechUnit).Value == 1)
-                            ((WritableByteTargetVariable)UserInterface.PulseOutputTechUnit).Value = 2;
+                        if (((WritableEnumTargetVariable)UserInterface.PulseOutputTechUnit).Value == 1)
+                            ((WritableEnumTargetVariable)UserInterface.PulseOutputTechUnit).Value = 2;
                         else
-                            ((WritableByteTargetVariable)UserInterface.PulseOutputTechUnit).Value = 1;
+                            ((WritableEnumTargetVariable)UserInterface.PulseOutputTechUnit).Value = 1;
 
                         SendPar = UserInterface.PulseOutputTechUnit;
                         SendPulseUnit = false;
