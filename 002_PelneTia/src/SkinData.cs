@@ -21,7 +21,7 @@ namespace PelneTia
         /// Raises nothing when no handler is subscribed. The name passed must equal a public
         /// property name exactly, or bindings listening for it are not refreshed.
         /// </summary>
-        protected virtual void OnPropertyChanged(string propertyName)
+        protected virtual void OnPropertyChanged([CallerMemberName] string propertyName = null)
         {
             if (this.PropertyChanged != null)
             {
