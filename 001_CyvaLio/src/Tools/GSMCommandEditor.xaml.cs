@@ -1,5 +1,4 @@
 using PelneTia;
-using FieldVerificator;
 using Microsoft.Data.Sqlite;
 using Microsoft.Win32;
 using Ookii.Dialogs.Wpf;

@@ -1007,7 +1007,7 @@ namespace CyvaLio.ViewModels
         /// </summary>
         void ReadGSMState_Completed(object sender, CommandCompletedEventArgs e)
         {
-            if ((e.Error == null) && (e.Result.Outcome == CommandResultOutcomes.Completed))
+            if ((e.Error == null) && (e.Result.Outcome == CommandResultOutcomes.CommandSuccess))
             {
                 if (DeviceMeasures.GSM_Status.Value.Count() != 0)
                 {
@@ -1044,7 +1044,7 @@ namespace CyvaLio.ViewModels
         {
             string[] modemfwstring;
 
-            if ((e.Error == null) && (e.Result.Outcome == CommandResultOutcomes.Completed))
+            if ((e.Error == null) && (e.Result.Outcome == CommandResultOutcomes.CommandSuccess))
             {
                 if (DeviceMeasures.GSM_ModemInfo.Value.Count() != 0)
                 {

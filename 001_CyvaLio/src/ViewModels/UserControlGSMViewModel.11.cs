@@ -93,7 +93,7 @@ namespace CyvaLio.ViewModels
         {
             // The retry counter is reset on every new read, so each read gets one send plus up to
             // two retries.
-            if (e.Error == null && e.Result.Outcome == UniversalConnect.CommandResultOutcomes.Succeed)
+            if (e.Error == null && e.Result.Outcome == UniversalConnect.CommandResultOutcomes.CommandSuccess)
             {
                 // The handler is removed only on success, so retries reuse the same subscription
                 // and one command object.
@@ -221,7 +221,7 @@ namespace CyvaLio.ViewModels
         }
         void ReadGSMLogRow_Completed(object sender, UniversalConnect.CommandCompletedEventArgs e)
         {
-            if (e.Error == null && e.Result.Outcome == UniversalConnect.CommandResultOutcomes.Succeed)
+            if (e.Error == null && e.Result.Outcome == UniversalConnect.CommandResultOutcomes.CommandSuccess)
             {
                 ReadGSMLogRow.Completed -= new UniversalConnect.CommandCompletedEventHandler(ReadGSMLogRow_Completed);
 
@@ -278,7 +278,7 @@ namespace CyvaLio.ViewModels
         }
         void ReadDataLogMemoryInfo_Completed(object sender, UniversalConnect.CommandCompletedEventArgs e)
         {
-            if (e.Error == null && e.Result.Outcome == UniversalConnect.CommandResultOutcomes.Succeed)
+            if (e.Error == null && e.Result.Outcome == UniversalConnect.CommandResultOutcomes.CommandSuccess)
             {
                 ReadDataLogMemoryInfo.Completed -= new UniversalConnect.CommandCompletedEventHandler(ReadDataLogMemoryInfo_Completed);
 
@@ -383,7 +383,7 @@ namespace CyvaLio.ViewModels
         }
         void ReadSystemInfo_Completed(object sender, UniversalConnect.CommandCompletedEventArgs e)
         {
-            if (e.Error == null && e.Result.Outcome == UniversalConnect.CommandResultOutcomes.Succeed)
+            if (e.Error == null && e.Result.Outcome == UniversalConnect.CommandResultOutcomes.CommandSuccess)
             {
                 ReadSystemInfo.Completed -= new UniversalConnect.CommandCompletedEventHandler(ReadDataLogMemoryInfo_Completed);
 
@@ -465,7 +465,7 @@ namespace CyvaLio.ViewModels
         }
         void ReadGSMIpAddress_Completed(object sender, UniversalConnect.CommandCompletedEventArgs e)
         {
-            if (e.Error == null && e.Result.Outcome == UniversalConnect.CommandResultOutcomes.Succeed)
+            if (e.Error == null && e.Result.Outcome == UniversalConnect.CommandResultOutcomes.CommandSuccess)
             {
                 if ((DeviceMeasures.GSM_IP_Address as UniversalConnect.StdCommands.WritableDataTargetVariable).Value.Count > 0)
                 {
@@ -477,7 +477,7 @@ namespace CyvaLio.ViewModels
                     UInt32 ipAddr_4 = UniversalConnect.Utility.Endianness.LEconverter.LEArrayToUInt32((DeviceMeasures.GSM_IP_Address as UniversalConnect.StdCommands.WritableDataTargetVariable).Value.ToArray(), 12);
                     GSM_IP_Address = ipAddr_1.ToString() + "." + ipAddr_2.ToString() + "." + ipAddr_3.ToString() + "." + ipAddr_4.ToString();
 
-                    if (ipAddr_4 == 0 && ipAddr_2 == 0 && ipAddr_3 == 0&& ipAddr_4 == 0)
+                    if (ipAddr_1 == 0 && ipAddr_2 == 0 && ipAddr_3 == 0 && ipAddr_4 == 0)
                     {
                         // An all-zero address is treated as no network address and flagged as an
                         // error.
@@ -586,7 +586,7 @@ namespace CyvaLio.ViewModels
         }
         private void WriteGSMDataTest_Completed(object sender, UniversalConnect.CommandCompletedEventArgs e)
         {
-            if (e.Error == null && e.Result.Outcome == UniversalConnect.CommandResultOutcomes.Succeed)
+            if (e.Error == null && e.Result.Outcome == UniversalConnect.CommandResultOutcomes.CommandSuccess)
             {
                 UserInterface.ShowSystemMSG("Data Test Sent");
             }
@@ -607,7 +607,7 @@ namespace CyvaLio.ViewModels
             // GetGSMStatus.
             UniversalConnect.StdCommands.GetGSMStatus cmd = sender as UniversalConnect.StdCommands.GetGSMStatus;
 
-            if (e.Error == null && e.Result.Outcome == UniversalConnect.CommandResultOutcomes.Succeed)
+            if (e.Error == null && e.Result.Outcome == UniversalConnect.CommandResultOutcomes.CommandSuccess)
             {
                 // Get information from the Board about its status and if it is busy or not
                 if (cmd.Status.Busy == 1)
@@ -626,7 +626,7 @@ namespace CyvaLio.ViewModels
         }
         void GetGSMSensorID_Completed(object sender, UniversalConnect.CommandCompletedEventArgs e)
         {
-            if (e.Error == null && e.Result.Outcome == UniversalConnect.CommandResultOutcomes.Succeed)
+            if (e.Error == null && e.Result.Outcome == UniversalConnect.CommandResultOutcomes.CommandSuccess)
             {
                 UserInterface.ShowSystemMSG("Sensor ID:" + (DeviceMeasures.GSM_Sensor_ID as UniversalConnect.StdCommands.WritableStringTargetVariable).Value);
             }

@@ -199,7 +199,7 @@ namespace CyvaLio.ViewModels
 
             // Success means no transport error and a Success outcome; anything else counts as a
             // failed attempt and goes to the retry branch below.
-            if ((e.Error == null) && (e.Result.Outcome == CommandResultOutcomes.Success))
+            if ((e.Error == null) && (e.Result.Outcome == CommandResultOutcomes.CommandSuccess))
             {
                 if (tmp.OperationCode == StdCommands.BoardOperation.GSMConnect)
                 {
@@ -455,7 +455,7 @@ namespace CyvaLio.ViewModels
 
         async void  PingBoardCmd_Completed(object sender, CommandCompletedEventArgs e)
         {
-            if ((e.Error == null) && (e.Result.Outcome == CommandResultOutcomes.Success))
+            if ((e.Error == null) && (e.Result.Outcome == CommandResultOutcomes.CommandSuccess))
             {
                 // The handler is detached only when the ping finally succeeds or gives up. Between
                 // retries it stays attached, because each retry resends the same command object.
@@ -661,7 +661,7 @@ namespace CyvaLio.ViewModels
             // object, and this keeps handlers from stacking up.
             ReadGSMParam.Completed -= new CommandCompletedEventHandler(ReadGSMParam_Completed);
 
-            if ((e.Error == null) && (e.Result.Outcome == CommandResultOutcomes.Success))
+            if ((e.Error == null) && (e.Result.Outcome == CommandResultOutcomes.CommandSuccess))
             {
                 // The timer is resumed only while a download is in progress, which is when
                 // DataTabEnabled is false.

@@ -77,7 +77,7 @@ namespace CyvaLio.ViewModels
         }
         private void ReadDateTime_Completed(object sender, CommandCompletedEventArgs e)
         {
-            if (e.Error == null && ((CommandResult)e.Result).Outcome == CommandResultOutcomes.Accepted)
+            if (e.Error == null && ((CommandResult)e.Result).Outcome == CommandResultOutcomes.CommandSuccess)
             {
                 Loc_GsmDateTime = ConvertDatetime(DeviceMeasures.GSM_Get_Date_Time.Value);
                 if (!DataTabEnabled)

@@ -1,4 +1,3 @@
-using FieldVerificator;
 using System;
 using System.Linq;
 using System.Windows;

@@ -437,7 +437,7 @@ namespace CyvaLio.ViewModels
             if (e.PropertyName == "Result")
             {
                 CmdDialogParams.PropertyChanged -= GSM_EepromReset_PropertyChanged;
-                if (CmdDialogParams.Result != CommandDialogParams.CommandDialogOutcomes.Unknown)
+                if (CmdDialogParams.Result != CommandDialogParams.CommandDialogOutcomes.None)
                 {
                     switch (CmdDialogParams.Result)
                     {

@@ -1,5 +1,4 @@
 using CyvaLio.Utility;
-using FieldVerificator;
 using Ookii.Dialogs.Wpf;
 using System;
 using System.Collections.Generic;

@@ -15,5 +15,15 @@ namespace UniversalConnect.StdCommands
         EL_PAR_GET = 7,
         EL_FW_UPDATE = 8,
         EL_IP_ERR = 9,
+        // Modem checks the local event table stores by name.
+        IMEI = 10,
+        SignalQuality = 11,
+        RegistrationStatus = 12,
+        NetworkOperator = 13,
+        ATresponse = 14,
+        DataTransition = 15,
+        SIMstatus = 16,
+        SocketBound = 17,
+        VoltageSense = 18,
     }
 }
