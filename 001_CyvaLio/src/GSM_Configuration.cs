@@ -1,3 +1,5 @@
+using System.Globalization;
+
 namespace CyvaLio
 {
     /// <summary>
@@ -45,5 +47,24 @@ namespace CyvaLio
         public byte DayOfWeek;
         public uint DayOfMonth;
         public uint Hours;
+    }
+
+    /// <summary>
+    /// The GSM board keeps its clock as its modem does: "yy/MM/dd,HH:mm:ss±zz", zone in quarter hours.
+    /// </summary>
+    public static class GsmClock
+    {
+        public static string Format(DateTime time)
+        {
+            int quarters = (int)(TimeZoneInfo.Local.GetUtcOffset(time).TotalMinutes / 15);
+            return time.ToString("yy/MM/dd,HH:mm:ss", CultureInfo.InvariantCulture) + (quarters < 0 ? "-" : "+") + Math.Abs(quarters).ToString("00");
+        }
+
+        public static bool TryParse(string text, out DateTime time)
+        {
+            time = default;
+            return text != null && text.Length >= 17 &&
+                   DateTime.TryParseExact(text.Substring(0, 17), "yy/MM/dd,HH:mm:ss", CultureInfo.InvariantCulture, DateTimeStyles.None, out time);
+        }
     }
 }

@@ -113,13 +113,9 @@ namespace CyvaLio.ViewModels
         }
 
         #region GSM clock
-        /// <summary>
-        /// The board keeps its clock as the modem does: "yy/MM/dd,HH:mm:ss±zz" (zone in quarter hours).
-        /// </summary>
         private string ConvertDatetime(string gsmDateTime)
         {
-            if (gsmDateTime != null && gsmDateTime.Length >= 17 &&
-                DateTime.TryParseExact(gsmDateTime.Substring(0, 17), "yy/MM/dd,HH:mm:ss", CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime date))
+            if (GsmClock.TryParse(gsmDateTime, out DateTime date))
             {
                 TargetDateTime = date;
                 Loc_GsmDate = date.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture);
@@ -141,9 +137,7 @@ namespace CyvaLio.ViewModels
         private void SyncTimeCommand()
         {
             UpdateClockEnabled = false;
-            DateTime now = DateTime.Now;
-            int quarters = (int)(TimeZoneInfo.Local.GetUtcOffset(now).TotalMinutes / 15);
-            DeviceMeasures.GSM_Sync_Date_Time.Value = now.ToString("yy/MM/dd,HH:mm:ss", CultureInfo.InvariantCulture) + (quarters < 0 ? "-" : "+") + Math.Abs(quarters).ToString("00");
+            DeviceMeasures.GSM_Sync_Date_Time.Value = GsmClock.Format(DateTime.Now);
             WriteDateTimeRetry = 0;
             WriteGSM_Test = new WriteGSMTest(Connection.portHandler)
             {

@@ -130,4 +130,69 @@ namespace UniversalConnect.StdCommands
             get { return GSMAddresses.Mail_Send_Attach; }
         }
     }
+
+    // Board readouts whose layout the callers decode (GsmModemInfo, GsmEvents, GsmNetwork...). They
+    // have no GSMAddresses member yet, so Address carries the ID.
+    public class System_Info : WritableDataTargetVariable, IGSMvariable, ITargetWritable
+    {
+        public override string ToString() { return "GSM board system info"; }
+
+        public uint ID => 0x121;
+
+        public GSMAddresses Address => (GSMAddresses)ID;
+    }
+
+    public class Modem_Info : WritableDataTargetVariable, IGSMvariable, ITargetWritable
+    {
+        public override string ToString() { return "GSM modem info"; }
+
+        public uint ID => 0x122;
+
+        public GSMAddresses Address => (GSMAddresses)ID;
+    }
+
+    public class IP_Address : WritableDataTargetVariable, IGSMvariable, ITargetWritable
+    {
+        public override string ToString() { return "GSM IP address"; }
+
+        public uint ID => 0x123;
+
+        public GSMAddresses Address => (GSMAddresses)ID;
+    }
+
+    public class Last_Event : WritableDataTargetVariable, IGSMvariable, ITargetWritable
+    {
+        public override string ToString() { return "GSM last event"; }
+
+        public uint ID => 0x124;
+
+        public GSMAddresses Address => (GSMAddresses)ID;
+    }
+
+    public class Last_Log : WritableDataTargetVariable, IGSMvariable, ITargetWritable
+    {
+        public override string ToString() { return "GSM last log row"; }
+
+        public uint ID => 0x125;
+
+        public GSMAddresses Address => (GSMAddresses)ID;
+    }
+
+    public class DataLog_Memory_Info : WritableDataTargetVariable, IGSMvariable, ITargetWritable
+    {
+        public override string ToString() { return "GSM log memory info"; }
+
+        public uint ID => 0x126;
+
+        public GSMAddresses Address => (GSMAddresses)ID;
+    }
+
+    public class Networks_List : WritableDataTargetVariable, IGSMvariable, ITargetWritable
+    {
+        public override string ToString() { return "GSM available networks"; }
+
+        public uint ID => 0x127;
+
+        public GSMAddresses Address => (GSMAddresses)ID;
+    }
 }
