@@ -1,9 +1,6 @@
 using System.Globalization;
-using System.IO;
-using System.Threading.Tasks;
 using System.Windows.Input;
 using MaterialDesignThemes.Wpf;
-using UniversalConnect;
 using UniversalConnect.StdCommands;
 using static CyvaLio.GSMSettingsViewModel;
 

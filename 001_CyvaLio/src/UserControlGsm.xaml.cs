@@ -2,9 +2,7 @@ using System.IO;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
-using MaterialDesignThemes.Wpf;
 using Microsoft.Win32;
-using ZedGraph;
 using CyvaLio.ViewModels;
 using System;
 

@@ -1,6 +1,4 @@
 using System.Windows;
-using MaterialDesignThemes.Wpf;
-using UniversalConnect;
 using System; 
 using System.Windows.Controls;
 

@@ -1,7 +1,5 @@
 using System.Diagnostics;
 using System.Globalization;
-using System.IO;
-using System.Threading.Tasks;
 using System.Windows.Input;
 using UniversalConnect.StdCommands;
 

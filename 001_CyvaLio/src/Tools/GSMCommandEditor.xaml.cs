@@ -1,15 +1,8 @@
 using PelneTia;
-using Microsoft.Data.Sqlite;
-using Microsoft.Win32;
-using Ookii.Dialogs.Wpf;
-using System.IO.Ports;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
-using System.Windows.Controls;
 using System.Windows.Data;
-using System.Xml.Serialization;
-using UniversalConnect.Memory;
 
 namespace CyvaLio.Tools
 {

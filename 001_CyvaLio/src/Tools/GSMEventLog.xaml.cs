@@ -1,10 +1,8 @@
-using MaterialDesignThemes.Wpf;
 using System.Windows;
 using System.ComponentModel;
 using System;
 using System.Linq;
 using System.Threading.Tasks;
-using System.Timers;
 
 namespace CyvaLio.Tools
 {

@@ -1,5 +1,4 @@
 using System.Globalization;
-using System.IO;
 using System.Windows.Input;
 using CyvaLio.Properties;
 using UniversalConnect.StdCommands;
@@ -8,7 +7,7 @@ namespace CyvaLio.Tools
 {
     /// <summary>
     /// GSM board events kept in the local database (GsmEvents): those of the connected converter or
-    /// all of them, newest first. Refresh first reads the board's last event into the database.
+    /// all of them, newest first. Refresh All first reads the board's last event into the database.
     /// </summary>
     public class GSMEventLogViewModel : ObservableObject
     {
@@ -42,19 +41,16 @@ namespace CyvaLio.Tools
 
         public ICommand RefreshAllCmd => _refreshAllCmd ??= new RelayCommand(async param =>
         {
-            if (CommResources.GSM_Online)
+            DownloadMessage = "Reading Last Event...";
+            if (await GSMSettingsViewModel.Run(new ReadGSMTest(Connection.portHandler) { Variable = DeviceMeasures.GSM_LastEvent })
+                && DeviceMeasures.GSM_LastEvent.Value.Count > 0)
             {
-                DownloadMessage = "Reading Last Event...";
-                if (await GSMSettingsViewModel.Run(new ReadGSMTest(Connection.portHandler) { Variable = DeviceMeasures.GSM_LastEvent })
-                    && DeviceMeasures.GSM_LastEvent.Value.Count > 0)
-                {
-                    GsmEventsLine line = GsmEvents.Decode(DeviceMeasures.GSM_LastEvent.Value.ToArray());
-                    if (line.Id != ushort.MaxValue && line.Id > 0)
-                        SqLiteDataAccess.Instance.AddGsmEvent(UserInterface.ConverterId.Value, UserInterface.SensorId.Value, line);
-                }
-                else
-                    UserInterface.ShowSystemMSG("Error Reading GSM Last Event");
+                GsmEventsLine line = GsmEvents.Decode(DeviceMeasures.GSM_LastEvent.Value.ToArray());
+                if (line.Id != ushort.MaxValue && line.Id > 0)
+                    SqLiteDataAccess.Instance.AddGsmEvent(UserInterface.ConverterId.Value, UserInterface.SensorId.Value, line);
             }
+            else
+                UserInterface.ShowSystemMSG("Error Reading GSM Last Event");
             LoadEvents(0);
         });
 

@@ -1,13 +1,6 @@
-using CyvaLio.Utility;
 using UniversalConnect;
 using System;
-using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Threading;
 using UniversalConnect.StdCommands;
-using System.Windows.Media.Animation;
-using System.Data.Common;
-using WPFLocalizeExtension.Engine;
 
 namespace CyvaLio.ViewModels
 {

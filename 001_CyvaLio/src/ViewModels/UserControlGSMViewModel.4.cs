@@ -1,9 +1,4 @@
-using MaterialDesignThemes.Wpf;
-using Microsoft.Win32;
-using System.Drawing.Printing;
-using System.IO.Ports;
 using System.Windows.Media;
-using WPFLocalizeExtension.Engine;
 
 namespace CyvaLio.ViewModels
 {

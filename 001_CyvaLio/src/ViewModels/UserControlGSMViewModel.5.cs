@@ -1,13 +1,5 @@
 using System;
-using System.Windows.Controls;
-using System.Windows;
 using System.Windows.Media;
-using WPFLocalizeExtension.Engine;
-using System.IO.Ports;
-using UniversalConnect;
-using Ookii.Dialogs.Wpf;
-using MaterialDesignThemes.Wpf;
-using System.Windows.Threading;
 
 namespace CyvaLio.ViewModels
 {

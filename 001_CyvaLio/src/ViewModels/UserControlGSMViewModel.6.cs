@@ -1,8 +1,4 @@
-using System.Windows;
 using System.Windows.Media;
-using System.Windows.Threading;
-using System.Xml.Serialization;
-using CyvaLio.Properties;
 using PelneTia;
 
 namespace CyvaLio.ViewModels

@@ -3,7 +3,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media;
-using WPFLocalizeExtension.Engine;
 using PelneTia;
 
 namespace CyvaLio.ViewModels

@@ -1,14 +1,6 @@
 using PelneTia;
-using MaterialDesignThemes.Wpf;
-using Microsoft.Win32;
-using Ookii.Dialogs.Wpf;
 using System.IO;
-using System.IO.Compression;
-using System.Net.Http.Headers;
-using System.Windows;
-using System.Windows.Controls;
 using System.Windows.Media;
-using UniversalConnect;
 
 namespace CyvaLio.ViewModels;
 

@@ -1,6 +1,4 @@
-using System.Net.Security;
 using System.Windows.Media;
-using MaterialDesignThemes.Wpf;
 
 namespace CyvaLio.ViewModels
 {

@@ -1,23 +1,10 @@
 using CyvaLio.Utility;
-using Ookii.Dialogs.Wpf;
 using System;
 using System.Collections.Generic;
-using System.Drawing;
-using System.IO.Ports;
-using System.Runtime.CompilerServices;
-using System.Timers;
 using System.Windows;
-using System.Windows.Forms;
 using System.Windows.Input;
-using System.Windows.Media;
-using System.Windows.Shell;
-using UniversalConnect;
 using UniversalConnect.StdCommands;
-using ZedGraph;
 using Brush = System.Windows.Media.Brush;
-using FONTFAMILY = System.Windows.Media.FontFamily;
-using MessageBox = System.Windows.MessageBox;
-using TREEVIEW = System.Windows.Controls.TreeView;
 
 namespace CyvaLio.ViewModels;
 
