@@ -1,10 +1,8 @@
-using FieldVerificator;
 using System;
 using System.Linq;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media;
-using WPFLocalizeExtension.Engine;
 using PelneTia;
 
 namespace CyvaLio.ViewModels
