@@ -1543,7 +1543,7 @@ namespace PelneTia
             {
                 if (_gsm_system_info == null)
                 {
-                    _gsm_system_info = new WritableDataTargetVariable();
+                    _gsm_system_info = new System_Info();
                 }
                 return _gsm_system_info;
             }
@@ -1555,7 +1555,7 @@ namespace PelneTia
             {
                 if (_gsm_modeminfo == null)
                 {
-                    _gsm_modeminfo = new WritableDataTargetVariable();
+                    _gsm_modeminfo = new Modem_Info();
                 }
                 return _gsm_modeminfo;
             }
@@ -1567,7 +1567,7 @@ namespace PelneTia
             {
                 if (_gsm_ip_address == null)
                 {
-                    _gsm_ip_address = new WritableDataTargetVariable();
+                    _gsm_ip_address = new IP_Address();
                 }
                 return _gsm_ip_address;
             }
@@ -1579,7 +1579,7 @@ namespace PelneTia
             {
                 if (_gsm_lastevent == null)
                 {
-                    _gsm_lastevent = new WritableDataTargetVariable();
+                    _gsm_lastevent = new Last_Event();
                 }
                 return _gsm_lastevent;
             }
@@ -1591,7 +1591,7 @@ namespace PelneTia
             {
                 if (_gsm_lastlog == null)
                 {
-                    _gsm_lastlog = new WritableDataTargetVariable();
+                    _gsm_lastlog = new Last_Log();
                 }
                 return _gsm_lastlog;
             }
@@ -1603,7 +1603,7 @@ namespace PelneTia
             {
                 if (_gsm_datalogmemoryinfo == null)
                 {
-                    _gsm_datalogmemoryinfo = new WritableDataTargetVariable();
+                    _gsm_datalogmemoryinfo = new DataLog_Memory_Info();
                 }
                 return _gsm_datalogmemoryinfo;
             }
