@@ -509,7 +509,7 @@ namespace CyvaLio
             {
                 return;
             }
-            if (e.Error == null && e.Result.Outcome == CommandResultOutcomes.Success)
+            if (e.Error == null && e.Result.Outcome == CommandResultOutcomes.CommandSuccess)
             {
                 // Setting both page numbers disables Start and enables the confirm buttons through
                 // the setters. The two confirm calls below must follow to undo that and set
@@ -552,7 +552,7 @@ namespace CyvaLio
             {
                 return;
             }
-            if (e.Error == null && e.Result.Outcome == CommandResultOutcomes.Success)
+            if (e.Error == null && e.Result.Outcome == CommandResultOutcomes.CommandSuccess)
             {
                 this.DownloadStatusMsg = "Waiting for start Downloading...";
                 this.StopBtnEnabled = true;
@@ -802,7 +802,7 @@ namespace CyvaLio
                     valid = false;
                 }
                 timePart = time;
-                line.LogType = (DataLogLine.DataLogType)((timePart & 0b11111000000000000000000000000000)/8388607);
+                line.LogType = (DataLogLine.DataLogType)((timePart & 0b11111000000000000000000000000000)/134217727);
                 line.Flow = BitConverter.ToSingle(_pageData, timeOffset + (30 * i + 4));
 
                 line.TotalPositive = BitConverter.ToSingle(_pageData, timeOffset + (30 * i + 8));
@@ -982,7 +982,7 @@ namespace CyvaLio
             {
                 return;
             }
-            if (e.Error == null && e.Result.Outcome == CommandResultOutcomes.Success)
+            if (e.Error == null && e.Result.Outcome == CommandResultOutcomes.CommandSuccess)
             {
                 // On a successful stop, the reason passed to StopDownload is shown, e.g. "Manual
                 // Stop".

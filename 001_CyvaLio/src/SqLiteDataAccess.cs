@@ -278,6 +278,8 @@ namespace CyvaLio
         {
             // An enum's text for several flags separates names with ", ", which contains no "--".
             // Such text stays one piece and is still searched for every name.
+            // AddLog stores the enum's own text, which parses back whole.
+            if (Enum.TryParse(_errors, out DataLogError stored)) return stored;
             string[] errorlist = _errors.Split("--");
             byte _errorSum = 0;
 
@@ -334,6 +336,7 @@ namespace CyvaLio
         /// </summary>
         private DataLogType StringToDataLogType(string _datalogtype)
         {
+            if (Enum.TryParse(_datalogtype, out DataLogType stored)) return stored;
             DataLogType type = DataLogType.Unknown;
             if (_datalogtype.Contains(DataLogType.Unknown.ToString()))
             {
@@ -615,7 +618,7 @@ namespace CyvaLio
         /// Same null and LIKE filter rules as GetLogsList. A failure while reading rows is
         /// swallowed and the rows read so far are returned. Opening the connection still throws.
         /// </summary>
-        public List<DatabaseDeviceInfo> GetLogsDevicesList(string _converterID, string _sensorID)
+        public List<DatabaseDeviceInfo> GetLogsDevicesList(string _converterID = null, string _sensorID = null)
         {
             string sqLiteDataBasePath = CommResources.DataFolder + CommResources.CyvaLioDataBaseName;
             string logsDevicesTableName = CommResources.DataLogsDevicesTableName;

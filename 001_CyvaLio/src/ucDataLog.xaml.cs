@@ -289,9 +289,9 @@ namespace CyvaLio
                         DataManager.SearchMissingRows(LogDataFromDB, true);
                         LogDataFromDB.Sort(CommResources.CompareRowTimestamp);
                         UpdateGraph();
-                        // With auto-sync on, the user starts sync by hand. Otherwise sync starts
+                        // With manual sync the user starts sync by hand. Otherwise sync starts
                         // by itself once per session, unless it is already running or completed.
-                        if (CommResources.AutoSyncMode == AutoSyncModeEnabled.On)
+                        if (CommResources.AutoSyncMode == CommonResources.DataSyncMode.Manual)
                         {
                             DeviceMeasures.SyncButtonEnabled = true;
                             DeviceMeasures.ResetSyncButtonEnabled = true;
@@ -1453,6 +1453,7 @@ namespace CyvaLio
         /// <param name="_errors"></param>
         private DataLogLine.DataLogError StringToDataLogError(string _errors)
         {
+            if (Enum.TryParse(_errors.Replace("--", ","), out DataLogLine.DataLogError stored)) return stored;
             string[] charSeparators = { "--" };
             // Errors arrive as flag names joined by "--". Each name found adds its flag value to
             // the byte.

@@ -111,7 +111,7 @@ namespace CyvaLio.Tools
             if (sender == null)
                 return;
 
-            if (e.Error == null && e.Result.Outcome == CommandResultOutcomes.SUCCESFULL)
+            if (e.Error == null && e.Result.Outcome == CommandResultOutcomes.CommandSuccess)
             {
                 FirstPageNumber = cmd.LogPages_Info.PagesValues.FirstPage;
                 LastPageNumber = cmd.LogPages_Info.PagesValues.LastPage;
@@ -301,7 +301,7 @@ namespace CyvaLio.Tools
             if (sender == null)
                 return;
 
-            if (e.Error == null && e.Result.Outcome == CommandResultOutcomes.SUCCESFULL)
+            if (e.Error == null && e.Result.Outcome == CommandResultOutcomes.CommandSuccess)
             {
 
                 DownloadStatusMsg = "Waiting for start Downloading...";
@@ -525,7 +525,7 @@ namespace CyvaLio.Tools
 
                 //Log type
                 UInt32 tag = 0xF8000000;
-                tmplog.LogType = (UniversalConnect.StdCommands.DataLogLine.DataLogType)((dateCompressed & tag) / 0x7FFFFF);
+                tmplog.LogType = (UniversalConnect.StdCommands.DataLogLine.DataLogType)((dateCompressed & tag) / 0x7FFFFFF);
 
                 // Line offsets: 4 flow, 8 positive total, 12 negative total, 16 battery byte, 17
                 // temperature byte, 18 pressure Int16, 20 and 24 aux floats, 28 energy byte, 29

@@ -20,21 +20,35 @@ public interface ILogRecord
 /// </summary>
 public class DataLogLine : IFrameable, ILogRecord
 {
+    /// <summary>
+    /// The record's error byte. Three name sets of the program read it (the database names, the
+    /// CSV names with rowDummy, the old CSV names); each takes bits 0-7 in the order its callers
+    /// test them, a set's names past the eighth share bit 7, and 0xFF marks a row with no data.
+    /// </summary>
     [Flags]
-    public enum DataLogError : uint
+    public enum DataLogError : byte
     {
         None = 0,
         NotReady = 1 << 0, MagVoltageError = 1 << 1, MagFrequencyError = 1 << 2, NoMagCoil = 1 << 3,
         MagCoilShort = 1 << 4, NoPressureCalib = 1 << 5, RTCerror = 1 << 6, FlowTooHigh = 1 << 7,
-        NoZeroFlowCalib = 1 << 8, NoDataError = 1 << 9,
-        ErrFill = 1 << 10, ErrEmpty = 1 << 11, ErrFwdOverLoad = 1 << 12, ErrRevOverLoad = 1 << 13,
-        ErrADC = 1 << 14, ErrSDCard = 1 << 15, ErrLowBatt = 1 << 16, ErrBattAlmostEmpty = 1 << 17,
-        ErrChipTemperatureOver = 1 << 18, ErrUnknown = 1 << 19,
+        NoZeroFlowCalib = 1 << 7, NoDataError = 0xFF,
+        RtcBad = 1 << 0, D = 1 << 1, fRAM = 1 << 2, Reference = 1 << 3, Temperature = 1 << 4, Flow = 1 << 5,
+        Spare_pulse_variant = 1 << 6, Low_Flow_Alarm = 1 << 7, High_Temp_Alarm = 1 << 7, Batteries_low = 1 << 7,
+        rowDummy = 0xFF,
+        ErrFill = 1 << 0, ErrEmpty = 1 << 1, ErrFwdOverLoad = 1 << 2, ErrRevOverLoad = 1 << 3, ErrADC = 1 << 4,
+        ErrSDCard = 1 << 5, ErrLowBatt = 1 << 6, ErrBattAlmostEmpty = 1 << 7, ErrChipTemperatureOver = 1 << 7,
+        ErrUnknown = 0xFF,
     }
 
+    /// <summary>
+    /// Bits 27-31 of the packed time: which measures the record carries besides flow (0-5). The
+    /// other names are those the database and the old CSV logs store.
+    /// </summary>
     public enum DataLogType
     {
+        Flow, Pressure, AuxTemper1, AuxTemper1Press, AuxBothTemp, AuxTemperPulse,
         Unknown, ManualOnline, ManualOffline, Daily, HourlyTrigger, VolumeTrigger,
+        Min10, Internal, Error, Hour, Hour6, Hour24,
     }
 
     public uint RowNumber { get; set; }
