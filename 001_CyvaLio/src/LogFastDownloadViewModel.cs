@@ -50,6 +50,8 @@ namespace CyvaLio
 
         public LogFastDownloadViewModel()
         {
+            // The window's handlers reach this view model through Instance.
+            _instance = this;
             this.FirstPageNumber = 0;
             this.LastPageNumber = 0;
             this.StartBtnEnabled = true;

@@ -1376,7 +1376,7 @@ namespace CyvaLio
         }
         private void WriteGraphHeader(StreamWriter writer)
         {
-            PelneTia.UIElements CVUserInterface = UserInterface;
+            UIElements CVUserInterface = UserInterface;
             PelneTia.ReadOnlyParameters CVROPars = DeviceMeasures;
 
             // The first line is the separator alone. LoadGraphFromFile and ImportGraphFromFile

@@ -8,7 +8,6 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using PelneTia;
 using UniversalConnect;
-using FieldVerificator;
 using System.Drawing.Imaging;
 
 namespace CyvaLio.Tools
@@ -72,6 +71,7 @@ namespace CyvaLio.Tools
             // This runs after the fields are reset, so the time texts and FirstPageNumber are
             // computed from LastPageNumber = 0 until a page-info reply arrives.
             SaveRowToAddandCalcTime();
+            InitLogPages();
             
         }
 

@@ -9,7 +9,6 @@ using System.Windows.Controls;
 using System.Xml.Serialization;
 using CyvaLio.Utility;
 using PelneTia;
-using FieldVerificator;
 using UniversalConnect;
 using UniversalConnect.Memory;
 using UniversalConnect.Modbus;

@@ -11,7 +11,6 @@ using UniversalConnect.StdCommands;
 using CyvaLio.Utility;
 using CyvaLio.Modbus;
 using CyvaLio.Tools;
-using FieldVerificator;
 using System.Windows.Controls;
 using Microsoft.Data.Sqlite;
 
