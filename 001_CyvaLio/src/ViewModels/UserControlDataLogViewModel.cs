@@ -76,8 +76,8 @@ public class UserControlDataLogViewModel : ObservableObject
 
     /// <summary>
     /// Writes the rows in the layout the data log page imports: the separator of the settings
-    /// alone, converter, sensor, creation (file version 1: times "dd/MM/yyyy HH:mm"), the count
-    /// with the units, the column names, then one row a line, numbers in invariant culture.
+    /// alone, converter, sensor, creation, the count with the units, the column names, then one
+    /// row a line, times and numbers in invariant culture (file version 0).
     /// </summary>
     public void SaveToCsv(string _file, List<DataLogLine> _rows, List<MBDataLogLine> _rowsMB)
     {
@@ -97,20 +97,20 @@ public class UserControlDataLogViewModel : ObservableObject
         writer.WriteLine(sep);
         writer.WriteLine("Converter " + model + " [s/n:" + converterId + "]");
         writer.WriteLine("Sensor " + sensorModel + " [s/n:" + sensorId + "]");
-        writer.WriteLine("File created on " + DateTime.Now.ToString("dd/MM/yyyy HH:mm") + sep + "1");
+        writer.WriteLine("File created on " + DateTime.Now.ToString(inv));
         writer.WriteLine(string.Join(sep, "Logs", mc608 ? _rowsMB.Count : _rows.Count, "Flow", UserInterface.FlowUnitStr?.Trim('[', ']'),
             "Total", UserInterface.TotUnitStr?.Trim('[', ']'), "Board temperature", UserInterface.BoardTUnitStr?.Trim('[', ']')));
         if (mc608)
         {
             writer.WriteLine(string.Join(sep, "Timestamp", "Errors", "Flow", "Total positive", "Total negative", "Log type", "Aux meas 1", "Aux meas 2", "Board Temperature", "Battery voltage [V]", "Battery Energy [%]", "Row"));
             foreach (MBDataLogLine l in _rowsMB)
-                writer.WriteLine(string.Join(sep, l.Timestamp.ToString("dd/MM/yyyy HH:mm", inv), l.Errors, l.Flow.ToString(inv), l.TotalPositive.ToString(inv), l.TotalNegative.ToString(inv),
+                writer.WriteLine(string.Join(sep, l.Timestamp.ToString(inv), l.Errors, l.Flow.ToString(inv), l.TotalPositive.ToString(inv), l.TotalNegative.ToString(inv),
                     l.LogType, l.AuxFloat1.ToString(inv), l.AuxFloat2.ToString(inv), (int)l.PCBtemperature + "°C", l.BatteryVoltage.ToString(inv), l.BatteryEnergy, l.RowNumber));
             return;
         }
         writer.WriteLine(string.Join(sep, "Timestamp", "Errors", "Flow", "Total positive", "Total negative", "Log type", "Aux meas 1", "Aux meas 2", "Pressure", "Board Temperature", "Battery voltage [V]", "Battery Energy [%]", "Row"));
         foreach (DataLogLine l in _rows)
-            writer.WriteLine(string.Join(sep, l.Timestamp.ToString("dd/MM/yyyy HH:mm", inv), l.Errors.ToString().Replace(", ", "--"), l.Flow.ToString(inv), l.TotalPositive.ToString(inv), l.TotalNegative.ToString(inv),
+            writer.WriteLine(string.Join(sep, l.Timestamp.ToString(inv), l.Errors.ToString().Replace(", ", "--"), l.Flow.ToString(inv), l.TotalPositive.ToString(inv), l.TotalNegative.ToString(inv),
                 l.LogType, l.AuxFloat1.ToString(inv), l.AuxFloat2.ToString(inv), l.Pressure.ToString(inv), l.PCBtemperature + "°C", l.BatteryVoltage.ToString(inv), l.BatteryEnergy, l.RowNumber));
     }
 
