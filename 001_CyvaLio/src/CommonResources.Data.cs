@@ -107,10 +107,21 @@ namespace CyvaLio
         }
         public ObservableCollection<LogRegisterView> DataLogFileCsvRegister => _dataLogFileCsvRegister ??= new ObservableCollection<LogRegisterView>();
         public ObservableCollection<LogRegisterView> DataLogFileCsvRegisterFiltered => _dataLogFileCsvRegisterFiltered ??= new ObservableCollection<LogRegisterView>();
+        /// <summary>
+        /// Standard converter rows shown; the MC608 views (DatalogVisibilityMB) take the other state.
+        /// </summary>
         public Visibility DatalogVisibility
         {
             get { return _datalogVisibility; }
-            set { if (value != _datalogVisibility) { _datalogVisibility = value; OnPropertyChanged(nameof(DatalogVisibility)); } }
+            set
+            {
+                if (value != _datalogVisibility)
+                {
+                    _datalogVisibility = value;
+                    OnPropertyChanged(nameof(DatalogVisibility));
+                    DatalogVisibilityMB = value == Visibility.Visible ? Visibility.Hidden : Visibility.Visible;
+                }
+            }
         }
         public Visibility DatalogVisibilityMB
         {

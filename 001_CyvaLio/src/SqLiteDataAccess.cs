@@ -1751,6 +1751,7 @@ namespace CyvaLio
         /// </summary>
         private GsmEventsSources StringToGsmEventsType(string _eventSource)
         {
+            if (Enum.TryParse(_eventSource, out GsmEventsSources stored)) return stored;
             if (_eventSource.Contains(GsmEventsSources.IMEI.ToString()))
             {
                 return GsmEventsSources.IMEI;

@@ -267,6 +267,7 @@ namespace CyvaLio
                     {
                         // On connection the device is registered in the database if it is absent,
                         // with tag "No Tag". Otherwise its stored tag is shown.
+                        CommResources.DatalogVisibility = Visibility.Visible;
                         List<DatabaseDeviceInfo> DatalogSingleDevice = SqlDataAccess.GetLogsDevicesList(UserInterface.ConverterId.ValAsString, UserInterface.SensorId.ValAsString);
                         if (DatalogSingleDevice.Count == 0)
                         {
@@ -311,6 +312,7 @@ namespace CyvaLio
                 case "UserInterfaceMC608On":
                     if ((UserInterface.UserInterfaceMC608On))
                     {
+                        CommResources.DatalogVisibility = Visibility.Hidden;
                         List<DatabaseDeviceInfo> DatalogSingleDeviceMB = SqlDataAccess.GetLogsDevicesList(MC608_Device.ConverterID.ValAsString, MC608_Device.SensorId.ValAsString);
                         if (DatalogSingleDeviceMB.Count == 0)
                         {
