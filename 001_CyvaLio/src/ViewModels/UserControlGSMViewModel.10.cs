@@ -2,10 +2,8 @@ using System;
 using System.Linq;
 using UniversalConnect;
 using System.Windows;
-using System.Windows.Controls;
 using System.Windows.Input;
 using UniversalConnect.StdCommands;
-using System.Windows.Threading;
 using System.Windows.Media;
 using WPFLocalizeExtension.Engine;
 using System.Xml.Serialization;
@@ -1007,7 +1005,7 @@ namespace CyvaLio.ViewModels
         /// </summary>
         void ReadGSMState_Completed(object sender, CommandCompletedEventArgs e)
         {
-            if ((e.Error == null) && (e.Result.Outcome == CommandResultOutcomes.Completed))
+            if ((e.Error == null) && (e.Result.Outcome == CommandResultOutcomes.CommandSuccess))
             {
                 if (DeviceMeasures.GSM_Status.Value.Count() != 0)
                 {
@@ -1044,7 +1042,7 @@ namespace CyvaLio.ViewModels
         {
             string[] modemfwstring;
 
-            if ((e.Error == null) && (e.Result.Outcome == CommandResultOutcomes.Completed))
+            if ((e.Error == null) && (e.Result.Outcome == CommandResultOutcomes.CommandSuccess))
             {
                 if (DeviceMeasures.GSM_ModemInfo.Value.Count() != 0)
                 {
