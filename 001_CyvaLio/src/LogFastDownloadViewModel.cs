@@ -50,6 +50,8 @@ namespace CyvaLio
 
         public LogFastDownloadViewModel()
         {
+            // The window's handlers reach this view model through Instance.
+            _instance = this;
             this.FirstPageNumber = 0;
             this.LastPageNumber = 0;
             this.StartBtnEnabled = true;
@@ -509,7 +511,7 @@ namespace CyvaLio
             {
                 return;
             }
-            if (e.Error == null && e.Result.Outcome == CommandResultOutcomes.Success)
+            if (e.Error == null && e.Result.Outcome == CommandResultOutcomes.CommandSuccess)
             {
                 // Setting both page numbers disables Start and enables the confirm buttons through
                 // the setters. The two confirm calls below must follow to undo that and set
@@ -552,7 +554,7 @@ namespace CyvaLio
             {
                 return;
             }
-            if (e.Error == null && e.Result.Outcome == CommandResultOutcomes.Success)
+            if (e.Error == null && e.Result.Outcome == CommandResultOutcomes.CommandSuccess)
             {
                 this.DownloadStatusMsg = "Waiting for start Downloading...";
                 this.StopBtnEnabled = true;
@@ -802,7 +804,7 @@ namespace CyvaLio
                     valid = false;
                 }
                 timePart = time;
-                line.LogType = (DataLogLine.DataLogType)((timePart & 0b11111000000000000000000000000000)/8388607);
+                line.LogType = (DataLogLine.DataLogType)((timePart & 0b11111000000000000000000000000000)/134217727);
                 line.Flow = BitConverter.ToSingle(_pageData, timeOffset + (30 * i + 4));
 
                 line.TotalPositive = BitConverter.ToSingle(_pageData, timeOffset + (30 * i + 8));
@@ -982,7 +984,7 @@ namespace CyvaLio
             {
                 return;
             }
-            if (e.Error == null && e.Result.Outcome == CommandResultOutcomes.Success)
+            if (e.Error == null && e.Result.Outcome == CommandResultOutcomes.CommandSuccess)
             {
                 // On a successful stop, the reason passed to StopDownload is shown, e.g. "Manual
                 // Stop".

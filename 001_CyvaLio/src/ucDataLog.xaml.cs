@@ -267,6 +267,7 @@ namespace CyvaLio
                     {
                         // On connection the device is registered in the database if it is absent,
                         // with tag "No Tag". Otherwise its stored tag is shown.
+                        CommResources.DatalogVisibility = Visibility.Visible;
                         List<DatabaseDeviceInfo> DatalogSingleDevice = SqlDataAccess.GetLogsDevicesList(UserInterface.ConverterId.ValAsString, UserInterface.SensorId.ValAsString);
                         if (DatalogSingleDevice.Count == 0)
                         {
@@ -289,9 +290,9 @@ namespace CyvaLio
                         DataManager.SearchMissingRows(LogDataFromDB, true);
                         LogDataFromDB.Sort(CommResources.CompareRowTimestamp);
                         UpdateGraph();
-                        // With auto-sync on, the user starts sync by hand. Otherwise sync starts
+                        // With manual sync the user starts sync by hand. Otherwise sync starts
                         // by itself once per session, unless it is already running or completed.
-                        if (CommResources.AutoSyncMode == AutoSyncModeEnabled.On)
+                        if (CommResources.AutoSyncMode == CommonResources.DataSyncMode.Manual)
                         {
                             DeviceMeasures.SyncButtonEnabled = true;
                             DeviceMeasures.ResetSyncButtonEnabled = true;
@@ -311,6 +312,7 @@ namespace CyvaLio
                 case "UserInterfaceMC608On":
                     if ((UserInterface.UserInterfaceMC608On))
                     {
+                        CommResources.DatalogVisibility = Visibility.Hidden;
                         List<DatabaseDeviceInfo> DatalogSingleDeviceMB = SqlDataAccess.GetLogsDevicesList(MC608_Device.ConverterID.ValAsString, MC608_Device.SensorId.ValAsString);
                         if (DatalogSingleDeviceMB.Count == 0)
                         {
@@ -1453,6 +1455,7 @@ namespace CyvaLio
         /// <param name="_errors"></param>
         private DataLogLine.DataLogError StringToDataLogError(string _errors)
         {
+            if (Enum.TryParse(_errors.Replace("--", ","), out DataLogLine.DataLogError stored)) return stored;
             string[] charSeparators = { "--" };
             // Errors arrive as flag names joined by "--". Each name found adds its flag value to
             // the byte.
