@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Text;
 using UniversalConnect.CommunicationFrames;
 using UniversalConnect.Utility.Endianness;
@@ -52,14 +53,19 @@ public interface IRAMvariable
     RAMAddresses Address { get; }
 }
 
-public abstract class TargetVariable<T> : ITargetVariable
+public abstract class TargetVariable<T> : ITargetVariable, INotifyPropertyChanged
 {
+    /// <summary>Raised for Value each time a value is set or read from the device.</summary>
+    public event PropertyChangedEventHandler PropertyChanged;
+
+    protected void OnValueChanged() => PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(Value)));
+
     protected T _value;
 
     protected TargetVariable() { }
     protected TargetVariable(T val) { _value = val; }
 
-    public virtual T Value { get => _value; set => _value = value; }
+    public virtual T Value { get => _value; set { _value = value; OnValueChanged(); } }
 
     public virtual string Name => GetType().Name;
     public virtual string Description => ToString();
@@ -100,6 +106,7 @@ public abstract class TargetVariable<T> : ITargetVariable
             return new CommandResult(CommandResultOutcomes.CommunicationFails, "Not enough data for " + Name);
         _value = Decode(buff.GetRange(0, n).ToArray());
         buff.RemoveRange(0, n);
+        OnValueChanged();
         return new CommandResult(CommandResultOutcomes.CommandSuccess);
     }
 
@@ -165,6 +172,7 @@ public class EnumTargetVariable : TargetVariable<byte>
             if (!Options.ContainsKey(value))
                 throw new ArgumentOutOfRangeException(nameof(Value), value, Name + ": not one of its options");
             _value = value;
+            OnValueChanged();
         }
     }
 
