@@ -649,6 +649,7 @@ namespace FieldVerificator
                     {
                         FieldVerificatorShared.FvDatabase = FieldVerificatorShared.DatabaseFolder + "\\FieldVerificator_Database.sqlite";
                         InitDatabase(FieldVerificatorShared.FvDatabase);
+                        LoadVerificatorParams();
                         FieldVerificatorShared.DatabaseReady = true;
 
                         FieldVerificatorShared.DbFileName = "FieldVerificator_Database";
@@ -1758,6 +1759,21 @@ namespace FieldVerificator
                 }
             }
         }
+
+        // The limits in VerificatorSettings.xml replace the built-in ones.
+        private void LoadVerificatorParams()
+        {
+            string settingsPath = FieldVerificatorShared.DatabaseFolder + VerificatorSettingsFile;
+            try
+            {
+                if (File.Exists(settingsPath))
+                    SettingsFile.Load(settingsPath).CopyTo(Parametri);
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(ex.Message);
+            }
+        }
         #endregion
 
         #region Report
@@ -2033,14 +2049,10 @@ namespace FieldVerificator
             DatabaseManager.ReportList.Remove(FieldVerificatorShared.ViewReport);
             FieldVerificatorShared.SaveDataBaseBtnVisibility = Visibility.Visible;
 
-            // If the last report is removed, the view is not rebuilt and keeps its old rows.
-            if (DatabaseManager.ReportList.Count > 0)
-            {
-                DatabaseManager.ReportView.Clear();
-                DatabaseManager.ReportList.ForEach(p => { DatabaseManager.ReportView.Add(p); });
-                FieldVerificatorShared.ReportDbItemsSource = null;
-                FieldVerificatorShared.ReportDbItemsSource = DatabaseManager.ReportList;
-            }
+            DatabaseManager.ReportView.Clear();
+            DatabaseManager.ReportList.ForEach(p => { DatabaseManager.ReportView.Add(p); });
+            FieldVerificatorShared.ReportDbItemsSource = null;
+            FieldVerificatorShared.ReportDbItemsSource = DatabaseManager.ReportList;
         }
 
         private void SaveReportFile()

@@ -1,3 +1,7 @@
+using System.IO;
+using System.Reflection;
+using System.Xml.Serialization;
+
 namespace FieldVerificator
 {
     /// <summary>
@@ -52,5 +56,20 @@ namespace FieldVerificator
         public float ParaICoil_I_25mA_max;
         public float ParaICoil_Tolleranza_MinPerc;
         public float ParaICoil_Tolleranza_MaxPerc;
+
+        public static SettingsFile Load(string path)
+        {
+            using (TextReader reader = new StreamReader(path))
+                return (SettingsFile)new XmlSerializer(typeof(SettingsFile)).Deserialize(reader);
+        }
+
+        // Field Group_Name sets Name in that group of the parameters (Simulazione_DAC_Zero: Simul.DAC_Zero).
+        public void CopyTo(ParametriVerificator p)
+        {
+            var groups = new (string prefix, object target)[] { ("Simulazione_", p.Simul), ("TestSens_", p.TestSensore), ("I4_20mA_", p.Para4_20mA), ("ParaICoil_", p.ICoil) };
+            foreach (FieldInfo f in typeof(SettingsFile).GetFields())
+                foreach (var (prefix, target) in groups.Where(g => f.Name.StartsWith(g.prefix)))
+                    target.GetType().GetField(f.Name.Substring(prefix.Length)).SetValue(target, f.GetValue(this));
+        }
     }
 }
