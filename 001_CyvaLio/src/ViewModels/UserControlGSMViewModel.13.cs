@@ -1,13 +1,6 @@
-using CyvaLio.Utility;
 using UniversalConnect;
 using System;
-using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Threading;
 using UniversalConnect.StdCommands;
-using System.Windows.Media.Animation;
-using System.Data.Common;
-using WPFLocalizeExtension.Engine;
 
 namespace CyvaLio.ViewModels
 {
@@ -77,7 +70,7 @@ namespace CyvaLio.ViewModels
         }
         private void ReadDateTime_Completed(object sender, CommandCompletedEventArgs e)
         {
-            if (e.Error == null && ((CommandResult)e.Result).Outcome == CommandResultOutcomes.Accepted)
+            if (e.Error == null && ((CommandResult)e.Result).Outcome == CommandResultOutcomes.CommandSuccess)
             {
                 Loc_GsmDateTime = ConvertDatetime(DeviceMeasures.GSM_Get_Date_Time.Value);
                 if (!DataTabEnabled)
