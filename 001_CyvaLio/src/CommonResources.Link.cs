@@ -83,12 +83,6 @@ namespace CyvaLio
             get { return _viewBTAddress; }
             set { if (value != _viewBTAddress) { _viewBTAddress = value; OnPropertyChanged(nameof(ViewBTAddress)); } }
         }
-        /// <summary>A firmware update of the Bluetooth board is under way (its retries stay silent).</summary>
-        public bool BtBoardUpdate
-        {
-            get { return _btBoardUpdate; }
-            set { if (value != _btBoardUpdate) { _btBoardUpdate = value; OnPropertyChanged(nameof(BtBoardUpdate)); } }
-        }
         public uint BTRowToSync
         {
             get { return _btRowToSync; }
@@ -189,11 +183,6 @@ namespace CyvaLio
             get { return _deviceDate; }
             set { if (value != _deviceDate) { _deviceDate = value; OnPropertyChanged(nameof(DeviceDate)); } }
         }
-        public string DeviceTime
-        {
-            get { return _deviceTime; }
-            set { if (value != _deviceTime) { _deviceTime = value; OnPropertyChanged(nameof(DeviceTime)); } }
-        }
         public Visibility DateTimeVisibility
         {
             get { return _dateTimeVisibility; }
@@ -208,8 +197,36 @@ namespace CyvaLio
         public void CheckDeviceClock()
         {
             DeviceDate = DeviceDateTime.ToString("dd/MM/yyyy");
-            DeviceTime = DeviceDateTime.ToString("HH:mm:ss");
             ErrorDateTime = DeviceDateTime.Date == DateTime.Now.Date ? Visibility.Collapsed : Visibility.Visible;
+        }
+        #endregion
+
+        #region User level
+        public enum UserLevels { Basic, ReadOnly, Advanced, Debug, Factory }
+
+        /// <summary>
+        /// Sets the user level; the levels above Basic need their password. False (and nothing
+        /// changed) on a wrong password.
+        /// </summary>
+        public bool ChangeUserLevel(UserLevels level, string password)
+        {
+            string needed = level switch
+            {
+                UserLevels.Advanced => PasswordList.Advanced,
+                UserLevels.Debug => PasswordList.Debug,
+                UserLevels.Factory => PasswordList.Factory,
+                _ => null,
+            };
+            if (needed != null && password != needed) return false;
+            MonitorMode = false;
+            FactoryMode = level == UserLevels.Factory;
+            if (level != UserLevels.Factory)
+            {
+                DebugMode = level == UserLevels.Debug;
+                if (level != UserLevels.Debug) AdvancedMode = level == UserLevels.Advanced;
+            }
+            ReadOnlyMode = level == UserLevels.ReadOnly;
+            return true;
         }
         #endregion
 

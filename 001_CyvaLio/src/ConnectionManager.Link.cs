@@ -298,7 +298,8 @@ namespace CyvaLio
             Start();
         }
 
-        private static Task<CommandCompletedEventArgs> Exec(Command cmd)
+        /// <summary>Sends a command; the task ends with its completion.</summary>
+        internal static Task<CommandCompletedEventArgs> Exec(Command cmd)
         {
             var done = new TaskCompletionSource<CommandCompletedEventArgs>();
             cmd.Completed += (s, e) => done.TrySetResult(e);
@@ -306,7 +307,7 @@ namespace CyvaLio
             return done.Task;
         }
 
-        private static bool Ok(CommandCompletedEventArgs e)
+        internal static bool Ok(CommandCompletedEventArgs e)
             => e.Error == null && !e.Cancelled && e.Result?.Outcome == CommandResultOutcomes.CommandSuccess;
 
         /// <summary>

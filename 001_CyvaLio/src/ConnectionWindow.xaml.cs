@@ -249,7 +249,7 @@ namespace CyvaLio
                                 SearchState = SerachStates.Error;
                                 break;
 
-                            case BTSearchStates.Stopped:
+                            case BTSearchStates.End:
                                 SearchState = SerachStates.End;
                                 break;
                         }
@@ -478,7 +478,7 @@ namespace CyvaLio
 
             switch (State)
             {
-                case ConnectionState.Ok:
+                case ConnectionState.Connected:
                     BTConnect.IsEnabled = false;
                     BTSuspend.IsEnabled = false;
                     BTScan.IsEnabled = true;
@@ -515,9 +515,9 @@ namespace CyvaLio
 
                 // Locked falls through to NotFound: both are retried the same way and differ only
                 // in the final message.
-                case ConnectionState.Locked:
+                case ConnectionState.Error:
 
-                case ConnectionState.NotFound:
+                case ConnectionState.NoCarrier:
                     // The first failure switches the bar to a counter with room for 5 steps and
                     // turns Connect into Abort.
                     if (ConnectionRetryCount == 0)
@@ -544,12 +544,12 @@ namespace CyvaLio
                         BTScan.IsEnabled = true;
                         Connection.BluetoothAbortConnection();
 
-                        if (State == ConnectionState.NotFound)
+                        if (State == ConnectionState.NoCarrier)
                         {
                             MessageBox.Show(connectionFailMsg, connectFailMsg, MessageBoxButton.OK, MessageBoxImage.Exclamation);
                         }
 
-                        if (State == ConnectionState.Locked)
+                        if (State == ConnectionState.Error)
                         {
                             MessageBox.Show(connectionErrorMsg, connectFailMsg, MessageBoxButton.OK, MessageBoxImage.Exclamation);
                         }

@@ -167,7 +167,7 @@ namespace CyvaLio
 
             if (sender == null) return;
 
-            if (e.Error == null && e.Result.Outcome == CommandResultOutcomes.Success)
+            if (e.Error == null && e.Result.Outcome == CommandResultOutcomes.CommandSuccess)
             {
                 CommResources.TestStatus = cmd.Status;
                 if (CommResources.TestStatus == GetTestMode420mAStatus.test_mode.Test420mA)
@@ -231,7 +231,7 @@ namespace CyvaLio
             string msgOk = WPFLocalizeExtension.Engine.LocalizeDictionary.Instance.GetLocalizedObject("updateValueOk", null, WPFLocalizeExtension.Engine.LocalizeDictionary.Instance.Culture).ToString();
             string msgNotOk = WPFLocalizeExtension.Engine.LocalizeDictionary.Instance.GetLocalizedObject("updateValueFail", null, WPFLocalizeExtension.Engine.LocalizeDictionary.Instance.Culture).ToString();
 
-            if (e.Error == null && e.Result.Outcome == CommandResultOutcomes.Success)
+            if (e.Error == null && e.Result.Outcome == CommandResultOutcomes.CommandSuccess)
             {
                 MessageBox.Show(msgOk, msgTitle);
                 CommResources.TestStatus = NewStatus;
@@ -289,7 +289,7 @@ namespace CyvaLio
             string msgOk = WPFLocalizeExtension.Engine.LocalizeDictionary.Instance.GetLocalizedObject("updateValueOk", null, WPFLocalizeExtension.Engine.LocalizeDictionary.Instance.Culture).ToString();
             string msgNotOk = WPFLocalizeExtension.Engine.LocalizeDictionary.Instance.GetLocalizedObject("updateValueFail", null, WPFLocalizeExtension.Engine.LocalizeDictionary.Instance.Culture).ToString();
 
-            if (e.Error == null && e.Result.Outcome == CommandResultOutcomes.Success)
+            if (e.Error == null && e.Result.Outcome == CommandResultOutcomes.CommandSuccess)
             {
                 SetFlowButtonEnabled = true;
                 FlowValue = cmd.FlowLevel;
@@ -336,7 +336,7 @@ namespace CyvaLio
             string msgOk = WPFLocalizeExtension.Engine.LocalizeDictionary.Instance.GetLocalizedObject("updateValueOk", null, WPFLocalizeExtension.Engine.LocalizeDictionary.Instance.Culture).ToString();
             string msgNotOk = WPFLocalizeExtension.Engine.LocalizeDictionary.Instance.GetLocalizedObject("updateValueFail", null, WPFLocalizeExtension.Engine.LocalizeDictionary.Instance.Culture).ToString();
 
-            if (e.Error == null && e.Result.Outcome == CommandResultOutcomes.Success)
+            if (e.Error == null && e.Result.Outcome == CommandResultOutcomes.CommandSuccess)
             {
                 MessageBox.Show(msgOk, msgTitle);
                 FlowValue = cmd.FlowLevel;

@@ -2050,7 +2050,7 @@ namespace CyvaLio
                     return false;
             }
         }
-        private WritableByteTargetVariable _pressureMeasurePeriod = new WritableEnumTargetVariable();
+        private WritableByteTargetVariable _pressureMeasurePeriod = new WritableByteTargetVariable();
         public WritableByteTargetVariable PressureMeasurePeriod
         {
             get { return _pressureMeasurePeriod; }

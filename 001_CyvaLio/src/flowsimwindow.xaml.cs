@@ -71,7 +71,7 @@ namespace CyvaLio
             string updateStr = LocalizeDictionary.Instance.GetLocalizedObject("updateValueMsg", null, LocalizeDictionary.Instance.Culture).ToString();
             string updateOkStr = LocalizeDictionary.Instance.GetLocalizedObject("updateValueOk", null, LocalizeDictionary.Instance.Culture).ToString();
             string updateFailStr = LocalizeDictionary.Instance.GetLocalizedObject("updateValueFail", null, LocalizeDictionary.Instance.Culture).ToString();
-            if (e.Error == null && ((UniversalConnect.CommandResult)e.Result).Outcome == UniversalConnect.CommandResultOutcomes.Success)
+            if (e.Error == null && ((UniversalConnect.CommandResult)e.Result).Outcome == UniversalConnect.CommandResultOutcomes.CommandSuccess)
             {
                 // Updates the cached status so the app no longer treats flow simulation as active.
                 CommonResources.Instance.TestStatus = UniversalConnect.StdCommands.GetTestMode420mAStatus.test_mode.no_test;

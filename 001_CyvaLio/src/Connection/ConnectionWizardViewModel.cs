@@ -155,13 +155,10 @@ namespace CyvaLio.Connection
                     string Value;
                     switch (bts.Device)
                     {
-                        case BluetoothDevice.DeviceTypes.MUT5000_MUT6000:
-                            Value = "?";
-                            break;
                         case BluetoothDevice.DeviceTypes.MC406:
                             Value = "MC406";
                             break;
-                        case BluetoothDevice.DeviceTypes.MUT7000_M10:
+                        case BluetoothDevice.DeviceTypes.MUT7000:
                             Value = "MUT7000/M10";
                             break;
                         default:
@@ -319,7 +316,7 @@ namespace CyvaLio.Connection
                 // Emptied before the scan so the list only holds devices found by this run.
                 CommResources.BluetoothDevices.Clear();
 
-                if (this.Connection.Status != ConnectionManager.States.Connect)
+                if (this.Connection.Status != ConnectionManager.ConnectionStatus.Closed)
                 {
                     this.Connection.Stop();
                     this.Connection.Close();
@@ -336,7 +333,7 @@ namespace CyvaLio.Connection
                         ScanRunning = true;
 
                         SearchState = SerachStates.StartScan;
-                        ScanState = commPortHandler.BTSearchStates.Searching;
+                        ScanState = commPortHandler.BTSearchStates.Running;
                         ScanDevices();
                     }
                     else
@@ -385,13 +382,13 @@ namespace CyvaLio.Connection
                         // not handled below leaves SearchState on Searching, and the next pass
                         // polls again.
                         ScanState = await this.Connection.BluetoothSearchDevice(DevicesBuffer, 10);
-                        if (ScanState != commPortHandler.BTSearchStates.Searching)
+                        if (ScanState != commPortHandler.BTSearchStates.Running)
                         {
                             if (ScanState == commPortHandler.BTSearchStates.Timeout)
                                 SearchState = SerachStates.Timeout;
                             else if (ScanState == commPortHandler.BTSearchStates.Error)
                                 SearchState = SerachStates.Error;
-                            else if (ScanState == commPortHandler.BTSearchStates.Finished)
+                            else if (ScanState == commPortHandler.BTSearchStates.End)
                                 SearchState = SerachStates.End;
                         }
                         break;
@@ -469,13 +466,10 @@ namespace CyvaLio.Connection
                                     {
                                         switch (bts.Device)
                                         {
-                                            case BluetoothDevice.DeviceTypes.MUT5000_MUT6000:
-                                                Value = "?";
-                                                break;
                                             case BluetoothDevice.DeviceTypes.MC406:
                                                 Value = "MC406";
                                                 break;
-                                            case BluetoothDevice.DeviceTypes.MUT7000_M10:
+                                            case BluetoothDevice.DeviceTypes.MUT7000:
                                                 Value = "MUT7000/M10";
                                                 break;
                                             default:

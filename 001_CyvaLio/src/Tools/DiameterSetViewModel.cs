@@ -203,7 +203,7 @@ namespace CyvaLio.Tools
             if (e.PropertyName.Equals("Result"))
             {
                 CmdDialogParams.PropertyChanged -= CmdDialogParams_PropertyChanged;
-                if (CmdDialogParams.Result != CommandDialogParams.CommandDialogOutcomes.Wait)
+                if (CmdDialogParams.Result != CommandDialogParams.CommandDialogOutcomes.None)
                 {
                     switch (CmdDialogParams.Result)
                     {
@@ -239,7 +239,7 @@ namespace CyvaLio.Tools
                 (UInt16)1666,
                 password,
                 30u,
-                SendMode.Polite);
+                SendMode.Normal);
 
             // This subscription follows the same order as the register write: set up the request,
             // attach the handler, then send.
@@ -257,11 +257,11 @@ namespace CyvaLio.Tools
             UniversalConnect.Modbus.Commands cmd = sender as UniversalConnect.Modbus.Commands;
             switch (cmd.SendFunction_CommandResult.Result)
             {
-                case UniversalConnect.Modbus.Protocol.ModbusTransferResult.Successful:
+                case UniversalConnect.Modbus.Protocol.ModbusTransferResult.success:
                     MBCommands.SendFunctionCompleted -= MBCommands_FactoryWriteEbnable;
                     UpdateDiameter();
                     break;
-                case UniversalConnect.Modbus.Protocol.ModbusTransferResult.TransferFail:
+                case UniversalConnect.Modbus.Protocol.ModbusTransferResult.failed:
                     MBCommands.SendFunctionCompleted -= MBCommands_FactoryWriteEbnable;
                     // Light salmon marks a Modbus transfer failure on newer devices, while red
                     // marks a failure reported by the dialog on older ones.
@@ -283,7 +283,7 @@ namespace CyvaLio.Tools
                 Modbus.Map.Registri_CMD3_16.Diametro_sensore,
                 Modbus.Map.Registri_CMD3_16.Diametro_sensore,
                 30u,
-                SendMode.Polite);
+                SendMode.Normal);
             // The handler is attached after the request is prepared and before it is sent. It
             // detaches itself on the final result, so each press attaches exactly one handler.
             MBCommands.WriteRegistersCompleted += MBCommands_UpdateDiameterCompleted;
@@ -299,14 +299,14 @@ namespace CyvaLio.Tools
         {
             UniversalConnect.Modbus.Commands cmd = sender as UniversalConnect.Modbus.Commands;
 
-            if (cmd.WriteRegisters_CommandResult.Result == UniversalConnect.Modbus.Protocol.ModbusTransferResult.Successful)
+            if (cmd.WriteRegisters_CommandResult.Result == UniversalConnect.Modbus.Protocol.ModbusTransferResult.success)
             {
                 UIElements.Instance.RefreshData = true;
                 MBCommands.WriteRegistersCompleted -= MBCommands_UpdateDiameterCompleted;
                 SetButtonEnable = true;
                 NewDiameterSetResult = Brushes.LightGreen;
             }
-            else if (cmd.WriteRegisters_CommandResult.Result == UniversalConnect.Modbus.Protocol.ModbusTransferResult.TransferFail)
+            else if (cmd.WriteRegisters_CommandResult.Result == UniversalConnect.Modbus.Protocol.ModbusTransferResult.failed)
             {
                 UIElements.Instance.RefreshData = true;
                 MBCommands.WriteRegistersCompleted -= MBCommands_UpdateDiameterCompleted;

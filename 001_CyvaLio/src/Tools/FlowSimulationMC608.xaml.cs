@@ -128,7 +128,7 @@ namespace CyvaLio.Tools
         {
             // The completion handler is attached after SendCommand and before SendCommandSend, so
             // it is in place before the transfer starts.
-            MBCommands.SendCommand(this.Connection.portHandler, CommResources.UserMbAddress, CyvaLio.Modbus.Map.Comandi.CMD_ENTER_VERIFICATION, 0x00, 0x03, UniversalConnect.Modbus.Commands.SendMode.StopService);
+            MBCommands.SendCommand(this.Connection.portHandler, CommResources.UserMbAddress, CyvaLio.Modbus.Map.Comandi.CMD_ENTER_VERIFICATION, 0x00, 0x03, UniversalConnect.Modbus.Commands.SendMode.Normal);
             MBCommands.SendCommandCompleted += MBCommands_SendCommandCompleted;
             MBCommands.SendCommandSend();
         }
@@ -141,11 +141,11 @@ namespace CyvaLio.Tools
         {
             UniversalConnect.Modbus.Commands aCmd = sender as UniversalConnect.Modbus.Commands;
 
-            if (aCmd.SendCommand_CommandResult.Result == UniversalConnect.Modbus.Protocol.ModbusTransferResult.Success)
+            if (aCmd.SendCommand_CommandResult.Result == UniversalConnect.Modbus.Protocol.ModbusTransferResult.success)
             {
                 MBCommands.SendCommandCompleted -= MBCommands_SendCommandCompleted;
             }
-            else if (aCmd.SendCommand_CommandResult.Result == UniversalConnect.Modbus.Protocol.ModbusTransferResult.Failure)
+            else if (aCmd.SendCommand_CommandResult.Result == UniversalConnect.Modbus.Protocol.ModbusTransferResult.failed)
             {
                 MBCommands.SendCommandCompleted -= MBCommands_SendCommandCompleted;
             }
@@ -155,7 +155,7 @@ namespace CyvaLio.Tools
         {
             // The level goes in the command's data byte, and 0x03 is passed the same way as in the
             // other commands in this window.
-            MBCommands.SendCommand(this.Connection.portHandler, CommResources.UserMbAddress, CyvaLio.Modbus.Map.Comandi.ENABLE_SIMUL, FlowPercValue, 0x03, UniversalConnect.Modbus.Commands.SendMode.StopService);
+            MBCommands.SendCommand(this.Connection.portHandler, CommResources.UserMbAddress, CyvaLio.Modbus.Map.Comandi.ENABLE_SIMUL, FlowPercValue, 0x03, UniversalConnect.Modbus.Commands.SendMode.Normal);
             MBCommands.SendCommandCompleted += MBCommands_SetSimulationLevelCompleted;
             MBCommands.SendCommandSend();
         }
@@ -168,14 +168,14 @@ namespace CyvaLio.Tools
         {
             UniversalConnect.Modbus.Commands aCmd = sender as UniversalConnect.Modbus.Commands;
 
-            if (aCmd.SendCommand_CommandResult.Result == UniversalConnect.Modbus.Protocol.ModbusTransferResult.Success)
+            if (aCmd.SendCommand_CommandResult.Result == UniversalConnect.Modbus.Protocol.ModbusTransferResult.success)
             {
                 MBCommands.SendCommandCompleted -= MBCommands_SetSimulationLevelCompleted;
                 // Marks simulation as on, so the next toggle sends DISABLE_SIMUL.
                 SetFlowPercButtonEnabled = true;
                 EnableDisableMsg = "Disable Simulation";
             }
-            else if (aCmd.SendCommand_CommandResult.Result == UniversalConnect.Modbus.Protocol.ModbusTransferResult.Failure)
+            else if (aCmd.SendCommand_CommandResult.Result == UniversalConnect.Modbus.Protocol.ModbusTransferResult.failed)
             {
                 MBCommands.SendCommandCompleted -= MBCommands_SetSimulationLevelCompleted;
             }
@@ -184,7 +184,7 @@ namespace CyvaLio.Tools
         private void SetSimulationOff()
         {
             // DISABLE_SIMUL needs no level, so the data byte is 0.
-            MBCommands.SendCommand(this.Connection.portHandler, CommResources.UserMbAddress, CyvaLio.Modbus.Map.Comandi.DISABLE_SIMUL, 0x00, 0x03, UniversalConnect.Modbus.Commands.SendMode.StopService);
+            MBCommands.SendCommand(this.Connection.portHandler, CommResources.UserMbAddress, CyvaLio.Modbus.Map.Comandi.DISABLE_SIMUL, 0x00, 0x03, UniversalConnect.Modbus.Commands.SendMode.Normal);
             MBCommands.SendCommandCompleted += MBCommands_SetSimulationOffCompleted;
             MBCommands.SendCommandSend();
         }
@@ -197,13 +197,13 @@ namespace CyvaLio.Tools
         {
             UniversalConnect.Modbus.Commands aCmd = sender as UniversalConnect.Modbus.Commands;
 
-            if (aCmd.SendCommand_CommandResult.Result == UniversalConnect.Modbus.Protocol.ModbusTransferResult.Success)
+            if (aCmd.SendCommand_CommandResult.Result == UniversalConnect.Modbus.Protocol.ModbusTransferResult.success)
             {
                 MBCommands.SendCommandCompleted -= MBCommands_SetSimulationOffCompleted;
                 SetFlowPercButtonEnabled = false;
                 EnableDisableMsg = "Enable Simulation";
             }
-            else if (aCmd.SendCommand_CommandResult.Result == UniversalConnect.Modbus.Protocol.ModbusTransferResult.Failure)
+            else if (aCmd.SendCommand_CommandResult.Result == UniversalConnect.Modbus.Protocol.ModbusTransferResult.failed)
             {
                 MBCommands.SendCommandCompleted -= MBCommands_SetSimulationOffCompleted;
             }

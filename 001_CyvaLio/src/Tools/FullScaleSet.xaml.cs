@@ -293,7 +293,7 @@ namespace CyvaLio.Tools
             SetFS = sender as UniversalConnect.StdCommands.WriteEEPROM;
             if (SetFS == null) { return; }
 
-            if ((e.Error == null) && (((CommandResult)e.Result).Outcome == CommandResultOutcomes.Success))
+            if ((e.Error == null) && (((CommandResult)e.Result).Outcome == CommandResultOutcomes.CommandSuccess))
             {
                 SetButtonEnable = true;
                 NewFullScaleBck = Brushes.LightGreen;
@@ -315,7 +315,7 @@ namespace CyvaLio.Tools
             sendBuffer[0] = 0xD685;
             // Writes one register value with a timeout argument of 30. The full-scale write is
             // chained to its success.
-            MBCommands.SendFunction(this.Connection.portHandler, CommResources.UserMbAddress, 1666, sendBuffer, 30, UniversalConnect.Modbus.Commands.SendMode.StopService);
+            MBCommands.SendFunction(this.Connection.portHandler, CommResources.UserMbAddress, 1666, sendBuffer, 30, UniversalConnect.Modbus.Commands.SendMode.Normal);
             MBCommands.SendFunctionCompleted += MBCommands_FactoryWriteEbnable;
             MBCommands.SendFunctionSend();
         }
@@ -328,12 +328,12 @@ namespace CyvaLio.Tools
         {
             UniversalConnect.Modbus.Commands aCmd = sender as UniversalConnect.Modbus.Commands;
 
-            if (aCmd.SendFunction_CommandResult.Result == UniversalConnect.Modbus.Protocol.ModbusTransferResult.Success)
+            if (aCmd.SendFunction_CommandResult.Result == UniversalConnect.Modbus.Protocol.ModbusTransferResult.success)
             {
                 MBCommands.SendFunctionCompleted -= MBCommands_FactoryWriteEbnable;
                 UpdateFS();
             }
-            else if (aCmd.SendFunction_CommandResult.Result == UniversalConnect.Modbus.Protocol.ModbusTransferResult.Failure)
+            else if (aCmd.SendFunction_CommandResult.Result == UniversalConnect.Modbus.Protocol.ModbusTransferResult.failed)
             {
                 MBCommands.SendFunctionCompleted -= MBCommands_FactoryWriteEbnable;
                 SetButtonEnable = false;
@@ -361,7 +361,7 @@ namespace CyvaLio.Tools
                     CyvaLio.Modbus.Map.Registri_CMD3_16.FullScale_m3,
                     CyvaLio.Modbus.Map.Registri_CMD3_16.FullScale_m3,
                     30,
-                    UniversalConnect.Modbus.Commands.SendMode.StopService);
+                    UniversalConnect.Modbus.Commands.SendMode.Normal);
                 MBCommands.WriteRegistersCompleted += MBCommands_WriteFSCompleted;
                 MBCommands.WriteRegistersSend();
             
@@ -375,7 +375,7 @@ namespace CyvaLio.Tools
         {
             UniversalConnect.Modbus.Commands aCmd = sender as UniversalConnect.Modbus.Commands;
 
-            if (aCmd.WriteRegisters_CommandResult.Result == UniversalConnect.Modbus.Protocol.ModbusTransferResult.Success)
+            if (aCmd.WriteRegisters_CommandResult.Result == UniversalConnect.Modbus.Protocol.ModbusTransferResult.success)
             {
                 UIElements.Instance.RefreshData = true;
                 MBCommands.WriteRegistersCompleted -= MBCommands_WriteFSCompleted;
@@ -393,7 +393,7 @@ namespace CyvaLio.Tools
                     NewFullScaleBck = Brushes.LightGreen;
                 }
             }
-            else if (aCmd.WriteRegisters_CommandResult.Result == UniversalConnect.Modbus.Protocol.ModbusTransferResult.Failure)
+            else if (aCmd.WriteRegisters_CommandResult.Result == UniversalConnect.Modbus.Protocol.ModbusTransferResult.failed)
             {
                 UIElements.Instance.RefreshData = true;
                 MBCommands.WriteRegistersCompleted -= MBCommands_WriteFSCompleted;
@@ -481,7 +481,7 @@ namespace CyvaLio.Tools
                 MC608_Device.FlowrateFullScale.Info,
                 MC608_Device.FlowrateFullScale.Info,
                 3,
-                UniversalConnect.Modbus.Commands.SendMode.StopService);
+                UniversalConnect.Modbus.Commands.SendMode.Normal);
             MBCommands.ReadRegistersCompleted += MBCommands_ReadFullScaleCompleted;
             MBCommands.ReadRegistersSend();
         }
@@ -494,7 +494,7 @@ namespace CyvaLio.Tools
         {
             UniversalConnect.Modbus.Commands aCmd = sender as UniversalConnect.Modbus.Commands;
 
-            if (aCmd.ReadRegisters_CommandResult.Result == UniversalConnect.Modbus.Protocol.ModbusTransferResult.Success)
+            if (aCmd.ReadRegisters_CommandResult.Result == UniversalConnect.Modbus.Protocol.ModbusTransferResult.success)
             {
                 MBCommands.ReadRegistersCompleted -= MBCommands_ReadFullScaleCompleted;
                 // Shows the value read back with two decimals. The velocity and cut-off, however,

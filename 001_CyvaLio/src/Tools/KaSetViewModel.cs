@@ -180,7 +180,7 @@ namespace CyvaLio.Tools
 
             // Sends the write-enable command to the user address. Only after it reports OK is the
             // value itself written.
-            MBCommands.SendFunction(Connection.portHandler, CommResources.UserMbAddress, 1666, setKa, 30u, Commands.SendMode.ManualMode);
+            MBCommands.SendFunction(Connection.portHandler, CommResources.UserMbAddress, 1666, setKa, 30u, Commands.SendMode.Normal);
             // Subscribing after SendFunction but before SendFunctionSend means the completion
             // cannot be raised before the handler is attached.
             MBCommands.SendFunctionCompleted += MBCommands_FactoryWriteEbnable;
@@ -193,7 +193,7 @@ namespace CyvaLio.Tools
 
             // Results other than OK and HandlerFault do nothing and leave the handler subscribed,
             // so the same handler will also react to a later completion.
-            if (mbCmd.SendFunction_CommandResult.Result == UniversalConnect.Modbus.Protocol.ModbusTransferResult.OK)
+            if (mbCmd.SendFunction_CommandResult.Result == UniversalConnect.Modbus.Protocol.ModbusTransferResult.success)
             {
                 // Primo comando di conferma terminato correttamente
                 MBCommands.SendFunctionCompleted -= MBCommands_FactoryWriteEbnable;
@@ -213,7 +213,7 @@ namespace CyvaLio.Tools
                 return;
             }
 
-            if (mbCmd.SendFunction_CommandResult.Result == UniversalConnect.Modbus.Protocol.ModbusTransferResult.HandlerFault)
+            if (mbCmd.SendFunction_CommandResult.Result == UniversalConnect.Modbus.Protocol.ModbusTransferResult.failed)
             {
                 // Comando di conferma terminato con errore
                 MBCommands.SendFunctionCompleted -= MBCommands_FactoryWriteEbnable;
@@ -233,7 +233,7 @@ namespace CyvaLio.Tools
         {
             // Passes the same register as both the first and the last, so only KA_main is written.
             // The value comes from MC608.Taratura, which SetNewKA filled.
-            MBCommands.WriteRegisters(Connection.portHandler, MC608_Device.Registers, CommResources.UserMbAddress, Modbus.Map.Registri_CMD3_16.KA_main, Modbus.Map.Registri_CMD3_16.KA_main, 30u, Commands.SendMode.ManualMode);
+            MBCommands.WriteRegisters(Connection.portHandler, MC608_Device.Registers, CommResources.UserMbAddress, Modbus.Map.Registri_CMD3_16.KA_main, Modbus.Map.Registri_CMD3_16.KA_main, 30u, Commands.SendMode.Normal);
             MBCommands.WriteRegistersCompleted += MBCommands_UpdateKACompleted;
             MBCommands.WriteRegistersSend();
         }
@@ -242,7 +242,7 @@ namespace CyvaLio.Tools
         {
             var mbCmd = sender as UniversalConnect.Modbus.Commands;
 
-            if (mbCmd.WriteRegisters_CommandResult.Result == UniversalConnect.Modbus.Protocol.ModbusTransferResult.OK)
+            if (mbCmd.WriteRegisters_CommandResult.Result == UniversalConnect.Modbus.Protocol.ModbusTransferResult.success)
             {
                 // Forzo l'aggiornamento delle variabili
                 UIElements.Instance.RefreshData = true;
@@ -254,7 +254,7 @@ namespace CyvaLio.Tools
                 return;
             }
 
-            if (mbCmd.WriteRegisters_CommandResult.Result == UniversalConnect.Modbus.Protocol.ModbusTransferResult.HandlerFault)
+            if (mbCmd.WriteRegisters_CommandResult.Result == UniversalConnect.Modbus.Protocol.ModbusTransferResult.failed)
             {
                 // Forzo l'aggiornamento delle variabili
                 UIElements.Instance.RefreshData = true;
@@ -313,7 +313,7 @@ namespace CyvaLio.Tools
         {
             // Writes only the Diametro_sensore register, using the value that SetNewDn placed in
             // MC608.Sensore.
-            MBCommands.WriteRegisters(Connection.portHandler, MC608_Device.Registers, CommResources.UserMbAddress, Modbus.Map.Registri_CMD3_16.Diametro_sensore, Modbus.Map.Registri_CMD3_16.Diametro_sensore, 30u, Commands.SendMode.ManualMode);
+            MBCommands.WriteRegisters(Connection.portHandler, MC608_Device.Registers, CommResources.UserMbAddress, Modbus.Map.Registri_CMD3_16.Diametro_sensore, Modbus.Map.Registri_CMD3_16.Diametro_sensore, 30u, Commands.SendMode.Normal);
             MBCommands.WriteRegistersCompleted += MBCommands_UpdateDnCompleted;
             MBCommands.WriteRegistersSend();
         }
@@ -323,7 +323,7 @@ namespace CyvaLio.Tools
 
             var mbCmd = sender as UniversalConnect.Modbus.Commands;
 
-            if (mbCmd.WriteRegisters_CommandResult.Result == UniversalConnect.Modbus.Protocol.ModbusTransferResult.OK)
+            if (mbCmd.WriteRegisters_CommandResult.Result == UniversalConnect.Modbus.Protocol.ModbusTransferResult.success)
             {
                 // Forzo l'aggiornamento delle variabili
                 UIElements.Instance.RefreshData = true;
@@ -335,7 +335,7 @@ namespace CyvaLio.Tools
                 return;
             }
 
-            if (mbCmd.WriteRegisters_CommandResult.Result == UniversalConnect.Modbus.Protocol.ModbusTransferResult.HandlerFault)
+            if (mbCmd.WriteRegisters_CommandResult.Result == UniversalConnect.Modbus.Protocol.ModbusTransferResult.failed)
             {
                 // Forzo l'aggiornamento delle variabili
                 UIElements.Instance.RefreshData = true;

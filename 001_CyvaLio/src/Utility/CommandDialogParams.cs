@@ -1,7 +1,6 @@
 using PelneTia;
 using UniversalConnect;
 using System.Timers;
-using FieldVerificator;
 using System.Windows;
 using System.Windows.Input;
 using System;
@@ -108,7 +107,7 @@ namespace CyvaLio.Utility
             }
 
             CommandResult res = e.Result as CommandResult;
-            if (res.Outcome != CommandResultOutcomes.Success)
+            if (res.Outcome != CommandResultOutcomes.CommandSuccess)
             {
 
                 if (res.Message.Contains("Board Id doesn't match"))

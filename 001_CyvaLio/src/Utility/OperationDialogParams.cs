@@ -147,7 +147,7 @@ namespace CyvaLio.Utility {
             }
             else {  // execution completed
                 CommandResult cmdRes = e.Result as CommandResult;
-                if (cmdRes.Outcome != CommandResultOutcomes.Success) {
+                if (cmdRes.Outcome != CommandResultOutcomes.CommandSuccess) {
                     Message = "Failed";
                     if (OutMsgLevel > outMsgLevels.errors_only) {
                         SubMessage = cmdRes.Message;  // Command return message

@@ -1,5 +1,6 @@
 using PelneTia;
 using UniversalConnect.Memory;
+using UniversalConnect.StdCommands;
 
 namespace CyvaLio.Utility;
 
@@ -98,4 +99,25 @@ public class PasswordAccessDialogViewModel : ObservableObject
             return true;
         }
     }
+
+    /// <summary>
+    /// Checks the current password (given unless it is shown, in advanced mode) and the new one,
+    /// typed twice, then writes the new one to the device. Null when done, else why not.
+    /// </summary>
+    public async System.Threading.Tasks.Task<string> ChangePassword(string oldPassword, string newPassword, string confirmPassword)
+    {
+        WritableUInt32TargetVariable password = UserInterface.Password;
+        if (password == null || Connection.portHandler == null) return "No device connected";
+        if (!CheckPassword(oldPassword)) return "Wrong password";
+        if (!uint.TryParse(newPassword, out uint value) || newPassword != confirmPassword) return "The new password must be the same number twice";
+        await Connection.OneshotMode();
+        password.Value = value;
+        bool written = ConnectionManager.Ok(await ConnectionManager.Exec(new WriteEEPROM(Connection.portHandler) { Variable = password }));
+        Connection.Start();
+        return written ? null : "Write failed";
+    }
+
+    /// <summary>The password given is the device's (always, in advanced mode).</summary>
+    public bool CheckPassword(string password)
+        => !OldPasswordEnabled || (uint.TryParse(password, out uint value) && UserInterface.Password != null && value == UserInterface.Password.Value);
 }

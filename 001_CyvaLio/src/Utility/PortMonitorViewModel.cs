@@ -1,7 +1,6 @@
 using PelneTia;
 using UniversalConnect.Utility;
 using UniversalConnect.Memory;
-using UniversalConnect.Protocol;
 using UniversalConnect.StdCommands;
 using System;
 using System.Collections.Generic;
@@ -84,9 +83,9 @@ public class PortMonitorViewModel : ObservableObject
         // A CollectionView over a dictionary yields KeyValuePair items: Key is the label shown,
         // Value is the PortMonitor mode.
         Dictionary<String, PortMonitor.MonitorModes> dict = new Dictionary<String, PortMonitor.MonitorModes>(); 
-        dict.Add("All", PortMonitor.MonitorModes.TrfcAll);
-        dict.Add("Protocol", PortMonitor.MonitorModes.TrfcModbus);
-        dict.Add("Bluetooth", PortMonitor.MonitorModes.TrfcBluetooth);
+        dict.Add("All", PortMonitor.MonitorModes.All);
+        dict.Add("Protocol", PortMonitor.MonitorModes.Protocol);
+        dict.Add("Bluetooth", PortMonitor.MonitorModes.BluetoothService);
         PortFilters = new CollectionView(dict);
        
         StartMonitorEnabled = true;

@@ -397,7 +397,7 @@ namespace CyvaLio.ViewModels
 
             // Only after a confirmed set is the clock read back, so CheckDeviceClock compares
             // against what the device now holds.
-            if (e.Error == null && ((CommandResult)e.Result).Outcome == CommandResultOutcomes.Success)
+            if (e.Error == null && ((CommandResult)e.Result).Outcome == CommandResultOutcomes.CommandSuccess)
             {
                 GetClockFromUpdate();
             }
@@ -422,7 +422,7 @@ namespace CyvaLio.ViewModels
             if (sender == null) return;
 
 
-            if (e.Error == null && ((CommandResult)e.Result).Outcome == CommandResultOutcomes.Success)
+            if (e.Error == null && ((CommandResult)e.Result).Outcome == CommandResultOutcomes.CommandSuccess)
             {
                 // Only the date part of the device time is stored.
                 CommResources.DeviceDateTime = cmd.Date_Time.Date;

@@ -177,7 +177,7 @@ namespace CyvaLio.ViewModels
                 // Any running connection is stopped and closed before the dongle is put into
                 // programming mode, because the scan commands go over the same port.
                 CommResources.BluetoothDevices.Clear();
-                if (Connection.Status != CommonResources.ConnectionStatusValues.Disconnected)
+                if (Connection.Status != ConnectionManager.ConnectionStatus.Closed)
                 {
                     Connection.Stop();
                     Connection.Close();
@@ -194,7 +194,7 @@ namespace CyvaLio.ViewModels
                         SearchDevicesEnabled = false;
                         ScanRunning = true;
                         SearchState = SerachStates.StartScan;
-                        ScanState = commPortHandler.BTSearchStates.Searching;
+                        ScanState = commPortHandler.BTSearchStates.Running;
                         ScanDevices();
                     }
                     else
@@ -243,22 +243,22 @@ namespace CyvaLio.ViewModels
                         }
                         else
                         {
-                            ScanState = commPortHandler.BTSearchStates.Errors;
+                            ScanState = commPortHandler.BTSearchStates.Error;
                             SearchState = SerachStates.Error;
                         }
                         break;
 
                     case SerachStates.Searching:
                         ScanState = await Connection.BluetoothSearchDevice(DevicesBuffer, 10);
-                        if(ScanState == commPortHandler.BTSearchStates.Finished)
+                        if(ScanState == commPortHandler.BTSearchStates.End)
                         {
                             SearchState = SerachStates.End;
                         }
-                        else if(ScanState == commPortHandler.BTSearchStates.TimeOut)
+                        else if(ScanState == commPortHandler.BTSearchStates.Timeout)
                         {
                             SearchState = SerachStates.Timeout;
                         }
-                        else if(ScanState == commPortHandler.BTSearchStates.Errors)
+                        else if(ScanState == commPortHandler.BTSearchStates.Error)
                         {
                             SearchState = SerachStates.Error;
                         }
@@ -843,7 +843,7 @@ namespace CyvaLio.ViewModels
 
         private void AutodetectCOM_Tick(object sender, EventArgs e)
         {
-            if (Connection.Status == CommonResources.ConnectionStatusValues.Disconnected)
+            if (Connection.Status == ConnectionManager.ConnectionStatus.Closed)
             {
                 CommResources.UpdateDeviceReady();
             }
@@ -982,7 +982,7 @@ namespace CyvaLio.ViewModels
             if (e.PropertyName == "Result")
             {
                 OperationDialogParams.PropertyChanged -= OperationDialogParams_PropertyChanged;
-                if (OperationDialogParams.Result != OperationDialogParams.OperationDialogOutcomes.NO_RESULT)
+                if (OperationDialogParams.Result != OperationDialogParams.OperationDialogOutcomes.None)
                 {
                     switch (OperationDialogParams.Result)
                     {
@@ -1319,7 +1319,7 @@ namespace CyvaLio.ViewModels
         {
             if (e.PropertyName == "Result")
             {
-                if (CommandDialogParams.Result != CommandDialogParams.CommandDialogOutcomes.NO_RESULT)
+                if (CommandDialogParams.Result != CommandDialogParams.CommandDialogOutcomes.None)
                 {
                     // Only on success is the local error display cleared and a fresh error read
                     // flagged as pending. Both paths close the dialog and restart the connection.
@@ -1563,7 +1563,7 @@ namespace CyvaLio.ViewModels
         }
         private void UpdatePulse()
         {
-            MBCommands.WriteRegisters(Connection.portHandler, MC608_Device.Registers, CommResources.UserMbAddress, Registri_CMD3_16.VpulseUT, Registri_CMD3_16.MaxPulsesFreq, 3, Commands.SendMode.DEFERRED);
+            MBCommands.WriteRegisters(Connection.portHandler, MC608_Device.Registers, CommResources.UserMbAddress, Registri_CMD3_16.VpulseUT, Registri_CMD3_16.MaxPulsesFreq, 3, Commands.SendMode.Normal);
             MBCommands.WriteRegistersCompleted += new PropertyChangedEventHandler(MBCommands_UpdatePulseCompleted);
             MBCommands.WriteRegistersSend();
         }
@@ -1576,7 +1576,7 @@ namespace CyvaLio.ViewModels
         private void MBCommands_UpdatePulseCompleted(object sender, PropertyChangedEventArgs e)
         {
             Commands cmd = sender as Commands;
-            if (cmd.WriteRegisters_CommandResult.Result == ModbusTransferResult.SUCCESS)
+            if (cmd.WriteRegisters_CommandResult.Result == ModbusTransferResult.success)
             {
                 UIElements.Instance.RefreshData = true;
                 MBCommands.WriteRegistersCompleted -= MBCommands_UpdatePulseCompleted;
@@ -1584,7 +1584,7 @@ namespace CyvaLio.ViewModels
                 SuccessUploadingShow();
                 Connection.MBWorkingTimerStart();
             }
-            else if (cmd.WriteRegisters_CommandResult.Result == ModbusTransferResult.ERROR)
+            else if (cmd.WriteRegisters_CommandResult.Result == ModbusTransferResult.failed)
             {
                 UIElements.Instance.RefreshData = true;
                 MBCommands.WriteRegistersCompleted -= MBCommands_UpdatePulseCompleted;
@@ -1633,19 +1633,19 @@ namespace CyvaLio.ViewModels
         private void FactoryWriteEbnable()
         {
             ushort[] buf ={ 54917 };
-            MBCommands.SendFunction(Connection.portHandler, CommResources.UserMbAddress, 1666, buf, 3, Commands.SendMode.DEFERRED);
+            MBCommands.SendFunction(Connection.portHandler, CommResources.UserMbAddress, 1666, buf, 3, Commands.SendMode.Normal);
             MBCommands.SendFunctionCompleted += new PropertyChangedEventHandler(MBCommands_FactoryWriteEbnable);
             MBCommands.SendFunctionSend();
         }
         private void MBCommands_FactoryWriteEbnable(object sender, PropertyChangedEventArgs e)
         {
             Commands cmd = sender as Commands;
-            if (cmd.SendFunction_CommandResult.Result == ModbusTransferResult.SUCCESS)
+            if (cmd.SendFunction_CommandResult.Result == ModbusTransferResult.success)
             {
                 MBCommands.SendFunctionCompleted -= MBCommands_FactoryWriteEbnable;
                 UpdateSensor();
             }
-            else if (cmd.SendFunction_CommandResult.Result == ModbusTransferResult.ERROR)
+            else if (cmd.SendFunction_CommandResult.Result == ModbusTransferResult.failed)
             {
                 MBCommands.SendFunctionCompleted -= MBCommands_FactoryWriteEbnable;
                 SensorEnabled = true;
@@ -1655,20 +1655,20 @@ namespace CyvaLio.ViewModels
         }
         private void UpdateSensor()
         {
-            MBCommands.WriteRegisters(Connection.portHandler, MC608_Device.Registers, CommResources.UserMbAddress, Registri_CMD3_16.Serial_convert, Registri_CMD3_16.Diametro_sensore, 3, Commands.SendMode.DEFERRED);
+            MBCommands.WriteRegisters(Connection.portHandler, MC608_Device.Registers, CommResources.UserMbAddress, Registri_CMD3_16.Serial_convert, Registri_CMD3_16.Diametro_sensore, 3, Commands.SendMode.Normal);
             MBCommands.WriteRegistersCompleted += new PropertyChangedEventHandler(MBCommands_UpdateSensorCompleted);
             MBCommands.WriteRegistersSend();
         }
         private void MBCommands_UpdateSensorCompleted(object sender, PropertyChangedEventArgs e)
         {
             Commands cmd = sender as Commands;
-            if (cmd.WriteRegisters_CommandResult.Result == ModbusTransferResult.SUCCESS)
+            if (cmd.WriteRegisters_CommandResult.Result == ModbusTransferResult.success)
             {
                 UIElements.Instance.RefreshData = true;
                 MBCommands.WriteRegistersCompleted -= MBCommands_UpdateSensorCompleted;
                 UpdateKA();
             }
-            else if (cmd.WriteRegisters_CommandResult.Result == ModbusTransferResult.ERROR)
+            else if (cmd.WriteRegisters_CommandResult.Result == ModbusTransferResult.failed)
             {
                 UIElements.Instance.RefreshData = true;
                 MBCommands.WriteRegistersCompleted -= MBCommands_UpdateSensorCompleted;
@@ -1681,14 +1681,14 @@ namespace CyvaLio.ViewModels
         {
             // Writes the single KA_main register, using 30 as the last argument instead of the 3
             // used elsewhere.
-            MBCommands.WriteRegisters(Connection.portHandler, MC608_Device.Registers, CommResources.UserMbAddress, Registri_CMD3_16.KA_main, Registri_CMD3_16.KA_main, 30, Commands.SendMode.DEFERRED);
+            MBCommands.WriteRegisters(Connection.portHandler, MC608_Device.Registers, CommResources.UserMbAddress, Registri_CMD3_16.KA_main, Registri_CMD3_16.KA_main, 30, Commands.SendMode.Normal);
             MBCommands.WriteRegistersCompleted += new PropertyChangedEventHandler(MBCommands_UpdateKACompleted);
             MBCommands.WriteRegistersSend();
         }
         private void MBCommands_UpdateKACompleted(object sender, PropertyChangedEventArgs e)
         {
             Commands cmd = sender as Commands;
-            if (cmd.WriteRegisters_CommandResult.Result == ModbusTransferResult.SUCCESS)
+            if (cmd.WriteRegisters_CommandResult.Result == ModbusTransferResult.success)
             {
                 UIElements.Instance.RefreshData = true;
                 MBCommands.WriteRegistersCompleted -= MBCommands_UpdateKACompleted;
@@ -1696,7 +1696,7 @@ namespace CyvaLio.ViewModels
                 SuccessUploadingShow();
                 Connection.MBWorkingTimerStart();
             }
-            else if (cmd.WriteRegisters_CommandResult.Result == ModbusTransferResult.ERROR)
+            else if (cmd.WriteRegisters_CommandResult.Result == ModbusTransferResult.failed)
             {
                 UIElements.Instance.RefreshData = true;
                 MBCommands.WriteRegistersCompleted -= MBCommands_UpdateKACompleted;
@@ -1731,14 +1731,14 @@ namespace CyvaLio.ViewModels
         private void UpdateTUnit()
         {
 
-            MBCommands.WriteRegisters(Connection.portHandler, MC608_Device.Registers, CommResources.UserMbAddress, Registri_CMD3_16.VflowUT, Registri_CMD3_16.VaccUT, 3, Commands.SendMode.DEFERRED);
+            MBCommands.WriteRegisters(Connection.portHandler, MC608_Device.Registers, CommResources.UserMbAddress, Registri_CMD3_16.VflowUT, Registri_CMD3_16.VaccUT, 3, Commands.SendMode.Normal);
             MBCommands.WriteRegistersCompleted += new PropertyChangedEventHandler(MBCommands_UpdateTUnitCompleted);
             MBCommands.WriteRegistersSend();
         }
         private void MBCommands_UpdateTUnitCompleted(object sender, PropertyChangedEventArgs e)
         {
             Commands cmd = sender as Commands;
-            if (cmd.WriteRegisters_CommandResult.Result == ModbusTransferResult.SUCCESS)
+            if (cmd.WriteRegisters_CommandResult.Result == ModbusTransferResult.success)
             {
                 UIElements.Instance.RefreshData = true;
                 MBCommands.WriteRegistersCompleted -= MBCommands_UpdateTUnitCompleted;
@@ -1746,7 +1746,7 @@ namespace CyvaLio.ViewModels
                 SuccessUploadingShow();
                 Connection.MBWorkingTimerStart();
             }
-            else if (cmd.WriteRegisters_CommandResult.Result == ModbusTransferResult.ERROR)
+            else if (cmd.WriteRegisters_CommandResult.Result == ModbusTransferResult.failed)
             {
                 UIElements.Instance.RefreshData = true;
                 MBCommands.WriteRegistersCompleted -= MBCommands_UpdateTUnitCompleted;
@@ -1780,14 +1780,14 @@ namespace CyvaLio.ViewModels
         }
         private void UpdateCutOff()
         {
-            MBCommands.WriteRegisters(Connection.portHandler, MC608_Device.Registers, CommResources.UserMbAddress, Registri_CMD3_16.CutOffPercent, Registri_CMD3_16.CutOffPercent, 3, Commands.SendMode.DEFERRED);
+            MBCommands.WriteRegisters(Connection.portHandler, MC608_Device.Registers, CommResources.UserMbAddress, Registri_CMD3_16.CutOffPercent, Registri_CMD3_16.CutOffPercent, 3, Commands.SendMode.Normal);
             MBCommands.WriteRegistersCompleted += new PropertyChangedEventHandler(MBCommands_UpdateCutOffCompleted);
             MBCommands.WriteRegistersSend();
         }
         private void MBCommands_UpdateCutOffCompleted(object sender, PropertyChangedEventArgs e)
         {
             Commands cmd = sender as Commands;
-            if (cmd.WriteRegisters_CommandResult.Result == ModbusTransferResult.SUCCESS)
+            if (cmd.WriteRegisters_CommandResult.Result == ModbusTransferResult.success)
             {
                 UIElements.Instance.RefreshData = true;
                 MBCommands.WriteRegistersCompleted -= MBCommands_UpdateCutOffCompleted;
@@ -1795,7 +1795,7 @@ namespace CyvaLio.ViewModels
                 SuccessUploadingShow();
                 Connection.MBWorkingTimerStart();
             }
-            else if (cmd.WriteRegisters_CommandResult.Result == ModbusTransferResult.ERROR)
+            else if (cmd.WriteRegisters_CommandResult.Result == ModbusTransferResult.failed)
             {
                 UIElements.Instance.RefreshData = true;
                 MBCommands.WriteRegistersCompleted -= MBCommands_UpdateCutOffCompleted;
