@@ -31,7 +31,8 @@ namespace CyvaLio
 
         public enum UploadStatus { None, Request, FactoryRequest, BackupRestore, Success, Fail }
         public enum FactorySaveModes { Converter, Ecls, Sensor, Recovery, DataCalib }
-        public enum DisconnectionMode { Normal, Restart }
+        /// <summary>Normal and Update hang up the device, Restart resets the dongle, Forced has the device drop the link first.</summary>
+        public enum DisconnectionMode { Normal, Restart, Update, Forced }
         /// <summary>Milliseconds an exchange under way is given to end before the link is handed over.</summary>
         public enum OneshotDelayTime { Command = 500, Disconnect = 2000 }
 
@@ -169,6 +170,7 @@ namespace CyvaLio
             Identified = false;
             FirstDataReceived = false;
             AllBundleReceived = false;
+            COMBoardResetted = false;
             switch (CommResources.ConnectionType)
             {
                 case CommonResources.ConnType.Modbus:
@@ -367,6 +369,12 @@ namespace CyvaLio
                 return false;
             }
             DeviceParameters.RunningKey = key;
+            DeviceParameters.RunningDevice = key switch
+            {
+                Parameters.RunningKeys.MC808 => Parameters.ConverterModels.MC808,
+                Parameters.RunningKeys.MC7000 => Parameters.ConverterModels.MC7000,
+                _ => Parameters.ConverterModels.MC406,
+            };
             DeviceParameters.LoadXmlFile(CommResources.SettingsFolder + file);
             Message = "Reading parameters...";
             foreach (ParameterView p in DeviceParameters.DeviceParametersViewList)
@@ -474,16 +482,18 @@ namespace CyvaLio
         }
 
         /// <summary>
-        /// Normal: hangs up the device. Restart: resets the dongle. Either way the dongle's port is
-        /// closed; true when the dongle answered.
+        /// Ends the Bluetooth connection as the mode says; the dongle's port is then closed. True
+        /// when the dongle answered.
         /// </summary>
         public async Task<bool> CloseBluetoothConnection(DisconnectionMode mode)
         {
             Stop();
             bool ok = false;
+            if (mode == DisconnectionMode.Forced && portHandler != null)
+                await Exec(new ForceCloseBTConn(portHandler));
             if (portHandler != null && (portHandler.IsOpen || portHandler.open()))
-                ok = mode == DisconnectionMode.Normal ? await portHandler.BT_Disconnect() : await portHandler.BT_Reset();
-            if (ok || mode == DisconnectionMode.Restart) BluetoothConnected = false;
+                ok = mode == DisconnectionMode.Restart ? await portHandler.BT_Reset() : await portHandler.BT_Disconnect();
+            if (ok || mode != DisconnectionMode.Normal) BluetoothConnected = false;
             Close();
             return ok;
         }

@@ -12,7 +12,9 @@ namespace CyvaLio.Utility
         public enum OnclosingMode
         {
             None = 0,
-            Start = 1
+            Start = 1,
+            /// <summary>The device's board restarts after the change: the Bluetooth link is made again.</summary>
+            RestartBT = 2
         }
         OnclosingMode Mode;
 
@@ -24,11 +26,16 @@ namespace CyvaLio.Utility
             Closed += (s, e) => CommandDialogParams.Instance.Reset();
         }
 
-        private void CloseButton_Click(object sender, RoutedEventArgs e)
+        private async void CloseButton_Click(object sender, RoutedEventArgs e)
         {
             if (Mode == OnclosingMode.Start)
                 ConnectionManager.Instance.Start();
             Close();
+            if (Mode == OnclosingMode.RestartBT)
+            {
+                await ConnectionManager.Instance.CloseBluetoothConnection(ConnectionManager.DisconnectionMode.Normal);
+                ConnectionManager.Instance.ToggleConnection();
+            }
         }
     }
 }

@@ -656,7 +656,8 @@ namespace CyvaLio.Utility
             Yes,
             No,
             Error,
-            ChId
+            ChId,
+            Progress
         }
         #endregion
 
