@@ -574,6 +574,8 @@ namespace CyvaLio
                         SendFunction();
                     else if (SyncDateTimeRequest)
                         WriteClock();
+                    else if (FieldVerificator.SharedControls.Instance.SetVerificationModeReq || FieldVerificator.SharedControls.Instance.ResVerificationModeReq)
+                        SetVerificationMode();
                     else if (ErrReqPending || ++ReadErrorTimer >= ReadErrorInterval)
                     {
                         ErrReqPending = false;
@@ -615,6 +617,23 @@ namespace CyvaLio
             ResetCounterMessage = result == ModbusTransferResult.success ? "Reset Done" : "Reset Failed";
             ResetCounterVisibility = Visibility.Collapsed;
             ModbusDataUpdated = true;
+        }
+
+        /// <summary>The field verificator's request: the converter enters (1) or leaves (0) the verification mode.</summary>
+        private void SetVerificationMode()
+        {
+            bool enter = FieldVerificator.SharedControls.Instance.SetVerificationModeReq;
+            void Completed(object sender, System.ComponentModel.PropertyChangedEventArgs e)
+            {
+                if (((UniversalConnect.Modbus.Commands)sender).SendCommand_CommandResult.Result == ModbusTransferResult.running) return;
+                MBCommands.SendCommandCompleted -= Completed;
+                if (enter) FieldVerificator.SharedControls.Instance.SetVerificationModeReq = false;
+                else FieldVerificator.SharedControls.Instance.ResVerificationModeReq = false;
+                ModbusDataUpdated = true;
+            }
+            MBCommands.SendCommand(portHandler, CommResources.UserMbAddress, Comandi.CMD_ENTER_VERIFICATION, (byte)(enter ? 1 : 0), 3, SendMode.Normal);
+            MBCommands.SendCommandCompleted += Completed;
+            MBCommands.SendCommandSend();
         }
 
         /// <summary>The clock registers, filled with the PC time by the caller.</summary>
