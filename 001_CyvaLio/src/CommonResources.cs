@@ -20,6 +20,7 @@ using System.Windows.Threading;
 using UniversalConnect;
 using UniversalConnect.Memory;
 using UniversalConnect.Models;
+using MemoryModel = UniversalConnect.Models.MemoryModelMagNet;
 using UniversalConnect.StdCommands;
 
 namespace CyvaLio

@@ -224,7 +224,7 @@ namespace CyvaLio
 
             // On ECO_201_PIPE the installed-board byte is skipped and only the access mode is
             // checked.
-            if (ConnectionManager.Instance.Model == Parameters.ConverterModels.ECO_201_PIPE)
+            if (Parameters.Instance.RunningDevice == Parameters.ConverterModels.ECO_201_PIPE)
             {
                 return CommonResources.Instance.ReadWriteMode ? Visibility.Visible : Visibility.Hidden;
             }
@@ -269,7 +269,7 @@ namespace CyvaLio
                 EnableBoard420mA_temp = 0;
             }
 
-            if (ConnectionManager.Instance.Model == Parameters.ConverterModels.ECO_201_PIPE)
+            if (Parameters.Instance.RunningDevice == Parameters.ConverterModels.ECO_201_PIPE)
             {
                 return CommonResources.Instance.ReadOnlyMode ? Visibility.Visible : Visibility.Hidden;
             }

@@ -257,7 +257,7 @@ namespace CyvaLio
 
                     // The bar on the Modbus path runs one step per second, so its maximum sets how
                     // long the device gets before the offset is read.
-                    if (MC608_Device.PowerSourceMode == CommonResources.PowerSources.External)
+                    if (MC608_Device.PowerSourceMode == MC608.Funzionamento.External)
                     {
                         ProgressBarMax = sec_zero_alimentata;
                     }

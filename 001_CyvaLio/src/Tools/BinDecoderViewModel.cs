@@ -1,3 +1,4 @@
+using System.IO;
 using System.Diagnostics;
 using System.Globalization;
 using System.Windows.Input;
