@@ -337,6 +337,7 @@ namespace CyvaLio
                     Message = Identified ? "Connection lost" : "No answer from device";
                     ConnectionBarVisibility = Visibility.Collapsed;
                     UserInterface.ConnectState = UIElements.ConnInfo.Start;
+                    FieldVerificator.SharedControls.Instance.DeviceOnline = false;
                     return;
                 }
                 await Task.Delay(TimeSpan.FromMilliseconds(Identified ? CommResources.ConnectionWorkingInterval : CommResources.ConnectionPingInterval));

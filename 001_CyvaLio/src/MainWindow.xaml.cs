@@ -43,6 +43,8 @@ namespace CyvaLio
 
         public MainWindow()
         {
+            // The measure bundles are made before the pages subscribe to their variables.
+            PelneTia.ReadOnlyParameters.Instance.InitMeasureBundles();
             InitializeComponent();
             // Settings run before the interface is built, so the culture is set before the page
             // controls and the first localized header are created.
@@ -53,6 +55,7 @@ namespace CyvaLio
             GridMenu.MouseDown += (s, e) => DragMove();
 
             InitInterface();
+            FieldVerificator.SharedControls.Instance.ReportViewer = () => new FieldVerificatorTools.ReportPrinter();
             UserInterface.UserControlHeader = LocalizeDictionary.Instance.GetLocalizedObject("mainTabTitle", null, LocalizeDictionary.Instance.Culture).ToString();
             
             // The handler is attached after InitInterface, so resetting uscConfigurationChanged

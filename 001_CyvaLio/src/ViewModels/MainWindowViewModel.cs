@@ -424,8 +424,7 @@ namespace CyvaLio.ViewModels
 
             if (e.Error == null && ((CommandResult)e.Result).Outcome == CommandResultOutcomes.CommandSuccess)
             {
-                // Only the date part of the device time is stored.
-                CommResources.DeviceDateTime = cmd.Date_Time.Date;
+                CommResources.DeviceDateTime = cmd.Date_Time;
                 CommResources.CheckDeviceClock();
                 Connection.Start();
             }

@@ -56,6 +56,7 @@ namespace UniversalConnect.Modbus
                         Protocol.Instance.ModbusCOMMAND_3_4(_portHandler, _registers, _address, _first, _last, _tries);
                         // The handler is attached before the send call so a completion raised
                         // during that call still reaches it.
+                        Protocol.Instance.CommandCompleted -= ReadRegisters_CommandCompleted;
                         Protocol.Instance.CommandCompleted += ReadRegisters_CommandCompleted;
                         Protocol.Instance.ModbusCOMMAND_3_4_Send();
                     }
@@ -139,6 +140,7 @@ namespace UniversalConnect.Modbus
                 case SendMode.Normal:
                     {
                         Protocol.Instance.ModbusCOMMAND_16(_portHandler, _registers, _address, _first, _last, _tries);
+                        Protocol.Instance.CommandCompleted -= WriteRegisters_CommandCompleted;
                         Protocol.Instance.CommandCompleted += WriteRegisters_CommandCompleted;
                         Protocol.Instance.ModbusCOMMAND_16_Send();
                     }
@@ -206,6 +208,7 @@ namespace UniversalConnect.Modbus
         public void ReadDataLogSend()
         {
             Protocol.Instance.ModbusCOMMAND_ReadDataLog(_portHandler, _versioneFW, _startRow, _rowNumbers ,_tries);
+            Protocol.Instance.CommandCompleted -= ReadDataLog_CommandCompleted;
             Protocol.Instance.CommandCompleted += ReadDataLog_CommandCompleted;
             Protocol.Instance.ModbusCOMMAND_ReadDataLog_Send();
         }
@@ -257,6 +260,7 @@ namespace UniversalConnect.Modbus
                         // Unlike the Istance path, the Normal path also passes _framePause to the
                         // protocol.
                         Protocol.Instance.ModbusCOMMAND_SendFunction(_portHandler, _address, _fcnReg, _fcndata, _tries, _framePause);
+                        Protocol.Instance.CommandCompleted -= SendFunction_CommandCompleted;
                         Protocol.Instance.CommandCompleted += SendFunction_CommandCompleted;
                         Protocol.Instance.ModbusCOMMAND_SendFunction_Send();
                     }
@@ -335,6 +339,7 @@ namespace UniversalConnect.Modbus
                         // The register count is taken from _cmddata.Length, which is 1 for any
                         // payload built by SendCommand.
                         Protocol.Instance.ModbusCOMMAND_SendCommand(_portHandler, _address, _cmdReg, (ushort)_cmddata.Length, _cmddata, _tries, _framePause);
+                        Protocol.Instance.CommandCompleted -= SendCommand_CommandCompleted;
                         Protocol.Instance.CommandCompleted += SendCommand_CommandCompleted;
                         Protocol.Instance.ModbusCOMMAND_SendCommand_Send();
                     }
