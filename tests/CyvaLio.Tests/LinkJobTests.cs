@@ -1,5 +1,4 @@
 using System.Diagnostics;
-using System.Globalization;
 using System.IO.Ports;
 using System.Reflection;
 using CyvaLio.Modbus;
@@ -194,5 +193,184 @@ public sealed class LinkJobTests(DeviceFixture device) : IDisposable
         Assert.True(port.IsOpen || port.open());
         Assert.True(await port.BT_Disconnect());
         port.close();
+    }
+
+    /// <summary>Writes the block (after the unlock when given), clears it in the table and reads it back.</summary>
+    static async Task SavedReadsBack(commPortHandler port, ModbusRegister first, ModbusRegister last, ushort? unlock = null)
+    {
+        if (unlock is ushort code) Assert.Equal(R.success, await Unlock(port, code));
+        Assert.Equal(R.success, await Write(port, first, last));
+        await ReadBack(port, first, last);
+    }
+
+    [Fact]
+    public async Task HomeResetsCountersAndSavesTheMc608Settings()
+    {
+        // Std: the reset runs as an operation (OperationDialogParams) until the device reports it done.
+        string app = StandIn($"--ram 6={Hex(42.5)} --ram 4={Hex(900.0)} --op-seconds 0.2");
+        async Task<double> Counter(ReadVarBundle b, PPACC_M3 par, TPACC_M3 tot) { await Ok(b); return par.Value + tot.Value; }
+        var (par, tot) = (new PPACC_M3(), new TPACC_M3());
+        var bundle = new ReadVarBundle { BundleId = 0x10000 };
+        bundle.BundleSet.Add(par.Name, par);
+        bundle.BundleSet.Add(tot.Name, tot);
+        bundle.setPortHandler(new commPortHandler(app, 76800));
+        Assert.Equal(942.5, await Counter(bundle, par, tot));
+        // Retry 1: with the port's default of 10 a request is repeated after the answer too (see the report).
+        await Ok(new Operation(new commPortHandler(app, 76800) { Retry = 1 }) { OperationCode = BoardOperation.ResetPartialPositive });
+        Assert.Equal(900.0, await Counter(bundle, par, tot));
+        await Ok(new Operation(new commPortHandler(app, 76800) { Retry = 1 }) { OperationCode = BoardOperation.ResetTotalPositive });
+        Assert.Equal(0.0, await Counter(bundle, par, tot));
+
+        // MC608: the counter reset request, then pulse, units, cut-off and (unlocked) sensor data.
+        commPortHandler port = ModbusPort("");
+        Mb.SendFunction(port, 1, Registri_CMD3_16.ResetTotN.address, [15 << 8 | 86], 1, Commands.SendMode.Normal);
+        Assert.Equal(R.success, await Done(() => Mb.SendFunction_CommandResult, Mb.SendFunctionSend));
+        MC608 mc = MC608.Instance;
+        (mc.PulseOutputVolume.Value, mc.PulseLength.Value, mc.PulseOutputTechUnit.Value) = (2.5f, 50, 3);
+        (mc.FlowUnit.Value, mc.FlowTimebase.Value, mc.ACCUnit.Value, mc.FilterCutOff.Value) = (5, 3, 5, 2);
+        (mc.SensorId.Value, mc.SensorDiameter.Value, mc.KaRatio.Value) = ("S-123", 80, 1.02f);
+        mc.UpdateRegisters();
+        await SavedReadsBack(port, Registri_CMD3_16.VpulseUT, Registri_CMD3_16.MaxPulsesFreq);
+        await SavedReadsBack(port, Registri_CMD3_16.VflowUT, Registri_CMD3_16.VaccUT);
+        await SavedReadsBack(port, Registri_CMD3_16.CutOffPercent, Registri_CMD3_16.CutOffPercent);
+        await SavedReadsBack(port, Registri_CMD3_16.Serial_convert, Registri_CMD3_16.Diametro_sensore, 54917);
+        await SavedReadsBack(port, Registri_CMD3_16.KA_main, Registri_CMD3_16.KA_main);
+        await ReadBack(port, Registri_CMD3_16.ResetTotN, Registri_CMD3_16.ResetTotN);
+        mc.UpdateMC608Params(false, true);
+        Assert.Equal((2.5f, (ushort)50, "L", "m3", "h", (ushort)2), (mc.PulseOutputVolume.Value, mc.PulseLength.Value, mc.PulseOutputTechUnit.ValAsString, mc.ACCUnit.ValAsString, mc.FlowTimebase.ValAsString, mc.FilterCutOff.Value));
+        Assert.Equal(("S-123", (ushort)80, 1.02f, (ushort)0x0F56), (mc.SensorId.Value.TrimEnd('\0'), mc.SensorDiameter.Value, mc.KaRatio.Value, Registri_CMD3_16.ResetTotN.Reg_value));
+        port.close();
+    }
+
+    [Fact]
+    public async Task DevicePasswordWrittenReadsBack()
+    {
+        string app = StandIn("--var 56=D2040000");
+        var pwd = (WritableUInt32TargetVariable)Parameters.Instance.LoadXmlFile(Path.Combine(AppContext.BaseDirectory, "settings", "MC406.xml"))
+            .Single(p => p.Name == "EE_PASSWORD").Info;
+        await Ok(new ReadEEPROM(new commPortHandler(app, 76800)) { Variable = pwd });
+        Assert.Equal(1234u, pwd.Value);
+        pwd.Value = 4321;
+        await Ok(new WriteEEPROM(new commPortHandler(app, 76800)) { Variable = pwd });
+        pwd.Value = 0;
+        await Ok(new ReadEEPROM(new commPortHandler(app, 76800)) { Variable = pwd });
+        Assert.Equal(4321u, pwd.Value);
+    }
+
+    [Fact]
+    public async Task Mc608ClockRegistersWrittenReadBack()
+    {
+        commPortHandler port = ModbusPort("");
+        DateTime t = new DateTime(2031, 5, 6, 7, 8, 9);
+        (Registri_CMD3_16.TIME_Week_Day.MSB_Byte, Registri_CMD3_16.TIME_Week_Day.LSB_Byte) = ((byte)t.DayOfWeek, (byte)t.Day);
+        (Registri_CMD3_16.TIME_Month_Year.MSB_Byte, Registri_CMD3_16.TIME_Month_Year.LSB_Byte) = ((byte)t.Month, (byte)(t.Year - 2000));
+        (Registri_CMD3_16.TIME_Hour_GMT.MSB_Byte, Registri_CMD3_16.TIME_Hour_GMT.LSB_Byte) = ((byte)t.Hour, 108);
+        (Registri_CMD3_16.TIME_Minute_Second.MSB_Byte, Registri_CMD3_16.TIME_Minute_Second.LSB_Byte) = ((byte)t.Minute, (byte)t.Second);
+        await SavedReadsBack(port, Registri_CMD3_16.TIME_Week_Day, Registri_CMD3_16.TIME_Minute_Second);
+        Assert.Equal(new DateTime(Registri_CMD3_16.TIME_Month_Year.LSB_Byte + 2000, Registri_CMD3_16.TIME_Month_Year.MSB_Byte, Registri_CMD3_16.TIME_Week_Day.LSB_Byte,
+            Registri_CMD3_16.TIME_Hour_GMT.MSB_Byte, Registri_CMD3_16.TIME_Minute_Second.MSB_Byte, Registri_CMD3_16.TIME_Minute_Second.LSB_Byte), t);
+        port.close();
+    }
+
+    [Fact]
+    public async Task ZeroFindRunsUntilTheDeviceReportsItDone()
+    {
+        // ToolsWindowViewModel: Timeout -1 (no read limit) on the link's port, then the operation.
+        var port = new commPortHandler(StandIn("--op-seconds 1"), 76800) { ReadTimeout = -1, Retry = 1 };
+        var watch = Stopwatch.StartNew();
+        await Ok(new Operation(port) { OperationCode = BoardOperation.ZEROFIND });
+        Assert.True(watch.Elapsed >= TimeSpan.FromSeconds(0.9));
+    }
+
+    [Fact]
+    public async Task Mc608FullScaleDiameterAndKaWrittenReadBack()
+    {
+        commPortHandler port = ModbusPort("");
+        (Registri_CMD3_16.VflowUT.Reg_value, Registri_CMD3_16.VflowTB.Reg_value) = (3, 2);   // L/min
+        MC608.Portata.Full_Scale_M3h = 120;
+        Assert.Equal(2000f, Registri_CMD3_16.FullScale_m3.Float_Modbus);
+        await SavedReadsBack(port, Registri_CMD3_16.FullScale_m3, Registri_CMD3_16.FullScale_m3, 0xD685);
+        MC608.Sensore.Diametro = 125;
+        await SavedReadsBack(port, Registri_CMD3_16.Diametro_sensore, Registri_CMD3_16.Diametro_sensore, 54917);
+        MC608.Taratura.KA1_main = 0.987f;
+        await SavedReadsBack(port, Registri_CMD3_16.KA_main, Registri_CMD3_16.KA_main, 0x0000);
+        Assert.Equal((120f, (ushort)125, 0.987f), (MC608.Portata.Full_Scale_M3h, MC608.Sensore.Diametro, MC608.Taratura.KA1_main));
+        port.close();
+    }
+
+    [Fact]
+    public async Task FlowSimulationSetsTheTestFlowOnlyInTestMode()
+    {
+        // Std (FlowSimViewModel): test mode on, a flow level set and read, test mode off on closing.
+        string app = StandIn("");
+        commPortHandler Port() => new commPortHandler(app, 76800);
+        await Ok(new TestMode420mA(Port(), Parameters.RunningKeys.MC406) { Mode = TestMode420mA.test_mode.Test420mA });
+        var status = new GetTestMode420mAStatus(Port(), Parameters.RunningKeys.MC406);
+        await Ok(status);
+        Assert.Equal(GetTestMode420mAStatus.test_mode.flow_simulation, status.Status);
+        await Ok(new Set420mATestFlowLev(Port(), Parameters.RunningKeys.MC406) { FlowLevel = 7.5f });
+        var level = new Get420mATestFlowLev(Port(), Parameters.RunningKeys.MC406);
+        await Ok(level);
+        Assert.Equal(7.5f, level.FlowLevel);
+        await Ok(new TestMode420mA(Port(), Parameters.RunningKeys.MC406) { Mode = TestMode420mA.test_mode.no_test });
+        Assert.Equal(CommandResultOutcomes.CommandFailed, (await Run(new Set420mATestFlowLev(Port(), Parameters.RunningKeys.MC406) { FlowLevel = 1 })).Outcome);
+
+        // MC608 (FlowSimulationMC608): the simulation command with its percentage, then off.
+        commPortHandler port = ModbusPort("");
+        foreach ((Command_mdb cmd, byte value) in new[] { (Comandi.ENABLE_SIMUL, (byte)40), (Comandi.DISABLE_SIMUL, (byte)0) })
+        {
+            Mb.SendCommand(port, 1, cmd, value, 3, Commands.SendMode.Normal);
+            Assert.Equal(R.success, await Done(() => Mb.SendCommand_CommandResult, Mb.SendCommandSend));
+        }
+        var on = new Registro_mdb(Comandi.ENABLE_SIMUL.address, Info.CMD3);
+        await ReadBack(port, on, on);
+        Assert.Equal(40, on.Reg_value);
+        port.close();
+    }
+
+    [Fact]
+    public void CalculatorConvertsAndAsksForNumbers()
+    {
+        var calc = new ConverterCalculatorUtilities { DiameterTxt = "100", VelocityTxt = "1", FlowUnitSelected = ConverterCalculatorUtilities.FlowUnit.m3 };
+        calc.Calculate(nameof(calc.FlowrateTxt));
+        Assert.Equal(("28.274", null), (calc.FlowrateTxt, calc.ResultMessage));
+        calc.TempUnitSelected = ConverterCalculatorUtilities.TempUnit.s;
+        calc.FlowUnitSelected = ConverterCalculatorUtilities.FlowUnit.L;
+        calc.Calculate(nameof(calc.VelocityTxt));
+        Assert.Equal("3.6", calc.VelocityTxt);
+        calc.Calculate(nameof(calc.DiameterTxt));
+        Assert.Equal("100", calc.DiameterTxt);
+        foreach (string bad in new[] { "", "abc", "-2" })
+        {
+            calc.VelocityTxt = bad;
+            calc.FlowrateTxt = "1";
+            calc.Calculate(nameof(calc.DiameterTxt));
+            Assert.Equal(("100", "Enter a number greater than 0 in the other two fields"), (calc.DiameterTxt, calc.ResultMessage));
+        }
+    }
+
+    [Fact]
+    public async Task PortMonitorListsTheFramesOfACommandDecoded()
+    {
+        PortMonitor.Init();
+        PortMonitor.MonitorOn = true;
+        try
+        {
+            var bundle = new ReadVarBundle { BundleId = 0x10000 };
+            bundle.BundleSet.Add("FRATE_MS", new FRATE_MS());
+            bundle.setPortHandler(new commPortHandler(device.AppPort, 9600) { Retry = 1 });
+            await Ok(bundle);
+            Assert.Equal(("0x16: Read Variables Bundle\r\n [0x10000]\r\n", "0x17: Read Variables Bundle Answer\r\n [0x10000]\r\n"),
+                (CommandsInterpreter.GetFrameDecoded(PortMonitor.MonitorOutBuffer.ToArray()), CommandsInterpreter.GetFrameDecoded(PortMonitor.MonitorInBuffer.ToArray())));
+            PortMonitor.MonitorOutBuffer.Clear();
+            PortMonitor.MonitorInBuffer.Clear();
+            await Run(new WriteEEPROM(new commPortHandler(device.AppPort, 9600) { Retry = 1 }) { Variable = new PASSWORD(1) });
+            Assert.StartsWith("0x12: Write EEPROM", CommandsInterpreter.GetFrameDecoded(PortMonitor.MonitorOutBuffer.ToArray()));
+            Assert.Equal("0x7F: Command refused by target\r\n", CommandsInterpreter.GetFrameDecoded(PortMonitor.MonitorInBuffer.ToArray()));
+        }
+        finally
+        {
+            PortMonitor.MonitorOn = false;
+        }
     }
 }

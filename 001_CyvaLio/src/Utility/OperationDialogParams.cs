@@ -515,7 +515,7 @@ namespace CyvaLio.Utility {
             }
         }
 
-        int _timeout;
+        int _timeout = 2000;    // the port's default read timeout, as Reset leaves it
         /// <summary>
         /// Applied to the port's ReadTimeout only by SetOperation and Reset, so changing it
         /// afterwards does not reach the port.
