@@ -367,6 +367,7 @@ namespace CyvaLio
                 Status = ConnectionStatus.offline;
                 Message = "Unknown device";
                 UserInterface.ConnectState = UIElements.ConnInfo.Start;
+                FieldVerificator.SharedControls.Instance.DeviceOnline = false;
                 return false;
             }
             DeviceParameters.RunningKey = key;
@@ -376,13 +377,14 @@ namespace CyvaLio
                 Parameters.RunningKeys.MC7000 => Parameters.ConverterModels.MC7000,
                 _ => Parameters.ConverterModels.MC406,
             };
-            DeviceParameters.LoadXmlFile(CommResources.SettingsFolder + file);
+            CommResources.DeviceParametersView = DeviceParameters.LoadXmlFile(CommResources.SettingsFolder + file);
             Message = "Reading parameters...";
             foreach (ParameterView p in DeviceParameters.DeviceParametersViewList)
             {
                 if (!Ok(await Exec(new ReadEEPROM(portHandler) { Variable = p.Info }))) return false;
                 p.ValAsString = p.Info.ValAsString;
             }
+            CommResources.DeviceParametersFilterExec();
             CommResources.LastDeviceConnectedType = key;
             Identified = true;
             ErrReqPending = true;
@@ -456,7 +458,8 @@ namespace CyvaLio
                 BluetoothRunning = false;
         }
 
-        public Task<bool> SetBluetoothProgrammingMode() => portHandler.BT_SetProgrammingMode();
+        /// <summary>Callers stop and close the link first: the dongle's port is opened again when closed.</summary>
+        public async Task<bool> SetBluetoothProgrammingMode() => (portHandler?.IsOpen == true || OpenBluetoothCom()) && await portHandler.BT_SetProgrammingMode();
         public Task<bool> SetBluetoothScan(string duration) => portHandler.BT_SetScan(duration);
         public Task<bool> StartBluetoothScan() => portHandler.BT_StartScan();
         public Task<BTSearchStates> BluetoothSearchDevice(List<char> buffer, int timeout) => portHandler.BT_SearchDevice(buffer, timeout);
