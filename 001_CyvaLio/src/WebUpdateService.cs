@@ -61,6 +61,16 @@ namespace CyvaLio
 
         public string[] ServerData;
 
+        /// <summary>
+        /// A page of the update server: the address as given, or its path on the server the
+        /// UpdateServerUri setting names (e.g. a stand-in on this machine).
+        /// </summary>
+        public static string ServerUri(string _uri)
+        {
+            string server = Properties.Settings.Default.UpdateServerUri;
+            return string.IsNullOrEmpty(server) ? _uri : new Uri(new Uri(server), new Uri(_uri).PathAndQuery).ToString();
+        }
+
         #endregion
 
         #region --> Firmware Avaiable
@@ -132,7 +142,7 @@ namespace CyvaLio
                 {
                     using (var httpClient = new HttpClient())
                     {
-                        var result = await httpClient.GetStringAsync("http://params.vendor-updates.example/software_firmware_info/get_fw_update_log.php");
+                        var result = await httpClient.GetStringAsync(ServerUri("http://params.vendor-updates.example/software_firmware_info/get_fw_update_log.php"));
                         HandleFwUpdatesLogResult(result);
                     }
                 }
@@ -207,7 +217,7 @@ namespace CyvaLio
                 {
                     using (var httpClient = new HttpClient())
                     {
-                        var result = await httpClient.GetStringAsync("http://params.vendor-updates.example/software_firmware_info/get_sw_fw_ver.php");
+                        var result = await httpClient.GetStringAsync(ServerUri("http://params.vendor-updates.example/software_firmware_info/get_sw_fw_ver.php"));
                         HandleGetGarvavanServerDataResult(result);
                     }
                 }
@@ -653,7 +663,7 @@ namespace CyvaLio
                 SWDownloadPerc = p;
             });
             // Download the file
-            bool success = await DownloadFileWithProgressAsync(myUri.ToString(), CommonResources.Instance.DownloadFolder + "\\" + SW_FileName, progress);
+            bool success = await DownloadFileWithProgressAsync(ServerUri(myUri.ToString()), CommonResources.Instance.DownloadFolder + "\\" + SW_FileName, progress);
 
             if (success)
             {

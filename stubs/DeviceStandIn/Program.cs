@@ -32,6 +32,8 @@ class Device
     DateTime opEnd;
     readonly double opSeconds;
     readonly byte boardId;
+    readonly byte btBoardId;                                           // its Bluetooth/RS485 board's
+    bool fwBt;                                                         // the firmware being received is that board's
     SortedDictionary<uint, byte[]> fwBlocks;                           // firmware being received, by address
     uint fwCrc;
     byte[] firmware, fwVersion;                                        // the image stored; version, revision announced
@@ -88,6 +90,7 @@ class Device
         readOnly = All("--read-only").Select(uint.Parse).ToHashSet();  // EEPROM IDs whose writes are refused
         opSeconds = opt.ContainsKey("--op-seconds") ? Floats("--op-seconds", 1)[0] : 1;   // how long a board operation runs
         boardId = (byte)Num("--board-id", 3);                          // firmware for another board is refused
+        btBoardId = (byte)Num("--bt-board-id", 4);
         foreach (string v in All("--hreg")) holding[ushort.Parse(v.Split('=')[0])] = ushort.Parse(v.Split('=')[1]);   // register=value
         foreach (string v in All("--ireg")) input[ushort.Parse(v.Split('=')[0])] = ushort.Parse(v.Split('=')[1]);
     }
@@ -193,8 +196,8 @@ class Device
                 if (testMode == 0) return Refuse(0, "Not in 4-20mA test mode");
                 testFlow = BitConverter.ToSingle(p); return (0x37, 0, BitConverter.GetBytes(testFlow));
             case 0x38:                                                         // FirmwareUpdate: version, revision, day, month, year, board id, hw mask, CRC32, length
-                if (p[5] != boardId && p[5] != 0) return Refuse(0, "Board Id doesn't match");
-                fwVersion = p[..2]; fwCrc = BitConverter.ToUInt32(p, 8); fwBlocks = new(); return (0x39, 0, []);
+                if (p[5] != boardId && p[5] != btBoardId && p[5] != 0) return Refuse(0, "Board Id doesn't match");
+                fwBt = p[5] == btBoardId; fwVersion = p[..2]; fwCrc = BitConverter.ToUInt32(p, 8); fwBlocks = new(); return (0x39, 0, []);
             case 0x3A: return FirmwareBlock(id, p);
             case (byte)'N': return ((byte)'O', 0, [.. BitConverter.GetBytes(firstPage), .. BitConverter.GetBytes(lastPage)]);
             case 0x4A:                                                         // GetLogFastStart: the range it has, then its raw pages
@@ -264,11 +267,12 @@ class Device
         if (p.Length > 0) { fwBlocks[address] = p; return (0x3B, address, []); }
         byte[] image = fwBlocks.Values.SelectMany(b => b).ToArray();
         fwBlocks = null;
-        if (image.Length != address || image.Length < 4 || Crc32(image[..^4]) != BitConverter.ToUInt32(image, image.Length - 4)
-            || fwCrc != Crc32(image[..^4]))
+        uint crc = image.Length < 4 ? 0 : fwBt ? Crc32Mpeg2(image[..^4]) : Crc32(image[..^4]);
+        if (image.Length != address || image.Length < 4 || crc != BitConverter.ToUInt32(image, image.Length - 4) || fwCrc != crc)
             return Refuse(address, "CRC error");
         firmware = image;
-        (ram[10], ram[11]) = ([fwVersion[0]], [fwVersion[1]]);             // RAM FW_VER, FW_REV
+        if (fwBt) (ram[18], ram[19]) = ([fwVersion[0]], [fwVersion[1]]);   // RAM BT_FW_VER, BT_FW_REV
+        else (ram[10], ram[11]) = ([fwVersion[0]], [fwVersion[1]]);        // RAM FW_VER, FW_REV
         return (0x3B, address, []);
     }
 
@@ -282,6 +286,18 @@ class Device
             for (int j = 0; j < 8; j++) crc = (crc & 1) != 0 ? (crc >> 1) ^ 0xEDB88320 : crc >> 1;
         }
         return ~crc;
+    }
+
+    /// <summary>The Bluetooth/RS485 board's CRC-32/MPEG-2 (0x04C11DB7 not reflected, init FFFFFFFF, no final xor).</summary>
+    static uint Crc32Mpeg2(byte[] data)
+    {
+        uint crc = 0xFFFFFFFF;
+        foreach (byte b in data)
+        {
+            crc ^= (uint)b << 24;
+            for (int j = 0; j < 8; j++) crc = (crc & 0x80000000) != 0 ? (crc << 1) ^ 0x04C11DB7 : crc << 1;
+        }
+        return crc;
     }
 
     /// <summary>Raw log pages from..to until GetLogFastStop: marker DE BC, then 8 rows of 30 bytes.</summary>

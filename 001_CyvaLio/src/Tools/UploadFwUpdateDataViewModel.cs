@@ -162,7 +162,7 @@ namespace CyvaLio.Tools
 
                     otherParams.Add("FW_upgrade_notification", notificationSrt);
 
-                    Uri uri = new Uri("https://params.vendor.example/software_firmware_info/fw_upgrade_notification.php");
+                    Uri uri = new Uri(WebUpdateService.ServerUri("https://params.vendor.example/software_firmware_info/fw_upgrade_notification.php"));
 
                     client.UploadValuesAsync(uri, "POST", otherParams);
 
