@@ -127,8 +127,8 @@ namespace CyvaLio
         }
 
         /// <summary>
-        /// The licence editor is only prepared when Modbus is not running. The insertion defaults
-        /// are filled in either way.
+        /// The licence editor is only prepared when Modbus is not running; over Modbus (MC608) the
+        /// MC608 tabs show instead. The insertion defaults are filled in either way.
         /// </summary>
         public UserControlFactory()
         {
@@ -137,6 +137,11 @@ namespace CyvaLio
             if (!Connection.ModbusRunning)
             {
                 InitLicenceEditor();
+            }
+            else
+            {
+                FactoryTabControl.Visibility = Visibility.Collapsed;
+                FactoryTabControl_MC608.Visibility = Visibility.Visible;
             }
             InitInsertionParams();
             DataContext = new UserControlFactoryViewModel();

@@ -5,9 +5,11 @@ using System.Net;
 using System.Reflection;
 using System.Xml.Serialization;
 using CyvaLio.Modbus;
+using CyvaLio.Modbus.Map;
 using UniversalConnect;
 using UniversalConnect.Memory;
 using UniversalConnect.Memory.HexFiles;
+using UniversalConnect.Modbus;
 using UniversalConnect.StdCommands;
 using UniversalConnect.StdCommands.constants;
 using Xunit;
@@ -241,6 +243,37 @@ public sealed class FirmwareJobTests(DeviceFixture device) : IDisposable
         await Ok(new Operation(port) { OperationCode = BoardOperation.RestoreFactoryConfig });
         await Ok(new ReadEEPROM(port) { Variable = stdDev });
         Assert.Equal(1f, stdDev.Value);
+    }
+
+    static async Task Modbus(Func<Protocol.ModbusCommandResult> result, Action send)
+    {
+        Protocol.ModbusCommandResult before = result();
+        send();
+        for (int i = 0; i < 500 && (result() == before || result().Result == Protocol.ModbusTransferResult.running); i++) await Task.Delay(20);
+        Assert.Equal(Protocol.ModbusTransferResult.success, result().Result);
+    }
+
+    [Fact]
+    public async Task Mc608FactoryDataIsWrittenAfterTheWriteEnable()
+    {
+        MC608 mc = MC608.Instance;                                                               // as the MC608 tab's fields set it
+        (mc.ConverterModel.Value, mc.ConverterID.Value, mc.ConverterSN.Value) = ("MC608B", "C0001234", 4711);
+        mc.UpdateRegisters();
+        commPortHandler port = Port();
+        Assert.True(port.open());
+        Commands mb = Commands.Instance;                                                         // ConnectionManager's Converter chain
+        mb.SendFunction(port, 1, 0x0682, [0xD685], 3, Commands.SendMode.Normal);
+        await Modbus(() => mb.SendFunction_CommandResult, mb.SendFunctionSend);
+        mb.WriteRegisters(port, mc.Registers, 1, Registri_CMD3_16.Convertitore, Registri_CMD3_16.Serial_convert, 10, Commands.SendMode.Normal);
+        await Modbus(() => mb.WriteRegisters_CommandResult, mb.WriteRegistersSend);
+
+        ushort[,] back = new ushort[5, 0x700];
+        mb.ReadRegisters(port, back, 1, Registri_CMD3_16.Convertitore, Registri_CMD3_16.Serial_convert, 3, Commands.SendMode.Normal);
+        await Modbus(() => mb.ReadRegisters_CommandResult, mb.ReadRegistersSend);
+        port.close();
+        for (int a = 0x0201; a <= 0x0212; a++)
+            Assert.Equal(mc.Registers[3, a], back[3, a]);
+        Assert.NotEqual(0, back[3, 0x0201]);
     }
 
     [Fact]

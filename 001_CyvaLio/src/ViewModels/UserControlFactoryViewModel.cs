@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Windows;
 using System.Windows.Input;
+using CyvaLio.Modbus;
 using CyvaLio.Utility;
 using UniversalConnect;
 using UniversalConnect.Memory;
@@ -13,8 +14,9 @@ using UniversalConnect.StdCommands;
 namespace CyvaLio.ViewModels
 {
     /// <summary>
-    /// Factory page: parameter list export, debug commands to the converter and the update
-    /// server's data. The menu editor and the licence editor live in the page's code-behind.
+    /// Factory page: parameter list export, debug commands to the converter, the update server's
+    /// data and the MC608's factory data. The menu editor and the licence editor live in the page's
+    /// code-behind.
     /// </summary>
     public class UserControlFactoryViewModel : ObservableObject
     {
@@ -24,7 +26,10 @@ namespace CyvaLio.ViewModels
         private ICommand _exportParamsCmd, _exportUpdatesCmd, _downloadUpdatesCmd, _targetResetCmd, _loadDefaultCmd,
             _enableSleepCmd, _disableSleepCmd, _forceCloseBTConnCmd, _resetPowerInterruptInfoCmd, _checkEepromJumperCmd,
             _checkCertificationCmd, _saveFactoryDataCmd, _getBTSerialNCmd, _setBTSerialNCmd, _getTargetErrorsCmd,
-            _resetTargetErrorsCmd, _resetCOMBoardCmd, _resetSuspendCmd, _readNSamplesZeroCmd, _readStdDevZeroCmd;
+            _resetTargetErrorsCmd, _resetCOMBoardCmd, _resetSuspendCmd, _readNSamplesZeroCmd, _readStdDevZeroCmd,
+            _converterSetCmd, _sensorSetCmd, _updateCalibDataCmd;
+        private Visibility _uploadingVisibility = Visibility.Collapsed;
+        private string _uploadMessage;
 
         public CommonResources CommResources => CommonResources.Instance;
         public ConnectionManager Connection => ConnectionManager.Instance;
@@ -168,6 +173,55 @@ namespace CyvaLio.ViewModels
             if (CommandDialogParams.Result == CommandDialogParams.CommandDialogOutcomes.OK)
                 _commandOk?.Invoke();
             Connection.Start();
+        }
+
+        #endregion
+
+        #region MC608 factory data
+
+        public MC608 MC608_Device => MC608.Instance;
+        public Array PowerSourceModes => Enum.GetValues(typeof(MC608.Funzionamento));
+        public Array CoilCurrents => Enum.GetValues(typeof(MC608.ICoil));
+
+        public Visibility UploadingVisibility
+        {
+            get { return _uploadingVisibility; }
+            set { if (value != _uploadingVisibility) { _uploadingVisibility = value; OnPropertyChanged(nameof(UploadingVisibility)); } }
+        }
+
+        public string UploadMessage
+        {
+            get { return _uploadMessage; }
+            set { if (value != _uploadMessage) { _uploadMessage = value; OnPropertyChanged(nameof(UploadMessage)); } }
+        }
+
+        public ICommand ConverterSetCmd => _converterSetCmd ??= new RelayCommand(param => FactoryWrite(ConnectionManager.FactorySaveModes.Converter));
+
+        public ICommand SensorSetCmd => _sensorSetCmd ??= new RelayCommand(param => FactoryWrite(ConnectionManager.FactorySaveModes.Sensor));
+
+        public ICommand UpdateCalibDataCmd => _updateCalibDataCmd ??= new RelayCommand(param => FactoryWrite(ConnectionManager.FactorySaveModes.DataCalib));
+
+        /// <summary>
+        /// Writes the values edited on the MC608 tab through the connection's factory write: the
+        /// write enable, then the blocks of the mode. The message shows until it has ended.
+        /// </summary>
+        private void FactoryWrite(ConnectionManager.FactorySaveModes _mode)
+        {
+            UploadMessage = "Uploading " + _mode + "...";
+            UploadingVisibility = Visibility.Visible;
+            Connection.PropertyChanged += Connection_PropertyChanged;
+            Connection.FactorySaveMode = _mode;
+            Connection.UpdateParamsRequest = ConnectionManager.UploadStatus.FactoryRequest;
+        }
+
+        private void Connection_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            if (e.PropertyName != nameof(Connection.UpdateParamsRequest)
+                || Connection.UpdateParamsRequest is not (ConnectionManager.UploadStatus.Success or ConnectionManager.UploadStatus.Fail))
+                return;
+            Connection.PropertyChanged -= Connection_PropertyChanged;
+            UploadingVisibility = Visibility.Collapsed;
+            UIElements.Instance.ShowSystemMSG(Connection.FactorySaveMode + (Connection.UpdateParamsRequest == ConnectionManager.UploadStatus.Success ? " written" : " write failed"));
         }
 
         #endregion
