@@ -88,12 +88,12 @@ public sealed class FirmwareJobTests(DeviceFixture device) : IDisposable
         return ((TargetVariable<byte>)v).Value;
     }
 
+    string Temp(string path) { temp.Add(path); return path; }
+
     /// <summary>
     /// An Intel HEX firmware file laid out from start (code, then the info block: version, revision, date,
     /// board id, hardware mask), with the vector section and a tail holding the CRC placeholder.
     /// </summary>
-    string Temp(string path) { temp.Add(path); return path; }
-
     string HexFile(ushort start, ushort info, byte version, byte revision, byte board)
     {
         static string Line(ushort address, byte type, params byte[] data)
@@ -271,7 +271,7 @@ public sealed class FirmwareJobTests(DeviceFixture device) : IDisposable
         mb.ReadRegisters(port, back, 1, Registri_CMD3_16.Convertitore, Registri_CMD3_16.Serial_convert, 3, Commands.SendMode.Normal);
         await Modbus(() => mb.ReadRegisters_CommandResult, mb.ReadRegistersSend);
         port.close();
-        for (int a = 0x0201; a <= 0x0212; a++)
+        for (int a = Registri_CMD3_16.Convertitore.address; a <= Registri_CMD3_16.Serial_convert.address_end; a++)
             Assert.Equal(mc.Registers[3, a], back[3, a]);
         Assert.NotEqual(0, back[3, 0x0201]);
     }
