@@ -155,5 +155,16 @@ namespace CyvaLio.Properties {
                 this["GSM_PingRetry"] = value;
             }
         }
+        
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("")]
+        public string UpdateServerUri {
+            get {
+                return ((string)(this["UpdateServerUri"]));
+            }
+            set {
+                this["UpdateServerUri"] = value;
+            }
+        }
     }
 }
