@@ -43,6 +43,8 @@ class Device
     readonly float[] fvRes;
     byte fvStatus;
     DateTime fvTestEnd;
+    bool modemOn;                                                      // GSM board connected (GSM configuration mode)
+    readonly byte[] modemIp;
 
     // Modbus: register tables and a data log of logRows hourly rows at a constant flow.
     readonly byte mbAddress;
@@ -90,8 +92,15 @@ class Device
         boardId = (byte)Num("--board-id", 3);                          // firmware for another board is refused
         foreach (string v in All("--hreg")) holding[ushort.Parse(v.Split('=')[0])] = ushort.Parse(v.Split('=')[1]);   // register=value
         foreach (string v in All("--ireg")) input[ushort.Parse(v.Split('=')[0])] = ushort.Parse(v.Split('=')[1]);
+        modemIp = Get("--gsm-ip", "0.0.0.0").Split('.').Select(byte.Parse).ToArray();   // the modem's IP while connected
+        if (opt.ContainsKey("--modem"))                                // GSM modem info: PN,SN,FW,IMSI,CCID
+            gsmTest[0x122] = Get("--modem", "").Split(',').Zip(new[] { 50, 50, 100, 25, 25 }, Text).SelectMany(b => b).ToArray();
+        foreach (string[] n in All("--network").Select(s => s.Split(',')))   // networks it sees: type,long name,short name,MCCMNC,mode
+            gsmTest[0x127] = [.. gsmTest.GetValueOrDefault(0x127u, []), .. BitConverter.GetBytes(uint.Parse(n[0])), .. Text(n[1], 20),
+                .. Text(n[2], 10), .. Text(n[3], 10), .. BitConverter.GetBytes(uint.Parse(n[4]))];
     }
 
+    static byte[] Text(string s, int n) => Encoding.ASCII.GetBytes(s.PadRight(n, '\0')[..n]);
     string Get(string key, string def) => opt.TryGetValue(key, out List<string> l) ? l[^1] : def;
     IEnumerable<string> All(string key) => opt.TryGetValue(key, out List<string> l) ? l : Enumerable.Empty<string>();
     uint Num(string key, uint def) => opt.ContainsKey(key) ? Convert.ToUInt32(Get(key, ""), Get(key, "").StartsWith("0x") ? 16 : 10) : def;
@@ -178,7 +187,7 @@ class Device
             case 0x18: return (0x19, id, Read(gsmPar, id, p));                 // ReadGSMPar
             case 0x1A: gsmPar[id] = p; return (0x1B, id, []);                  // WriteGSMPar
             case 0x1C: return (0x1D, id, Read(gsmTest, id, p));                // ReadGSMTest
-            case 0x1E: gsmTest[id] = p; return (0x1F, id, []);                 // WriteGSMTest
+            case 0x1E: GsmTestWrite(id, p); return (0x1F, id, []);             // WriteGSMTest
             case 0x20: return (0x21, 0, Clock(DateTime.Now + clockOffset));    // GetTargetDateTime
             case 0x22:                                                         // SetDateTime
                 clockOffset = new DateTime(p[6] | p[7] << 8, p[5], p[4], p[2], p[1], p[0]) - DateTime.Now;
@@ -186,6 +195,7 @@ class Device
             case 0x24: testMode = 0; opCode = 0; streaming = false; return (0x25, 0, []);   // TargetReset
             case 0x26: return (0x27, 0, []);                                   // EnterSuspendMode
             case 0x28: return Operation(p[0]);
+            case 0x2A: return (0x2B, 0, [(byte)(modemOn ? 1 : 0)]);           // GetGSMStatus: busy while connected
             case 0x30: testMode = p[0]; return (0x31, 0, []);                  // TestMode420mA
             case 0x32: return (0x33, 0, [testMode]);                           // GetTestMode420mAStatus
             case 0x34: return (0x35, 0, BitConverter.GetBytes(testFlow));      // Get420mATestFlowLev
@@ -222,6 +232,20 @@ class Device
         }
     }
 
+    /// <summary>
+    /// RESET_EEprom (288) with key 0x6971 erases the GSM board's parameters and its events; with 0x6981
+    /// its data log: the last row, and the saved and unsent counts of the memory info.
+    /// </summary>
+    void GsmTestWrite(uint id, byte[] p)
+    {
+        gsmTest[id] = p;
+        ushort key = p.Length >= 2 && id == 288 ? BitConverter.ToUInt16(p) : (ushort)0;
+        if (key == 0x6971) { gsmPar.Clear(); gsmTest.Remove(0x124); }
+        if (key != 0x6981) return;
+        gsmTest.Remove(0x125);
+        if (gsmTest.TryGetValue(0x126, out byte[] m) && m.Length > 4) Array.Clear(m, 4, m.Length - 4);
+    }
+
     static (byte, uint, byte[]) Refuse(uint id, string reason) => (0x7F, id, Encoding.ASCII.GetBytes(reason));
 
     static byte[] Clock(DateTime t) => [(byte)t.Second, (byte)t.Minute, (byte)t.Hour, (byte)t.DayOfWeek, (byte)t.Day, (byte)t.Month, (byte)t.Year, (byte)(t.Year >> 8)];
@@ -247,6 +271,9 @@ class Device
                 case 6: if (factoryCopy != null) eeprom = new(factoryCopy); break;
                 case 7: factoryCopy = new(eeprom); break;
                 case 8: eeprom = new(startEeprom); break;
+                case 11: case 12:                                                  // GSM connect/disconnect: the IP is the modem's only while connected
+                    modemOn = code == 11;
+                    gsmTest[0x123] = (modemOn ? modemIp : new byte[4]).SelectMany(b => BitConverter.GetBytes((uint)b)).ToArray(); break;
             }
         }
         if (DateTime.Now < opEnd) return (0x29, 0, [1]);

@@ -368,18 +368,9 @@ namespace CyvaLio.ViewModels
                     // GSM_WakeupTime + 1 ticks.
                     if(GSM_WakeupTimer++ >= GSM_WakeupTime)
                     {
-                        // Boards that support the event log are pinged first to read their
-                        // firmware and battery. Other boards go straight to reading the
-                        // configuration.
-                        if(CommResources.GSM_EventLogEnabled)
-                        {
-                            GSM_Mode = GSM_Commode.PingBoard;
-                        }
-                        else
-                        {
-                            GSM_Mode = GSM_Commode.ReadConfigParams;
-                        }
-                        
+                        // The board is pinged first: its firmware read there decides whether the
+                        // event log (and modem info, IP, last event) is read with the configuration.
+                        GSM_Mode = GSM_Commode.PingBoard;
                     }
 
                     break;
