@@ -151,7 +151,7 @@ namespace CyvaLio
 
         /// <summary>
         /// Reads the board's network and sending state and its clock. The operator, when the modem
-        /// gives it as a PLMN number, is looked up in the imported operator list.
+        /// gives it as a PLMN number, is looked up in the imported operator database.
         /// </summary>
         private async Task Refresh()
         {
@@ -165,8 +165,8 @@ namespace CyvaLio
             }
             SignalLevel = DeviceMeasures.GSM_Signal_strength.Value;
             OperatorName = DeviceMeasures.GSM_Operator_name.Value;
-            NetworksDataInfo network = uint.TryParse(OperatorName, out uint plmn) ? CommResources.ListaNetworks.FirstOrDefault(n => n.Plmn == plmn) : null;
-            Brand = network == null ? string.Empty : network.Brand + " (" + network.Operator + ", " + network.Country + ")";
+            Brand = uint.TryParse(OperatorName, out uint plmn)
+                  ? SqLiteDataAccess.Instance.GetBrandFromPlmn(plmn) + " (" + SqLiteDataAccess.Instance.GetOperatorFromPlmn(plmn) + ")" : string.Empty;
             Status = "SMS: " + DeviceMeasures.GSM_SMS_Sending_Status.Value + "  E-mail: " + DeviceMeasures.GSM_Mail_Sending_Status.Value
                    + "  Data: " + DeviceMeasures.GSM_Data_Test_Status.Value + "  FTP: " + DeviceMeasures.GSM_FTP_Test_Status.Value;
             bool dated = GsmClock.TryParse(DeviceMeasures.GSM_Get_Date_Time.Value, out System.DateTime date);
