@@ -142,6 +142,13 @@ public sealed class GsmJobTests(DeviceFixture device) : IDisposable
     }
 
     [Fact]
+    public void ShortRecordsGiveNothingToStore()
+    {
+        Assert.Empty(GsmNetwork.Parse(new byte[47]));          // NetworksSearch: "0 networks found"
+        Assert.Equal(0, GsmEvents.Decode(new byte[31]).Id);    // ReadGSMLastEventRow_Completed stores Id > 0 only
+    }
+
+    [Fact]
     public async Task BinLogFileBecomesCsv()
     {
         string bin = Path.Combine(Path.GetTempPath(), $"C0001_S12345_{Guid.NewGuid():N}.bin");
