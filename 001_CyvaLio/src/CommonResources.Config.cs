@@ -115,11 +115,13 @@ namespace CyvaLio
         }
 
         /// <summary>
-        /// Loads the running device's menu file (settings folder, MenuCfg_&lt;device&gt;.xml) when
-        /// there is one, which fills each group with the parameters of the running model it names.
+        /// Takes the running model's parameters (those the connection read) and loads the running
+        /// device's menu file (settings folder, MenuCfg_&lt;device&gt;.xml) when there is one, which
+        /// fills each group with the parameters it names.
         /// </summary>
         public void RefreshParamMenu()
         {
+            DeviceParametersView = DeviceParameters.DeviceParametersViewList;
             string file = SettingsFolder + MenuFileName(DeviceParameters.RunningDevice.ToString());
             if (File.Exists(file))
                 LoadMenu(file);

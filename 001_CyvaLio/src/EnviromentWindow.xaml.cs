@@ -31,5 +31,11 @@ namespace CyvaLio
         {
             Close();
         }
+
+        /// <summary>Writes the settings file, which holds the language read at the next start.</summary>
+        private void ApplyButton_Click(object sender, RoutedEventArgs e)
+        {
+            CommonResources.Instance.SaveCfgFilesCmd();
+        }
     }
 }
