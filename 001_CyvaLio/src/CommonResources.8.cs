@@ -740,7 +740,7 @@ namespace CyvaLio
                 }
                 // This runs whether or not the register parsed, so the plain copy is always
                 // removed when decryption produced a file.
-                File.Delete(_decrypedFile);
+                if (File.Exists(_decrypedFile)) File.Delete(_decrypedFile);
             }
             else
             {

@@ -199,7 +199,7 @@ public sealed class ConfigJobTests(DeviceFixture device) : IDisposable
     }
 
     [Fact]
-    public async Task AdvancedToolsSuspendAutosetMagicAndZero()
+    public async Task AdvancedToolsSuspendAutosetMagicZeroAndRecovery()
     {
         await Connect();
         await Ok(new EnterSuspendMode(Port()));
@@ -231,6 +231,20 @@ public sealed class ConfigJobTests(DeviceFixture device) : IDisposable
         mb.ReadRegisters(port, MC608.Instance.Registers, 1, Registri_CMD3_16.ManualOffset, Registri_CMD3_16.ManualOffset, 3, Commands.SendMode.Normal);
         await Modbus(() => mb.ReadRegisters_CommandResult, mb.ReadRegistersSend);
         Assert.Equal(((ushort)134, 12.5f), (Registri_CMD4.MenuPos.Reg_value, Registri_CMD3_16.ManualOffset.Float_Modbus));
+
+        // MC608 recovery: the identity edited, the factory unlock, the converter block (ConnectionManager.UpdateConverter).
+        MC608 mc = MC608.Instance;
+        (mc.ConverterID.Value, mc.ConverterSN.Value) = ("MC608R01", 4242);
+        mc.UpdateRegisters();
+        mb.SendFunction(port, 1, 0x0682, new ushort[] { 0xD685 }, 3, Commands.SendMode.Normal);
+        await Modbus(() => mb.SendFunction_CommandResult, mb.SendFunctionSend);
+        mb.WriteRegisters(port, mc.Registers, 1, Registri_CMD3_16.Convertitore, Registri_CMD3_16.Serial_convert, 10, Commands.SendMode.Normal);
+        await Modbus(() => mb.WriteRegisters_CommandResult, mb.WriteRegistersSend);
+        Array.Clear(mc.Registers);
+        mb.ReadRegisters(port, mc.Registers, 1, Registri_CMD3_16.COIL_ON_1_WAIT, Registri_CMD3_16.GSM_Enable, 3, Commands.SendMode.Normal);
+        await Modbus(() => mb.ReadRegisters_CommandResult, mb.ReadRegistersSend);
+        mc.UpdateMC608Params(true, true);
+        Assert.Equal(("MC608R01", 4242), (mc.ConverterID.Value, mc.ConverterSN.Value));
         port.close();
     }
 
