@@ -32,7 +32,7 @@ public sealed class ConfigJobTests(DeviceFixture device) : IDisposable
             (string dev, conf) = device.NewPair();
             string dll = typeof(DeviceFixture).Assembly.GetCustomAttributes<AssemblyMetadataAttribute>().First(a => a.Key == "DeviceStandIn").Value;
             converter = Process.Start(new ProcessStartInfo("dotnet", $"{dll} {dev} --var 41=E803 --var 42=02 --var 48=4D4334303630303031 " +
-                "--var 109=9600 --var 123=01 --read-only 109 --op-seconds 0.2 --hreg 549=0 --hreg 550=16712 --ireg 30=134") { RedirectStandardOutput = true });
+                "--var 109=9600 --var 123=01 --read-only 109 --op-seconds 0.2 --hreg 550=16712 --ireg 30=134") { RedirectStandardOutput = true });
             Assert.Equal("ready", converter.StandardOutput.ReadLine());
         }
         return new commPortHandler(conf, 9600) { Retry = 1 };
