@@ -416,8 +416,6 @@ namespace UniversalConnect
                                 {
                                     CommandResult result = receiveAnswer(new dataReceiver(portHandler.receiveData));
                                     e.Result = result;
-                                    // Also counts a successful answer, so with Retry above 1 a
-                                    // successful frame is received again until the count runs out.
                                     i--;    //make sure we leave this loop when there's no retry, but a command could successfully send until timeout
                                     if (result.Outcome != CommandResultOutcomes.CommandSuccess)
                                     {
@@ -425,6 +423,8 @@ namespace UniversalConnect
                                         worker.ReportProgress(progress, progressString);
                                         break;
                                     }
+                                    // An answer ends the attempts: only a timeout is retried.
+                                    break;
                                 }
                                 catch (TimeoutException ex)
                                 {
