@@ -46,7 +46,7 @@ class Device
 
     // Modbus: register tables and a data log of logRows hourly rows at a constant flow.
     readonly byte mbAddress;
-    readonly int fw, logRows;
+    readonly int fw, logRows, events;
     readonly float logFlow;
     readonly DateTime logStart;
     readonly ushort[] holding = new ushort[65536], input = new ushort[65536];
@@ -77,6 +77,7 @@ class Device
         mbAddress = (byte)Num("--modbus-address", 1);
         fw = (int)Num("--fw", 308);                                    // firmware number: data log row size
         logRows = (int)Num("--log-rows", 0);
+        events = (int)Num("--events", 0);                              // event log: events 0..N-1, hourly from --log-start
         logFlow = Floats("--flow", 1)[0];
         logStart = DateTime.Parse(Get("--log-start", "2024-01-01T00:00"));
         dongleName = Get("--dongle-name", "BT_DONGLE");
@@ -84,6 +85,8 @@ class Device
         foreach (var (store, key) in new[] { (eeprom, "--var"), (ram, "--ram"), (gsmPar, "--gsm"), (gsmTest, "--gsm-test") })   // ID=hex bytes
             foreach (string v in All(key))
                 store[Convert.ToUInt32(v.Split('=')[0])] = Convert.FromHexString(v.Split('=')[1]);
+        ram.TryAdd(12, BitConverter.GetBytes((uint)logRows));          // RAM LOG_LAST_ROW, EVENTS_COUNT: what it holds
+        ram.TryAdd(13, BitConverter.GetBytes((ushort)events));
         startEeprom = new(eeprom);
         readOnly = All("--read-only").Select(uint.Parse).ToHashSet();  // EEPROM IDs whose writes are refused
         opSeconds = opt.ContainsKey("--op-seconds") ? Floats("--op-seconds", 1)[0] : 1;   // how long a board operation runs
@@ -201,6 +204,8 @@ class Device
                 ushort from = Math.Max(BitConverter.ToUInt16(p, 0), firstPage), to = Math.Min(BitConverter.ToUInt16(p, 2), lastPage);
                 if (p.Length > 4 && p[4] == 1) { streaming = true; afterAnswer = () => Task.Run(() => StreamLog(from, to)); }
                 return (0x4B, 0, [.. BitConverter.GetBytes(from), .. BitConverter.GetBytes(to)]);
+            case 0x40: return (0x41, 0, Rows(p, logRows, n => [(byte)n, (byte)(n >> 8), .. StdLogRow(n)]));   // GetDataLogLines
+            case 0x42: return (0x43, 0, Rows(p, events, EventRow));            // GetEventLogLines
             case 0x4C: streaming = false; return (0x4D, 0, BitConverter.GetBytes(lastPageSent));   // GetLogFastStop
             case 0xAE: return (0xAF, 0, speeds.SelectMany(BitConverter.GetBytes).ToArray());
             case 0xB3: connectedTo = null; return (0xB4, 0, []);               // ForceCloseBTConn
@@ -305,6 +310,22 @@ class Device
         uint time = (uint)(t.Hour | t.Minute << 5 | t.Day << 11 | t.Month << 16 | (t.Year - 2000) << 20 | 4 << 27);
         return [.. BitConverter.GetBytes(time), .. BitConverter.GetBytes(logFlow), .. BitConverter.GetBytes(logFlow * n), .. BitConverter.GetBytes(0f),
             36, 25, 0, 0, .. BitConverter.GetBytes(0f), .. BitConverter.GetBytes(0f), 100, (byte)errors];
+    }
+
+    /// <summary>Payload: first row (UInt32), count (UInt16); answer: the 32-byte records of those it holds.</summary>
+    static byte[] Rows(byte[] p, int held, Func<int, byte[]> row)
+    {
+        int first = (int)Math.Min(BitConverter.ToUInt32(p), (uint)held);
+        return Enumerable.Range(first, Math.Min(BitConverter.ToUInt16(p, 4), held - first)).SelectMany(row).ToArray();
+    }
+
+    /// <summary>Event n: index, time (hour, minute, day, month, year-2000), type, status (log active), errors, firmware, "EVn=n".</summary>
+    byte[] EventRow(int n)
+    {
+        DateTime t = logStart.AddHours(n);
+        return [.. BitConverter.GetBytes((uint)n), (byte)t.Hour, (byte)t.Minute, (byte)t.Day, (byte)t.Month, (byte)(t.Year - 2000), (byte)(n % 13), 1,
+            .. BitConverter.GetBytes(errors), .. ram.GetValueOrDefault(10u, [1]).Take(1), .. ram.GetValueOrDefault(11u, [0]).Take(1),
+            .. Encoding.ASCII.GetBytes($"EV{n}={n}".PadRight(15, '\0'))];
     }
 
     static byte[] Read(Dictionary<uint, byte[]> store, uint id, byte[] p)
