@@ -533,7 +533,7 @@ namespace CyvaLio.Tools
                 tmplog.Flow = BitConverter.ToSingle(_pageData, headerOffset + (30 * i) + 4);
                 tmplog.TotalPositive = BitConverter.ToSingle(_pageData, headerOffset + (30 * i) + 8);
                 tmplog.TotalNegative = BitConverter.ToSingle(_pageData, headerOffset + (30 * i) + 12);
-                tmplog.BatteryVoltage = (float)_pageData[headerOffset + (30 * i) + 16];
+                tmplog.BatteryVoltage = (float)_pageData[headerOffset + (30 * i) + 16] / 10;
                 tmplog.PCBtemperature = (int)_pageData[headerOffset + (30 * i) + 17];
                 tmplog.Pressure = (float)BitConverter.ToInt16(_pageData, headerOffset + (30 * i) + 18);
                 tmplog.AuxFloat1 = BitConverter.ToSingle(_pageData, headerOffset + (30 * i) + 20);
