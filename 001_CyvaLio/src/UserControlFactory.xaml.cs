@@ -630,6 +630,11 @@ namespace CyvaLio
             }
         }
 
+        private void AutosetTestBtn_Click(object sender, RoutedEventArgs e)
+        {
+            new Utility.AutosetParam().Show();
+        }
+
         /// <summary>
         /// Adds the parameter selected in the left list to the current group. The grid collection
         /// and the RunningMenu name list are updated together so the saved menu matches what is

@@ -1534,8 +1534,7 @@ namespace PelneTia
                 return _gsm_Status;
             }
         }
-        // GSM board values read with ReadGSMTest. No GSM ID for them is in the tree: until 004 has
-        // their IGSMvariable classes (new X() below), ReadGSMTest rejects them ("has no device ID").
+        // GSM board values read with ReadGSMTest.
         private WritableDataTargetVariable _gsm_system_info = null;
         public WritableDataTargetVariable GSM_System_Info
         {

@@ -107,7 +107,11 @@ namespace CyvaLio.ViewModels
         public ICommand CheckEepromJumperCmd => _checkEepromJumperCmd ??= new RelayCommand(param =>
         {
             CheckEepromJumper cmd = new CheckEepromJumper(Connection.portHandler, DeviceParameters.RunningKey);
-            RunCommand(cmd, () => CommandDialogParams.SubMessage = cmd.Status ? "EEPROM jumper fitted" : "EEPROM jumper not fitted");
+            RunCommand(cmd, () =>
+            {
+                CommResources.EEsecureJumper = cmd.Status;
+                CommandDialogParams.SubMessage = cmd.Status ? "EEPROM jumper fitted" : "EEPROM jumper not fitted";
+            });
         });
 
         public ICommand CheckCertificationCmd => _checkCertificationCmd ??= new RelayCommand(param =>
