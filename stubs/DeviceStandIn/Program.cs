@@ -32,6 +32,8 @@ class Device
     DateTime opEnd;
     readonly double opSeconds;
     readonly byte boardId;
+    readonly byte btBoardId;                                           // its Bluetooth/RS485 board's
+    bool fwBt;                                                         // the firmware being received is that board's
     SortedDictionary<uint, byte[]> fwBlocks;                           // firmware being received, by address
     uint fwCrc;
     byte[] firmware, fwVersion;                                        // the image stored; version, revision announced
@@ -43,10 +45,12 @@ class Device
     readonly float[] fvRes;
     byte fvStatus;
     DateTime fvTestEnd;
+    bool modemOn;                                                      // GSM board connected (GSM configuration mode)
+    readonly byte[] modemIp;
 
     // Modbus: register tables and a data log of logRows hourly rows at a constant flow.
     readonly byte mbAddress;
-    readonly int fw, logRows;
+    readonly int fw, logRows, events;
     readonly float logFlow;
     readonly DateTime logStart;
     readonly ushort[] holding = new ushort[65536], input = new ushort[65536];
@@ -77,6 +81,7 @@ class Device
         mbAddress = (byte)Num("--modbus-address", 1);
         fw = (int)Num("--fw", 308);                                    // firmware number: data log row size
         logRows = (int)Num("--log-rows", 0);
+        events = (int)Num("--events", 0);                              // event log: events 0..N-1, hourly from --log-start
         logFlow = Floats("--flow", 1)[0];
         logStart = DateTime.Parse(Get("--log-start", "2024-01-01T00:00"));
         dongleName = Get("--dongle-name", "BT_DONGLE");
@@ -84,14 +89,24 @@ class Device
         foreach (var (store, key) in new[] { (eeprom, "--var"), (ram, "--ram"), (gsmPar, "--gsm"), (gsmTest, "--gsm-test") })   // ID=hex bytes
             foreach (string v in All(key))
                 store[Convert.ToUInt32(v.Split('=')[0])] = Convert.FromHexString(v.Split('=')[1]);
+        ram.TryAdd(12, BitConverter.GetBytes((uint)logRows));          // RAM LOG_LAST_ROW, EVENTS_COUNT: what it holds
+        ram.TryAdd(13, BitConverter.GetBytes((ushort)events));
         startEeprom = new(eeprom);
         readOnly = All("--read-only").Select(uint.Parse).ToHashSet();  // EEPROM IDs whose writes are refused
         opSeconds = opt.ContainsKey("--op-seconds") ? Floats("--op-seconds", 1)[0] : 1;   // how long a board operation runs
         boardId = (byte)Num("--board-id", 3);                          // firmware for another board is refused
+        btBoardId = (byte)Num("--bt-board-id", 4);
         foreach (string v in All("--hreg")) holding[ushort.Parse(v.Split('=')[0])] = ushort.Parse(v.Split('=')[1]);   // register=value
         foreach (string v in All("--ireg")) input[ushort.Parse(v.Split('=')[0])] = ushort.Parse(v.Split('=')[1]);
+        modemIp = Get("--gsm-ip", "0.0.0.0").Split('.').Select(byte.Parse).ToArray();   // the modem's IP while connected
+        if (opt.ContainsKey("--modem"))                                // GSM modem info: PN,SN,FW,IMSI,CCID
+            gsmTest[0x122] = Get("--modem", "").Split(',').Zip(new[] { 50, 50, 100, 25, 25 }, Text).SelectMany(b => b).ToArray();
+        foreach (string[] n in All("--network").Select(s => s.Split(',')))   // networks it sees: type,long name,short name,MCCMNC,mode
+            gsmTest[0x127] = [.. gsmTest.GetValueOrDefault(0x127u, []), .. BitConverter.GetBytes(uint.Parse(n[0])), .. Text(n[1], 20),
+                .. Text(n[2], 10), .. Text(n[3], 10), .. BitConverter.GetBytes(uint.Parse(n[4]))];
     }
 
+    static byte[] Text(string s, int n) => Encoding.ASCII.GetBytes(s.PadRight(n, '\0')[..n]);
     string Get(string key, string def) => opt.TryGetValue(key, out List<string> l) ? l[^1] : def;
     IEnumerable<string> All(string key) => opt.TryGetValue(key, out List<string> l) ? l : Enumerable.Empty<string>();
     uint Num(string key, uint def) => opt.ContainsKey(key) ? Convert.ToUInt32(Get(key, ""), Get(key, "").StartsWith("0x") ? 16 : 10) : def;
@@ -178,7 +193,7 @@ class Device
             case 0x18: return (0x19, id, Read(gsmPar, id, p));                 // ReadGSMPar
             case 0x1A: gsmPar[id] = p; return (0x1B, id, []);                  // WriteGSMPar
             case 0x1C: return (0x1D, id, Read(gsmTest, id, p));                // ReadGSMTest
-            case 0x1E: gsmTest[id] = p; return (0x1F, id, []);                 // WriteGSMTest
+            case 0x1E: GsmTestWrite(id, p); return (0x1F, id, []);             // WriteGSMTest
             case 0x20: return (0x21, 0, Clock(DateTime.Now + clockOffset));    // GetTargetDateTime
             case 0x22:                                                         // SetDateTime
                 clockOffset = new DateTime(p[6] | p[7] << 8, p[5], p[4], p[2], p[1], p[0]) - DateTime.Now;
@@ -186,6 +201,7 @@ class Device
             case 0x24: testMode = 0; opCode = 0; streaming = false; return (0x25, 0, []);   // TargetReset
             case 0x26: return (0x27, 0, []);                                   // EnterSuspendMode
             case 0x28: return Operation(p[0]);
+            case 0x2A: return (0x2B, 0, [(byte)(modemOn ? 1 : 0)]);           // GetGSMStatus: busy while connected
             case 0x30: testMode = p[0]; return (0x31, 0, []);                  // TestMode420mA
             case 0x32: return (0x33, 0, [testMode]);                           // GetTestMode420mAStatus
             case 0x34: return (0x35, 0, BitConverter.GetBytes(testFlow));      // Get420mATestFlowLev
@@ -193,14 +209,16 @@ class Device
                 if (testMode == 0) return Refuse(0, "Not in 4-20mA test mode");
                 testFlow = BitConverter.ToSingle(p); return (0x37, 0, BitConverter.GetBytes(testFlow));
             case 0x38:                                                         // FirmwareUpdate: version, revision, day, month, year, board id, hw mask, CRC32, length
-                if (p[5] != boardId && p[5] != 0) return Refuse(0, "Board Id doesn't match");
-                fwVersion = p[..2]; fwCrc = BitConverter.ToUInt32(p, 8); fwBlocks = new(); return (0x39, 0, []);
+                if (p[5] != boardId && p[5] != btBoardId && p[5] != 0) return Refuse(0, "Board Id doesn't match");
+                fwBt = p[5] == btBoardId; fwVersion = p[..2]; fwCrc = BitConverter.ToUInt32(p, 8); fwBlocks = new(); return (0x39, 0, []);
             case 0x3A: return FirmwareBlock(id, p);
             case (byte)'N': return ((byte)'O', 0, [.. BitConverter.GetBytes(firstPage), .. BitConverter.GetBytes(lastPage)]);
             case 0x4A:                                                         // GetLogFastStart: the range it has, then its raw pages
                 ushort from = Math.Max(BitConverter.ToUInt16(p, 0), firstPage), to = Math.Min(BitConverter.ToUInt16(p, 2), lastPage);
                 if (p.Length > 4 && p[4] == 1) { streaming = true; afterAnswer = () => Task.Run(() => StreamLog(from, to)); }
                 return (0x4B, 0, [.. BitConverter.GetBytes(from), .. BitConverter.GetBytes(to)]);
+            case 0x40: return (0x41, 0, Rows(p, logRows, n => [(byte)n, (byte)(n >> 8), .. StdLogRow(n)]));   // GetDataLogLines
+            case 0x42: return (0x43, 0, Rows(p, events, EventRow));            // GetEventLogLines
             case 0x4C: streaming = false; return (0x4D, 0, BitConverter.GetBytes(lastPageSent));   // GetLogFastStop
             case 0xAE: return (0xAF, 0, speeds.SelectMany(BitConverter.GetBytes).ToArray());
             case 0xB3: connectedTo = null; return (0xB4, 0, []);               // ForceCloseBTConn
@@ -220,6 +238,20 @@ class Device
             case 0xFF: if (id < files) files--; return (0xFB, id, []);         // FileDelete
             default: return null;
         }
+    }
+
+    /// <summary>
+    /// RESET_EEprom (288) with key 0x6971 erases the GSM board's parameters and its events; with 0x6981
+    /// its data log: the last row, and the saved and unsent counts of the memory info.
+    /// </summary>
+    void GsmTestWrite(uint id, byte[] p)
+    {
+        gsmTest[id] = p;
+        ushort key = p.Length >= 2 && id == 288 ? BitConverter.ToUInt16(p) : (ushort)0;
+        if (key == 0x6971) { gsmPar.Clear(); gsmTest.Remove(0x124); }
+        if (key != 0x6981) return;
+        gsmTest.Remove(0x125);
+        if (gsmTest.TryGetValue(0x126, out byte[] m) && m.Length > 4) Array.Clear(m, 4, m.Length - 4);
     }
 
     static (byte, uint, byte[]) Refuse(uint id, string reason) => (0x7F, id, Encoding.ASCII.GetBytes(reason));
@@ -247,6 +279,9 @@ class Device
                 case 6: if (factoryCopy != null) eeprom = new(factoryCopy); break;
                 case 7: factoryCopy = new(eeprom); break;
                 case 8: eeprom = new(startEeprom); break;
+                case 11: case 12:                                                  // GSM connect/disconnect: the IP is the modem's only while connected
+                    modemOn = code == 11;
+                    gsmTest[0x123] = (modemOn ? modemIp : new byte[4]).SelectMany(b => BitConverter.GetBytes((uint)b)).ToArray(); break;
             }
         }
         if (DateTime.Now < opEnd) return (0x29, 0, [1]);
@@ -264,11 +299,12 @@ class Device
         if (p.Length > 0) { fwBlocks[address] = p; return (0x3B, address, []); }
         byte[] image = fwBlocks.Values.SelectMany(b => b).ToArray();
         fwBlocks = null;
-        if (image.Length != address || image.Length < 4 || Crc32(image[..^4]) != BitConverter.ToUInt32(image, image.Length - 4)
-            || fwCrc != Crc32(image[..^4]))
+        uint crc = image.Length < 4 ? 0 : fwBt ? Crc32Mpeg2(image[..^4]) : Crc32(image[..^4]);
+        if (image.Length != address || image.Length < 4 || crc != BitConverter.ToUInt32(image, image.Length - 4) || fwCrc != crc)
             return Refuse(address, "CRC error");
         firmware = image;
-        (ram[10], ram[11]) = ([fwVersion[0]], [fwVersion[1]]);             // RAM FW_VER, FW_REV
+        if (fwBt) (ram[18], ram[19]) = ([fwVersion[0]], [fwVersion[1]]);   // RAM BT_FW_VER, BT_FW_REV
+        else (ram[10], ram[11]) = ([fwVersion[0]], [fwVersion[1]]);        // RAM FW_VER, FW_REV
         return (0x3B, address, []);
     }
 
@@ -282,6 +318,18 @@ class Device
             for (int j = 0; j < 8; j++) crc = (crc & 1) != 0 ? (crc >> 1) ^ 0xEDB88320 : crc >> 1;
         }
         return ~crc;
+    }
+
+    /// <summary>The Bluetooth/RS485 board's CRC-32/MPEG-2 (0x04C11DB7 not reflected, init FFFFFFFF, no final xor).</summary>
+    static uint Crc32Mpeg2(byte[] data)
+    {
+        uint crc = 0xFFFFFFFF;
+        foreach (byte b in data)
+        {
+            crc ^= (uint)b << 24;
+            for (int j = 0; j < 8; j++) crc = (crc & 0x80000000) != 0 ? (crc << 1) ^ 0x04C11DB7 : crc << 1;
+        }
+        return crc;
     }
 
     /// <summary>Raw log pages from..to until GetLogFastStop: marker DE BC, then 8 rows of 30 bytes.</summary>
@@ -305,6 +353,22 @@ class Device
         uint time = (uint)(t.Hour | t.Minute << 5 | t.Day << 11 | t.Month << 16 | (t.Year - 2000) << 20 | 4 << 27);
         return [.. BitConverter.GetBytes(time), .. BitConverter.GetBytes(logFlow), .. BitConverter.GetBytes(logFlow * n), .. BitConverter.GetBytes(0f),
             36, 25, 0, 0, .. BitConverter.GetBytes(0f), .. BitConverter.GetBytes(0f), 100, (byte)errors];
+    }
+
+    /// <summary>Payload: first row (UInt32), count (UInt16); answer: the 32-byte records of those it holds.</summary>
+    static byte[] Rows(byte[] p, int held, Func<int, byte[]> row)
+    {
+        int first = (int)Math.Min(BitConverter.ToUInt32(p), (uint)held);
+        return Enumerable.Range(first, Math.Min(BitConverter.ToUInt16(p, 4), held - first)).SelectMany(row).ToArray();
+    }
+
+    /// <summary>Event n: index, time (hour, minute, day, month, year-2000), type, status (log active), errors, firmware, "EVn=n".</summary>
+    byte[] EventRow(int n)
+    {
+        DateTime t = logStart.AddHours(n);
+        return [.. BitConverter.GetBytes((uint)n), (byte)t.Hour, (byte)t.Minute, (byte)t.Day, (byte)t.Month, (byte)(t.Year - 2000), (byte)(n % 13), 1,
+            .. BitConverter.GetBytes(errors), .. ram.GetValueOrDefault(10u, [1]).Take(1), .. ram.GetValueOrDefault(11u, [0]).Take(1),
+            .. Encoding.ASCII.GetBytes($"EV{n}={n}".PadRight(15, '\0'))];
     }
 
     static byte[] Read(Dictionary<uint, byte[]> store, uint id, byte[] p)
