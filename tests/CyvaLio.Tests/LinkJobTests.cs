@@ -215,10 +215,9 @@ public sealed class LinkJobTests(DeviceFixture device) : IDisposable
         bundle.BundleSet.Add(tot.Name, tot);
         bundle.setPortHandler(new commPortHandler(app, 76800));
         Assert.Equal(942.5, await Counter(bundle, par, tot));
-        // Retry 1: with the port's default of 10 a request is repeated after the answer too (see the report).
-        await Ok(new Operation(new commPortHandler(app, 76800) { Retry = 1 }) { OperationCode = BoardOperation.ResetPartialPositive });
+        await Ok(new Operation(new commPortHandler(app, 76800)) { OperationCode = BoardOperation.ResetPartialPositive });
         Assert.Equal(900.0, await Counter(bundle, par, tot));
-        await Ok(new Operation(new commPortHandler(app, 76800) { Retry = 1 }) { OperationCode = BoardOperation.ResetTotalPositive });
+        await Ok(new Operation(new commPortHandler(app, 76800)) { OperationCode = BoardOperation.ResetTotalPositive });
         Assert.Equal(0.0, await Counter(bundle, par, tot));
 
         // MC608: the counter reset request, then pulse, units, cut-off and (unlocked) sensor data.
@@ -276,7 +275,7 @@ public sealed class LinkJobTests(DeviceFixture device) : IDisposable
     public async Task ZeroFindRunsUntilTheDeviceReportsItDone()
     {
         // ToolsWindowViewModel: Timeout -1 (no read limit) on the link's port, then the operation.
-        var port = new commPortHandler(StandIn("--op-seconds 1"), 76800) { ReadTimeout = -1, Retry = 1 };
+        var port = new commPortHandler(StandIn("--op-seconds 1"), 76800) { ReadTimeout = -1 };
         var watch = Stopwatch.StartNew();
         await Ok(new Operation(port) { OperationCode = BoardOperation.ZEROFIND });
         Assert.True(watch.Elapsed >= TimeSpan.FromSeconds(0.9));
