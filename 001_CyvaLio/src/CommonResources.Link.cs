@@ -197,6 +197,7 @@ namespace CyvaLio
         public void CheckDeviceClock()
         {
             DeviceDate = DeviceDateTime.ToString("dd/MM/yyyy");
+            OnPropertyChanged(nameof(DeviceTime));
             ErrorDateTime = DeviceDateTime.Date == DateTime.Now.Date ? Visibility.Collapsed : Visibility.Visible;
         }
         #endregion
