@@ -140,7 +140,7 @@ public sealed class LinkJobTests(DeviceFixture device) : IDisposable
     public async Task Mc608ConnectReadsTheMapAndDownloadsNewLogRows()
     {
         commPortHandler port = ModbusPort($"--hreg 3=3 --hreg 4=3 --hreg 258=3 --hreg 259=8 {Regs("ireg", 0, 1.25f)} {Regs("ireg", 6, 1234.5)} " +
-            $"{Regs("ireg", 0x1C, 20u)} --ireg 22=4 --log-rows 25 --flow 2.5 --fw 308 --log-start {DeviceFixture.Start}");
+            $"{Regs("ireg", 0x1C, 23u)} --ireg 22=4 --log-rows 25 --flow 2.5 --fw 308 --log-start {DeviceFixture.Start}");
 
         // The start-up reads and the measures, in ConnectionManager's order.
         (ModbusRegister, ModbusRegister)[] blocks = [(Registri_CMD3_16.Release_ModBus, Registri_CMD3_16.ResetTotN),
@@ -151,17 +151,17 @@ public sealed class LinkJobTests(DeviceFixture device) : IDisposable
         MC608 mc = MC608.Instance;
         mc.AccViewUnit = 0;
         mc.UpdateMC608Params(false, false);
-        Assert.Equal((1.25f, "L", "h", 20u, 4), (mc.FlowMs.Value, mc.FlowUnit.ValAsString, mc.FlowTimebase.ValAsString, mc.LogLastRow.Value, (int)MC608.GetErrorState));
+        Assert.Equal((1.25f, "L", "h", 23u, 4), (mc.FlowMs.Value, mc.FlowUnit.ValAsString, mc.FlowTimebase.ValAsString, mc.LogLastRow.Value, (int)MC608.GetErrorState));
         Assert.Equal(1234.5.ToString("F3"), mc.AccView);
 
-        // First change of the last row after connecting: the newest ten rows (DownloadMBLog).
+        // First change of the last row after connecting: the newest ten rows (DownloadMBLog), from a row inside a page.
         int ver = mc.FwVersion.Value * 100 + mc.FwRevision.Value;
         Mb.ReadDataLog(port, ver, mc.LogLastRow.Value - 10, 10, 3);
         Assert.Equal(R.success, await Done(() => Mb.ReadDataLog_CommandResult, Mb.ReadDataLogSend));
         mc.DataRecordsMB.Clear();
         mc.DataRecordsMB.AddRange(Protocol.Instance.Rows);
-        Assert.Equal(Enumerable.Range(10, 10).Select(n => DateTime.Parse(DeviceFixture.Start).AddHours(n)), mc.DataRecordsMB.Select(r => r.Timestamp));
-        Assert.Equal(2.5f * 19, mc.DataRecordsMB[^1].TotalPositive);
+        Assert.Equal(Enumerable.Range(13, 10).Select(n => DateTime.Parse(DeviceFixture.Start).AddHours(n)), mc.DataRecordsMB.Select(r => r.Timestamp));
+        Assert.Equal(2.5f * 22, mc.DataRecordsMB[^1].TotalPositive);
         port.close();
     }
 

@@ -557,7 +557,7 @@ namespace CyvaLio.ViewModels
                                         R.New_FW_CRC32 + ";" + R.PowerMode;
                     PostData.Add("FW_upgrade_notification", Post_Data);
 
-                    Uri uri = new Uri("http://params.example/software_firmware_info/fw_upgrade_notification.php");
+                    Uri uri = new Uri(WebUpdateService.ServerUri("http://params.example/software_firmware_info/fw_upgrade_notification.php"));
 
                     client.UploadValuesAsync(uri, "POST", PostData);
 

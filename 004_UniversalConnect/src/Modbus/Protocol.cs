@@ -749,8 +749,8 @@ namespace UniversalConnect.Modbus
         public static int DatalogBufferLenght { get; set; }
         public byte[] DatalogBuffer { get; set; }
         /// <summary>
-        /// Decodes _rowNumbers rows from a page that still has its header and CRC. Each row starts
-        /// at i × byteXrow_pack in the payload.
+        /// Decodes _rowNumbers rows from a page that still has its header and CRC. The page starts at
+        /// row Start/10 × 10, so row Start sits Start % 10 rows into the payload.
         /// </summary>
         public List<MBDataLogLine> DecodeDataLogBuffer(byte[] rowsBuffer)
         {
@@ -768,7 +768,7 @@ namespace UniversalConnect.Modbus
 
                 MBDataLogLine dataLogLine = new MBDataLogLine();
 
-                uint start = i * byteXrow_pack;
+                uint start = (i + _startRow % 10) * byteXrow_pack;
                 dataLogLine.RowNumber = RowNumber;
                 // BitConverter uses host byte order, which is little-endian on Windows x86/x64. So
                 // log fields are read as little-endian, unlike the big-endian register words.
