@@ -272,6 +272,8 @@ class Device
             opEnd = DateTime.Now.AddSeconds(opSeconds);
             switch (code)
             {
+                case 1:                                                            // zero find: the flow measured now (RAM FRATE_MS) joins SENSOR_OFFSET (EEPROM 209)
+                    eeprom[209] = BitConverter.GetBytes(BitConverter.ToSingle(Read(eeprom, 209, [4, 0])) + BitConverter.ToSingle(Read(ram, 0, [4, 0]))); ram[0] = new byte[4]; break;
                 case 2: case 3: case 9: case 10:                                   // accumulator/totalizer reset: RAM PPACC, PNACC, TPACC, TNACC
                     ram[code switch { 2 => 6u, 3 => 7u, 9 => 4u, _ => 5u }] = new byte[4]; break;
                 case 4: userCopy = new(eeprom); break;

@@ -195,7 +195,7 @@ public sealed class ConfigJobTests(DeviceFixture device) : IDisposable
         Assert.Equal(copy.Value, live.Value);
 
         // Lookups: EE_ before SEE_, a parameter of another type or not in the model is none.
-        Assert.Equal(("SEE_DIAMETER", null, null, null), (P.GetUint16Parameter("DIAMETER").Name, P.GetByteParameter("DIAMETER"), P.GetFloatParameter("KA"), P.GetVarEdit("EE_KA")));
+        Assert.Equal(("SEE_DIAMETER", null, "SEE_KA", null), (P.GetUint16Parameter("DIAMETER").Name, P.GetByteParameter("DIAMETER"), P.GetFloatParameter("KA").Name, P.GetVarEdit("EE_KA")));
     }
 
     [Fact]
