@@ -824,7 +824,7 @@ namespace CyvaLio
             DeviceName = DeviceParameters.GetStringParameter("DEV_NAME");
             CustomDeviceName = DeviceParameters.GetStringParameter("CUSTOMIZED_DEV_NAME");
             ConverterId = DeviceParameters.GetStringParameter("CONV_ID");
-            CustomConvID = DeviceParameters.GetStringParameter("CUSTOMIZED_CONV_ID");
+            CustomConvID = DeviceParameters.GetStringParameter("CUSTIMIZED_CONV_ID");
             SensorModel = DeviceParameters.GetStringParameter("SENSOR_MODEL");
             CustomSensorModel = DeviceParameters.GetStringParameter("CUSTOMIZED_SENSOR_MODEL");
             SensorId = DeviceParameters.GetStringParameter("SENSOR_ID");
