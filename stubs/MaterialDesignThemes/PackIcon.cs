@@ -11,7 +11,7 @@ namespace MaterialDesignThemes.Wpf;
 
 public enum PackIconKind
 {
-    AccessPoint, Account, AccountSearch, AccountTie, Alert, ArrowLeft, Battery, Battery20, Battery50,
+    AccessPoint, Account, AccountSearch, AccountTie, Alert, ArrowLeft, Battery,
     BatteryAlert, BatteryHalf, BatteryHigh, BatteryLow, BatteryMedium, BatteryOutline, Bell, Bluetooth,
     BluetoothConnect, Bug, Calculator, Cellphone, ChartLine, Check, CheckCircle, ClipboardCheck, Clock,
     Close, Cog, ContentSave, ContentSaveEdit, Database, Delete, Eraser, Factory, FileDelimited,
@@ -27,7 +27,7 @@ public class PackIcon : Control
     {
         [PackIconKind.AccessPoint] = "📡", [PackIconKind.Account] = "👤", [PackIconKind.AccountSearch] = "👤?",
         [PackIconKind.AccountTie] = "👔", [PackIconKind.Alert] = "⚠", [PackIconKind.ArrowLeft] = "←",
-        [PackIconKind.Battery] = "🔋", [PackIconKind.Battery20] = "▂", [PackIconKind.Battery50] = "▄",
+        [PackIconKind.Battery] = "🔋",
         [PackIconKind.BatteryAlert] = "🔋!", [PackIconKind.BatteryHalf] = "▄", [PackIconKind.BatteryHigh] = "▆",
         [PackIconKind.BatteryLow] = "▂", [PackIconKind.BatteryMedium] = "▄", [PackIconKind.BatteryOutline] = "▯",
         [PackIconKind.Bell] = "🔔", [PackIconKind.Bluetooth] = "ᛒ", [PackIconKind.BluetoothConnect] = "ᛒ⇄",

@@ -52,11 +52,8 @@ void Answer(HttpListenerRequest q, HttpListenerResponse r)
         if (form.GetValueOrDefault("FW_upgrade_access_code") != accessCode) { r.StatusCode = 403; return; }
         string record = form.GetValueOrDefault("FW_upgrade_notification", "");
         if (record.Split(';').Length != 6) { r.StatusCode = 400; return; }
-        lock (logFile)
-        {
-            if (!File.Exists(logFile)) File.WriteAllText(logFile, "Firmware update log\ntime;DeviceType;ConverterID;Old_FW;New_FW;CRC32;PowerMode\n");
-            File.AppendAllText(logFile, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + ";" + record + "\n");
-        }
+        if (!File.Exists(logFile)) File.WriteAllText(logFile, "Firmware update log\ntime;DeviceType;ConverterID;Old_FW;New_FW;CRC32;PowerMode\n");
+        File.AppendAllText(logFile, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + ";" + record + "\n");
     }
     else if (File.Exists(Path.Combine(dir, name)))
         Send(r, File.ReadAllBytes(Path.Combine(dir, name)));
