@@ -116,7 +116,7 @@ namespace CyvaLio
             LoadingIndex = 0;
             foreach (string name in SettingNames)
             {
-                if (!await Run(command(name)))
+                if (!ConnectionManager.Ok(await ConnectionManager.Exec(command(name))))
                 {
                     StatusMessage = "Board not responding";
                     UserInterface.ShowSystemMSG("Error on " + Setting(name));
@@ -136,7 +136,7 @@ namespace CyvaLio
             StatusMessage = "Searching networks...";
             LoadingVisibility = Visibility.Visible;
             Networks_List networks = new Networks_List();
-            if (await Run(new ReadGSMTest(Connection.portHandler) { Variable = networks }))
+            if (ConnectionManager.Ok(await ConnectionManager.Exec(new ReadGSMTest(Connection.portHandler) { Variable = networks })))
             {
                 CommResources.GSM_NetworksInfo = GsmNetwork.Parse(networks.Value.ToArray());
                 DeviceMeasures.GSM_AvaiableNetworks.Clear();
@@ -148,17 +148,6 @@ namespace CyvaLio
                 StatusMessage = "Error Reading GSM Networks";
             }
             LoadingVisibility = Visibility.Collapsed;
-        }
-
-        /// <summary>
-        /// Sends the command and waits for its end: true when it succeeded.
-        /// </summary>
-        internal static Task<bool> Run(Command command)
-        {
-            TaskCompletionSource<bool> done = new TaskCompletionSource<bool>();
-            command.Completed += (sender, e) => done.TrySetResult(e.Error == null && e.Result?.Outcome == CommandResultOutcomes.CommandSuccess);
-            command.send();
-            return done.Task;
         }
     }
 }

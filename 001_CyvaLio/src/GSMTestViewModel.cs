@@ -3,7 +3,6 @@ using System.Globalization;
 using System.Windows.Input;
 using MaterialDesignThemes.Wpf;
 using UniversalConnect.StdCommands;
-using static CyvaLio.GSMSettingsViewModel;
 
 namespace CyvaLio
 {
@@ -174,9 +173,9 @@ namespace CyvaLio
             GsmTime = dated ? date.ToString("HH:mm:ss", CultureInfo.InvariantCulture) : "--:--:--";
         }
 
-        private Task<bool> Read(ITargetVariable variable) => Run(new ReadGSMTest(Connection.portHandler) { Variable = variable });
+        private async Task<bool> Read(ITargetVariable variable) => ConnectionManager.Ok(await ConnectionManager.Exec(new ReadGSMTest(Connection.portHandler) { Variable = variable }));
 
-        private Task<bool> Write(ITargetWritable variable) => Run(new WriteGSMTest(Connection.portHandler) { Variable = variable });
+        private async Task<bool> Write(ITargetWritable variable) => ConnectionManager.Ok(await ConnectionManager.Exec(new WriteGSMTest(Connection.portHandler) { Variable = variable }));
 
         private void Report(bool done, string doneMessage, string errorMessage) => UserInterface.ShowSystemMSG(done ? doneMessage : errorMessage);
 

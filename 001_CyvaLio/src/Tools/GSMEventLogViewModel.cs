@@ -43,7 +43,7 @@ namespace CyvaLio.Tools
         public ICommand RefreshAllCmd => _refreshAllCmd ??= new RelayCommand(async param =>
         {
             DownloadMessage = "Reading Last Event...";
-            if (await GSMSettingsViewModel.Run(new ReadGSMTest(Connection.portHandler) { Variable = DeviceMeasures.GSM_LastEvent })
+            if (ConnectionManager.Ok(await ConnectionManager.Exec(new ReadGSMTest(Connection.portHandler) { Variable = DeviceMeasures.GSM_LastEvent }))
                 && DeviceMeasures.GSM_LastEvent.Value.Count > 0)
             {
                 GsmEventsLine line = GsmEvents.Decode(DeviceMeasures.GSM_LastEvent.Value.ToArray());

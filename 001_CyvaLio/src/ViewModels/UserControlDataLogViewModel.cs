@@ -239,18 +239,7 @@ public class UserControlDataLogViewModel : ObservableObject
     private async Task<List<DataLogLine>> ReadRows(uint _first, uint _count)
     {
         GetDataLogLines cmd = new GetDataLogLines(Connection.portHandler) { FirstRow = _first, RowsNumber = (ushort)_count };
-        return await Run(cmd) ? cmd.Lines : new List<DataLogLine>();
-    }
-
-    /// <summary>
-    /// Sends the command and waits for its outcome.
-    /// </summary>
-    internal static Task<bool> Run(Command _cmd)
-    {
-        TaskCompletionSource<bool> done = new TaskCompletionSource<bool>();
-        _cmd.Completed += (s, e) => done.TrySetResult(e.Error == null && e.Result?.Outcome == CommandResultOutcomes.CommandSuccess);
-        _cmd.send();
-        return done.Task;
+        return ConnectionManager.Ok(await ConnectionManager.Exec(cmd)) ? cmd.Lines : new List<DataLogLine>();
     }
 
     public PelneTia.ReadOnlyParameters DeviceMeasures => PelneTia.ReadOnlyParameters.Instance;

@@ -34,7 +34,7 @@ public class UserControlEventsViewModel : ObservableObject
         {
             uint next = CommResources.CurrentEventLogNumber;
             GetEventLogLines cmd = new GetEventLogLines(Connection.portHandler) { FirstRow = next, RowsNumber = (ushort)Math.Min(CommResources.RowToSync, DeviceMeasures.EventsCount.Value - next) };
-            if (!await UserControlDataLogViewModel.Run(cmd)) break;
+            if (!ConnectionManager.Ok(await ConnectionManager.Exec(cmd))) break;
             foreach (EventLogLine line in cmd.Lines)
             {
                 CommResources.LastEventLine = line;
