@@ -285,43 +285,43 @@ namespace CyvaLio
 
             foreach (string errorString in errorlist)
             {
-                if (errorString.Contains(DataLogError.NotReady.ToString()))
+                if (errorString.Contains(nameof(DataLogError.NotReady)))
                 {
                     _errorSum += (byte)DataLogError.NotReady;
                 }
-                if (errorString.Contains(DataLogError.MagVoltageError.ToString()))
+                if (errorString.Contains(nameof(DataLogError.MagVoltageError)))
                 {
                     _errorSum += (byte)DataLogError.MagVoltageError;
                 }
-                if (errorString.Contains(DataLogError.MagFrequencyError.ToString()))
+                if (errorString.Contains(nameof(DataLogError.MagFrequencyError)))
                 {
                     _errorSum += (byte)DataLogError.MagFrequencyError;
                 }
-                if (errorString.Contains(DataLogError.NoMagCoil.ToString()))
+                if (errorString.Contains(nameof(DataLogError.NoMagCoil)))
                 {
                     _errorSum += (byte)DataLogError.NoMagCoil;
                 }
-                if (errorString.Contains(DataLogError.MagCoilShort.ToString()))
+                if (errorString.Contains(nameof(DataLogError.MagCoilShort)))
                 {
                     _errorSum += (byte)DataLogError.MagCoilShort;
                 }
-                if (errorString.Contains(DataLogError.NoPressureCalib.ToString()))
+                if (errorString.Contains(nameof(DataLogError.NoPressureCalib)))
                 {
                     _errorSum += (byte)DataLogError.NoPressureCalib;
                 }
-                if (errorString.Contains(DataLogError.RTCerror.ToString()))
+                if (errorString.Contains(nameof(DataLogError.RTCerror)))
                 {
                     _errorSum += (byte)DataLogError.RTCerror;
                 }
-                if (errorString.Contains(DataLogError.FlowTooHigh.ToString()))
+                if (errorString.Contains(nameof(DataLogError.FlowTooHigh)))
                 {
                     _errorSum += (byte)DataLogError.FlowTooHigh;
                 }
-                if (errorString.Contains(DataLogError.NoZeroFlowCalib.ToString()))
+                if (errorString.Contains(nameof(DataLogError.NoZeroFlowCalib)))
                 {
                     _errorSum += (byte)DataLogError.NoZeroFlowCalib;
                 }
-                if (errorString.Contains(DataLogError.NoDataError.ToString()))
+                if (errorString.Contains(nameof(DataLogError.NoDataError)))
                 {
                     _errorSum += (byte)DataLogError.NoDataError;
                 }

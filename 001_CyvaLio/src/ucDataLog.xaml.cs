@@ -1465,22 +1465,22 @@ namespace CyvaLio
             {
                 // A token naming rowDummy contributes only that flag. Other names in the same
                 // token are ignored.
-                if (errorStr.Contains(DataLogLine.DataLogError.rowDummy.ToString()))
+                if (errorStr.Contains(nameof(DataLogLine.DataLogError.rowDummy)))
                 {
                     errors = (byte)(errors + (byte)DataLogLine.DataLogError.rowDummy);
                 }
                 else
                 {
-                    if (errorStr.Contains(DataLogLine.DataLogError.RtcBad.ToString())) { errors = (byte)(errors + (byte)DataLogLine.DataLogError.RtcBad); }
-                    if (errorStr.Contains(DataLogLine.DataLogError.D.ToString())) { errors = (byte)(errors + (byte)DataLogLine.DataLogError.D); }
-                    if (errorStr.Contains(DataLogLine.DataLogError.fRAM.ToString())) { errors = (byte)(errors + (byte)DataLogLine.DataLogError.fRAM); }
-                    if (errorStr.Contains(DataLogLine.DataLogError.Reference.ToString())) { errors = (byte)(errors + (byte)DataLogLine.DataLogError.Reference); }
-                    if (errorStr.Contains(DataLogLine.DataLogError.Temperature.ToString())) { errors = (byte)(errors + (byte)DataLogLine.DataLogError.Temperature); }
-                    if (errorStr.Contains(DataLogLine.DataLogError.Flow.ToString())) { errors = (byte)(errors + (byte)DataLogLine.DataLogError.Flow); }
-                    if (errorStr.Contains(DataLogLine.DataLogError.Spare_pulse_variant.ToString())) { errors = (byte)(errors + (byte)DataLogLine.DataLogError.Spare_pulse_variant); }
-                    if (errorStr.Contains(DataLogLine.DataLogError.Low_Flow_Alarm.ToString())) { errors = (byte)(errors + (byte)DataLogLine.DataLogError.Low_Flow_Alarm); }
-                    if (errorStr.Contains(DataLogLine.DataLogError.High_Temp_Alarm.ToString())) { errors = (byte)(errors + (byte)DataLogLine.DataLogError.High_Temp_Alarm); }
-                    if (errorStr.Contains(DataLogLine.DataLogError.Batteries_low.ToString())) { errors = (byte)(errors + (byte)DataLogLine.DataLogError.Batteries_low); }
+                    if (errorStr.Contains(nameof(DataLogLine.DataLogError.RtcBad))) { errors = (byte)(errors + (byte)DataLogLine.DataLogError.RtcBad); }
+                    if (errorStr.Contains(nameof(DataLogLine.DataLogError.D))) { errors = (byte)(errors + (byte)DataLogLine.DataLogError.D); }
+                    if (errorStr.Contains(nameof(DataLogLine.DataLogError.fRAM))) { errors = (byte)(errors + (byte)DataLogLine.DataLogError.fRAM); }
+                    if (errorStr.Contains(nameof(DataLogLine.DataLogError.Reference))) { errors = (byte)(errors + (byte)DataLogLine.DataLogError.Reference); }
+                    if (errorStr.Contains(nameof(DataLogLine.DataLogError.Temperature))) { errors = (byte)(errors + (byte)DataLogLine.DataLogError.Temperature); }
+                    if (errorStr.Contains(nameof(DataLogLine.DataLogError.Flow))) { errors = (byte)(errors + (byte)DataLogLine.DataLogError.Flow); }
+                    if (errorStr.Contains(nameof(DataLogLine.DataLogError.Spare_pulse_variant))) { errors = (byte)(errors + (byte)DataLogLine.DataLogError.Spare_pulse_variant); }
+                    if (errorStr.Contains(nameof(DataLogLine.DataLogError.Low_Flow_Alarm))) { errors = (byte)(errors + (byte)DataLogLine.DataLogError.Low_Flow_Alarm); }
+                    if (errorStr.Contains(nameof(DataLogLine.DataLogError.High_Temp_Alarm))) { errors = (byte)(errors + (byte)DataLogLine.DataLogError.High_Temp_Alarm); }
+                    if (errorStr.Contains(nameof(DataLogLine.DataLogError.Batteries_low))) { errors = (byte)(errors + (byte)DataLogLine.DataLogError.Batteries_low); }
                 }
             }
             return (DataLogLine.DataLogError)errors;

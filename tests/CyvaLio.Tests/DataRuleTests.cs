@@ -23,6 +23,7 @@ public class DataRuleTests
     public void StoredEnumTextsReadBack()
     {
         ReadBack<DataLogLine.DataLogError>("StringToDataLogError", 0, (DataLogLine.DataLogError)0x2A, (DataLogLine.DataLogError)0x81, DataLogLine.DataLogError.rowDummy);
+        Assert.Equal((DataLogLine.DataLogError)0x03, Read<DataLogLine.DataLogError>("StringToDataLogError", "NotReady--MagVoltageError"));   // older stored text
         ReadBack<DataLogLine.DataLogType>("StringToDataLogType");
         ReadBack<EventLogLine.EventsType>("StringToEventsType");
         ReadBack<EventLogLine.StatusType>("StringToStatusType", 0, (EventLogLine.StatusType)0xF, EventLogLine.StatusType.BatteryCaution);

@@ -615,43 +615,43 @@ namespace CyvaLio.Tools
             {
                 // Contains is a substring test, so a token can match more than one flag when one
                 // enum name is contained in another.
-                if (s.Contains(DataLogLine.DataLogError.ErrFill.ToString()))
+                if (s.Contains(nameof(DataLogLine.DataLogError.ErrFill)))
                 {
                     res += (byte)DataLogLine.DataLogError.ErrFill;
                 }
-                if (s.Contains(DataLogLine.DataLogError.ErrEmpty.ToString()))
+                if (s.Contains(nameof(DataLogLine.DataLogError.ErrEmpty)))
                 {
                     res += (byte)DataLogLine.DataLogError.ErrEmpty;
                 }
-                if (s.Contains(DataLogLine.DataLogError.ErrFwdOverLoad.ToString()))
+                if (s.Contains(nameof(DataLogLine.DataLogError.ErrFwdOverLoad)))
                 {
                     res += (byte)DataLogLine.DataLogError.ErrFwdOverLoad;
                 }
-                if (s.Contains(DataLogLine.DataLogError.ErrRevOverLoad.ToString()))
+                if (s.Contains(nameof(DataLogLine.DataLogError.ErrRevOverLoad)))
                 {
                     res += (byte)DataLogLine.DataLogError.ErrRevOverLoad;
                 }
-                if (s.Contains(DataLogLine.DataLogError.ErrADC.ToString()))
+                if (s.Contains(nameof(DataLogLine.DataLogError.ErrADC)))
                 {
                     res += (byte)DataLogLine.DataLogError.ErrADC;
                 }
-                if (s.Contains(DataLogLine.DataLogError.ErrSDCard.ToString()))
+                if (s.Contains(nameof(DataLogLine.DataLogError.ErrSDCard)))
                 {
                     res += (byte)DataLogLine.DataLogError.ErrSDCard;
                 }
-                if (s.Contains(DataLogLine.DataLogError.ErrLowBatt.ToString()))
+                if (s.Contains(nameof(DataLogLine.DataLogError.ErrLowBatt)))
                 {
                     res += (byte)DataLogLine.DataLogError.ErrLowBatt;
                 }
-                if (s.Contains(DataLogLine.DataLogError.ErrBattAlmostEmpty.ToString()))
+                if (s.Contains(nameof(DataLogLine.DataLogError.ErrBattAlmostEmpty)))
                 {
                     res += (byte)DataLogLine.DataLogError.ErrBattAlmostEmpty;
                 }
-                if (s.Contains(DataLogLine.DataLogError.ErrChipTemperatureOver.ToString()))
+                if (s.Contains(nameof(DataLogLine.DataLogError.ErrChipTemperatureOver)))
                 {
                     res += (byte)DataLogLine.DataLogError.ErrChipTemperatureOver;
                 }
-                if (s.Contains(DataLogLine.DataLogError.ErrUnknown.ToString()))
+                if (s.Contains(nameof(DataLogLine.DataLogError.ErrUnknown)))
                 {
                     res += (byte)DataLogLine.DataLogError.ErrUnknown;
                 }
