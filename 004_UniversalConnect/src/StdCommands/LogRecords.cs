@@ -244,3 +244,10 @@ public static class GsmEvents
         return line;
     }
 }
+
+/// <summary>
+/// A line of the Bluetooth board's bootloader log (ReadOnlyParameters.BsdlRecords).
+/// </summary>
+public class BslLogLine
+{
+}

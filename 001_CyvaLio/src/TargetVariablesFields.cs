@@ -2068,6 +2068,22 @@ namespace PelneTia
             }
         }
         /// <summary>
+        /// Third log collection, with the same creation rule as Events. It needs
+        /// Application.Current on first access and is bound to the UI dispatcher.
+        /// </summary>
+        private BeginInvokeOC<BslLogLine> _BsdlRecords = null;
+        public BeginInvokeOC<BslLogLine> BsdlRecords
+        {
+            get
+            {
+                if (_BsdlRecords == null)
+                {
+                    _BsdlRecords = new BeginInvokeOC<BslLogLine>(Application.Current.Dispatcher);
+                }
+                return _BsdlRecords;
+            }
+        }
+        /// <summary>
         /// Two modes selectable through SyncMode. OldData is value 0 and is therefore the default.
         /// </summary>
         public enum LogSyncMode
