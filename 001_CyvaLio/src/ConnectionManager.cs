@@ -92,9 +92,9 @@ namespace CyvaLio
         private void MBCommands_ReadInfoCompleted(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
             var commandsSender = (UniversalConnect.Modbus.Commands)sender;
-            // Completion can be raised while the result is still Idle. Only a final result
-            // (Success or anything other than Idle) detaches the handler, so an Idle notification
-            // leaves it waiting for the real outcome.
+            // Completion can be raised while the result is still running. Only a final result
+            // (success or failed) detaches the handler, so a running notification leaves it
+            // waiting for the real outcome.
             if (commandsSender.ReadRegisters_CommandResult.Result == UniversalConnect.Modbus.Protocol.ModbusTransferResult.success)
             {
                 MBReadState = MBReadPhases.ReadCalibration;
@@ -267,7 +267,7 @@ namespace CyvaLio
                         ModbusDataUpdated = true;
                 }
             }
-            // This runs on every completion, including Idle ones, so the connection bar is
+            // This runs on every completion, including running ones, so the connection bar is
             // collapsed as soon as the read layer reports back.
             ConnectionBarVisibility = System.Windows.Visibility.Collapsed;
         }
@@ -389,8 +389,8 @@ namespace CyvaLio
         private void MBCommands_WriteRegistersCompleted2(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
             var commandsSender = (UniversalConnect.Modbus.Commands)sender;
-            // Write handlers advance on Success and abort only on Failure. Any other non-Idle
-            // result leaves the handler attached and the sequence waiting.
+            // Write handlers advance on success and abort only on failed. A running result leaves
+            // the handler attached and the sequence waiting.
             if (commandsSender.WriteRegisters_CommandResult.Result == UniversalConnect.Modbus.Protocol.ModbusTransferResult.success)
             {
                 MBCommands.WriteRegistersCompleted -= MBCommands_WriteRegistersCompleted2;

@@ -1,5 +1,3 @@
-using System.Windows;
-
 namespace PelneTia
 {
     /// <summary>
@@ -27,7 +25,6 @@ namespace PelneTia
         public void InitSkin()
         {
             SkinData skin = SkinData.Instance;
-            skin.BrandMainTitle = "CyvaLio";
             skin.BrandMainColorAlfa = 0xFF;
             skin.BrandMainColorRed = 0x00;
             skin.BrandMainColorGreen = 0x69;
@@ -35,7 +32,6 @@ namespace PelneTia
             skin.BrandMainColor = "#FF0069B4";
             skin.BrandMainSwInfo = "CYVALIO";
             skin.BrandMainSwUri = "http://updates.example/software_firmware_info/cyvalio_upgrade.zip";
-            skin.BrandMainManualVisibility = Visibility.Visible;
         }
     }
 }

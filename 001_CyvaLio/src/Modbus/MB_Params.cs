@@ -69,11 +69,5 @@ namespace CyvaLio.Modbus
             protected override string Read() => Info.Stringa_Modbus;
             public override void Store() => Info.Stringa_Modbus = Value;
         }
-
-        public class MB_DoubleParam : Param<double, Double_mdb>
-        {
-            protected override double Read() => Info.Double_Modbus;
-            public override void Store() => Info.Double_Modbus = Value;
-        }
     }
 }

@@ -248,7 +248,7 @@ namespace CyvaLio.Tools
         }
 
         /// <summary>
-        /// Only Successful and TransferFail are final. Any other result leaves the handler attached
+        /// Only success and failed are final. Any other result leaves the handler attached
         /// so that a later completion event is still handled. The diameter register is written only
         /// after the unlock succeeds.
         /// </summary>

@@ -40,20 +40,8 @@ namespace CyvaLio.Tools
             }
         }
 
-        public ICommand RefreshAllCmd => _refreshAllCmd ??= new RelayCommand(async param =>
-        {
-            DownloadMessage = "Reading Last Event...";
-            if (ConnectionManager.Ok(await ConnectionManager.Exec(new ReadGSMTest(Connection.portHandler) { Variable = DeviceMeasures.GSM_LastEvent }))
-                && DeviceMeasures.GSM_LastEvent.Value.Count > 0)
-            {
-                GsmEventsLine line = GsmEvents.Decode(DeviceMeasures.GSM_LastEvent.Value.ToArray());
-                if (line.Id != ushort.MaxValue && line.Id > 0)
-                    SqLiteDataAccess.Instance.AddGsmEvent(UserInterface.ConverterId.Value, UserInterface.SensorId.Value, line);
-            }
-            else
-                UserInterface.ShowSystemMSG("Error Reading GSM Last Event");
-            LoadEvents(0);
-        });
+        // The GSM page stores each event it reads from the board; this reloads them from the database.
+        public ICommand RefreshAllCmd => _refreshAllCmd ??= new RelayCommand(param => LoadEvents(0));
 
         public ICommand ViewLast10Cmd => _viewLast10Cmd ??= new RelayCommand(param => LoadEvents(10));
 
@@ -84,8 +72,9 @@ namespace CyvaLio.Tools
             };
             if (dialog.ShowDialog() == true)
             {
-                File.WriteAllLines(dialog.FileName, new[] { "Id;Timestamp;VBatt;Source;Message" }.Concat(Events.Select(ev =>
-                    string.Join(";", ev.Id, ev.Timestamp.ToString(CultureInfo.InvariantCulture), ev.VBatt.ToString(CultureInfo.InvariantCulture), ev.Source, ev.Message))));
+                string sep = CommResources.LogsSeparator.ToString();
+                File.WriteAllLines(dialog.FileName, new[] { string.Join(sep, "Id", "Timestamp", "VBatt", "Source", "Message") }.Concat(Events.Select(ev =>
+                    string.Join(sep, ev.Id, ev.Timestamp.ToString(CultureInfo.InvariantCulture), ev.VBatt.ToString(CultureInfo.InvariantCulture), ev.Source, ev.Message))));
                 UserInterface.ShowSystemMSG("Events exported");
             }
         });

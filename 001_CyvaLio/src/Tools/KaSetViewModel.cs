@@ -191,7 +191,7 @@ namespace CyvaLio.Tools
         {
             var mbCmd = sender as UniversalConnect.Modbus.Commands;
 
-            // Results other than OK and HandlerFault do nothing and leave the handler subscribed,
+            // Results other than success and failed do nothing and leave the handler subscribed,
             // so the same handler will also react to a later completion.
             if (mbCmd.SendFunction_CommandResult.Result == UniversalConnect.Modbus.Protocol.ModbusTransferResult.success)
             {

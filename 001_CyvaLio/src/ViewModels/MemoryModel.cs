@@ -1,11 +1,9 @@
-using UniversalConnect.Models;
-
 namespace CyvaLio.ViewModels
 {
     /// <summary>
     /// The memory model of a device as the web holds it (CommonResources.WebMemoryModel).
     /// </summary>
-    public class MemoryModel : MemoryModelMagNet
+    public class MemoryModel
     {
     }
 }

@@ -283,7 +283,7 @@ namespace CyvaLio.ViewModels
             ushort[] data = new ushort[1] { 0xd685 };
             // Unlocks factory parameter writing with one register write before any factory
             // register is written. The sequence after this is enable, then sensor, then KA, then
-            // insertion, and each step starts only when the previous one is Accepted.
+            // insertion, and each step starts only when the previous one succeeded.
             MBCommands.SendFunction(Connection.portHandler, CommResources.UserMbAddress, (ushort)1666, data, 3, Commands.SendMode.Normal);
             // The handler is attached after SendFunction but before SendFunctionSend, so the
             // completion of this request is the first one it sees.
@@ -291,7 +291,7 @@ namespace CyvaLio.ViewModels
             MBCommands.SendFunctionSend();
         }
         /// <summary>
-        /// Each handler in this chain detaches itself only on Accepted or Failed_NoResponse. Any
+        /// Each handler in this chain detaches itself only on success or failure. Any
         /// other result leaves it attached and waiting for a later completion.
         /// </summary>
         private void MBCommands_FactoryWriteEbnable(object sender, PropertyChangedEventArgs e)

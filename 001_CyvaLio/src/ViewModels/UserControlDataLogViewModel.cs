@@ -79,7 +79,7 @@ public class UserControlDataLogViewModel : ObservableObject
     /// alone, converter, sensor, creation, the count with the units, the column names, then one
     /// row a line, times and numbers in invariant culture (file version 0).
     /// </summary>
-    public void SaveToCsv(string _file, List<DataLogLine> _rows, List<MBDataLogLine> _rowsMB)
+    private void SaveToCsv(string _file, List<DataLogLine> _rows, List<MBDataLogLine> _rowsMB)
     {
         char sep = CommResources.LogsSeparator;
         CultureInfo inv = CultureInfo.InvariantCulture;

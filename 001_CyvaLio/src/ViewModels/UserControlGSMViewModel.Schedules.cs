@@ -17,7 +17,7 @@ namespace CyvaLio.ViewModels
         public GSM_Schedule ELOG_Schedule = new GSM_Schedule();
         public GSM_Schedule FTP_Schedule = new GSM_Schedule();
 
-        private static string KeyByValueByte(Dictionary<string, byte> list, byte value) => list.FirstOrDefault(x => x.Value == value).Key;
+        private static string KeyByValueByte(Dictionary<string, byte> list, byte value) => CommonResources.Instance.KeyByValueByte(list, value);
         private static string KeyByValueUint32(Dictionary<string, uint> list, uint value) => list.FirstOrDefault(x => x.Value == value).Key;
 
         // SMS
