@@ -118,6 +118,6 @@ public class PasswordAccessDialogViewModel : ObservableObject
     }
 
     /// <summary>The password given is the device's (always, in advanced mode).</summary>
-    public bool CheckPassword(string password)
+    private bool CheckPassword(string password)
         => !OldPasswordEnabled || (uint.TryParse(password, out uint value) && UserInterface.Password != null && value == UserInterface.Password.Value);
 }
