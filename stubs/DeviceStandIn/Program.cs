@@ -52,6 +52,7 @@ class Device
     readonly byte mbAddress;
     readonly int fw, logRows, events;
     readonly float logFlow;
+    readonly byte logBattery, logTemperature;                          // tenths of V, deg C of every row
     readonly DateTime logStart;
     readonly ushort[] holding = new ushort[65536], input = new ushort[65536];
 
@@ -83,6 +84,8 @@ class Device
         logRows = (int)Num("--log-rows", 0);
         events = (int)Num("--events", 0);                              // event log: events 0..N-1, hourly from --log-start
         logFlow = Floats("--flow", 1)[0];
+        logBattery = (byte)Num("--log-battery", 36);
+        logTemperature = (byte)Num("--log-temp", 25);
         logStart = DateTime.Parse(Get("--log-start", "2024-01-01T00:00"));
         dongleName = Get("--dongle-name", "BT_DONGLE");
         btDevices = All("--bt").Select(s => s.Split(',')).ToList();    // ADDRESS,RSSI,NAME
@@ -354,7 +357,7 @@ class Device
         DateTime t = logStart.AddHours(n);
         uint time = (uint)(t.Hour | t.Minute << 5 | t.Day << 11 | t.Month << 16 | (t.Year - 2000) << 20 | 4 << 27);
         return [.. BitConverter.GetBytes(time), .. BitConverter.GetBytes(logFlow), .. BitConverter.GetBytes(logFlow * n), .. BitConverter.GetBytes(0f),
-            36, 25, 0, 0, .. BitConverter.GetBytes(0f), .. BitConverter.GetBytes(0f), 100, (byte)errors];
+            logBattery, logTemperature, 0, 0, .. BitConverter.GetBytes(0f), .. BitConverter.GetBytes(0f), 100, (byte)errors];
     }
 
     /// <summary>Payload: first row (UInt32), count (UInt16); answer: the 32-byte records of those it holds.</summary>
@@ -458,7 +461,7 @@ class Device
             {
                 DateTime t = logStart.AddHours(n);
                 byte[] data = [.. BitConverter.GetBytes(logFlow), .. BitConverter.GetBytes(logFlow * n), .. BitConverter.GetBytes(0f),
-                    (byte)t.Hour, (byte)t.Minute, (byte)t.Day, (byte)t.Month, (byte)(t.Year - 2000), 25 + 50, 36, (byte)errors,
+                    (byte)t.Hour, (byte)t.Minute, (byte)t.Day, (byte)t.Month, (byte)(t.Year - 2000), (byte)(logTemperature + 50), logBattery, (byte)errors,
                     0, 0, .. BitConverter.GetBytes(0f), .. BitConverter.GetBytes(0f), 100, 0];
                 row = data;
             }

@@ -27,7 +27,7 @@ public sealed class DataJobTests(DeviceFixture device) : IDisposable
         {
             (string dev, port) = device.NewPair();
             string dll = typeof(DeviceFixture).Assembly.GetCustomAttributes<AssemblyMetadataAttribute>().First(a => a.Key == "DeviceStandIn").Value;
-            converter = Process.Start(new ProcessStartInfo("dotnet", $"{dll} {dev} --log-rows 20 --log-pages 0,2 --events 21 --flow 1.5 " +
+            converter = Process.Start(new ProcessStartInfo("dotnet", $"{dll} {dev} --log-rows 20 --log-pages 0,2 --events 21 --flow 1.5 --log-battery 34 --log-temp 21 " +
                 $"--log-start {Start} --errors 0x2 --ram 10=02 --ram 11=07") { RedirectStandardOutput = true });
             Assert.Equal("ready", converter.StandardOutput.ReadLine());
         }
@@ -66,7 +66,7 @@ public sealed class DataJobTests(DeviceFixture device) : IDisposable
     {
         Assert.Equal(n, l.RowNumber);
         Assert.Equal(DateTime.Parse(Start).AddHours(n), l.Timestamp);
-        Assert.Equal((1.5f, 1.5f * n, 3.6f, 25, DataLogLine.DataLogError.MagVoltageError), (l.Flow, l.TotalPositive, l.BatteryVoltage, l.PCBtemperature, l.Errors));
+        Assert.Equal((1.5f, 1.5f * n, 3.4f, 21, DataLogLine.DataLogError.MagVoltageError), (l.Flow, l.TotalPositive, l.BatteryVoltage, l.PCBtemperature, l.Errors));
     }
 
     [Fact]
