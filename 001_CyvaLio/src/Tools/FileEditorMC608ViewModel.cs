@@ -114,7 +114,9 @@ namespace CyvaLio.Tools
         /// </summary>
         public FileEditorMC608ViewModel()
         {
-            // Upload and Save stay off until settings arrive from the device or from a file.
+            // The Upload and Save flags stay off until settings arrive from the device or from a file.
+            // This window's Save buttons do not follow the flags: it has no control to download or
+            // open settings, so its form starts blank and is saved as edited.
             UploadButtonEnabled = false;
             CommResources.SaveFileBtnIsEnabled = false;
             OpenedFileName = null;
