@@ -1725,7 +1725,7 @@ namespace CyvaLio.Utility
             await System.Threading.Tasks.Task.Delay(2000);
             Connection.UpdateParamsRequest = ConnectionManager.UploadStatus.BackupRestore;
         }
-        private Visibility _uploadBarVisibility;
+        private Visibility _uploadBarVisibility = Visibility.Collapsed;
         public Visibility UploadBarVisibility
         {
             get { return _uploadBarVisibility; }
