@@ -1098,7 +1098,7 @@ namespace CyvaLio
                 switch (_connectionType)
                 {
                     case ConnType.Bluetooth:
-                        Connection.ConnectionModeIcon = PackIconKind.Bluetooth;
+                        Connection.ConnectionModeIcon = PackIconKind.BluetoothConnect;
                         break;
                     case ConnType.IrCom:
                         Connection.ConnectionModeIcon = PackIconKind.AccessPoint;
