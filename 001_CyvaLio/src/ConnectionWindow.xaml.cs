@@ -483,9 +483,9 @@ namespace CyvaLio
                     BTSuspend.IsEnabled = false;
                     BTScan.IsEnabled = true;
                     Connection.BluetoothConnected = true;
-                    // This name comes from the paired device stored before this attempt; the
-                    // suspend branch never updates it.
-                    CommResources.LastDeviceConnectedName = CommResources.PairedDevice.Name;
+                    // This name comes from the paired device stored before this attempt (the one
+                    // being connected when none was paired yet); the suspend branch never updates it.
+                    CommResources.LastDeviceConnectedName = (CommResources.PairedDevice ?? DeviceToPair).Name;
                     CommResources.BluetoothDeviceVisibility = Visibility.Visible;
 
                     // In suspend mode the device is connected but is neither made the paired
