@@ -841,13 +841,14 @@ namespace CyvaLio
 
         /// <summary>
         /// The device is removed by reference from the stored list, so a device chosen in the found
-        /// grid is not removed.
+        /// grid is not removed; its rows in the database are deleted by address.
         /// </summary>
         private void BTRemoveDevice_Click(object sender, RoutedEventArgs e)
         {
             if(DeviceToPair != null)
             {
                 CommResources.PairedDevicesList.Remove(DeviceToPair);
+                SqLiteDataAccess.Instance.RemoveBluetoothDevice(DeviceToPair);
 
                 CommResources.BluetoothDevicesPaired.Clear();
 
