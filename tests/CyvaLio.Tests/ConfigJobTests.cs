@@ -264,4 +264,14 @@ public sealed class ConfigJobTests(DeviceFixture device) : IDisposable
 
         Assert.Equal(("MC_406_RENAMED", "MC406B"), ((await Read<WritableStringTargetVariable>("EE_OTHER_FEAT")).Value, (await Read<WritableStringTargetVariable>("EE_DEV_NAME")).Value));
     }
+
+    // Parameter files: a file's value goes into a fresh copy (FileCfgManager.AddParToList), whose enum converter
+    // tries each option and then puts the copy's own value back: that value must be one its options accept.
+    [Fact]
+    public async Task FileValueCopiesHoldTheLiveValue()
+    {
+        await Connect();
+        var copy = (WritableEnumTargetVariable)P.GetVarEdit("EE_UT_PULSE");
+        Assert.Equal(P.GetEnumParameter("UT_PULSE").Value, copy.Value);
+    }
 }

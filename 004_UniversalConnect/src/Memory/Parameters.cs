@@ -117,11 +117,13 @@ public class Parameters
         return list;
     }
 
-    /// <summary>A new variable for the running parameter of this full name (EE_/SEE_...), to be filled and sent; null when unknown.</summary>
+    /// <summary>A new variable for the running parameter of this full name (EE_/SEE_...), holding the live value, to be filled and sent; null when unknown.</summary>
     public ITargetWritable GetVarEdit(string name)
     {
         ParameterView par = DeviceParametersViewList.FirstOrDefault(p => p.Name == name);
-        return par?.Info is IDefined d ? Create(d.Definition) : null;
+        ITargetWritable v = par?.Info is IDefined d ? Create(d.Definition) : null;
+        v?.Extract(par.Info.ToList());
+        return v;
     }
 
     public WritableByteTargetVariable GetByteParameter(string name) => Get<WritableByteTargetVariable>(name);
