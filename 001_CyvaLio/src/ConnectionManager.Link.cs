@@ -291,9 +291,10 @@ namespace CyvaLio
             await Task.Delay((int)delay);
         }
 
-        /// <summary>The parameters are read again from the device.</summary>
+        /// <summary>The parameters are read again from the device; the interface turns on again with them (RefreshParamMenu).</summary>
         public async void RefreshParams()
         {
+            UserInterface.UserInterfaceOn = false;
             await OneshotMode();
             Identified = false;
             AllBundleReceived = false;
