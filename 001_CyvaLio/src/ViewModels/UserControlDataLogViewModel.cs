@@ -56,7 +56,7 @@ public class UserControlDataLogViewModel : ObservableObject
         _downloadWin.Show();
     }
 
-    private void Export()
+    private async void Export()
     {
         Microsoft.Win32.SaveFileDialog dlg = new Microsoft.Win32.SaveFileDialog
         {
@@ -71,7 +71,8 @@ public class UserControlDataLogViewModel : ObservableObject
         else
             SaveToCsv(dlg.FileName, null, DeviceMeasures.DataLogRecordsMB.ToList());
         UserInterface.ShowSystemMSG("Exported to " + Path.GetFileName(dlg.FileName));
-        _ = CommResources.LoadLogsFiles();
+        await CommResources.LoadLogsFiles();
+        CommResources.LogsFilesListUpdate();
     }
 
     /// <summary>
@@ -140,7 +141,8 @@ public class UserControlDataLogViewModel : ObservableObject
             Connection.DatalogsRecveived = true;
             string file = CommResources.LogsFolder + "\\DataLog_" + UserInterface.SensorId.ValAsString + "_" + DateTime.Now.ToString("ddMMyyyy_HHmm") + ".csv";
             SaveToCsv(file, rows, null);
-            _ = CommResources.LoadLogsFiles();
+            await CommResources.LoadLogsFiles();
+            CommResources.LogsFilesListUpdate();
             UserInterface.ShowSystemMSG("Saved To: " + Path.GetFileName(file));
         }
         CommResources.DownloadRowEnabled = true;
