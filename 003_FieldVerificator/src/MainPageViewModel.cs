@@ -1575,7 +1575,9 @@ namespace FieldVerificator
                     Test.Result = "PASS";
                 break;
             }
-            TestList.Add(Test);
+            DatabaseManager.TestList.Add(Test);
+            DatabaseManager.TestView.Clear();
+            DatabaseManager.TestList.ForEach(p => { DatabaseManager.TestView.Add(p); });
             return ID;
         }
 
