@@ -8,7 +8,7 @@ namespace CyvaLio.Tools
 {
     /// <summary>
     /// GSM board events kept in the local database (GsmEvents): those of the connected converter or
-    /// all of them, newest first. Refresh All first reads the board's last event into the database.
+    /// all of them, newest first. Refresh All only reloads them from the database.
     /// </summary>
     public class GSMEventLogViewModel : ObservableObject
     {
