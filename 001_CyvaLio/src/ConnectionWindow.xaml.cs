@@ -483,9 +483,9 @@ namespace CyvaLio
                     BTSuspend.IsEnabled = false;
                     BTScan.IsEnabled = true;
                     Connection.BluetoothConnected = true;
-                    // This name comes from the paired device stored before this attempt; the
-                    // suspend branch never updates it.
-                    CommResources.LastDeviceConnectedName = CommResources.PairedDevice.Name;
+                    // This name comes from the paired device stored before this attempt (the one
+                    // being connected when none was paired yet); the suspend branch never updates it.
+                    CommResources.LastDeviceConnectedName = (CommResources.PairedDevice ?? DeviceToPair).Name;
                     CommResources.BluetoothDeviceVisibility = Visibility.Visible;
 
                     // In suspend mode the device is connected but is neither made the paired
@@ -841,13 +841,14 @@ namespace CyvaLio
 
         /// <summary>
         /// The device is removed by reference from the stored list, so a device chosen in the found
-        /// grid is not removed.
+        /// grid is not removed; its rows in the database are deleted by address.
         /// </summary>
         private void BTRemoveDevice_Click(object sender, RoutedEventArgs e)
         {
             if(DeviceToPair != null)
             {
                 CommResources.PairedDevicesList.Remove(DeviceToPair);
+                SqLiteDataAccess.Instance.RemoveBluetoothDevice(DeviceToPair);
 
                 CommResources.BluetoothDevicesPaired.Clear();
 
