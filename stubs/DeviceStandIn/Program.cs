@@ -27,12 +27,13 @@ class Device
     ushort lastPageSent;
     Action afterAnswer;                                                // runs once the answer is written
     TimeSpan clockOffset;
-    byte testMode, opCode;
+    byte testMode, opCode, sleepMode;                                  // sleepMode: GoToSleepMode's status, 1 on
     float testFlow;
     DateTime opEnd;
     readonly double opSeconds;
     readonly byte boardId;
     readonly byte btBoardId;                                           // its Bluetooth/RS485 board's
+    readonly byte jumper, certification;                               // EEPROM jumper 1 fitted; certification 1 MID, 0 standard
     bool fwBt;                                                         // the firmware being received is that board's
     SortedDictionary<uint, byte[]> fwBlocks;                           // firmware being received, by address
     uint fwCrc;
@@ -99,6 +100,8 @@ class Device
         opSeconds = opt.ContainsKey("--op-seconds") ? Floats("--op-seconds", 1)[0] : 1;   // how long a board operation runs
         boardId = (byte)Num("--board-id", 3);                          // firmware for another board is refused
         btBoardId = (byte)Num("--bt-board-id", 4);
+        jumper = (byte)Num("--jumper", 0);
+        certification = (byte)Num("--certification", 0);
         foreach (string v in All("--hreg")) holding[ushort.Parse(v.Split('=')[0])] = ushort.Parse(v.Split('=')[1]);   // register=value
         foreach (string v in All("--ireg")) input[ushort.Parse(v.Split('=')[0])] = ushort.Parse(v.Split('=')[1]);
         modemIp = Get("--gsm-ip", "0.0.0.0").Split('.').Select(byte.Parse).ToArray();   // the modem's IP while connected
@@ -223,8 +226,14 @@ class Device
             case 0x40: return (0x41, 0, Rows(p, logRows, n => [(byte)n, (byte)(n >> 8), .. StdLogRow(n)]));   // GetDataLogLines
             case 0x42: return (0x43, 0, Rows(p, events, EventRow));            // GetEventLogLines
             case 0x4C: streaming = false; return (0x4D, 0, BitConverter.GetBytes(lastPageSent));   // GetLogFastStop
+            case 0xAB: sleepMode = p[0]; return (0xAC, 0, []);                 // GoToSleepMode
             case 0xAE: return (0xAF, 0, speeds.SelectMany(BitConverter.GetBytes).ToArray());
             case 0xB3: connectedTo = null; return (0xB4, 0, []);               // ForceCloseBTConn
+            case 0xB5 or 0xC6: return ((byte)(type + 1), 0, [jumper]);         // CheckEepromJumper (0xC6: MC406)
+            case 0xB7 or 0xC8:                                                 // ResetPowerInterruptInfo (0xC8: MC406): the lost-data record, EEPROM LOST_* 230..236
+                for (uint i = 230; i <= 236; i++) eeprom.Remove(i);
+                return ((byte)(type + 1), 0, []);
+            case 0xB9 or 0xC2 or 0xC4: return ((byte)(type + 1), 0, [certification]);   // CheckCertificationMode (0xC4: MC406)
             case 0xBB: btBootloader = false; return (0xBC, 0, []);             // BtTargetReset
             case 0xBD: btBootloader = true; return (0xBE, 0, []);              // BtBootloaderMode
             case 0xBF: return (0xC0, 0, BitConverter.GetBytes(btSerial));      // GetBTboardSN

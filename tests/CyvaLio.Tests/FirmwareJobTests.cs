@@ -39,13 +39,13 @@ public sealed class FirmwareJobTests(DeviceFixture device) : IDisposable
         return p;
     }
 
-    /// <summary>A converter (board id 3) with its Bluetooth/RS485 board (board id 4).</summary>
+    /// <summary>A converter (board id 3) with its Bluetooth/RS485 board (board id 4), its EEPROM jumper fitted, MID certified.</summary>
     commPortHandler Port()
     {
         if (devicePort == null)
         {
             (string dev, devicePort) = device.NewPair();
-            Process p = Start($"{StandIn("DeviceStandIn")} {dev} --bt-board-id 4 --var 169=0000803F --ram {(int)RAMAddresses.NSAMP_ZERO}=1E00");
+            Process p = Start($"{StandIn("DeviceStandIn")} {dev} --bt-board-id 4 --jumper 1 --certification 1 --var 169=0000803F --ram {(int)RAMAddresses.NSAMP_ZERO}=1E00");
             Assert.Equal("ready", p.StandardOutput.ReadLine());
         }
         return new commPortHandler(devicePort, 9600) { Retry = 1 };
@@ -243,6 +243,24 @@ public sealed class FirmwareJobTests(DeviceFixture device) : IDisposable
         await Ok(new Operation(port) { OperationCode = BoardOperation.RestoreFactoryConfig });
         await Ok(new ReadEEPROM(port) { Variable = stdDev });
         Assert.Equal(1f, stdDev.Value);
+    }
+
+    [Fact]
+    public async Task FactorySleepPowerInterruptJumperAndCertificationCommandsAreAnswered()
+    {
+        commPortHandler port = Port();
+        await Ok(new GoToSleepMode(port) { Status = GoToSleepMode.status.Enabled });
+        await Ok(new GoToSleepMode(port) { Status = GoToSleepMode.status.Disabled });
+        foreach (Parameters.RunningKeys key in new[] { Parameters.RunningKeys.MC7000, Parameters.RunningKeys.MC406 })   // DeviceParameters.RunningKey
+        {
+            await Ok(new ResetPowerInterruptInfo(port, key));
+            var jumper = new CheckEepromJumper(port, key);
+            var certification = new CheckCertificationMode(port, key);
+            await Ok(jumper);
+            await Ok(certification);
+            // Both start false/Standard: true and Mid come only from decoding the answers (EEsecureJumper = Status).
+            Assert.Equal((true, CheckCertificationMode.Certifications.Mid), (jumper.Status, certification.Certification));
+        }
     }
 
     static async Task Modbus(Func<Protocol.ModbusCommandResult> result, Action send)
