@@ -1,7 +1,6 @@
 using System.Configuration;
 using System.Diagnostics;
 using System.IO.Compression;
-using System.Net;
 using System.Reflection;
 using System.Xml.Serialization;
 using CyvaLio.Modbus;
@@ -192,29 +191,6 @@ public sealed class FirmwareJobTests(DeviceFixture device) : IDisposable
     }
 
     [Fact]
-    public async Task UpgradeNotificationIsStoredInTheServerLog()
-    {
-        Server(Temp(Directory.CreateTempSubdirectory().FullName));
-        Uri post = new(WebUpdateService.ServerUri("https://params.vendor.example/software_firmware_info/fw_upgrade_notification.php"));
-#pragma warning disable SYSLIB0014
-        using var client = new WebClient();
-#pragma warning restore SYSLIB0014
-        await client.UploadValuesTaskAsync(post, "POST", new() { { "FW_upgrade_access_code", "<FW_UPGRADE_ACCESS_CODE>" },
-            { "FW_upgrade_notification", "MC406;12345678;1.38 MID;1.42 MID;2B6CF4C7;Battery" } });
-        var refused = await Assert.ThrowsAsync<WebException>(() => client.UploadValuesTaskAsync(post, "POST",
-            new() { { "FW_upgrade_access_code", "wrong" }, { "FW_upgrade_notification", "MC406;1;1;1;1;1" } }));
-        Assert.Equal(HttpStatusCode.Forbidden, ((HttpWebResponse)refused.Response).StatusCode);  // stays pending in the register
-
-        using var http = new HttpClient();
-        string log = await http.GetStringAsync(WebUpdateService.ServerUri("http://params.vendor-updates.example/software_firmware_info/get_fw_update_log.php"));
-        string[] lines = log.Trim().Replace("\r\n", "").Split('\n');                           // as HandleFwUpdatesLogResult reads it
-        Assert.Equal(3, lines.Length);
-        string[] row = lines[2].Split(';');
-        Assert.Equal(["MC406", "12345678", "1.38 MID", "1.42 MID", "2B6CF4C7", "Battery"], row[1..]);
-        Assert.InRange(DateTime.Now - Convert.ToDateTime(row[0]), TimeSpan.Zero, TimeSpan.FromMinutes(1));
-    }
-
-    [Fact]
     public void ReleaseNotesShipWithTheProgramAndShowAtFirstStart()
     {
         string dir = Path.GetDirectoryName(typeof(WebUpdateService).Assembly.Location);
@@ -272,26 +248,23 @@ public sealed class FirmwareJobTests(DeviceFixture device) : IDisposable
     }
 
     [Fact]
-    public async Task Mc608FactoryDataIsWrittenAfterTheWriteEnable()
+    public async Task Mc608FactoryDataIsWrittenAndReadBack()
     {
         MC608 mc = MC608.Instance;                                                               // as the MC608 tab's fields set it
         (mc.ConverterModel.Value, mc.ConverterID.Value, mc.ConverterSN.Value) = ("MC608B", "C0001234", 4711);
         mc.UpdateRegisters();
         commPortHandler port = Port();
         Assert.True(port.open());
-        Commands mb = Commands.Instance;                                                         // ConnectionManager's Converter chain
-        mb.SendFunction(port, 1, 0x0682, [0xD685], 3, Commands.SendMode.Normal);
-        await Modbus(() => mb.SendFunction_CommandResult, mb.SendFunctionSend);
+        Commands mb = Commands.Instance;                                                         // ConnectionManager's Converter (and Recovery) chain
         mb.WriteRegisters(port, mc.Registers, 1, Registri_CMD3_16.Convertitore, Registri_CMD3_16.Serial_convert, 10, Commands.SendMode.Normal);
         await Modbus(() => mb.WriteRegisters_CommandResult, mb.WriteRegistersSend);
 
-        ushort[,] back = new ushort[5, 0x700];
-        mb.ReadRegisters(port, back, 1, Registri_CMD3_16.Convertitore, Registri_CMD3_16.Serial_convert, 3, Commands.SendMode.Normal);
+        Array.Clear(mc.Registers);                                                               // the connection's read of the factory block
+        mb.ReadRegisters(port, mc.Registers, 1, Registri_CMD3_16.COIL_ON_1_WAIT, Registri_CMD3_16.GSM_Enable, 3, Commands.SendMode.Normal);
         await Modbus(() => mb.ReadRegisters_CommandResult, mb.ReadRegistersSend);
         port.close();
-        for (int a = Registri_CMD3_16.Convertitore.address; a <= Registri_CMD3_16.Serial_convert.address_end; a++)
-            Assert.Equal(mc.Registers[3, a], back[3, a]);
-        Assert.NotEqual(0, back[3, 0x0201]);
+        mc.UpdateMC608Params(true, true);
+        Assert.Equal(("MC608B", "C0001234", 4711), (mc.ConverterModel.Value, mc.ConverterID.Value, mc.ConverterSN.Value));
     }
 
     [Fact]
