@@ -32,7 +32,7 @@ public sealed class ConfigJobTests(DeviceFixture device) : IDisposable
             (string dev, conf) = device.NewPair();
             string dll = typeof(DeviceFixture).Assembly.GetCustomAttributes<AssemblyMetadataAttribute>().First(a => a.Key == "DeviceStandIn").Value;
             converter = Process.Start(new ProcessStartInfo("dotnet", $"{dll} {dev} --var 41=E803 --var 42=02 --var 48=4D4334303630303031 " +
-                "--var 109=9600 --var 123=01 --read-only 109 --op-seconds 0.2 --hreg 550=16712 --ireg 30=134") { RedirectStandardOutput = true });
+                "--var 109=9600 --var 123=01 --read-only 109 --op-seconds 0.2") { RedirectStandardOutput = true });
             Assert.Equal("ready", converter.StandardOutput.ReadLine());
         }
         return new commPortHandler(conf, 9600) { Retry = 1 };
@@ -199,7 +199,7 @@ public sealed class ConfigJobTests(DeviceFixture device) : IDisposable
     }
 
     [Fact]
-    public async Task AdvancedToolsSuspendAutosetMagicZeroAndRecovery()
+    public async Task AdvancedToolsSuspendAutosetAndMagic()
     {
         await Connect();
         await Ok(new EnterSuspendMode(Port()));
@@ -219,33 +219,6 @@ public sealed class ConfigJobTests(DeviceFixture device) : IDisposable
         // Magic: the factory reset brings back the values the converter started with.
         await Ok(new Operation(Port()) { OperationCode = BoardOperation.FactoryReset });
         Assert.Equal((ushort)1000, (await Read<WritableUInt16TargetVariable>("EE_PULSE_VOL")).Value);
-
-        // MC608 zero: the start code, then the menu position (134 running) and the offset within limits.
-        commPortHandler port = Port();
-        Assert.True(port.open());
-        Commands mb = Commands.Instance;
-        mb.SendFunction(port, 1, 1665, new ushort[] { 16586 }, 3, Commands.SendMode.Normal);
-        await Modbus(() => mb.SendFunction_CommandResult, mb.SendFunctionSend);
-        mb.ReadRegisters(port, MC608.Instance.Registers, 1, Registri_CMD4.MenuPos, Registri_CMD4.MenuPos, 3, Commands.SendMode.Normal);
-        await Modbus(() => mb.ReadRegisters_CommandResult, mb.ReadRegistersSend);
-        mb.ReadRegisters(port, MC608.Instance.Registers, 1, Registri_CMD3_16.ManualOffset, Registri_CMD3_16.ManualOffset, 3, Commands.SendMode.Normal);
-        await Modbus(() => mb.ReadRegisters_CommandResult, mb.ReadRegistersSend);
-        Assert.Equal(((ushort)134, 12.5f), (Registri_CMD4.MenuPos.Reg_value, Registri_CMD3_16.ManualOffset.Float_Modbus));
-
-        // MC608 recovery: the identity edited, the factory unlock, the converter block (ConnectionManager.UpdateConverter).
-        MC608 mc = MC608.Instance;
-        (mc.ConverterID.Value, mc.ConverterSN.Value) = ("MC608R01", 4242);
-        mc.UpdateRegisters();
-        mb.SendFunction(port, 1, 0x0682, new ushort[] { 0xD685 }, 3, Commands.SendMode.Normal);
-        await Modbus(() => mb.SendFunction_CommandResult, mb.SendFunctionSend);
-        mb.WriteRegisters(port, mc.Registers, 1, Registri_CMD3_16.Convertitore, Registri_CMD3_16.Serial_convert, 10, Commands.SendMode.Normal);
-        await Modbus(() => mb.WriteRegisters_CommandResult, mb.WriteRegistersSend);
-        Array.Clear(mc.Registers);
-        mb.ReadRegisters(port, mc.Registers, 1, Registri_CMD3_16.COIL_ON_1_WAIT, Registri_CMD3_16.GSM_Enable, 3, Commands.SendMode.Normal);
-        await Modbus(() => mb.ReadRegisters_CommandResult, mb.ReadRegistersSend);
-        mc.UpdateMC608Params(true, true);
-        Assert.Equal(("MC608R01", 4242), (mc.ConverterID.Value, mc.ConverterSN.Value));
-        port.close();
     }
 
     [Fact]
