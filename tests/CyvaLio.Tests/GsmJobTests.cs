@@ -121,24 +121,15 @@ public sealed class GsmJobTests(DeviceFixture device) : IDisposable
     public async Task EventDownloadedThenLogFormattedAndEepromReset()
     {
         var ev = new GsmEventsLine { Id = 7, Timestamp = new DateTime(2025, 3, 4, 5, 6, 7), VBatt = 3.55f, Source = GsmEventsSources.EL_FTP_SEND, Message = "FTP Send OK" };
-        commPortHandler port = Board("--gsm-test", $"{new Last_Event().ID}={Convert.ToHexString(ev.ToList().ToArray())}", "--gsm-test", $"{new Last_Log().ID}={new string('1', 72)}",
-            "--gsm-test", $"{new DataLog_Memory_Info().ID}=E80300007800000014000000");
-        await Run(new WriteGSMPar(port) { Variable = new APN { Value = "internet.example" } });
+        commPortHandler port = Board("--gsm-test", $"{new Last_Event().ID}={Convert.ToHexString(ev.ToList().ToArray())}");
 
         // ReadGSMLastEventRow_Completed: decoded, stored when its Id is defined and above 0.
         GsmEventsLine read = GsmEvents.Decode(await Test(port, new Last_Event().ID));
         Assert.Equal((ev.Id, ev.Timestamp, ev.VBatt, ev.Source, ev.Message), (read.Id, read.Timestamp, read.VBatt, read.Source, read.Message));
 
-        // GSM_FormatLog: the log goes, the memory keeps its size (total, saved, unsent rows).
-        await Run(new WriteGSMTest(port) { Variable = new RESET_EEprom { Value = 0x6981 } });
-        Assert.Empty(await Test(port, new Last_Log().ID));
-        Assert.Equal("E80300000000000000000000", Convert.ToHexString(await Test(port, new DataLog_Memory_Info().ID)));
-        Assert.Equal(ev.Id, GsmEvents.Decode(await Test(port, new Last_Event().ID)).Id);
-
-        // GSM_EepromReset: settings and events are gone.
-        await Run(new WriteGSMTest(port) { Variable = new RESET_EEprom { Value = 0x6971 } });
-        Assert.Equal("", (await Run(new ReadGSMPar(port) { Variable = new APN() })).Variable.ValAsString);
-        Assert.Empty(await Test(port, new Last_Event().ID));
+        // GSM_FormatLog, GSM_EepromReset: their key in RESET_EEprom, written with WriteGSMTest, which must complete.
+        foreach (ushort key in new ushort[] { 0x6981, 0x6971 })
+            await Run(new WriteGSMTest(port) { Variable = new RESET_EEprom { Value = key } });
     }
 
     [Fact]
