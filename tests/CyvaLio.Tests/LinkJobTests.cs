@@ -81,13 +81,6 @@ public sealed class LinkJobTests(DeviceFixture device) : IDisposable
         return Done(() => Mb.WriteRegisters_CommandResult, Mb.WriteRegistersSend);
     }
 
-    /// <summary>The unlock (register 1666) the factory writes need first.</summary>
-    static Task<R> Unlock(commPortHandler port, ushort code = 0xD685)
-    {
-        Mb.SendFunction(port, 1, 1666, [code], 30, Commands.SendMode.Normal);
-        return Done(() => Mb.SendFunction_CommandResult, Mb.SendFunctionSend);
-    }
-
     /// <summary>A register block cleared in the table, then read back from the device.</summary>
     static async Task ReadBack(commPortHandler port, ModbusRegister first, ModbusRegister last)
     {
@@ -195,10 +188,9 @@ public sealed class LinkJobTests(DeviceFixture device) : IDisposable
         port.close();
     }
 
-    /// <summary>Writes the block (after the unlock when given), clears it in the table and reads it back.</summary>
-    static async Task SavedReadsBack(commPortHandler port, ModbusRegister first, ModbusRegister last, ushort? unlock = null)
+    /// <summary>Writes the block, clears it in the table and reads it back.</summary>
+    static async Task SavedReadsBack(commPortHandler port, ModbusRegister first, ModbusRegister last)
     {
-        if (unlock is ushort code) Assert.Equal(R.success, await Unlock(port, code));
         Assert.Equal(R.success, await Write(port, first, last));
         await ReadBack(port, first, last);
     }
@@ -220,7 +212,7 @@ public sealed class LinkJobTests(DeviceFixture device) : IDisposable
         await Ok(new Operation(new commPortHandler(app, 76800)) { OperationCode = BoardOperation.ResetTotalPositive });
         Assert.Equal(0.0, await Counter(bundle, par, tot));
 
-        // MC608: the counter reset request, then pulse, units, cut-off and (unlocked) sensor data.
+        // MC608: the counter reset request, then pulse, units, cut-off and sensor data.
         commPortHandler port = ModbusPort("");
         Mb.SendFunction(port, 1, Registri_CMD3_16.ResetTotN.address, [15 << 8 | 86], 1, Commands.SendMode.Normal);
         Assert.Equal(R.success, await Done(() => Mb.SendFunction_CommandResult, Mb.SendFunctionSend));
@@ -232,7 +224,7 @@ public sealed class LinkJobTests(DeviceFixture device) : IDisposable
         await SavedReadsBack(port, Registri_CMD3_16.VpulseUT, Registri_CMD3_16.MaxPulsesFreq);
         await SavedReadsBack(port, Registri_CMD3_16.VflowUT, Registri_CMD3_16.VaccUT);
         await SavedReadsBack(port, Registri_CMD3_16.CutOffPercent, Registri_CMD3_16.CutOffPercent);
-        await SavedReadsBack(port, Registri_CMD3_16.Serial_convert, Registri_CMD3_16.Diametro_sensore, 54917);
+        await SavedReadsBack(port, Registri_CMD3_16.Serial_convert, Registri_CMD3_16.Diametro_sensore);
         await SavedReadsBack(port, Registri_CMD3_16.KA_main, Registri_CMD3_16.KA_main);
         await ReadBack(port, Registri_CMD3_16.ResetTotN, Registri_CMD3_16.ResetTotN);
         mc.UpdateMC608Params(false, true);
@@ -288,11 +280,11 @@ public sealed class LinkJobTests(DeviceFixture device) : IDisposable
         (Registri_CMD3_16.VflowUT.Reg_value, Registri_CMD3_16.VflowTB.Reg_value) = (3, 2);   // L/min
         MC608.Portata.Full_Scale_M3h = 120;
         Assert.Equal(2000f, Registri_CMD3_16.FullScale_m3.Float_Modbus);
-        await SavedReadsBack(port, Registri_CMD3_16.FullScale_m3, Registri_CMD3_16.FullScale_m3, 0xD685);
+        await SavedReadsBack(port, Registri_CMD3_16.FullScale_m3, Registri_CMD3_16.FullScale_m3);
         MC608.Sensore.Diametro = 125;
-        await SavedReadsBack(port, Registri_CMD3_16.Diametro_sensore, Registri_CMD3_16.Diametro_sensore, 54917);
+        await SavedReadsBack(port, Registri_CMD3_16.Diametro_sensore, Registri_CMD3_16.Diametro_sensore);
         MC608.Taratura.KA1_main = 0.987f;
-        await SavedReadsBack(port, Registri_CMD3_16.KA_main, Registri_CMD3_16.KA_main, 0x0000);
+        await SavedReadsBack(port, Registri_CMD3_16.KA_main, Registri_CMD3_16.KA_main);
         Assert.Equal((120f, (ushort)125, 0.987f), (MC608.Portata.Full_Scale_M3h, MC608.Sensore.Diametro, MC608.Taratura.KA1_main));
         port.close();
     }
