@@ -432,6 +432,10 @@ namespace CyvaLio
             }
         }
 
+        /// <summary>Shows or hides the home page's error list.</summary>
+        public ICommand ErrorShowCmd => _errorShowCmd ??= new RelayCommand(param =>
+            ErrorListVisibility = ErrorListVisibility == Visibility.Visible ? Visibility.Collapsed : Visibility.Visible);
+
         string _dataLogFileFilter;
         private ICommand _dataLogFileFilterCmd;
                 

@@ -1999,6 +1999,19 @@ namespace CyvaLio.ViewModels
             }
         }
 
+        //apre la finestra flow simulation 4-20 mA
+        private ICommand _openFlowSimCmd;
+        public ICommand OpenFlowSimCmd => _openFlowSimCmd ??= new RelayCommand(param =>
+        {
+            if (FlowSimWin == null || FlowSimWin.IsLoaded == false)
+            {
+                FlowSimWin = new FlowSymWindow();
+                FlowSimWin.WindowStartupLocation = WindowStartupLocation.CenterOwner;
+                FlowSimWin.Show();
+            }
+        });
+        Window FlowSimWin;
+
 
         //apre la finestra diameter set
         private ICommand _openDiameterSetCmd;
