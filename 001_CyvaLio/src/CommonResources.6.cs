@@ -377,6 +377,7 @@ namespace CyvaLio
                     // Factory mode implies debug mode, which in turn implies advanced mode.
                     // Turning factory off therefore also turns debug and advanced off.
                     DebugMode = value;
+                    FactoryModeVisibility = value ? Visibility.Visible : Visibility.Collapsed;
                     // BasicMode is cleared even when factory is turned off. UserLevelChange below
                     // sets it back to true if no higher level remains.
                     BasicMode = false;

@@ -853,7 +853,7 @@ namespace CyvaLio
 
         #region Visibility control
 
-        private Visibility _factoryModeVisibility;
+        private Visibility _factoryModeVisibility = Visibility.Collapsed;
         private string _userLevelTxt;
         private PackIconKind _userLevelIcon;
         private Visibility _debugModeVisibility;
