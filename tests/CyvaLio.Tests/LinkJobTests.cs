@@ -192,6 +192,8 @@ public sealed class LinkJobTests(DeviceFixture device) : IDisposable
         Assert.Equal(0xA5, hw.BoardId);
         Assert.True(port.IsOpen || port.open());
         Assert.True(await port.BT_Disconnect());
+        // The factory page's Reset dongle: CloseBluetoothConnection(Restart) resets it after its AT check.
+        Assert.True(await port.BT_Reset());
         port.close();
     }
 

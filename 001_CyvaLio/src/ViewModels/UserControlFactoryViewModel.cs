@@ -27,7 +27,10 @@ namespace CyvaLio.ViewModels
             _enableSleepCmd, _disableSleepCmd, _forceCloseBTConnCmd, _resetPowerInterruptInfoCmd, _checkEepromJumperCmd,
             _checkCertificationCmd, _saveFactoryDataCmd, _getBTSerialNCmd, _setBTSerialNCmd, _getTargetErrorsCmd,
             _resetTargetErrorsCmd, _resetCOMBoardCmd, _resetSuspendCmd, _readNSamplesZeroCmd, _readStdDevZeroCmd,
-            _converterSetCmd, _sensorSetCmd, _updateCalibDataCmd;
+            _converterSetCmd, _sensorSetCmd, _updateCalibDataCmd, _resetDongleCmd, _getLastEventNumberCmd,
+            _getLastEventCmd, _getLastLogCmd, _readBundleCmd;
+        private uint _ramBundle = 0x10000;
+        private List<ITargetVariable> _bundleValues;
         private Visibility _uploadingVisibility = Visibility.Collapsed;
         private string _uploadMessage;
 
@@ -35,6 +38,7 @@ namespace CyvaLio.ViewModels
         public ConnectionManager Connection => ConnectionManager.Instance;
         public Parameters DeviceParameters => Parameters.Instance;
         public CommandDialogParams CommandDialogParams => CommandDialogParams.Instance;
+        public ReadOnlyParameters DeviceMeasures => ReadOnlyParameters.Instance;
 
         public uint BTSerialN
         {
@@ -144,6 +148,42 @@ namespace CyvaLio.ViewModels
         public ICommand ReadNSamplesZeroCmd => _readNSamplesZeroCmd ??= new RelayCommand(param => ReadVariable(new ReadRAM(Connection.portHandler), new NSAMP_ZERO()));
 
         public ICommand ReadStdDevZeroCmd => _readStdDevZeroCmd ??= new RelayCommand(param => ReadVariable(new ReadEEPROM(Connection.portHandler), new SAVED_STD_DEV()));
+
+        public ICommand GetLastEventNumberCmd => _getLastEventNumberCmd ??= new RelayCommand(param => ReadVariable(new ReadRAM(Connection.portHandler), new EVENTS_COUNT()));
+
+        public ICommand GetLastLogCmd => _getLastLogCmd ??= new RelayCommand(param => ReadVariable(new ReadRAM(Connection.portHandler), new LOG_LAST_ROW()));
+
+        /// <summary>Reads the last event of the log (index EVENTS_COUNT - 1, as last polled).</summary>
+        public ICommand GetLastEventCmd => _getLastEventCmd ??= new RelayCommand(param =>
+        {
+            GetEventLogLines cmd = new GetEventLogLines(Connection.portHandler) { FirstRow = DeviceMeasures.EventsCount.Value - 1u, RowsNumber = 1 };
+            RunCommand(cmd, () => CommandDialogParams.SubMessage = string.Join("\n", cmd.Lines.Select(l => l.Index + ": " + l.Timestamp + " " + l.EventType + " " + l.Status)));
+        });
+
+        /// <summary>The RAM bundles ReadOnlyParameters.ReadRamBundle hands out.</summary>
+        public uint[] RamBundles { get; } = { 0x10000, 0x10001, 0x10002, 0x10003, 0x8000 };
+
+        public uint RamBundle
+        {
+            get { return _ramBundle; }
+            set { if (value != _ramBundle) { _ramBundle = value; OnPropertyChanged(nameof(RamBundle)); } }
+        }
+
+        public List<ITargetVariable> BundleValues
+        {
+            get { return _bundleValues; }
+            set { if (value != _bundleValues) { _bundleValues = value; OnPropertyChanged(nameof(BundleValues)); } }
+        }
+
+        public ICommand ReadBundleCmd => _readBundleCmd ??= new RelayCommand(param =>
+        {
+            ReadVarBundle cmd = DeviceMeasures.ReadRamBundle(RamBundle, Connection.portHandler);
+            RunCommand(cmd, () => BundleValues = cmd.BundleSet.Values.ToList());
+        });
+
+        /// <summary>Resets the Bluetooth dongle (the link is closed).</summary>
+        public ICommand ResetDongleCmd => _resetDongleCmd ??= new RelayCommand(async param =>
+            UIElements.Instance.ShowSystemMSG(await Connection.CloseBluetoothConnection(ConnectionManager.DisconnectionMode.Restart) ? "Dongle reset" : "Dongle reset failed"));
 
         /// <summary>
         /// Reads one variable and shows its value in the command dialog.
