@@ -785,6 +785,12 @@ namespace CyvaLio
             this.Close();
         }
 
+        /// <summary>Writes the settings file with the values shown.</summary>
+        private void ApplyButton_Click(object sender, RoutedEventArgs e)
+        {
+            CommResources.SaveCfgFilesCmd();
+        }
+
         /// <summary>
         /// Only IR and RS485 links are closed and reopened when the baud rate changes.
         /// </summary>

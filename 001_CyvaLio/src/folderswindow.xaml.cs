@@ -26,5 +26,11 @@ namespace CyvaLio
         {
             CommonResources.Instance.SaveCfgFilesCmd();
         }
+
+        /// <summary>Puts every folder back to its default and writes the settings file.</summary>
+        private void RestoreButton_Click(object sender, RoutedEventArgs e)
+        {
+            CommonResources.Instance.RestoreDefaultFoldersCmd();
+        }
     }
 }
