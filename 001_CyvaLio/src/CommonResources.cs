@@ -433,8 +433,20 @@ namespace CyvaLio
         }
 
         /// <summary>Shows or hides the home page's error list.</summary>
-        public ICommand ErrorShowCmd => _errorShowCmd ??= new RelayCommand(param =>
-            ErrorListVisibility = ErrorListVisibility == Visibility.Visible ? Visibility.Collapsed : Visibility.Visible);
+        public ICommand ErrorShowCmd
+        {
+            get {
+                if (_errorShowCmd == null)
+                {
+                    _errorShowCmd = new RelayCommand(param =>
+                    {
+                        ErrorListVisibility = ErrorListVisibility == Visibility.Visible ? Visibility.Collapsed : Visibility.Visible;
+                    }
+                    );
+                }
+                return _errorShowCmd;
+            }
+        }
 
         string _dataLogFileFilter;
         private ICommand _dataLogFileFilterCmd;

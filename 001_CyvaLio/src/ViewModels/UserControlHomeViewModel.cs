@@ -2001,7 +2001,19 @@ namespace CyvaLio.ViewModels
 
         //apre la finestra flow simulation 4-20 mA
         private ICommand _openFlowSimCmd;
-        public ICommand OpenFlowSimCmd => _openFlowSimCmd ??= new RelayCommand(param =>
+        public ICommand OpenFlowSimCmd
+        {
+            get
+            {
+                if (_openFlowSimCmd == null)
+                {
+                    _openFlowSimCmd = new RelayCommand(param => OpenFlowSim());
+                }
+                return _openFlowSimCmd;
+            }
+        }
+        Window FlowSimWin;
+        private void OpenFlowSim()
         {
             if (FlowSimWin == null || FlowSimWin.IsLoaded == false)
             {
@@ -2009,8 +2021,7 @@ namespace CyvaLio.ViewModels
                 FlowSimWin.WindowStartupLocation = WindowStartupLocation.CenterOwner;
                 FlowSimWin.Show();
             }
-        });
-        Window FlowSimWin;
+        }
 
 
         //apre la finestra diameter set
