@@ -11,6 +11,7 @@ namespace CyvaLio
         public EnviromentWindow()
         {
             InitializeComponent();
+            DataContext = CommonResources.Instance;
 
             this.LanguageSelect.ItemsSource = LocalizeDictionary.Instance.MergedAvailableCultures;
             this.LanguageSelect.SelectedItem = Settings.Default.CurrentCulture;
@@ -35,6 +36,13 @@ namespace CyvaLio
         /// <summary>Writes the settings file, which holds the language read at the next start.</summary>
         private void ApplyButton_Click(object sender, RoutedEventArgs e)
         {
+            CommonResources.Instance.SaveCfgFilesCmd();
+        }
+
+        /// <summary>Writes the settings file with the chosen restore mode, which the next start carries out.</summary>
+        private void RestoreButton_Click(object sender, RoutedEventArgs e)
+        {
+            CommonResources.Instance.AppRestoreButtonEnable = false;
             CommonResources.Instance.SaveCfgFilesCmd();
         }
     }
