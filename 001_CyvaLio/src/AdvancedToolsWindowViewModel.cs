@@ -346,6 +346,8 @@ namespace CyvaLio
             cmd.send();
         }
 
+        private bool _mbOffRetried;
+
         private async void SetMBOff_Completed(object sender, CommandCompletedEventArgs e)
         {
             if (sender is StdCommand == false)
@@ -358,13 +360,23 @@ namespace CyvaLio
 
                 // The one-second pause lets the device settle after the EEPROM write before the
                 // suspend command goes out.
+                _mbOffRetried = false;
                 await Task.Delay(1000);
                 SuspendModeCommand();
             }
             else
             {
-                // As in SetBtOff, a failed write is repeated without any limit.
-                SetMBOff();
+                // A failed write is repeated once after a pause; a second failure ends the chain.
+                if (!_mbOffRetried)
+                {
+                    _mbOffRetried = true;
+                    await Task.Delay(1000);
+                    SetMBOff();
+                }
+                else
+                {
+                    _mbOffRetried = false;
+                }
             }
             
         }
