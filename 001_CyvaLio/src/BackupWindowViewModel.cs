@@ -156,7 +156,7 @@ namespace CyvaLio
                     if (Param.Name.Contains(BackupParam.Name) && 
                         !Param.GroupName.Contains("FileXMLInfo") && 
                         (Param.Name.Length == BackupParam.Name.Length) && 
-                        (!Param.ValAsString.Contains(BackupParam.ValAsString)))
+                        (Param.ValAsString != BackupParam.ValAsString))
                     {
                         CommonResources.BackupCompare NewParam = new CommonResources.BackupCompare();
                         NewParam.Name = Param.Name;

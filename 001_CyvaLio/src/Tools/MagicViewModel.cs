@@ -627,11 +627,7 @@ namespace CyvaLio.Tools
                                         // must match exactly.
                                         if ((par.Name.Contains(parl.Name)) && (par.Name.Length == parl.Name.Length))
                                         {
-                                            // Values are compared with Contains, so a factory
-                                            // value that is a substring of the pre-reset value
-                                            // counts as unchanged. For example, "5" inside "15" is
-                                            // not listed.
-                                            if(!(par.CurrentValue.Contains(parl.CurrentValue)))
+                                            if(par.CurrentValue != parl.CurrentValue)
                                             {
                                                 // BackupValue holds the value read after the factory
                                                 // reset, and CurrentValue holds the value saved
