@@ -142,8 +142,9 @@ namespace CyvaLio
             string _path = tmp + DataSolutionPath + PairedDevicesFileNameBackup;
             System.Collections.Generic.List<UniversalConnect.BluetoothDevice> dataList = new System.Collections.Generic.List<UniversalConnect.BluetoothDevice>();
 
-            // With no old file there is nothing to import and nothing is renamed.
-            if (System.IO.File.Exists(path))
+            // With no old file, or with the backup left by an earlier import, there is nothing to
+            // import and nothing is renamed.
+            if (System.IO.File.Exists(path) && !System.IO.File.Exists(_path))
             {
                 System.Xml.Serialization.XmlSerializer reader =
                     new System.Xml.Serialization.XmlSerializer(typeof(System.Collections.Generic.List<UniversalConnect.BluetoothDevice>));
@@ -176,8 +177,7 @@ namespace CyvaLio
                 // After this loop the file is renamed to the backup name, so a later call finds no
                 // file and imports nothing again. The rename also happens when deserialization
                 // failed and dataList is still empty, so a file that can't be read is moved aside
-                // without importing anything. The two-argument File.Move does not overwrite, so an
-                // existing backup file makes it throw.
+                // without importing anything.
                 for (int idx = 0; idx < dataList.Count; idx++)
                 {
                     // The same 12-character rule applies here. Each device is formatted and then
