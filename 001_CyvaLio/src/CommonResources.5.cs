@@ -144,8 +144,8 @@ namespace CyvaLio
                 AeraCodeList.Add("American Samoa                            ", "+684");
                 AeraCodeList.Add("Andorra                                   ", "+376");
                 AeraCodeList.Add("Angola                                    ", "+244");
-                AeraCodeList.Add("Anguilla                                  ", "+809");
-                AeraCodeList.Add("Antigua                                   ", "+268");
+                AeraCodeList.Add("Anguilla                                  ", "+1264");
+                AeraCodeList.Add("Antigua                                   ", "+1268");
                 AeraCodeList.Add("Argentina                                 ", "+54");
                 AeraCodeList.Add("Armenia                                   ", "+374");
                 AeraCodeList.Add("Aruba                                     ", "+297");
@@ -155,24 +155,24 @@ namespace CyvaLio
                 AeraCodeList.Add("Austria                                   ", "+43");
                 AeraCodeList.Add("Azerbaijan                                ", "+994");
 
-                AeraCodeList.Add("Bahamas                                   ", "+242");
-                AeraCodeList.Add("Barbados                                  ", "+246");
+                AeraCodeList.Add("Bahamas                                   ", "+1242");
+                AeraCodeList.Add("Barbados                                  ", "+1246");
                 AeraCodeList.Add("Bahrain                                   ", "+973");
                 AeraCodeList.Add("Bangladesh                                ", "+880");
                 AeraCodeList.Add("Belarus                                   ", "+375");
                 AeraCodeList.Add("Belgium                                   ", "+32");
                 AeraCodeList.Add("Belize                                    ", "+501");
                 AeraCodeList.Add("Benin                                     ", "+229");
-                AeraCodeList.Add("Bermuda                                   ", "+809");
+                AeraCodeList.Add("Bermuda                                   ", "+1441");
                 AeraCodeList.Add("Bhutan                                    ", "+975");
-                AeraCodeList.Add("British Virgin Islands                    ", "+284");
+                AeraCodeList.Add("British Virgin Islands                    ", "+1284");
                 AeraCodeList.Add("Bolivia                                   ", "+591");
                 AeraCodeList.Add("Bosnia and Hercegovina                    ", "+387");
                 AeraCodeList.Add("Botswana                                  ", "+267");
                 AeraCodeList.Add("Brazil                                    ", "+55");
                 // This is a second name for the same prefix as British Virgin Islands above. The
                 // entry is added under its own key and shows up separately in the list.
-                AeraCodeList.Add("British V.I.                              ", "+284");
+                AeraCodeList.Add("British V.I.                              ", "+1284");
                 AeraCodeList.Add("Brunei Darussalm                          ", "+673");
                 AeraCodeList.Add("Bulgaria                                  ", "+359");
                 AeraCodeList.Add("Burkina Faso                              ", "+226");
@@ -183,7 +183,7 @@ namespace CyvaLio
                 AeraCodeList.Add("Canada                                    ", "+1");
                 AeraCodeList.Add("CapeVerde Islands                         ", "+238");
                 AeraCodeList.Add("Caribbean Nations                         ", "+1");
-                AeraCodeList.Add("Cayman Islands                            ", "+345");
+                AeraCodeList.Add("Cayman Islands                            ", "+1345");
                 AeraCodeList.Add("Cape Verdi                                ", "+238");
                 AeraCodeList.Add("Central African Republic                  ", "+236");
                 AeraCodeList.Add("Chad                                      ", "+235");
@@ -202,8 +202,8 @@ namespace CyvaLio
 
                 AeraCodeList.Add("Denmark                                   ", "+45");
                 AeraCodeList.Add("Diego Garcia                              ", "+246");
-                AeraCodeList.Add("Dominca                                   ", "+767");
-                AeraCodeList.Add("Dominican Republic                        ", "+809");
+                AeraCodeList.Add("Dominca                                   ", "+1767");
+                AeraCodeList.Add("Dominican Republic                        ", "+1809");
                 AeraCodeList.Add("Djibouti                                  ", "+253");
 
                 AeraCodeList.Add("Ecuador                                   ", "+593");
@@ -214,7 +214,7 @@ namespace CyvaLio
                 AeraCodeList.Add("Estonia                                   ", "+372");
                 AeraCodeList.Add("Ethiopia                                  ", "+251");
 
-                AeraCodeList.Add("Falkland Islands                          ", "+5+");
+                AeraCodeList.Add("Falkland Islands                          ", "+500");
                 AeraCodeList.Add("Faroe (Faeroe) Islands (Denmark)          ", "+298");
                 AeraCodeList.Add("Fiji                                      ", "+679");
                 AeraCodeList.Add("Finland                                   ", "+358");
@@ -230,7 +230,7 @@ namespace CyvaLio
                 AeraCodeList.Add("Gibraltar                                 ", "+350");
                 AeraCodeList.Add("Greece                                    ", "+30");
                 AeraCodeList.Add("Greenland                                 ", "+299");
-                AeraCodeList.Add("Grenada/Carricou                          ", "+473");
+                AeraCodeList.Add("Grenada/Carricou                          ", "+1473");
                 AeraCodeList.Add("Guam                                      ", "+671");
                 AeraCodeList.Add("Guatemala                                 ", "+502");
                 AeraCodeList.Add("Guinea                                    ", "+224");
@@ -252,7 +252,7 @@ namespace CyvaLio
                 AeraCodeList.Add("Italy                                     ", "+39");
                 AeraCodeList.Add("Ivory Coast (La Cote d'Ivoire)            ", "+225");
 
-                AeraCodeList.Add("Jamaica                                   ", "+876");
+                AeraCodeList.Add("Jamaica                                   ", "+1876");
                 AeraCodeList.Add("Japan                                     ", "+81");
                 AeraCodeList.Add("Jordan                                    ", "+962");
 
@@ -293,7 +293,7 @@ namespace CyvaLio
                 AeraCodeList.Add("Moldova                                   ", "+373");
                 AeraCodeList.Add("Monaco                                    ", "+33");
                 AeraCodeList.Add("Mongolia                                  ", "+976");
-                AeraCodeList.Add("Montserrat                                ", "+473");
+                AeraCodeList.Add("Montserrat                                ", "+1664");
                 AeraCodeList.Add("Morocco                                   ", "+212");
                 AeraCodeList.Add("Mozambique                                ", "+258");
                 AeraCodeList.Add("Myanmar (former Burma)                    ", "+95");
@@ -303,7 +303,7 @@ namespace CyvaLio
                 AeraCodeList.Add("Nepal                                     ", "+977");
                 AeraCodeList.Add("Netherlands                               ", "+31");
                 AeraCodeList.Add("Netherlands Antilles                      ", "+599");
-                AeraCodeList.Add("Nevis                                     ", "+869");
+                AeraCodeList.Add("Nevis                                     ", "+1869");
                 AeraCodeList.Add("New Caledonia                             ", "+687");
                 AeraCodeList.Add("New Zealand                               ", "+64");
                 AeraCodeList.Add("Nicaragua                                 ", "+505");
@@ -354,7 +354,7 @@ namespace CyvaLio
                 AeraCodeList.Add("Spain                                     ", "+34");
                 AeraCodeList.Add("Sri Lanka                                 ", "+94");
                 AeraCodeList.Add("St. Helena                                ", "+290");
-                AeraCodeList.Add("St. Kitts/Nevis                           ", "+869");
+                AeraCodeList.Add("St. Kitts/Nevis                           ", "+1869");
                 AeraCodeList.Add("St. Pierre &(et) Miquelon (France)        ", "+508");
                 AeraCodeList.Add("Sudan                                     ", "+249");
                 AeraCodeList.Add("Suriname                                  ", "+597");
