@@ -563,9 +563,8 @@ namespace CyvaLio
         }
 
         /// <summary>
-        /// The database is renamed to ".bkp" before the delete. After the move the original path no
-        /// longer exists, so the Delete call finds no file. File.Move throws if a ".bkp" file is
-        /// already there.
+        /// The database is copied to ".bkp" before the delete, replacing any earlier ".bkp" file.
+        /// The original file is then deleted.
         /// </summary>
         private void DeleteDatabase()
         {
@@ -573,7 +572,7 @@ namespace CyvaLio
 
             if (File.Exists(ss))
             {
-                File.Move(ss, ss + ".bkp");
+                File.Copy(ss, ss + ".bkp", true);
                 File.Delete(ss);
             }
         }
