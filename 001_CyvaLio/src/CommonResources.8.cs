@@ -956,7 +956,7 @@ namespace CyvaLio
             MigrationToolMessageTxt = "Checking rows: " + MigrationToolBarValue.ToString() + "/" + MigrationToolBarMax.ToString();
             // Each old row is compared with every new row, so the cost grows as old count times
             // new count.
-            for (int i = 0; i < (DataBaseOld.Count) - 1; i++)
+            for (int i = 0; i < DataBaseOld.Count; i++)
             {
                 MBDataLogLine _row = DataBaseOld[i];
                 foreach (MBDataLogLine mc608plusRow in DataBaseNew)
@@ -1003,7 +1003,7 @@ namespace CyvaLio
             MigrationToolBarMax = DataBaseOld.Count;
             MigrationToolMessageTxt = "Checking rows: " + MigrationToolBarValue.ToString() + "/" + MigrationToolBarMax.ToString();
 
-            for (int i = 1; i < DataBaseOld.Count; i++)
+            for (int i = 0; i < DataBaseOld.Count; i++)
             {
                 DataLogLine _row = DataBaseOld[i];
                 foreach (DataLogLine mc406Point in DataBaseNew)
