@@ -79,8 +79,7 @@ namespace CyvaLio
 
         /// <summary>
         /// Filled by AddNewDevices after a scan and then copied into
-        /// CommResources.BluetoothDevices; it is not cleared between scans, so earlier results are
-        /// copied again.
+        /// CommResources.BluetoothDevices; it is emptied before each decode.
         /// </summary>
         List<BluetoothDevice> ScanList = new List<BluetoothDevice>();
 
@@ -292,6 +291,7 @@ namespace CyvaLio
                         // The dongle output is split on CRLF, so each line is taken as one device
                         // entry. An empty buffer gives one empty string, not an empty array.
                         string[] DevicesArray = DevicesString.Split("\r\n");
+                        ScanList.Clear();
                         // The checkbox value is passed through as the filter flag; an unset state
                         // counts as unchecked.
                         if (FilterCheckBox.IsChecked.GetValueOrDefault())

@@ -114,6 +114,7 @@ namespace CyvaLio.Connection
                 LastDeviceConnectedType = Parameters.RunningKeys.Modbus;
                 ConnectionType = CommonResources.ConnType.Modbus;
                 UserCommPort = CommResources.UserCommPort;
+                UserBaudrate = CommResources.UserBaudrate;
             }
             else
             {
@@ -426,11 +427,12 @@ namespace CyvaLio.Connection
                         // The collected text is split into lines on CR LF before AddNewDevices
                         // receives it.
                         var LinesList = DevicesString.Split("\r\n");
+                        ScanList.Clear();
                         this.Connection.AddNewDevices(ScanList, LinesList, false);
 
-                        // ScanList is a field that is never cleared here. Every device it holds is
-                        // copied into BluetoothDevices, which SearchDevices empties before each
-                        // scan.
+                        // ScanList is a field that is emptied before each decode. Every device it
+                        // holds is copied into BluetoothDevices, which SearchDevices empties
+                        // before each scan.
                         foreach (var s in ScanList)
                         {
                             CommResources.BluetoothDevices.Add(s);

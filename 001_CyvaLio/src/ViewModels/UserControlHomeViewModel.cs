@@ -293,8 +293,7 @@ namespace CyvaLio.ViewModels
                         // The reply lines are separated by CRLF. A trailing separator produces an
                         // empty last entry, which is passed on to AddNewDevices as it is.
                         string[] DevicesStrings = DevicesString.Split("\r\n");
-                        // Devices already in ScanList from earlier scans are copied into the
-                        // visible list again together with the new ones.
+                        ScanList.Clear();
                         Connection.AddNewDevices(ScanList, DevicesStrings, false);
                         foreach(BluetoothDevice device in ScanList)
                         {
