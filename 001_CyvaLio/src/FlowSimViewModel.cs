@@ -112,7 +112,7 @@ namespace CyvaLio
             switch (UserInterface.FlowrateTimeBase.Value)
             {
                 case 1:
-                    kTB = 0.001;
+                    kTB = 0.0001;
                     break;
                 case 2:
                     kTB = 0.006;
