@@ -164,9 +164,10 @@ namespace CyvaLio
         private void ListViewMenu_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             //binding user control
+            if (!(((ListView)sender).SelectedItem is ListViewItem)) return;
             GridMain.Children.Clear();
-            // The selected item is cast without a null check, so this handler expects a
-            // ListViewItem to always be selected. The case labels must match the x:Name values in
+            // When nothing is selected the handler returns early and the current page stays
+            // shown. The case labels must match the x:Name values in
             // the XAML; an unknown name falls through to the home page.
             switch (((ListViewItem)((ListView)sender).SelectedItem).Name)
             {

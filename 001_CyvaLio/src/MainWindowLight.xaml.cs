@@ -111,10 +111,11 @@ namespace CyvaLio
         {
             // The old page is removed first because a UserControl can have only one visual parent.
             // Pages are cached, so re-adding the same instance keeps its state between visits.
+            if (!(((ListView)sender).SelectedItem is ListViewItem)) return;
             GridMain.Children.Clear();
 
-            // The sender is always ListViewMenu, but SelectedItem is null when the selection is
-            // cleared, and then this cast chain throws. Every case is matched on the item's
+            // The sender is always ListViewMenu; a cleared selection has returned above and the
+            // current page stays shown. Every case is matched on the item's
             // x:Name, so renaming an item in XAML sends it silently to the default branch.
             switch (((ListViewItem)((ListView)sender).SelectedItem).Name)
             {
