@@ -1321,7 +1321,8 @@ namespace CyvaLio
 
                     SqliteCommand cUpdBtDevice = new SqliteCommand();
                     cUpdBtDevice.Connection = c;
-                    cUpdBtDevice.CommandText = "UPDATE " + btDevicesTableName + " SET LastPaired= '" + _oldPairDevice.LastPaired.ToString() + "' WHERE Address= @Address";
+                    cUpdBtDevice.CommandText = "UPDATE " + btDevicesTableName + " SET LastPaired= @LastPaired WHERE Address= @Address";
+                    cUpdBtDevice.Parameters.AddWithValue("@LastPaired", _oldPairDevice.LastPaired);
                     cUpdBtDevice.Parameters.AddWithValue("@Address", _oldPairDevice.Address ?? string.Empty);
                     cUpdBtDevice.ExecuteReader();
                     c.Close();
