@@ -26,6 +26,7 @@ namespace CyvaLio.Tools
 
         private MessageToolWindow msgTool;
         private Window cmdDlg;
+        private string _oldDeviceName;
 
         /// <summary>
         /// These localized strings are resolved once, when the instance is built, so a culture
@@ -143,9 +144,10 @@ namespace CyvaLio.Tools
         {
             // The new name goes into the shared BTDeviceName variable, and the WriteEEPROM command
             // then sends that variable. It has to be set before the command is built.
+            _oldDeviceName = this.UserInterface.BTDeviceName.Value;
             this.UserInterface.BTDeviceName.Value = ActDeviceName;
-            // The save button stays disabled until ResetCmd_Completed, or the non-Socket485
-            // branch, turns it back on. On a dialog outcome not listed there, it stays off.
+            // The save button stays disabled until ResetCmd_Completed, the non-Socket485
+            // branch, or an aborted or failed write turns it back on. On any other outcome, it stays off.
             SaveNameBtnEnabled = false;
             
             WriteEEPROM cmdBTDeviceName = new WriteEEPROM(Connection.portHandler);
@@ -174,11 +176,15 @@ namespace CyvaLio.Tools
                 this.CmdDialogParams.PropertyChanged -= CmdDialogParams_PropertyChanged;
                 switch (this.CmdDialogParams.Result)
                 {
-                    // OK, Abort and Error are all treated alike, so the name is stored locally
-                    // even when the write was aborted or failed.
-                    case CommandDialogParams.CommandDialogOutcomes.OK:
+                    // Only OK stores the name locally. An aborted or failed write puts the shared
+                    // variable back to the name the device still holds, so UIElements.Update does
+                    // not store the unwritten name.
                     case CommandDialogParams.CommandDialogOutcomes.Abort:
                     case CommandDialogParams.CommandDialogOutcomes.Error:
+                        this.UserInterface.BTDeviceName.Value = _oldDeviceName;
+                        SaveNameBtnEnabled = true;
+                        break;
+                    case CommandDialogParams.CommandDialogOutcomes.OK:
                         if (this.DeviceParameters.RunningDevice == Parameters.ConverterModels.Socket485)
                         {
                             // The dialog is closed and the shared params are reset before the
