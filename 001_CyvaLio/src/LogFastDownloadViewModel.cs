@@ -754,6 +754,7 @@ namespace CyvaLio
             {
                 DataLogLine line = new DataLogLine();
                 valid = true;
+                EvenMinute = false;
                 // Row numbers continue across pages: page 12, record 3 gives 12*8+3 = 99.
                 line.RowNumber = _page * 8u + (uint)i;
                 uint time = BitConverter.ToUInt32(_pageData, timeOffset + 30 * i) ;
@@ -789,7 +790,7 @@ namespace CyvaLio
                 }
                 try
                 {
-                    line.Timestamp = new DateTime((int)year, (int)month, (int)day, (int)hour, (int)min, 0);
+                    line.Timestamp = new DateTime((int)year, (int)month, (int)day, (int)hour, EvenMinute ? 0 : (int)min, 0).AddMinutes(EvenMinute ? 60 : 0);
                     if (EvenMinute)
                     {
                         line.Timestamp = line.Timestamp - new TimeSpan(0,0,1, 0);

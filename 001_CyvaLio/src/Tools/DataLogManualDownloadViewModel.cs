@@ -22,6 +22,7 @@ namespace CyvaLio.Tools
 
         UInt32 logsToExportUserLoc;
         ushort firstPageNumber;
+        ushort deviceFirstPage;
         ushort lastPageNumber;
         ushort numRows;
         ICommand _downLoadCmd;
@@ -114,6 +115,7 @@ namespace CyvaLio.Tools
             if (e.Error == null && e.Result.Outcome == CommandResultOutcomes.CommandSuccess)
             {
                 FirstPageNumber = cmd.LogPages_Info.PagesValues.FirstPage;
+                deviceFirstPage = FirstPageNumber;
                 LastPageNumber = cmd.LogPages_Info.PagesValues.LastPage;
 
                 // The device holds 8 lines per page, so pages 0 to 99 give (99 - 0 + 1) * 8 = 800
@@ -272,9 +274,9 @@ namespace CyvaLio.Tools
                 TimeSpan pagespan = new TimeSpan(0, 0, _pagestodownload);
                 DownloadTime = pagespan.Hours.ToString() + " hours, " + pagespan.Minutes.ToString() + " minutes, " + pagespan.Seconds.ToString() + " seconds";
 
-                // The start page is counted back from the last page. With LastPageNumber 120 and
-                // 13 pages it is 107.
-                FirstPageNumber = (UInt16)(LastPageNumber - _pagestodownload);
+                // The start page is counted back from the last page, but not below the device's
+                // first page. With LastPageNumber 120 and 13 pages it is 107.
+                FirstPageNumber = (UInt16)Math.Max((Int32)deviceFirstPage, LastPageNumber - _pagestodownload);
             }
 
         }
@@ -411,12 +413,12 @@ namespace CyvaLio.Tools
                         try
                         {
 
-                            char[] array = new char[AllData.Count];
-                            for (int i = 0; i < AllData.Count; i++)
+                            char[] array = new char[PageSize];
+                            for (int i = 0; i < PageSize; i++)
                             {
                                 // Each byte becomes the char with the same code, so the text is
                                 // rebuilt byte for byte without any encoding step.
-                                array[i] = (char)AllData[i];
+                                array[i] = (char)AllData[page * PageSize + i];
                             }
                             string res = new string(array);
 
@@ -485,9 +487,9 @@ namespace CyvaLio.Tools
             for (int i = 0; i < 8; i++)
             {
                 UniversalConnect.StdCommands.DataLogLine tmplog = new UniversalConnect.StdCommands.DataLogLine();
-                // dateTimeOk is reset for each line, but BatchFlag is not. Once one line sets it,
-                // every later line on the page is shifted back one minute.
+                // dateTimeOk and BatchFlag are reset for each line.
                 dateTimeOk = true;
+                BatchFlag = false;
                 //Row number
                 tmplog.RowNumber = ((UInt32)_page * 8 + (UInt32)i);
 
@@ -508,7 +510,7 @@ namespace CyvaLio.Tools
 
                 try
                 {
-                    tmplog.Timestamp = new DateTime((Int32)years, (Int32)months, (Int32)days, (Int32)min, (Int32)hours, 0);
+                    tmplog.Timestamp = new DateTime((Int32)years, (Int32)months, (Int32)days, (Int32)min, BatchFlag ? 0 : (Int32)hours, 0).AddMinutes(BatchFlag ? (Int32)hours : 0);
 
                     if (BatchFlag == true)
                     {
