@@ -120,6 +120,7 @@ namespace CyvaLio.Tools
         }
         private async Task<DatalogManager.LogRegisterView> GetLogsInfo(string logFileName)
         {
+            string ConverterInfo, SensorInfo, FileDateTime, FileInfo, SensorModel, ConverterModel;
             if (File.Exists(logFileName))
             {
                 try
@@ -532,10 +533,8 @@ namespace CyvaLio.Tools
                     if (!Directory.Exists(BackupFolder))
                         Directory.CreateDirectory(BackupFolder);
                     string newFileName = BackupFolder + "\\" + Path.GetFileName(file);
-                    // File.Move throws if a file with the same name is already in the backup
-                    // folder. Nothing catches that in this part, so it propagates to the async
-                    // caller after the rows have been saved.
-                    File.Move(file, newFileName);
+                    // A file with the same name already in the backup folder is replaced.
+                    File.Move(file, newFileName, true);
                 }
                 CommonResources.Instance.MigrationToolBarDatabaseNewRows += MBImportLines.Count;
                 var Register = SqlDataAccess.GetLogsDevicesList(ConverterID, SensorID);
@@ -580,7 +579,7 @@ namespace CyvaLio.Tools
                     if (!Directory.Exists(BackupFolder))
                         Directory.CreateDirectory(BackupFolder);
                     string newFileName = BackupFolder + "\\" + Path.GetFileName(file);
-                    File.Move(file, newFileName);
+                    File.Move(file, newFileName, true);
                 }
                 CommonResources.Instance.MigrationToolBarDatabaseNewRows += ImportLines.Count;
                 var Register = SqlDataAccess.GetLogsDevicesList(ConverterID, SensorID);
