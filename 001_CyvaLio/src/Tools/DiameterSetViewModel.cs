@@ -154,17 +154,23 @@ namespace CyvaLio.Tools
         #region Methods
         /// <summary>
         /// Starts the write for whichever firmware is running and disables the button until a
-        /// completion handler re-enables it. Convert.ToUInt16 throws on text that is not a whole
-        /// number or is outside 0..65535, and the button then stays enabled.
+        /// completion handler re-enables it. Text that is not a whole number or is outside
+        /// 0..65535 shows red, writes nothing, and the button stays enabled.
         /// </summary>
         private void SetNewDiameter()
         {
+            UInt16 newDiameter;
+            if(!UInt16.TryParse(NewDiameterTxt, out newDiameter))
+            {
+                NewDiameterSetResult = Brushes.Red;
+                return;
+            }
             //Detect the firmware running
             if(DeviceParameters.RunningKey == Parameters.RunningKeys.Running)
             {
                 //The Diameter is a Holding Register of Modbus Communcation
                 //Set the new diameter value to MC.608 device instance
-                MC608.Sensore.Diametro = Convert.ToUInt16(NewDiameterTxt);
+                MC608.Sensore.Diametro = newDiameter;
                 //Enable the factory writing at MC.608 firmware
                 FactoryWriteEbnable();
             }
@@ -172,7 +178,7 @@ namespace CyvaLio.Tools
             {
                 // On older devices the value goes into the shared UI element, and that same
                 // element is the variable the EEPROM command writes.
-                UIElements.Instance.SensorDiameter.Value = Convert.ToUInt16(NewDiameterTxt);
+                UIElements.Instance.SensorDiameter.Value = newDiameter;
                 WriteEEPROM cmd = new WriteEEPROM(Connection.portHandler);
                 cmd.Variable = UIElements.Instance.SensorDiameter;
                  // Subscribe before the dialog starts the command so that the first Result change
