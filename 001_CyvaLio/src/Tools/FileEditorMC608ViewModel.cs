@@ -1069,10 +1069,10 @@ namespace CyvaLio.Tools
             }
             else                                                                                                // If file name has been chosen, then pushing SAVE => overwrite selected file 
             {
-                // A plain Save writes to ConfFolder joined with the stored bare name, whatever
-                // folder the file was opened from or saved to. No dialog or overwrite prompt is
-                // shown, and StreamWriter replaces the file's contents.
-                string saveFileName = CommonResources.Instance.ConfFolder + "\\" + OpenedFileName;
+                // A plain Save writes to the full path of the file last opened or saved, falling
+                // back to ConfFolder joined with the stored bare name. No dialog or overwrite prompt
+                // is shown, and StreamWriter replaces the file's contents.
+                string saveFileName = UploadFile ?? CommonResources.Instance.ConfFolder + "\\" + OpenedFileName;
 
                 BuildSaveList();
 
@@ -1642,7 +1642,7 @@ namespace CyvaLio.Tools
                             DisplayLcdContrast = Convert.ToUInt16(_temp.ValAsString);
                         }
 
-                        if (_temp.Name.Contains("DisplayLcdBacklight"))
+                        if (_temp.Name.Contains("DisplayLcdBacklight") && !_temp.Name.Contains("DisplayLcdBacklightTimeout"))
                         {
                             DisplayLcdBacklight = Convert.ToUInt16(_temp.ValAsString);
                         }
