@@ -39,6 +39,8 @@ namespace CyvaLio.Tools
                 {
 
                     _fulscaleTxt = value; OnPropertyChanged("FulscaleTxt");
+                    // On the RunningKey 0xff path an edited value has to pass the check again before Set.
+                    if (DeviceParameters.RunningKey == Parameters.RunningKeys.Running) SetButtonEnable = false;
                 }
             }
         }
