@@ -25,8 +25,7 @@ namespace CyvaLio.Tools
         #region Constructor
         /// <summary>
         /// Opens an upload chain that runs from the constructor, so the window shows progress from
-        /// the moment it is created. Close stays disabled until a completed upload finds no further
-        /// register.
+        /// the moment it is created. Close stays disabled until no further register is found.
         /// </summary>
         public UploadFwUpdateDataViewModel()
         {
@@ -172,6 +171,10 @@ namespace CyvaLio.Tools
                     client.UploadValuesCompleted += new UploadValuesCompletedEventHandler(Client_UploadValuesCompleted);
                     
                 }
+                else
+                {
+                    CloseButtonEnabled = true;
+                }
             }
             catch 
             {
@@ -180,8 +183,7 @@ namespace CyvaLio.Tools
         }
 
         /// <summary>
-        /// On error the chain stops silently: Close stays disabled and the remaining registers stay
-        /// in the list.
+        /// On error the chain stops and Close is enabled; the remaining registers stay in the list.
         /// </summary>
         private void Client_UploadValuesCompleted(object sender, UploadValuesCompletedEventArgs e)
         {
@@ -200,6 +202,10 @@ namespace CyvaLio.Tools
                 {
                     CloseButtonEnabled = true;
                 }
+            }
+            else
+            {
+                CloseButtonEnabled = true;
             }
         }
 

@@ -576,8 +576,7 @@ namespace CyvaLio.ViewModels
 
         /// <summary>
         /// On success the record is marked as sent and the next pending one is uploaded at once,
-        /// chaining until none is left; then the timer polls again. On error nothing restarts the
-        /// timer.
+        /// chaining until none is left; then the timer polls again. On error the timer polls again.
         /// </summary>
         private void Client_UploadValuesCompleted(object sender, UploadValuesCompletedEventArgs e)
         {
@@ -597,6 +596,11 @@ namespace CyvaLio.ViewModels
                     UploadFWdataTimer.Tick += UploadFWdataTimer_Tick;
                     UploadFWdataTimer.Start();
                 }
+            }
+            else
+            {
+                UploadFWdataTimer.Tick += UploadFWdataTimer_Tick;
+                UploadFWdataTimer.Start();
             }
         }
 
