@@ -12,6 +12,7 @@ namespace CyvaLio;
 public partial class UserControlEvents : UserControl
 {
     private bool EventFilterChanged;
+    private string StoredEventsConverterId;
 
     private List<UniversalConnect.StdCommands.EventLogLine> DBeventLogs = new();
     private List<SqLiteDataAccess.EventLogLineFull> SearchDBeventLogs = new();
@@ -30,8 +31,13 @@ public partial class UserControlEvents : UserControl
 
     private void UserInterface_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
     {
-        if (e.PropertyName == nameof(UserInterface.MainUserInterfaceOn) && CommResources.EventsVisibility == Visibility.Visible)
+        if (e.PropertyName == nameof(UserInterface.MainUserInterfaceOn) && UserInterface.MainUserInterfaceOn && CommResources.EventsVisibility == Visibility.Visible && StoredEventsConverterId != UserInterface.ConverterId.ValAsString)
         {
+            // Stored events are loaded once per converter; switching off or reconnecting the same
+            // converter adds nothing. Live downloads are held off while loading, so setting the
+            // log number below does not re-add the last live event.
+            StoredEventsConverterId = UserInterface.ConverterId.ValAsString;
+            CommResources.EventsDownloadEnabled = false;
             //Try to add the device event logs recorded locally
             DBeventLogs = SqlDataAccess.GetEventList(UserInterface.ConverterId.ValAsString);
             if (DBeventLogs.Count != 0)
@@ -43,7 +49,7 @@ public partial class UserControlEvents : UserControl
                 // the list comes back ordered by Index, for example last Index 41 gives 42.
                 CommResources.CurrentEventLogNumber = DBeventLogs[DBeventLogs.Count - 1].Index + 1u;
             }
-            // Live downloads stay off from construction until the stored events have been loaded,
+            // Live downloads stay off until the stored events of this converter have been loaded,
             // so new events are not recorded while the list is being filled.
             CommResources.EventsDownloadEnabled = true;
         }
