@@ -907,13 +907,13 @@ namespace CyvaLio
                             case CommonResources.GraphImportType.FlowrateData:
                                 // The unit field is used only when the info line has enough
                                 // fields. Otherwise a default unit is assumed.
-                                if (LogFileInfo.Length > 2) FlowUnit = LogFileInfo[3];
+                                if (LogFileInfo.Length > 3) FlowUnit = LogFileInfo[3];
                                 else FlowUnit = "m³/h";
                                 flowTUCurve.Label.Text = "Flow rate [ " + FlowUnit + " ]";
                                 readingsPane.YAxis.Title.Text = "Flow rate";
                                 break;
                             case CommonResources.GraphImportType.TotalizerData:
-                                if (LogFileInfo.Length > 2) FlowUnit = LogFileInfo[5];
+                                if (LogFileInfo.Length > 5) FlowUnit = LogFileInfo[5];
                                 else FlowUnit = "m³";
                                 flowTUCurve.Label.Text = "Totalizer Positive [ " + FlowUnit + " ]";
                                 readingsPane.YAxis.Title.Text = "Totalizers";
@@ -926,19 +926,19 @@ namespace CyvaLio
                             case CommonResources.GraphImportType.BoardTempData:
                                 flowTUCurve.Label.Text = "Board Temperature";
                                 readingsPane.YAxis.Title.Text = "Board Temperature";
-                                if (LogFileInfo.Length > 6) FlowUnit = "[ " + LogFileInfo[7] + " ]";
+                                if (LogFileInfo.Length > 7) FlowUnit = "[ " + LogFileInfo[7] + " ]";
                                 else FlowUnit = "[ °C ]";
                                 break;
                             case CommonResources.GraphImportType.Aux1Data:
                                 flowTUCurve.Label.Text = "Temperature T1";
                                 readingsPane.YAxis.Title.Text = "Temperature T1";
-                                if (LogFileInfo.Length > 6) FlowUnit = "[ " + LogFileInfo[7] + " ]";
+                                if (LogFileInfo.Length > 7) FlowUnit = "[ " + LogFileInfo[7] + " ]";
                                 else FlowUnit = "[ °C ]";
                                 break;
                             case CommonResources.GraphImportType.Aux2Data:
                                 flowTUCurve.Label.Text = "Temperature T2";
                                 readingsPane.YAxis.Title.Text = "Temperature T2";
-                                if (LogFileInfo.Length > 6) FlowUnit = "[ " + LogFileInfo[7] + " ]";
+                                if (LogFileInfo.Length > 7) FlowUnit = "[ " + LogFileInfo[7] + " ]";
                                 else FlowUnit = "[ °C ]";
                                 break;
                             case CommonResources.GraphImportType.PressureData:
@@ -1453,6 +1453,9 @@ namespace CyvaLio
                 flowTUCurve.Clear();
                 MaxFlow.Clear();
                 MinFlow.Clear();
+                TempT1Curve.Clear();
+                TempT2Curve.Clear();
+                PressureCurve.Clear();
 
                 // Start a new Graph
                 GraphFirstPoint = true; // First point on new graph...
