@@ -1965,7 +1965,7 @@ namespace CyvaLio
 
         /// <summary>
         /// Reads a ';'-separated network list. The first line is a header and is skipped. Each row
-        /// needs at least ten fields in the order used below, otherwise indexing throws. Every row
+        /// needs at least ten fields in the order used below; a shorter or blank row is skipped. Every row
         /// is added both to the in-memory list and to SQLite; the list is cleared first, the
         /// database is not.
         /// </summary>
@@ -1984,6 +1984,11 @@ namespace CyvaLio
                 while (line != null)
                 {
                     var data = line.Split(';');
+                    if (data.Length < 10)
+                    {
+                        line = sr.ReadLine();
+                        continue;
+                    }
 
                     var networkData = new NetworksDataInfo();
 

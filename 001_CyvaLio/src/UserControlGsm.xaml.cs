@@ -55,6 +55,11 @@ namespace CyvaLio
                 while (Line != null)
                 {
                     string[] values = Line.Split(';');
+                    if (values.Length < 10)
+                    {
+                        Line = reader.ReadLine();
+                        continue;
+                    }
                     NetworksDataInfo Networkitem = new NetworksDataInfo();
                     Networkitem.Mcc = values[0];
                     Networkitem.Mnc = values[1];
