@@ -315,8 +315,8 @@ namespace CyvaLio.Utility
         /// <summary>
         /// Toggles the test. Stopping detaches the tick handler and nulls the timer, and
         /// Cmd_Completed uses that null to ignore a late reply. With PauseTime 0, one-shot mode is
-        /// entered once at start and the connection is restarted on stop. With PauseTime above 0,
-        /// each write enters one-shot mode itself.
+        /// entered once at start. With PauseTime above 0, each write enters one-shot mode itself.
+        /// In both modes the connection is restarted on stop.
         /// </summary>
         private async void StartStop()
         {
@@ -330,10 +330,9 @@ namespace CyvaLio.Utility
                 StartStopTxt = "Start";
                 WaitTimeIsRunning = false;
 
-                // Only the PauseTime 0 mode left the connection in one-shot mode for the whole
-                // run. In the other mode, Cmd_Completed restarts it after each successful write.
-                if (PauseTime == 0)
-                    Connection.Start();
+                // The connection may still be in one-shot mode in either mode, after a failed
+                // or pending write, so it is always restarted here.
+                Connection.Start();
             }
             else
             {
@@ -435,12 +434,13 @@ namespace CyvaLio.Utility
         {
             // In the PauseTime above 0 mode, one-shot mode is entered for every write and left
             // again in Cmd_Completed on success.
+            var timer = WritingTimer;
             if (PauseTime > 0)
                 await Connection.OneshotMode(ConnectionManager.OneshotDelayTime.Command);
 
             WriteEEPROM cmd = new WriteEEPROM(Connection.portHandler);
             cmd.Variable = SendPar;
-            cmd.Completed += Cmd_Completed;
+            cmd.Completed += (s, ev) => { if (timer == WritingTimer) Cmd_Completed(s, ev); };
 
             cmd.send();
         }
