@@ -98,6 +98,7 @@ namespace CyvaLio.Utility
             {
                 UpdateMessageTxt = "Starting Update...";
                 UpdateProgressBarVisibility = Visibility.Collapsed;
+                AbortBtnEnable = false;
                 FirmwareDownload();
             }
             // These keys must match the FileCRC format for the lookup in
@@ -400,12 +401,15 @@ namespace CyvaLio.Utility
                 case ConnectionState.NoCarrier:
                 case ConnectionState.Error:
                     // The first failure arms ConnectionRunning. While the counter stays below 5,
-                    // the method returns without a message. The sixth failure in a row, with the
-                    // counter at 5, is reported and clears the counter.
+                    // the connect is tried again without a message. The sixth failure in a row,
+                    // with the counter at 5, is reported and clears the counter.
                     if (ConnectionRetryCount == 0)
                         ConnectionRunning = true;
                     if ((ConnectionRetryCount++ < 5) && ConnectionRunning)
+                    {
+                        BluetoothConnectDevice();
                         return;
+                    }
                     ConnectionRetryCount = 0;
                     Connection.BluetoothAbortConnection();
                     if (res == ConnectionState.NoCarrier)
