@@ -406,6 +406,12 @@ namespace CyvaLio.Utility
 
         public void Cancel()
         {
+            if (RetryTimer != null && RetryTimer.IsEnabled)
+            {
+                RetryTimer.Stop();
+                CancelButtonVisibility = Visibility.Collapsed;
+                CloseButtonIsEnabled = true;
+            }
             if (AllowCancelOperation)
             {
                 CommandSet.cancel();
