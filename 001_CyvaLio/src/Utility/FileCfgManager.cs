@@ -429,6 +429,10 @@ namespace CyvaLio.Utility
                         // Neither copy exists, so an automatic backup is written. That call
                         // records the backup in the database, not in this list file.
                         SaveBackupFile(false, FileCfgManager.BackupFileModes.Auto);
+                        using (FileStream fs = File.Create(backupFile))
+                        {
+                            fs.Close();
+                        }
                     }
                }
 
@@ -460,8 +464,11 @@ namespace CyvaLio.Utility
                         backupList.Clear();
                         foreach (string file in files)
                         {
-                            AddBackupFile(file, FileCfgManager.BackupFileModes.Auto, true);
+                            CommonResources.BackupFile _added = AddBackupFile(file, FileCfgManager.BackupFileModes.Auto, false);
+                            if (_added != null)
+                                UpdateBackupFilesList(_added, FileCfgManager.UpdateBackupMode.Add);
                         }
+                        CommResources.BackupFileList.Clear();
 
                         readerBackup = new StreamReader(backupFile);
                         try
@@ -1229,9 +1236,10 @@ namespace CyvaLio.Utility
                 }
                 catch { }
             }
-            // No option matched. 0 is returned, which callers cannot tell apart from a real match
-            // on the first option.
-            return 0;
+            // No option matched. The variable's earlier value is put back and returned, so callers
+            // see no change.
+            _enumPar.Value = value;
+            return value;
         }
 
         /// <summary>
@@ -1898,7 +1906,7 @@ namespace CyvaLio.Utility
             fSave.Filter = "Backup file (*.bkp)|*.bkp|All files (*.*)|*.*";
             if (fSave.ShowDialog() == true)
             {
-                File.Copy(CommonResources.Instance.BackupSelected.FileID, fSave.FileName);
+                File.Copy(CommonResources.Instance.BackupSelected.FileID, fSave.FileName, true);
                 UIElements.Instance.ShowSystemMSG("Backup Exported");
             }
         }
