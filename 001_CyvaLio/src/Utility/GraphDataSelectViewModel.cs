@@ -569,9 +569,10 @@ namespace CyvaLio.Utility
                         // data header, holds the software version
                         checkline = await reader.ReadLineAsync();
                         // The version is read only when the header line contains a "[" after its
-                        // first character. Otherwise the T1, T2 and pressure choices stay hidden.
+                        // first character and a second "[" after that one. Otherwise the T1, T2
+                        // and pressure choices stay hidden.
                         int bracket_1 = checkline.IndexOf("[");
-                        if (bracket_1 > 0)
+                        if (bracket_1 > 0 && checkline.IndexOf("[", bracket_1 + 1) >= 0)
                         {
                             int bracket_2 = checkline.IndexOf("[", bracket_1 + 1);
                             int bracket_3 = checkline.IndexOf("]", bracket_2);
@@ -611,7 +612,7 @@ namespace CyvaLio.Utility
                         // short header falls back to m³/h, m³ or °C.
                         string[] words = checkline.Split(Delimiter[0]);  //Delimiter
                         double LogNumbers = Convert.ToDouble(words[1]);
-                        if (words.Length > 2)
+                        if (words.Length > 3)
                         {
                             FlowUnit = "[ " + words[3] + " ]";
                         }
@@ -620,7 +621,7 @@ namespace CyvaLio.Utility
                             FlowUnit = "[ m³/h ]";
                         }
 
-                        if (words.Length > 4)
+                        if (words.Length > 5)
                         {
                             TotalizerUnit = "[ " + words[5] + " ]";
                         }
@@ -629,7 +630,7 @@ namespace CyvaLio.Utility
                             TotalizerUnit = "[ m³ ]";
                         }
 
-                        if (words.Length > 6)
+                        if (words.Length > 7)
                         {
                             TempUnit = "[ " + words[7] + " ]";
                         }
@@ -783,6 +784,11 @@ namespace CyvaLio.Utility
                                     }
                                     catch { }
                                 }
+
+                                _startDate = StartDateTime;
+                                _startTime = StartDateTime;
+                                OnPropertyChanged("StartDate");
+                                OnPropertyChanged("StartTime");
 
                                 // The stop values are set the same way whether the scan finished,
                                 // the header was empty or an error occurred. This way the
