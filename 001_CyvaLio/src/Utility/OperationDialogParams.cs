@@ -103,11 +103,15 @@ namespace CyvaLio.Utility {
 
         /// <summary>
         /// Declares success once the bar is full. From 0 to Max 100 that is 100 increments, so
-        /// Result becomes OK on the 101st tick, about 101 s after Exec. The handler detaches itself
-        /// so the stopped timer cannot report twice.
+        /// Result becomes OK on the 101st tick, about 101 s after Exec. If a Result is already set,
+        /// the timer stops and leaves that Result. The handler detaches itself so the stopped
+        /// timer cannot report twice.
         /// </summary>
         private void TimeoutTimer_Tick(object sender, EventArgs e) {
-            if (ProgressBarValue >= ProgressBarMax) {
+            if (Result != OperationDialogOutcomes.None) {
+                TimeoutTimer.Tick -= TimeoutTimer_Tick;
+                TimeoutTimer.Stop();
+            } else if (ProgressBarValue >= ProgressBarMax) {
                 SubMessage = "Command completed.";
                 Result = OperationDialogOutcomes.OK;
                 TimeoutTimer.Tick -= TimeoutTimer_Tick;
@@ -156,7 +160,7 @@ namespace CyvaLio.Utility {
                     // bar is filled and the timer stopped, so a later tick cannot turn this Abort
                     // into OK. In retry mode any other failure resends the same operation and
                     // leaves Result unchanged, so this handler runs again for the new attempt.
-                    if (SubMessage.Contains("Command refused by target")) {             // Op work, we do not retry.
+                    if (cmdRes.Message != null && cmdRes.Message.Contains("Command refused by target")) {             // Op work, we do not retry.
                         Result = OperationDialogOutcomes.Abort;
                         if (ProgressBarMode == ProgressBarModes.Timeout) {
                             ProgressBarValue = ProgressBarMax;
@@ -212,6 +216,10 @@ namespace CyvaLio.Utility {
         /// updates the dialog.
         /// </summary>
         public void Reset() {
+            if (TimeoutTimer != null) {
+                TimeoutTimer.Tick -= TimeoutTimer_Tick;
+                TimeoutTimer.Stop();
+            }
             Timeout = OperationSet.PortHandler.PortDefaultTimeout;
             OperationSet.PortHandler.ReadTimeout = Timeout;
             OperationSet.ProgressChanged -= OperationSet_ProgressChanged;
