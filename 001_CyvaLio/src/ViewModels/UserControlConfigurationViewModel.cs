@@ -220,13 +220,13 @@ namespace CyvaLio.ViewModels
                         }
                         else if (eclsList.Count == 9) // slot S1
                         {
-                            MC608_Device.SensorModel.Value = eclsList[3].ValAsString;
-                            MC608_Device.SensorId.Value = eclsList[4].ValAsString;
-                            MC608_Device.SensorDiameter.Value = Convert.ToUInt16(eclsList[5].ValAsString);
-                            MC608_Device.KaRatio.Value = Convert.ToSingle(eclsList[6].ValAsString, CultureInfo.InvariantCulture);
-                            MC608_Device.Offset.Value = Convert.ToSingle(eclsList[7].ValAsString, CultureInfo.InvariantCulture);
-                            MC608_Device.SensorMode.Value = Convert.ToUInt16(eclsList[8].ValAsString);
-                            MC608_Device.EmptyPipe.Value = Convert.ToUInt16(eclsList[9].ValAsString);
+                            MC608_Device.SensorModel.Value = eclsList[2].ValAsString;
+                            MC608_Device.SensorId.Value = eclsList[3].ValAsString;
+                            MC608_Device.SensorDiameter.Value = Convert.ToUInt16(eclsList[4].ValAsString);
+                            MC608_Device.KaRatio.Value = Convert.ToSingle(eclsList[5].ValAsString, CultureInfo.InvariantCulture);
+                            MC608_Device.Offset.Value = Convert.ToSingle(eclsList[6].ValAsString, CultureInfo.InvariantCulture);
+                            MC608_Device.SensorMode.Value = Convert.ToUInt16(eclsList[7].ValAsString);
+                            MC608_Device.EmptyPipe.Value = Convert.ToUInt16(eclsList[8].ValAsString);
                         }
                         else // slot S2 & S3
                         {
