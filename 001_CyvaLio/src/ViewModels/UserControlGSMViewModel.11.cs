@@ -402,7 +402,7 @@ namespace CyvaLio.ViewModels
                     if (((CommResources.GSM_FW_Release * 100) + CommResources.GSM_FW_Revision) > 116) CommResources.GSM_EventLogEnabled = true;
 
                     // Assign Battery Voltage and update the battery icon
-                    if ((DeviceMeasures.GSM_System_Info as UniversalConnect.StdCommands.WritableDataTargetVariable).Value.Count > 14)
+                    if ((DeviceMeasures.GSM_System_Info as UniversalConnect.StdCommands.WritableDataTargetVariable).Value.Count > 19)
                     {
                         // The battery value is a little-endian UInt32 in millivolts at offset 16.
                         // Dividing by 1000 gives volts, so 3600 becomes 3.6.
