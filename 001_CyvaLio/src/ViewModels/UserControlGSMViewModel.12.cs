@@ -467,10 +467,10 @@ namespace CyvaLio.ViewModels
                     {
                         CommResources.GSM_EventLogEnabled = true;
                     }
-                    // The battery is read only when more than 14 bytes arrive, but it is read at
+                    // The battery is read only when at least 20 bytes arrive, since it is read at
                     // offsets 16 to 19, as a little-endian UInt32 in millivolts and then converted
                     // to volts.
-                    if(DeviceMeasures.GSM_System_Info.Value.Count > 14)
+                    if(DeviceMeasures.GSM_System_Info.Value.Count >= 20)
                     {
                         CommResources.GSM_BatteryVoltage = LEconverter.LEArrayToUInt32(DeviceMeasures.GSM_System_Info.Value.ToArray(), 16);
                         CommResources.GSM_BatteryVoltage /= 1000f;
