@@ -178,8 +178,8 @@ namespace CyvaLio
                     RegisterData.ConverterID = sList[2];
                     RegisterData.Old_FW = sList[3];
                     RegisterData.New_FW = sList[4];
-                    RegisterData.New_FW_CRC32 = sList[5];  
-                    RegisterData.PowerMode = sList[6]; 
+                    if (sList.Length > 5) RegisterData.New_FW_CRC32 = sList[5];  
+                    if (sList.Length > 6) RegisterData.PowerMode = sList[6]; 
                 }
                 else
                 {
