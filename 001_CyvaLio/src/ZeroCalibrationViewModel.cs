@@ -569,7 +569,12 @@ namespace CyvaLio
             {
                 MBCommands.SendFunctionCompleted -= new PropertyChangedEventHandler(MBCommands_StartZeroFinderCompleted);
 
-                // After a failed start the buttons stay disabled and the timer keeps ticking.
+                // After a failed start the timer is stopped and the buttons are enabled again;
+                // polling resumes when the dialog is closed.
+                ZeroFinderTimer.Stop();
+                ZeroFinderTimer.Tick -= ZeroFinderTimer_Tick;
+                StartBtnEnabled = true;
+                CloseBtnEnabled = true;
                 MessageBox.Show("Error Send Command", "Zero Finder", MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }
@@ -639,9 +644,11 @@ namespace CyvaLio
                     ProgressBarMessage = ZeroFindFail;
                 }
 
-                // On this path the buttons are not enabled again and the connection is not
-                // restarted.
+                // On this path the buttons are enabled again; polling resumes when the dialog is
+                // closed.
                 ProgressBarValue = ProgressBarMax;
+                StartBtnEnabled = true;
+                CloseBtnEnabled = true;
             }
             else if (com.ReadRegisters_CommandResult.Result == UniversalConnect.Modbus.Protocol.ModbusTransferResult.failed)
             {
