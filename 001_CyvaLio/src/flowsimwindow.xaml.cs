@@ -38,7 +38,7 @@ namespace CyvaLio
                 if (MessageBox.Show(Str, titleMesBoxStr, MessageBoxButton.YesNo, MessageBoxImage.Warning) == MessageBoxResult.Yes)
                 {
                     // On Yes, polling is not restarted here. It restarts in the completion
-                    // handler, and only after the device reports success.
+                    // handler once the device answers the command.
                     DisableTest420mA();
                 }
                 else
@@ -77,6 +77,11 @@ namespace CyvaLio
                 CommonResources.Instance.TestStatus = UniversalConnect.StdCommands.GetTestMode420mAStatus.test_mode.no_test;
                 Connection.Start();
                 this.Close();
+            }
+            else
+            {
+                Connection.Start();
+                MessageBox.Show(updateFailStr, updateStr, MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }
 
