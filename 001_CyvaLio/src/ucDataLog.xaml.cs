@@ -1104,15 +1104,12 @@ namespace CyvaLio
                             string[] split = FileInfo.Split(Delimiter[0]);
 
                             // Field 1 of the info line is the row count. Fields 3, 5 and 7 are the
-                            // flow, total and board temperature units, read only when the line has
-                            // more than two fields.
+                            // flow, total and board temperature units, each read only when the line
+                            // has that field.
                             double LogRows = Convert.ToDouble(split[1]);
-                            if (split.Length > 2)
-                            {
-                                UIElements.Instance.FlowUnitStr = "[" + split[3] + "]";
-                                UIElements.Instance.TotUnitStr = "[" + split[5] + "]";
-                                UIElements.Instance.BoardTUnitStr = "[" + split[7] + "]";
-                            }
+                            if (split.Length > 3) UIElements.Instance.FlowUnitStr = "[" + split[3] + "]";
+                            if (split.Length > 5) UIElements.Instance.TotUnitStr = "[" + split[5] + "]";
+                            if (split.Length > 7) UIElements.Instance.BoardTUnitStr = "[" + split[7] + "]";
 
                             loadingBar.IsIndeterminate = false;
                             loadingBar.Value = 1;
@@ -1344,6 +1341,7 @@ namespace CyvaLio
                 {
                     ImportRunning = false;
                     MessageBox.Show(ex.Message);
+                    return;
                 }
             }
 
@@ -2151,6 +2149,16 @@ namespace CyvaLio
                             FileInfo = ImportStr;
                         }
 
+                        string[] dateSplit = FileDateTime.Split(Delimiter[0]);
+                        if (dateSplit.Length > 1)
+                        {
+                            FileVersion = Convert.ToUInt32(dateSplit[1]);
+                        }
+                        else
+                        {
+                            FileVersion = 0;
+                        }
+
                         // Only files whose converter header names one of these four models are
                         // accepted.
                         if ((!ConverterInfo.Contains("608")) && (!ConverterInfo.Contains("406")) && (!ConverterInfo.Contains("M10")) && (!ConverterInfo.Contains("7000")))
@@ -2308,9 +2316,8 @@ namespace CyvaLio
                     Directory.CreateDirectory(BackupFolder);
                 }
                 string filename = BackupFolder + "\\" + Path.GetFileName(_file);
-                // File.Move without overwrite throws if Backup already holds a file of that name.
-                // The rows are already saved by then, and the method reports failure.
-                File.Move(_file, filename);
+                // A file with the same name already in Backup is replaced.
+                File.Move(_file, filename, true);
                 List<MBDataLogLine> LogData608FromDB = SqlDataAccess.GetLogsListMC608(ConverterID, SensorID);
                 // A device seen for the first time gets a "No Tag" entry with the current row
                 // count.
@@ -2349,7 +2356,7 @@ namespace CyvaLio
                     Directory.CreateDirectory(BackupFolder);
                 }
                 string filename = BackupFolder + "\\" + Path.GetFileName(_file);
-                File.Move(_file, filename);
+                File.Move(_file, filename, true);
                 CommResources.MigrationToolBarDatabaseNewRows += ImportLines.Count;
                 List<DataLogLine> ProvaList = SqlDataAccess.GetLogsList(ConverterID, SensorID);
                 if (SqlDataAccess.GetLogsDevicesList(ConverterID, SensorID).Count == 0)
