@@ -231,9 +231,12 @@ namespace UniversalConnect.Memory
         {
             // find start index for interrupt vector section
             int startPos = this._list.FindIndex(data => data.address >= int_vect_start);
+            if (startPos < 0) return;
 
             // find number of items before the vector default range (0xffff)
-            int stopPos = this._list.FindIndex(data => data.address > int_vect_stop) - startPos;
+            int stopPos = this._list.FindIndex(data => data.address > int_vect_stop);
+            if (stopPos < 0) stopPos = this._list.Count;
+            stopPos -= startPos;
 
             // remove the records
             this._list.RemoveRange(startPos, stopPos);
@@ -297,11 +300,10 @@ namespace UniversalConnect.Memory
         private void ChangeBoardID(byte _newID)
         {
             //BoardID
-            MemRecord verRec = _list.FindLast(data => data.address <= fw_ver_address);
+            MemRecord verRec = _list.FindLast(data => data.address <= fw_brdid_address);
 
-            // Offset is taken from the version address, not from the record start, so it only
-            // lands on the board id when the record starts at the version address.
-            UInt32 brdIdIdx = fw_brdid_address - fw_ver_address;
+            // Offset is taken from the start of the record that holds the board id.
+            UInt32 brdIdIdx = fw_brdid_address - verRec.address;
             verRec.data[(int)brdIdIdx] = _newID;
         }
         //-----------------------------
