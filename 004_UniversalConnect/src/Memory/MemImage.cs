@@ -71,6 +71,7 @@ namespace UniversalConnect.Memory
         public void Add(MemRecord rec)
         {
             _list.Add(rec);
+            _crc32Valid = false;
         }
         //-------------------------------------------------------------------
 
@@ -81,6 +82,7 @@ namespace UniversalConnect.Memory
         public void AddRange(List<MemRecord> recList)
         {
             _list.AddRange(recList);
+            _crc32Valid = false;
         }
         //-------------------------------------------------------------------
 
@@ -121,7 +123,7 @@ namespace UniversalConnect.Memory
                 else //One more record needed
                 {
                     // Join this record with the other one until the record is full
-                    int len = recordSize - tmpList[newIdx].length;
+                    int len = Math.Max(0, recordSize - tmpList[newIdx].length);
                     tmpList[newIdx].data.AddRange(Rec.data.GetRange(0, len));
 
                     // Create a new record and store the remaining data
