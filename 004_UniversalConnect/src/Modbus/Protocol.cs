@@ -220,8 +220,7 @@ namespace UniversalConnect.Modbus
         /// <summary>
         /// Returns false for an exception response: the function byte has bit 0x80 set and the
         /// frame is at least 5 bytes long. The array is then cut to address, function, exception
-        /// code and CRC. The caller takes neither the success branch nor the CRC branch, so the
-        /// result stays "running" and the loop sends again.
+        /// code and CRC. The callers then end the command as failed.
         /// </summary>
         private bool GetResponse(ref byte[] response)
         {
@@ -341,7 +340,7 @@ namespace UniversalConnect.Modbus
                                     // Table 4 is never copied into the backup.
                                     if (_first.cmd != 4)
                                     {
-                                        for (int index = _first.address; index < _last.address_end; index++)
+                                        for (int index = _first.address; index <= _last.address_end; index++)
                                         {
                                             Backup.Registers[index] = _registers[_first.cmd, index];
                                         }
@@ -375,6 +374,13 @@ namespace UniversalConnect.Modbus
                                     Info.error_mdb = true;
                                     break;
                                 }
+                            }
+                            else
+                            {
+                                CommandResult = new ModbusCommandResult { Result = ModbusTransferResult.failed, Message = "Exception response" };
+                                CommandRunning = false;
+                                Info.error_mdb = true;
+                                break;
                             }
                         }
                         catch
@@ -484,7 +490,7 @@ namespace UniversalConnect.Modbus
 
                                         if (_first.cmd != 4)
                                         {
-                                            for (int index = _first.address; index < _last.address_end; index++)
+                                            for (int index = _first.address; index <= _last.address_end; index++)
                                             {
                                                 Backup.Registers[index] = _registers[_first.cmd, index];
                                             }
@@ -525,6 +531,13 @@ namespace UniversalConnect.Modbus
                                     Info.error_mdb = true;
                                     break;
                                 }
+                            }
+                            else
+                            {
+                                CommandResult = new ModbusCommandResult { Result = ModbusTransferResult.failed, Message = "Exception response" };
+                                CommandRunning = false;
+                                Info.error_mdb = true;
+                                break;
                             }
                         }
                         catch
@@ -698,6 +711,13 @@ namespace UniversalConnect.Modbus
                                     Info.error_mdb = true;
                                     break;
                                 }
+                            }
+                            else
+                            {
+                                CommandResult = new ModbusCommandResult { Result = ModbusTransferResult.failed, Message = "Exception response" };
+                                CommandRunning = false;
+                                Info.error_mdb = true;
+                                break;
                             }
                         }
                         catch
@@ -977,6 +997,13 @@ namespace UniversalConnect.Modbus
                                     break;
                                 }
                             }
+                            else
+                            {
+                                CommandResult = new ModbusCommandResult { Result = ModbusTransferResult.failed, Message = "Exception response" };
+                                CommandRunning = false;
+                                Info.error_mdb = true;
+                                break;
+                            }
                         }
                         catch
                         {
@@ -1087,6 +1114,13 @@ namespace UniversalConnect.Modbus
                                     Info.error_mdb = true;
                                     break;
                                 }
+                            }
+                            else
+                            {
+                                CommandResult = new ModbusCommandResult { Result = ModbusTransferResult.failed, Message = "Exception response" };
+                                CommandRunning = false;
+                                Info.error_mdb = true;
+                                break;
                             }
                         }
                         catch
