@@ -104,7 +104,7 @@ namespace UniversalConnect.Modbus
                     this.CommandResult = new ModbusCommandResult() { Result = ModbusTransferResult.running, Message = "Command Running" };
 
                     // The send is outside the inner try, so a failing send leaves through the
-                    // outer catch without a retry. Only receive and parse exceptions use up a try.
+                    // outer catch without a retry. Receive and parse exceptions, and exception replies, use up a try.
                     uint i = _tries;
                     while (i != 0)
                     {                        
@@ -143,7 +143,7 @@ namespace UniversalConnect.Modbus
                                         // backup.
                                         if(_first.cmd!=(byte)4)
                                         {
-                                            for(int x=_first.address;x<_last.address_end;x++)
+                                            for(int x=_first.address;x<=_last.address_end;x++)
                                             {
                                                 Instance.Backup.Registers[x] = _register[_first.cmd, x];
                                             }
@@ -191,6 +191,16 @@ namespace UniversalConnect.Modbus
                                     CommandRunning = false;
                                     global::UniversalConnect.Modbus.Info.error_mdb = true;
                                     break;
+                                }
+                            }
+                            else
+                            {
+                                Buffer = new byte[(5 + (n_reg*2))];
+                                if (--i == 0)
+                                {
+                                    CommandRunning = false;
+                                    this.CommandResult = new ModbusCommandResult() { Result = ModbusTransferResult.failed, Message = "Modbus exception" };
+                                    global::UniversalConnect.Modbus.Info.error_mdb = true;
                                 }
                             }
 
