@@ -129,6 +129,13 @@ namespace UniversalConnect.Modbus
                                     break;
                                 }
                             }
+                            else
+                            {
+                                this.CommandResult = new ModbusCommandResult() { Result = ModbusTransferResult.failed, Message = "Modbus exception" };
+                                CommandRunning = false;
+                                global::UniversalConnect.Modbus.Info.error_mdb = true;
+                                break;
+                            }
 
                         }
                         catch
