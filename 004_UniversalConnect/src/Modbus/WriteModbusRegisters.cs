@@ -137,7 +137,7 @@ namespace UniversalConnect.Modbus
                                     // Every row except 4 is mirrored into the backup.
                                     if (_first.cmd != (Byte)4)
                                     {
-                                        for (int x = _first.address; x < _last.address_end; x++)
+                                        for (int x = _first.address; x <= _last.address_end; x++)
                                         {
                                             Instance.Backup.Registers[x] = _registers[_first.cmd, x];
                                         }
@@ -174,6 +174,13 @@ namespace UniversalConnect.Modbus
                                     global::UniversalConnect.Modbus.Info.error_mdb = true;
                                     break;
                                 }
+                            }
+                            else //if device answered with an exception reply
+                            {
+                                this.CommandResult = new ModbusCommandResult() { Result = ModbusTransferResult.failed, Message = "Modbus Exception" };
+                                CommandRunning = false;
+                                global::UniversalConnect.Modbus.Info.error_mdb = true;
+                                break;
                             }
                         }
                         catch
