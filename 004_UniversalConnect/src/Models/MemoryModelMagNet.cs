@@ -4,7 +4,7 @@ using System.ComponentModel;
 using System.Runtime.CompilerServices;
 
 namespace UniversalConnect.Models{
-    public class MemoryModelMagNet
+    public class MemoryModelMagNet : INotifyPropertyChanged
     {
 
         public MemoryModelMagNet()
