@@ -62,7 +62,7 @@ namespace UniversalConnect.StdCommands
                     break;
                 case RunningKeys.MC7000_Key:
                     commandFrameType = 0xB9;
-                    answerFrameType = 0xCA;
+                    answerFrameType = 0xBA;
                     break;
             }
             SetFrameDecoded();
