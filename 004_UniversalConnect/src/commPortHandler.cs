@@ -453,9 +453,9 @@ namespace UniversalConnect
             sendData(OutMessage);
 
             string DongleName = "Garvavan_BT";
-            // Expects the echo plus the name; if the reply already contains the name nothing is
+            // Expects the echo, a line end and the name; if the reply already contains the name nothing is
             // written.
-            byte[] InMessageArray = (await receiveDataAsync(OutMessage.Count + DongleName.Length)).ToArray();
+            byte[] InMessageArray = (await receiveDataAsync(OutMessage.Count + 2 + DongleName.Length)).ToArray();
             string InMessageStr = Encoding.UTF8.GetString(InMessageArray);
 
             // In case it is different then expected, set correct dongle's name
@@ -468,7 +468,7 @@ namespace UniversalConnect
                 OutMessageStr = "AT+BNAME=Garvavan_BT\r\n";
                 OutMessage = Encoding.ASCII.GetBytes(OutMessageStr).ToList<byte>();
                 sendData(OutMessage);
-                InMessageArray = (await receiveDataAsync(OutMessage.Count + 2)).ToArray();
+                InMessageArray = (await receiveDataAsync(OutMessage.Count + 5)).ToArray();
                 InMessageStr = Encoding.UTF8.GetString(InMessageArray);
 
                 if (InMessageStr.Contains("OK"))
@@ -477,7 +477,7 @@ namespace UniversalConnect
                     OutMessageStr = "AT&W\r\n";
                     OutMessage = Encoding.ASCII.GetBytes(OutMessageStr).ToList<byte>();
                     sendData(OutMessage);
-                    InMessageArray = (await receiveDataAsync(OutMessage.Count + 2)).ToArray();
+                    InMessageArray = (await receiveDataAsync(OutMessage.Count + 5)).ToArray();
                     InMessageStr = Encoding.UTF8.GetString(InMessageArray);
 
                     if (InMessageStr.Contains("OK"))
@@ -501,8 +501,8 @@ namespace UniversalConnect
             string OutMessageStr = "AT+LESCANDURATION=" + duration + "\r\n";
             List<byte> OutMessage = Encoding.ASCII.GetBytes(OutMessageStr).ToList<byte>();
             sendData(OutMessage);
-            // Reads only as many bytes as were sent, so the OK must fall within the echoed length.
-            byte[] InMessageArray = (await receiveDataAsync(OutMessage.Count)).ToArray();
+            // Waits for the echoed command plus 5 bytes, room for a reply line containing OK.
+            byte[] InMessageArray = (await receiveDataAsync(OutMessage.Count + 5)).ToArray();
             string InMessageStr = Encoding.UTF8.GetString(InMessageArray);
 
             if (InMessageStr.Contains("OK"))
@@ -737,13 +737,13 @@ namespace UniversalConnect
             bool receivedData = true;
      
             var cts = new CancellationTokenSource(1000);
-            while (bytesreceived < answerSize & receivedData)
+            while (bytesreceived < answerSize & bytesreceived < buff.Length & receivedData)
             {
                 try
                 {
-                    // Each read fills the shared 128-byte buff from index 0, so later chunks
-                    // overwrite earlier ones while bytesreceived still adds up.
-                    bytesreceived += await _port.BaseStream.ReadAsync(buff, cts.Token);
+                    // Each read appends to the shared 128-byte buff after the bytes already
+                    // received; the reply is cut at the buffer's size.
+                    bytesreceived += await _port.BaseStream.ReadAsync(buff, bytesreceived, buff.Length - bytesreceived, cts.Token);
                 }
                 catch
                 {            
@@ -775,13 +775,13 @@ namespace UniversalConnect
             bool receivedData = true;
 
             var cts = new CancellationTokenSource(1000);
-            while (bytesreceived < answerSize & receivedData)
+            while (bytesreceived < answerSize & bytesreceived < AllBuff.Length & receivedData)
             {
                 try
                 {
-                    // Uses the 2048-byte AllBuff, so bigger replies fit in one read; each read
-                    // still starts at index 0.
-                    bytesreceived += await _port.BaseStream.ReadAsync(AllBuff, cts.Token);
+                    // Uses the 2048-byte AllBuff, so bigger replies fit; each read appends after
+                    // the bytes already received.
+                    bytesreceived += await _port.BaseStream.ReadAsync(AllBuff, bytesreceived, AllBuff.Length - bytesreceived, cts.Token);
                 }
                 catch
                 {
@@ -825,10 +825,11 @@ namespace UniversalConnect
         public async Task<ConnectionState> BT_Connect()
         {
             string InMessageStr = "";
+            uint emptyReads = 0;
 
             PortMonitor.MonitorModeDll = PortMonitor.MonitorModes.BluetoothService;
             // Loops until Connected, NoCarrier or Error, all ordered after Connected in the enum;
-            // there is no overall timeout.
+            // DefaultRetry empty reads (about 1 s each) in a row while waiting end it with Error.
             while (ConnState < ConnectionState.Connected)
             {
                 switch (ConnState)
@@ -846,10 +847,14 @@ namespace UniversalConnect
 
                     case ConnectionState.WaitForResponse:
                         // Reads one byte at a time and accumulates until a known reply appears; an
-                        // empty read adds nothing and the loop continues.
+                        // empty read adds nothing, and DefaultRetry empty reads in a row give Error.
                         InMessageArray = (await receiveDataAsync(1)).ToArray();
                         InMessageStr += Encoding.UTF8.GetString(InMessageArray, 0, InMessageArray.Length);
                         ConnState = ConnectionState.WaitForResponse;
+                        if (InMessageArray.Length > 0)
+                            emptyReads = 0;
+                        else if (++emptyReads >= DefaultRetry)
+                            ConnState = ConnectionState.Error;
                         // Checks run in order and later matches overwrite earlier ones, so Error
                         // or NO CARRIER beats a connect message in the same text.
                         if (InMessageStr.Contains("BT_RECONN"))
@@ -956,7 +961,7 @@ namespace UniversalConnect
                 OutMessageStr = "ATH\r\n";
                 OutMessage = Encoding.ASCII.GetBytes(OutMessageStr).ToList<byte>();
                 sendData(OutMessage);
-                InMessageArray = (await receiveDataAsync(OutMessage.Count)).ToArray();
+                InMessageArray = (await receiveDataAsync(OutMessage.Count + 5)).ToArray();
                 InMessageStr = Encoding.UTF8.GetString(InMessageArray, 0, InMessageArray.Length);
 
                 if (InMessageStr.Contains("OK"))
