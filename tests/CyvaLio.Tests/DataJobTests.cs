@@ -88,6 +88,13 @@ public sealed class DataJobTests(DeviceFixture device) : IDisposable
         Assert.Equal(20, rows.Count);
         for (int n = 0; n < 20; n++) AssertRow(rows[n], (uint)n);
         Assert.Empty(vm.ExtractPageDataRaw(new byte[256], 0));
+
+        // The batch marker (minute 60) stands for the hour's last minute; the next line keeps its own time.
+        byte[] batch = new byte[256];
+        (batch[0], batch[1]) = (0xDE, 0xBC);
+        BitConverter.GetBytes(10u | 60u << 5 | 5u << 11 | 3u << 16 | 24u << 20).CopyTo(batch, 2);
+        BitConverter.GetBytes(11u | 5u << 11 | 3u << 16 | 24u << 20).CopyTo(batch, 32);
+        Assert.Equal([new DateTime(2024, 3, 5, 10, 59, 0), new DateTime(2024, 3, 5, 11, 0, 0)], vm.ExtractPageDataRaw(batch, 3).Select(l => l.Timestamp));
     }
 
     [Fact]

@@ -142,6 +142,16 @@ public sealed class FirmwareJobTests(DeviceFixture device) : IDisposable
         await Ok(new FirmwareUpdate(port) { fwImage = anyBoard });
         await Ok(new FirmwareDownload(port) { Image = anyBoard });
         Assert.Equal((byte)6, await Ram(port, new FW_VER()));
+
+        // Long hex lines: one record from 0xD000 holds the info block at +0x80, a contiguous one follows.
+        MemRecord Rec(uint address, params byte[] data) => new MemRecord { address = address, data = data.ToList() };
+        byte[] block = [.. Enumerable.Repeat((byte)0x11, 0x80), 6, 1, 1, 2, 25, 9, 0xFF, 0xFF, .. new byte[8]];
+        var longLines = new FwImage(new MemImage([Rec(0xD000, block), Rec(0xD090, new byte[16]), Rec(0xFE00, new byte[16]),
+            Rec(0x10000, [.. Enumerable.Repeat((byte)0x5A, 12), 0xFF, 0xFF, 0xFF, 0xFF])]), true, Parameters.ConverterModels.M2200, true);
+        Assert.Equal((6, 0), (longLines.firmwareInfo.version, longLines.firmwareInfo.boardId));
+        List<byte> code = new();
+        foreach (MemRecord r in longLines) code.AddRange(r.data);
+        Assert.Equal(Enumerable.Repeat((byte)0x11, 0x80), code.Take(0x80));
     }
 
     [Fact]

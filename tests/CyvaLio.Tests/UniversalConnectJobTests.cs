@@ -129,6 +129,26 @@ public class UniversalConnectJobTests(DeviceFixture device)
         port.close();
     }
 
+    [Fact]
+    public async Task ReplyInPiecesIsJoinedAndASilentDongleEndsTheConnect()
+    {
+        (string dev, string app) = device.NewPair();
+        using var dongle = new SerialPort(dev);
+        dongle.Open();
+        var port = new commPortHandler(app, 9600) { HandShake = Handshake.None };
+        Assert.True(port.open());
+
+        Task<List<byte>> reply = port.receiveDataAsync(8);
+        dongle.Write("ABCD");
+        await Task.Delay(200);
+        dongle.Write("EFGH");
+        Assert.Equal("ABCDEFGH", System.Text.Encoding.ASCII.GetString((await reply).ToArray()));
+
+        port.StartConnection(new BluetoothDevice { Address = "001122AABBCC" });
+        Assert.Equal(commPortHandler.ConnectionState.Error, await port.BT_Connect().WaitAsync(TimeSpan.FromSeconds(30)));
+        port.close();
+    }
+
     static string Hex(ushort address, byte type, params byte[] data)
     {
         byte[] line = [(byte)data.Length, (byte)(address >> 8), (byte)address, type, .. data];
