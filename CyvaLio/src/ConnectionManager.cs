@@ -107,7 +107,6 @@ namespace CyvaLio
                 MBCommands.ReadRegistersCompleted -= MBCommands_ReadInfoCompleted;
             }
         }
-        // RI = 6
         void ReadCalibration()
         {
             if (ModbusRunning)
@@ -141,7 +140,6 @@ namespace CyvaLio
                 MBCommands.ReadRegistersCompleted -= MBCommands_ReadCalibrationCompleted1;
             }
         }
-        // RI = 7
         void ReadErrors()
         {
             if (ModbusRunning)
@@ -187,7 +185,7 @@ namespace CyvaLio
                 ReadErrorInterval = 10;
             }
         }
-        // RI = 8  // == DATALOG
+        // DATALOG
         private void MBCommands_ReadRegistersCompleted(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
             var commandsSender = (UniversalConnect.Modbus.Commands)sender;
@@ -271,7 +269,7 @@ namespace CyvaLio
             // collapsed as soon as the read layer reports back.
             ConnectionBarVisibility = System.Windows.Visibility.Collapsed;
         }
-        // RI = 11  // Lettura LastLog per MC-608GTX
+        // Lettura LastLog per MC-608GTX
         void ReadLastLog()
         {
             if (ModbusRunning)
@@ -355,7 +353,7 @@ namespace CyvaLio
         // Update HOLDING REGISTERS
         #region Update Modbus Registri
 
-        void UpdateRegisters()              // RI = 41
+        void UpdateRegisters()
         {
             if (ModbusRunning)
             {
@@ -370,7 +368,7 @@ namespace CyvaLio
                 MBCommands.WriteRegistersSend();
             }
         }
-        void UpdateRegisters2()              // RI = 42
+        void UpdateRegisters2()
         {
             if (ModbusRunning)
             {
@@ -405,7 +403,7 @@ namespace CyvaLio
             }
         }
 
-        private void UpdateInfoRegisters()      // RI = 43
+        private void UpdateInfoRegisters()
         {
             if (ModbusRunning)
             {

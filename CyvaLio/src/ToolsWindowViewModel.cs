@@ -1,4 +1,3 @@
-//Redmine #9339
 using System.Windows.Threading;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -7,17 +6,13 @@ using UniversalConnect.Utility;
 using UniversalConnect;
 using System.Windows;
 using System;
-//Redmine #6608
 using WPFLocalizeExtension.Engine;
 
-//Redmine #5518
 using System.ComponentModel;
 
 using UniversalConnect.StdCommands;
-//Redmine #6734
 using CyvaLio.Utility;
 
-//Redmine #6608
 using CyvaLio.Modbus.Map;
 using PelneTia;
 using System.Management;
@@ -38,7 +33,6 @@ namespace CyvaLio
         private string UpdateValueFail = LocalizeDictionary.Instance.GetLocalizedObject("updateValueFail", null, LocalizeDictionary.Instance.Culture).ToString();
         private string ZeroFindMessage = LocalizeDictionary.Instance.GetLocalizedObject("zeroCalibrationMsg", null, LocalizeDictionary.Instance.Culture).ToString();
 
-        //Redmine #6608
         private Window opDlg;
 
 
@@ -49,31 +43,26 @@ namespace CyvaLio
 			get{return UniversalConnect.Memory.Parameters.Instance; }
         }
 
-        //Redmine #5620
         public SkinData ActiveSkin
         {
             get { return SkinData.Instance; }
         }
 
-        //Redmine #6608
         public CommonResources CommResources
         {
             get { return CommonResources.Instance; }
         }
 
-        //Redmine #6866
         public ConnectionManager Connection
         {
             get { return ConnectionManager.Instance; }
         }
 
-        //Redmine #5520
         public UIElements UserInterface
         {
             get { return UIElements.Instance; }
         }
 
-        //Redmine #6734
         public OperationDialogParams OperationDialogParams
         {
             get { return OperationDialogParams.Instance; }
@@ -86,7 +75,6 @@ namespace CyvaLio
 
 
 
-        //Redmine #6608
         private ICommand _zeroFindOpCmd;
         public ICommand ZeroFindOpCmd
         {
@@ -108,10 +96,9 @@ namespace CyvaLio
         /// </summary>
         private async void ZeroFindOperation()
         {
-            //Redmine #6866 Chiamo OneshotMode prima di aprire il dialog per fare partire il nuovo timer
+            //Chiamo OneshotMode prima di aprire il dialog per fare partire il nuovo timer
             await Connection.OneshotMode(ConnectionManager.OneshotDelayTime.Command);
 
-            //Redmine #6734
             if (MessageBox.Show(ZeroFindMessage, ZeroFindTitle, MessageBoxButton.YesNo, MessageBoxImage.Warning) == MessageBoxResult.Yes)
             {
                 // The handler is attached only on the Yes path and detached when Result changes,
@@ -139,14 +126,13 @@ namespace CyvaLio
             }
             else
             {
-                //Redmine #6866 Riavvio la connessione se premo No
+                //Riavvio la connessione se premo No
                 Connection.Start();
             }
         }
 
         void OperationDialogParams_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
-            //Redmine #6866
             if (e.PropertyName == "Result")
             {
                 // Detaching here stops the handler from restarting the connection again on a later
@@ -156,7 +142,6 @@ namespace CyvaLio
                 // it stopped.
                 switch (OperationDialogParams.Result)
                 {
-                    //Redmine #9339
                     case OperationDialogParams.OperationDialogOutcomes.OK:
                         Connection.Start();
                         break; 

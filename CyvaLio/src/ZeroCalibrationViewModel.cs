@@ -1,17 +1,11 @@
 using System.Windows.Controls;
 using System.Windows.Input;
-//Redmine #5520
 using UniversalConnect.Memory;
 using UniversalConnect.Utility;
 using UniversalConnect;
 using System.Windows;
-//Redmine #5720
 using System;
-//Redmine #6608
-//Redmine #7101
 using WPFLocalizeExtension.Engine;
-//Redmine #5594
-//Redmine #6657
 using System.Management;
 using System.Security.Principal;
 using Ookii.Dialogs.Wpf;
@@ -19,10 +13,8 @@ using System.ComponentModel;
 using CyvaLio.Modbus;
 using CyvaLio.Modbus.Map;
 using CyvaLio.Utility;
-//Redmin #6866
 using System.Windows.Threading;
 using PelneTia;
-//Redmine #6865
 using static CyvaLio.CommonResources;
 using System.Net.NetworkInformation;
 using static CyvaLio.Utility.OperationDialogParams;
@@ -248,7 +240,6 @@ namespace CyvaLio
                 StartBtnEnabled = false;
                 CloseBtnEnabled = false;
 
-                //Redmine #6608
                 if (this.Connection.ModbusRunning)
                 {
                     TimeoutCount = 0;
@@ -270,7 +261,6 @@ namespace CyvaLio
                 }
                 else
                 {
-                    //Redmine #6608
                     PreZeroOffset = UserInterface.SensorOffset.Value;
                     ProgressBarValue = 0;
                     // 180 steps at one per second: the non-Modbus run gets up to three minutes of
@@ -299,7 +289,6 @@ namespace CyvaLio
                     // caught by the tick timeout.
                     ZeroFinderTimerInit();
 
-                    //Redmine #5570
                     ZeroFinder.send();
                 }
 
@@ -363,7 +352,6 @@ namespace CyvaLio
                     }
                     StartBtnEnabled = true;
                     CloseBtnEnabled = true;
-                    //Redmine #6608
                     this.Connection.Start();
                 }
             }
@@ -443,7 +431,6 @@ namespace CyvaLio
                     }
                     else
                     {
-                        //Redmine #6865
                         if (CommResources.ConnectionType == ConnType.Bluetooth)
                         {
                             ZeroFinderTimer.Stop();
@@ -500,7 +487,6 @@ namespace CyvaLio
 
             if (e.Error == null && ((UniversalConnect.CommandResult)e.Result).Outcome == UniversalConnect.CommandResultOutcomes.CommandSuccess)
             {
-                //Redmine #5594
                 ZeroFinderOffsetDelta = PreZeroOffset - UserInterface.SensorOffset.Value;
 
 
@@ -593,7 +579,6 @@ namespace CyvaLio
             {
                 MBCommands.ReadRegistersCompleted -= new PropertyChangedEventHandler(MBCommands_CheckZeroRunningCompleted);
 
-                //Redmine #6186
                 if (Registri_CMD4.MenuPos.Reg_value == 134)
                 {
                     // Both branches restart the timer; the other branch also sets the bar to its
@@ -634,7 +619,6 @@ namespace CyvaLio
             {
                 MBCommands.ReadRegistersCompleted -= new PropertyChangedEventHandler(MBCommands_CheckOffsetCompleted);
 
-                //Redmine #6260
                 if (Registri_CMD3_16.ManualOffset.Float_Modbus < 20000 && Registri_CMD3_16.ManualOffset.Float_Modbus > -20000)
                 {
                     ProgressBarMessage = ZeroFindCompleted;
@@ -669,21 +653,18 @@ namespace CyvaLio
 
         #region  "Proprietà"
 
-        //Redmine #5620
         public SkinData ActiveSkin
         {
             get { return SkinData.Instance; }
         }
 
        
-        //Redmine #5520
         public UIElements UserInterface
         {
             get { return UIElements.Instance; }
         }
 
 
-        //Redmine #6608
         public UniversalConnect.Memory.Parameters DeviceParameters
         {
             get { return UniversalConnect.Memory.Parameters.Instance; }
@@ -694,13 +675,11 @@ namespace CyvaLio
             get { return CommonResources.Instance; }
         }
 
-        //Redmine #5860
         public ReadOnlyParameters DeviceMeasures
         {
             get { return ReadOnlyParameters.Instance; }
         }
 
-        //Redmine #6866
         public ConnectionManager Connection
         {
             get { return ConnectionManager.Instance; }
@@ -711,13 +690,11 @@ namespace CyvaLio
             get { return OperationDialogParams.Instance; }
         }
 
-        //Redmine #6657
         public WebUpdateService UpdateService
         {
             get { return WebUpdateService.Instance; }
         }
 
-        //Redmine #6858
         public MC608 MC608_Device
         {
             get

@@ -14,7 +14,7 @@ using R = UniversalConnect.Modbus.Protocol.ModbusTransferResult;
 namespace CyvaLio.Tests;
 
 /// <summary>
-/// The link and home page jobs (issue 8) as ConnectionManager, the home page and the tool windows send
+/// The link and home page jobs as ConnectionManager, the home page and the tool windows send
 /// them: the same classes and arguments, over a device stand-in of their own. Those classes hold WPF
 /// fields and cannot load on Linux; what they do with each answer is followed by reading.
 /// </summary>
