@@ -250,7 +250,7 @@ namespace CyvaLio.Utility
                             return false;
 
                         // Extra exclusions that apply only while the running key is 0xA5.
-                        if ((int)DeviceParameters.RunningKey == 0xA5)
+                        if (DeviceParameters.RunningKey == Parameters.RunningKeys.MC406)
                         {
                             switch (par.Name)
                             {
@@ -307,7 +307,7 @@ namespace CyvaLio.Utility
 
                         // Extra exclusions that apply only while the running key is 0xB5. Some of
                         // these names repeat the top list and are already excluded there.
-                        if ((int)DeviceParameters.RunningKey == 0xB5)
+                        if (DeviceParameters.RunningKey == Parameters.RunningKeys.MC7000)
                         {
                             switch (par.Name)
                             {
@@ -398,7 +398,7 @@ namespace CyvaLio.Utility
             }
 
             // The firmware-update backup is applied only while the running key is 0xA5.
-            if (_updateBackup != null && (int)DeviceParameters.RunningKey == 0xA5)
+            if (_updateBackup != null && DeviceParameters.RunningKey == Parameters.RunningKeys.MC406)
                 CheckOptionsEnabled(_updateBackup);
         }
         /// <summary>
@@ -516,7 +516,7 @@ namespace CyvaLio.Utility
                     {
                         SaveBackupFile(false, FileCfgManager.BackupFileModes.Auto);
                     }
-                    else if (_updateBackup != null && (int)DeviceParameters.RunningKey == 0xA5)
+                    else if (_updateBackup != null && DeviceParameters.RunningKey == Parameters.RunningKeys.MC406)
                     {
 
                         CheckOptionsEnabled(_updateBackup);
@@ -569,7 +569,7 @@ namespace CyvaLio.Utility
                                 UserInterface.EnableBoard420mA.Value = _en;
                                 WriteEEPROM wcmd = new WriteEEPROM(Connection.portHandler);
                                 wcmd.Variable = UserInterface.EnableBoard420mA;
-                                Connection.CommandsToSend.Add((StdCommand)wcmd);
+                                Connection.CommandsToSend.Add(wcmd);
                                 _updateIdFw += "4/20 mA;";
                             }
                         }
@@ -581,7 +581,7 @@ namespace CyvaLio.Utility
                                 UserInterface.GSM_IsInstalled.Value = _en;
                                 WriteEEPROM wcmd = new WriteEEPROM(Connection.portHandler);
                                 wcmd.Variable = UserInterface.GSM_IsInstalled;
-                                Connection.CommandsToSend.Add((StdCommand)wcmd);
+                                Connection.CommandsToSend.Add(wcmd);
                                 _updateIdFw += "GSM;";
                             }
                         }
@@ -593,7 +593,7 @@ namespace CyvaLio.Utility
                                 UserInterface.EnableBoardBTRS485.Value = _en;
                                 WriteEEPROM wcmd = new WriteEEPROM(Connection.portHandler);
                                 wcmd.Variable = UserInterface.EnableBoardBTRS485;
-                                Connection.CommandsToSend.Add((StdCommand)wcmd);
+                                Connection.CommandsToSend.Add(wcmd);
                                 _updateIdFw += "4/20 mA;";
                             }
                         }
@@ -605,7 +605,7 @@ namespace CyvaLio.Utility
                                 UserInterface.PressureOption.Value = _en;
                                 WriteEEPROM wcmd = new WriteEEPROM(Connection.portHandler);
                                 wcmd.Variable = UserInterface.PressureOption;
-                                Connection.CommandsToSend.Add((StdCommand)wcmd);
+                                Connection.CommandsToSend.Add(wcmd);
                                 // Only switching the pressure option to 1 pulls in the pressure
                                 // settings below. A pressure option already equal to the live one
                                 // does not.
@@ -631,7 +631,7 @@ namespace CyvaLio.Utility
                                     UserInterface.PressureMeasurePeriod.Value = _en;
                                     WriteEEPROM wcmd = new WriteEEPROM(Connection.portHandler);
                                     wcmd.Variable = UserInterface.PressureMeasurePeriod;
-                                    Connection.CommandsToSend.Add((StdCommand)wcmd);
+                                    Connection.CommandsToSend.Add(wcmd);
                                 }
 
                             }
@@ -645,7 +645,7 @@ namespace CyvaLio.Utility
                                     UserInterface.PressProbeCalGain.Value = _en;
                                     WriteEEPROM wcmd = new WriteEEPROM(Connection.portHandler);
                                     wcmd.Variable = UserInterface.PressProbeCalGain;
-                                    Connection.CommandsToSend.Add((StdCommand)wcmd);
+                                    Connection.CommandsToSend.Add(wcmd);
                                 }
 
                             }
@@ -657,7 +657,7 @@ namespace CyvaLio.Utility
                                     UserInterface.PressProbeCalOffset.Value = _en;
                                     WriteEEPROM wcmd = new WriteEEPROM(Connection.portHandler);
                                     wcmd.Variable = UserInterface.PressProbeCalOffset;
-                                    Connection.CommandsToSend.Add((StdCommand)wcmd);
+                                    Connection.CommandsToSend.Add(wcmd);
                                 }
 
                             }

@@ -41,11 +41,11 @@ namespace UniversalConnect.StdCommands
         {
             CommandsInterpreter.FrameDecoded decoded = new CommandsInterpreter.FrameDecoded {
                 ID = CommandsInterpreter.CommandsID.GetTargetErrors,
-                Command = 202,
-                CommandDescription = $"0x{((byte) 202).ToString("X2")}: {this.ToString()}\r\n"
+                Command = commandFrameType,
+                CommandDescription = $"0x{commandFrameType.ToString("X2")}: {this.ToString()}\r\n"
             };
-            decoded.Answer = 203;
-            decoded.AnswerDesrciption = $"0x{((byte) 203).ToString("X2")}: {this.ToString()} Answer\r\n";
+            decoded.Answer = answerFrameType;
+            decoded.AnswerDesrciption = $"0x{answerFrameType.ToString("X2")}: {this.ToString()} Answer\r\n";
             CommandsInterpreter.AddNewFrame(decoded);
         }
 
@@ -91,7 +91,7 @@ namespace UniversalConnect.StdCommands
                 return null;
             }
             UniversalConnect.CommunicationFrames.StdHeader head = new UniversalConnect.CommunicationFrames.StdHeader {
-                FrameType = 202
+                FrameType = commandFrameType
             };
             this.completed = true;
             return new UniversalConnect.CommunicationFrames.StdCommunicationFrame(head, null);
@@ -100,7 +100,7 @@ namespace UniversalConnect.StdCommands
         protected override CommandResult processAnswer(UniversalConnect.CommunicationFrames.StdHeader head, UniversalConnect.CommunicationFrames.StdPayload payload)
         {
             // On a wrong answer type, Params keeps its previous decode.
-            if (head.FrameType != 203)
+            if (head.FrameType != answerFrameType)
             {
                 return new CommandResult(CommandResultOutcomes.CommunicationFails, "Wrong Answer Frame Type");
             }
