@@ -542,7 +542,7 @@ namespace CyvaLio
             {
                 if (_magicCmd == null)
                 {
-                    _magicCmd = new RelayCommand(param => MAGic());
+                    _magicCmd = new RelayCommand(param => OpenMagicWindow());
                 }
 
                 return _magicCmd;
@@ -553,7 +553,7 @@ namespace CyvaLio
         /// Same single-instance rule: a new window is created only if none exists or the old one is
         /// unloaded.
         /// </summary>
-        private void MAGic()
+        private void OpenMagicWindow()
         {
             if (MAGicWin == null)
             {

@@ -118,31 +118,31 @@ namespace CyvaLio
             // and is otherwise swallowed.
             try
             {
-                foreach (var pmt in Directory.GetFiles(fromFilePath, "*.xml"))
+                foreach (var sourceFile in Directory.GetFiles(fromFilePath, "*.xml"))
                 {
                     // Cuts off the source folder and its separator, leaving only the file name.
                     // For "C:\App\settings\a.xml" with a source folder of "C:\App\settings" (15
                     // characters), the substring starts at 16 and gives "a.xml".
-                    string txt = pmt.Substring(fromFilePath.Length + 1);
+                    string fileName = sourceFile.Substring(fromFilePath.Length + 1);
                     // AllData overwrites every user copy. Any other mode copies a file only when
                     // the user has no copy yet or when the bundled file is strictly newer, so a
                     // user file with the same timestamp or a newer one is kept.
                     if (_restoreMode == RestoreMode.AllData)
                     {
-                        File.Copy(pmt, Path.Combine(SettingsFolder, txt), true);
+                        File.Copy(sourceFile, Path.Combine(SettingsFolder, fileName), true);
                     }
                     else
                     {
-                        if (File.Exists(Path.Combine(SettingsFolder, txt)))
+                        if (File.Exists(Path.Combine(SettingsFolder, fileName)))
                         {
-                            if (Updated(pmt, Path.Combine(SettingsFolder, txt)))
+                            if (Updated(sourceFile, Path.Combine(SettingsFolder, fileName)))
                             {
-                                File.Copy(pmt, Path.Combine(SettingsFolder, txt), true);
+                                File.Copy(sourceFile, Path.Combine(SettingsFolder, fileName), true);
                             }
                         }
                         else
                         {
-                            File.Copy(pmt, Path.Combine(SettingsFolder, txt), true);
+                            File.Copy(sourceFile, Path.Combine(SettingsFolder, fileName), true);
                         }
                     }
                 }
@@ -160,25 +160,25 @@ namespace CyvaLio
 
             try
             {
-                foreach (var pmt in Directory.GetFiles(fromFilePath, "*.sqlite"))
+                foreach (var sourceFile in Directory.GetFiles(fromFilePath, "*.sqlite"))
                 {
-                    string txt = pmt.Substring(fromFilePath.Length + 1);
+                    string fileName = sourceFile.Substring(fromFilePath.Length + 1);
                     if (_restoreMode == RestoreMode.AllData)
                     {
-                        File.Copy(pmt, Path.Combine(DataFolder, txt), true);
+                        File.Copy(sourceFile, Path.Combine(DataFolder, fileName), true);
                     }
                     else
                     {
-                        if (File.Exists(Path.Combine(DataFolder, txt)))
+                        if (File.Exists(Path.Combine(DataFolder, fileName)))
                         {
-                            if (Updated(pmt, Path.Combine(DataFolder, txt)))
+                            if (Updated(sourceFile, Path.Combine(DataFolder, fileName)))
                             {
-                                File.Copy(pmt, Path.Combine(DataFolder, txt), true);
+                                File.Copy(sourceFile, Path.Combine(DataFolder, fileName), true);
                             }
                         }
                         else
                         {
-                            File.Copy(pmt, Path.Combine(DataFolder, txt), true);
+                            File.Copy(sourceFile, Path.Combine(DataFolder, fileName), true);
                         }
                     }
                 }

@@ -118,18 +118,18 @@ namespace CyvaLio
                      Registri_CMD3_16.GSM_Enable,
                      3, UniversalConnect.Modbus.Commands.SendMode.Normal);
 
-                MBCommands.ReadRegistersCompleted += MBCommands_ReadCalibrationCompleted1;
+                MBCommands.ReadRegistersCompleted += MBCommands_ReadCalibrationCompleted;
                 MBCommands.ReadRegistersSend();
             }
         }
-        private void MBCommands_ReadCalibrationCompleted1(object sender, System.ComponentModel.PropertyChangedEventArgs e)
+        private void MBCommands_ReadCalibrationCompleted(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
             var commandsSender = (UniversalConnect.Modbus.Commands)sender;
             if (commandsSender.ReadRegisters_CommandResult.Result == UniversalConnect.Modbus.Protocol.ModbusTransferResult.success)
             {
                 MBReadState = MBReadPhases.ReadErrors;
                 ModbusDataUpdated = true;
-                MBCommands.ReadRegistersCompleted -= MBCommands_ReadCalibrationCompleted1;
+                MBCommands.ReadRegistersCompleted -= MBCommands_ReadCalibrationCompleted;
             }
             else if (commandsSender.ReadRegisters_CommandResult.Result != UniversalConnect.Modbus.Protocol.ModbusTransferResult.running)
             {
@@ -137,7 +137,7 @@ namespace CyvaLio
                 // one bad block cannot stall the start-up sequence.
                 MBReadState = MBReadPhases.ReadErrors;
                 ModbusDataUpdated = true;
-                MBCommands.ReadRegistersCompleted -= MBCommands_ReadCalibrationCompleted1;
+                MBCommands.ReadRegistersCompleted -= MBCommands_ReadCalibrationCompleted;
             }
         }
         void ReadErrors()
@@ -414,16 +414,16 @@ namespace CyvaLio
                      Registri_CMD3_16.LogInterval,
                      30, UniversalConnect.Modbus.Commands.SendMode.Normal);
 
-                MBCommands.WriteRegistersCompleted += MBCommands_UpdateInfoRegistersCompleted1;
+                MBCommands.WriteRegistersCompleted += MBCommands_UpdateInfoRegistersCompleted;
                 MBCommands.WriteRegistersSend();
             }
         }
-        private void MBCommands_UpdateInfoRegistersCompleted1(object sender, System.ComponentModel.PropertyChangedEventArgs e)
+        private void MBCommands_UpdateInfoRegistersCompleted(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
             var commandsSender = (UniversalConnect.Modbus.Commands)sender;
             if (commandsSender.WriteRegisters_CommandResult.Result == UniversalConnect.Modbus.Protocol.ModbusTransferResult.success)
             {
-                MBCommands.WriteRegistersCompleted -= MBCommands_UpdateInfoRegistersCompleted1;
+                MBCommands.WriteRegistersCompleted -= MBCommands_UpdateInfoRegistersCompleted;
                 // In BackupRestore mode the chain continues into the unlock command and the
                 // factory blocks. Otherwise the upload ends here with Success.
                 if (UpdateParamsRequest == UploadStatus.BackupRestore)
@@ -441,7 +441,7 @@ namespace CyvaLio
             else if (commandsSender.WriteRegisters_CommandResult.Result == UniversalConnect.Modbus.Protocol.ModbusTransferResult.failed)
             {
                 UserInterface.RefreshData = true;
-                MBCommands.WriteRegistersCompleted -= MBCommands_UpdateInfoRegistersCompleted1;
+                MBCommands.WriteRegistersCompleted -= MBCommands_UpdateInfoRegistersCompleted;
                 UpdateParamsRequest = UploadStatus.Fail;
                 MBWorkingTimerStart();
             }

@@ -1575,13 +1575,13 @@ namespace CyvaLio
                 {
                     c.Open();
 
-                    SqliteCommand cUpdFavRegPath = new SqliteCommand();
-                    cUpdFavRegPath.Connection = c;
-                    cUpdFavRegPath.CommandText = "UPDATE " + updateRegisterTableName + " SET Upload_Time= @Upload_Time WHERE ConverterID= @ConverterID AND SensorID= @SensorID";
-                    cUpdFavRegPath.Parameters.AddWithValue("@Upload_Time", _updateRegister.Upload_Time ?? string.Empty);
-                    cUpdFavRegPath.Parameters.AddWithValue("@ConverterID", _updateRegister.ConverterID ?? string.Empty);
-                    cUpdFavRegPath.Parameters.AddWithValue("@SensorID", _updateRegister.SensorID ?? string.Empty);
-                    cUpdFavRegPath.ExecuteReader();
+                    SqliteCommand cUpdUploadTime = new SqliteCommand();
+                    cUpdUploadTime.Connection = c;
+                    cUpdUploadTime.CommandText = "UPDATE " + updateRegisterTableName + " SET Upload_Time= @Upload_Time WHERE ConverterID= @ConverterID AND SensorID= @SensorID";
+                    cUpdUploadTime.Parameters.AddWithValue("@Upload_Time", _updateRegister.Upload_Time ?? string.Empty);
+                    cUpdUploadTime.Parameters.AddWithValue("@ConverterID", _updateRegister.ConverterID ?? string.Empty);
+                    cUpdUploadTime.Parameters.AddWithValue("@SensorID", _updateRegister.SensorID ?? string.Empty);
+                    cUpdUploadTime.ExecuteReader();
                     c.Close();
 
 

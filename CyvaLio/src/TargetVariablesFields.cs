@@ -2071,16 +2071,16 @@ namespace PelneTia
         /// Third log collection, with the same creation rule as Events. It needs
         /// Application.Current on first access and is bound to the UI dispatcher.
         /// </summary>
-        private BeginInvokeOC<BslLogLine> _BsdlRecords = null;
-        public BeginInvokeOC<BslLogLine> BsdlRecords
+        private BeginInvokeOC<BslLogLine> _bslRecords = null;
+        public BeginInvokeOC<BslLogLine> BslRecords
         {
             get
             {
-                if (_BsdlRecords == null)
+                if (_bslRecords == null)
                 {
-                    _BsdlRecords = new BeginInvokeOC<BslLogLine>(Application.Current.Dispatcher);
+                    _bslRecords = new BeginInvokeOC<BslLogLine>(Application.Current.Dispatcher);
                 }
-                return _BsdlRecords;
+                return _bslRecords;
             }
         }
         /// <summary>

@@ -308,14 +308,14 @@ namespace CyvaLio
 
         private void ZeroFinder_Completed(object sender, UniversalConnect.CommandCompletedEventArgs e)
         {
-            UniversalConnect.StdCommands.Operation opFDR = sender as UniversalConnect.StdCommands.Operation;
-            // ZeroFinder is checked before opFDR, so a completion arriving when ZeroFinder is null
+            UniversalConnect.StdCommands.Operation zeroFindOp = sender as UniversalConnect.StdCommands.Operation;
+            // ZeroFinder is checked before zeroFindOp, so a completion arriving when ZeroFinder is null
             // is ignored whatever its sender.
             if (ZeroFinder == null)
             {
                 return;
             }
-            if (opFDR == null)
+            if (zeroFindOp == null)
             {
                 return;
             }
@@ -475,12 +475,12 @@ namespace CyvaLio
         private void ReadOffset_Completed(object sender, UniversalConnect.CommandCompletedEventArgs e)
         {
 
-            UniversalConnect.StdCommands.ReadEEPROM opRO = sender as UniversalConnect.StdCommands.ReadEEPROM;
+            UniversalConnect.StdCommands.ReadEEPROM readOp = sender as UniversalConnect.StdCommands.ReadEEPROM;
             if (ZeroFinder == null)
             {
                 return;
             }
-            if (opRO == null)
+            if (readOp == null)
             {
                 return;
             }

@@ -596,17 +596,17 @@ namespace FieldVerificator
             }
         }
 
-        private ICommand _sendSensorTestWeyCmd;
+        private ICommand _sendSensorTestWetCmd;
         public ICommand SendSensorTestWetCmd
         {
             get
             {
-                if (_sendSensorTestWeyCmd == null)
+                if (_sendSensorTestWetCmd == null)
                 {
-                    _sendSensorTestWeyCmd = new RelayCommand((param) => this.SendSensorTestWet());
+                    _sendSensorTestWetCmd = new RelayCommand((param) => this.SendSensorTestWet());
                 }
 
-                return _sendSensorTestWeyCmd;
+                return _sendSensorTestWetCmd;
             }
         }
 

@@ -734,11 +734,11 @@ namespace CyvaLio.Tools
                             }
                             break;
                         case TestPhases.Process:
-                            // STdDEV runs only after every sample is collected; a read failure
+                            // StandardDeviation runs only after every sample is collected; a read failure
                             // sets End and this phase is left.
                             if (ReadMSRunningComplete == true)
                             {
-                                DeviazioneStandard = STdDEV(ZeroStabSamples);
+                                DeviazioneStandard = StandardDeviation(ZeroStabSamples);
                                 // Red when the offset is at or beyond ±OffsetMax, or exactly 0.
                                 // For example, with OffsetMax 50: 49.9 is green, 50 and -50 are
                                 // red, and so is 0.
@@ -1041,7 +1041,7 @@ namespace CyvaLio.Tools
         /// 3 give sum 6, squares 14 and mean 2, so (14 − 3·4) / 2 = 1, which returns 1. With fewer
         /// than two samples it returns 0. With none, the mean is NaN but is not used.
         /// </summary>
-        public float STdDEV(List<ZeroSample> data)
+        public float StandardDeviation(List<ZeroSample> data)
         {
             double sum = 0;
             double mean = 0;

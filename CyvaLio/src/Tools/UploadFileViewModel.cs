@@ -598,12 +598,12 @@ namespace CyvaLio.Tools
                         {
                             string failFileName = CommResources.SettingsFolder + "\\" + Path.GetFileNameWithoutExtension(UploadFileName) + "_UploadErrors.log";
                             List<CyvaLio.Utility.FileCfgManager.ParameterInfo> failAck = new List<CyvaLio.Utility.FileCfgManager.ParameterInfo>();
-                            foreach (ITargetWritable xx in ListaFailUpload)
+                            foreach (ITargetWritable failedParam in ListaFailUpload)
                             {
-                                CyvaLio.Utility.FileCfgManager.ParameterInfo ttt = new CyvaLio.Utility.FileCfgManager.ParameterInfo();
-                                ttt.Description = xx.Name;
-                                ttt.ValAsString = xx.ValAsString;
-                                failAck.Add(ttt);
+                                CyvaLio.Utility.FileCfgManager.ParameterInfo failedInfo = new CyvaLio.Utility.FileCfgManager.ParameterInfo();
+                                failedInfo.Description = failedParam.Name;
+                                failedInfo.ValAsString = failedParam.ValAsString;
+                                failAck.Add(failedInfo);
                             }
                             XmlSerializer xmlTmp = new XmlSerializer(typeof(List<ParameterInfo>));
                             try

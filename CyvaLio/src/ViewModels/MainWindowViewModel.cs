@@ -355,14 +355,14 @@ namespace CyvaLio.ViewModels
                 // Encodes the PC offset from UTC in quarter hours plus 100, so negative offsets
                 // stay positive in a byte: UTC+2 gives 2*4 + (0+1)/15 + 100 = 108, and UTC-5 gives
                 // 80.
-                byte Csec = (byte)((delta.Hours * 4) + (((delta.Minutes + 1) / 15)) + 100);
+                byte utcOffsetCode = (byte)((delta.Hours * 4) + (((delta.Minutes + 1) / 15)) + 100);
 
                 CyvaLio.Modbus.Map.Registri_CMD3_16.TIME_Week_Day.MSB_Byte = WeekDay;
                 CyvaLio.Modbus.Map.Registri_CMD3_16.TIME_Week_Day.LSB_Byte = MonthDay;
                 CyvaLio.Modbus.Map.Registri_CMD3_16.TIME_Month_Year.MSB_Byte = Month;
                 CyvaLio.Modbus.Map.Registri_CMD3_16.TIME_Month_Year.LSB_Byte = Year;
                 CyvaLio.Modbus.Map.Registri_CMD3_16.TIME_Hour_GMT.MSB_Byte = Hour;
-                CyvaLio.Modbus.Map.Registri_CMD3_16.TIME_Hour_GMT.LSB_Byte = Csec;
+                CyvaLio.Modbus.Map.Registri_CMD3_16.TIME_Hour_GMT.LSB_Byte = utcOffsetCode;
                 CyvaLio.Modbus.Map.Registri_CMD3_16.TIME_Minute_Second.MSB_Byte = Minute;
                 CyvaLio.Modbus.Map.Registri_CMD3_16.TIME_Minute_Second.LSB_Byte = Second;
 
@@ -463,14 +463,14 @@ namespace CyvaLio.ViewModels
         /// </summary>
         private void ShowReleaseNoteWindow()
         {
-            string Tit1 = "CyvaLio rel " + CommResources.AppVersion + " Release Notes:";
-            string Txt1 = CommResources.ReleaseNotesFile;
+            string releaseNotesTitle = "CyvaLio rel " + CommResources.AppVersion + " Release Notes:";
+            string releaseNotesFile = CommResources.ReleaseNotesFile;
 
             try
             {
                 if (ReleaseNoteWindow == null)
                 {
-                    ReleaseNoteWindow = new ReleaseNotesShow(Tit1, Txt1, true) { WindowStartupLocation = WindowStartupLocation.CenterScreen };
+                    ReleaseNoteWindow = new ReleaseNotesShow(releaseNotesTitle, releaseNotesFile, true) { WindowStartupLocation = WindowStartupLocation.CenterScreen };
                     ReleaseNoteWindow.Show();
                     // Clearing the flag keeps later ticks from opening the notes again in this
                     // session.
@@ -481,7 +481,7 @@ namespace CyvaLio.ViewModels
                 {
                     if (!ReleaseNoteWindow.IsLoaded)
                     {
-                        ReleaseNoteWindow = new ReleaseNotesShow(Tit1, Txt1, true) { WindowStartupLocation = WindowStartupLocation.CenterScreen };
+                        ReleaseNoteWindow = new ReleaseNotesShow(releaseNotesTitle, releaseNotesFile, true) { WindowStartupLocation = WindowStartupLocation.CenterScreen };
                         ReleaseNoteWindow.Show();
                         ReleaseNotesShow = false;
                     }

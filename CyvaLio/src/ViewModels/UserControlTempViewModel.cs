@@ -37,7 +37,7 @@ namespace CyvaLio.ViewModels
             get
             {
                 if (_magicCmd == null)
-                    _magicCmd = new RelayCommand(param => MAGic());
+                    _magicCmd = new RelayCommand(param => OpenMagicWindow());
 
                 return _magicCmd;
             }
@@ -49,7 +49,7 @@ namespace CyvaLio.ViewModels
         /// a popup is open, the command does nothing: it neither focuses nor activates the existing
         /// window.
         /// </summary>
-        private void MAGic()
+        private void OpenMagicWindow()
         {
             if (MAGicWin == null)
             {

@@ -73,7 +73,7 @@ namespace UniversalConnect.Models{
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
         }
         [Serializable]
-        public class I8NString
+        public class I18NString
         {
             public string Lang { get; set; }
             public string Value { get; set; }
@@ -95,8 +95,8 @@ namespace UniversalConnect.Models{
             public uint ID { get; set; }
             public string Name { get; set; }
             public string Description { get; set; }
-            private ObservableCollection<I8NString> _I18NDescriptions;
-            public ObservableCollection<I8NString> I18NDescriptions
+            private ObservableCollection<I18NString> _I18NDescriptions;
+            public ObservableCollection<I18NString> I18NDescriptions
             {
                 get
                 {
@@ -104,7 +104,7 @@ namespace UniversalConnect.Models{
                     // callers fill the returned collection rather than replace it.
                     if (_I18NDescriptions == null)
                     {
-                        _I18NDescriptions = new ObservableCollection<I8NString>();
+                        _I18NDescriptions = new ObservableCollection<I18NString>();
                     }
                     return _I18NDescriptions;
                 }

@@ -246,7 +246,7 @@ public static class GsmEvents
 }
 
 /// <summary>
-/// A line of the Bluetooth board's bootloader log (ReadOnlyParameters.BsdlRecords).
+/// A line of the Bluetooth board's bootloader log (ReadOnlyParameters.BslRecords).
 /// </summary>
 public class BslLogLine
 {
