@@ -29,7 +29,7 @@ using System.Windows.Automation.Text;
 namespace CyvaLio
 {
     /// <summary>
-    /// Logica di interazione per ucDataLog.xaml
+    /// Logica di interazione per UserControlDataLog.xaml
     /// </summary>
     public partial class UserControlDataLog
     {
