@@ -302,7 +302,7 @@ namespace CyvaLio
         public object Convert(object value, System.Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
             if (UIElements.Instance.EnergyOption != null)
-                switch (((WritableEnumTargetVariable)UIElements.Instance.EnergyOption).Value)
+                switch (UIElements.Instance.EnergyOption.Value)
                 {
                     case 0:
                         return Visibility.Hidden;
@@ -335,7 +335,7 @@ namespace CyvaLio
         public object Convert(object value, System.Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
             if (UIElements.Instance.EnergyOption != null)
-                switch (((WritableEnumTargetVariable)UIElements.Instance.EnergyOption).Value)
+                switch (UIElements.Instance.EnergyOption.Value)
                 {
                     case 0:
                         return Visibility.Hidden;

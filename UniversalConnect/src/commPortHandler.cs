@@ -42,7 +42,7 @@ namespace UniversalConnect
         /// <summary>
         /// 8000 ms.
         /// </summary>
-        const int longTimeout_ms = (int)800 * 10;
+        const int longTimeout_ms = 800 * 10;
 
         private SerialPort _port;
 

@@ -385,10 +385,10 @@ namespace CyvaLio.Utility
                     {
                         // Flips the unit between 1 and 2, and the volume between 100 and 200, so
                         // every write changes the stored value.
-                        if (((WritableEnumTargetVariable)UserInterface.PulseOutputTechUnit).Value == 1)
-                            ((WritableEnumTargetVariable)UserInterface.PulseOutputTechUnit).Value = 2;
+                        if (UserInterface.PulseOutputTechUnit.Value == 1)
+                            UserInterface.PulseOutputTechUnit.Value = 2;
                         else
-                            ((WritableEnumTargetVariable)UserInterface.PulseOutputTechUnit).Value = 1;
+                            UserInterface.PulseOutputTechUnit.Value = 1;
 
                         SendPar = UserInterface.PulseOutputTechUnit;
                         SendPulseUnit = false;

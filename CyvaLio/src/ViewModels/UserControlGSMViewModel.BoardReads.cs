@@ -98,9 +98,9 @@ namespace CyvaLio.ViewModels
                 // and one command object.
                 ReadGSMState.Completed -= new UniversalConnect.CommandCompletedEventHandler(ReadGSMLastEventRow_Completed);
 
-                if ((DeviceMeasures.GSM_LastEvent as UniversalConnect.StdCommands.WritableDataTargetVariable).Value.Count > 0)
+                if (DeviceMeasures.GSM_LastEvent.Value.Count > 0)
                 {
-                    CommResources.GSM_LastEventLine = UniversalConnect.StdCommands.GsmEvents.Decode((DeviceMeasures.GSM_LastEvent as UniversalConnect.StdCommands.WritableDataTargetVariable).Value.ToArray());
+                    CommResources.GSM_LastEventLine = UniversalConnect.StdCommands.GsmEvents.Decode(DeviceMeasures.GSM_LastEvent.Value.ToArray());
 
                     // if Error is not defined, report an error message
                     if (CommResources.GSM_LastEventLine.Id != UInt16.MaxValue)
@@ -224,11 +224,11 @@ namespace CyvaLio.ViewModels
             {
                 ReadGSMLogRow.Completed -= new UniversalConnect.CommandCompletedEventHandler(ReadGSMLogRow_Completed);
 
-                if ((DeviceMeasures.GSM_LastLog as UniversalConnect.StdCommands.WritableDataTargetVariable).Value.Count > 0)
+                if (DeviceMeasures.GSM_LastLog.Value.Count > 0)
                 {
                     // The log record list is replaced by the single decoded last row, not appended
                     // to.
-                    DeviceMeasures.GSM_LastSavedLogLine = UniversalConnect.StdCommands.GarvavanDataLog.Decode((DeviceMeasures.GSM_LastLog as UniversalConnect.StdCommands.WritableDataTargetVariable).Value.ToArray());
+                    DeviceMeasures.GSM_LastSavedLogLine = UniversalConnect.StdCommands.GarvavanDataLog.Decode(DeviceMeasures.GSM_LastLog.Value.ToArray());
                     DeviceMeasures.GSM_LogRecords.Clear();
                     DeviceMeasures.GSM_LogRecords.Add(DeviceMeasures.GSM_LastSavedLogLine);
                 }
@@ -281,11 +281,11 @@ namespace CyvaLio.ViewModels
             {
                 ReadDataLogMemoryInfo.Completed -= new UniversalConnect.CommandCompletedEventHandler(ReadDataLogMemoryInfo_Completed);
 
-                if ((DeviceMeasures.GSM_DataLogMemoryInfo as UniversalConnect.StdCommands.WritableDataTargetVariable).Value.Count > 0)
+                if (DeviceMeasures.GSM_DataLogMemoryInfo.Value.Count > 0)
                 {
-                    GSM_DataLogInfo_TotalRows = UniversalConnect.Utility.Endianness.LEconverter.LEArrayToUInt32((DeviceMeasures.GSM_DataLogMemoryInfo as UniversalConnect.StdCommands.WritableDataTargetVariable).Value.ToArray(), 0);
-                    GSM_DataLogInfo_SavedRows = UniversalConnect.Utility.Endianness.LEconverter.LEArrayToUInt32((DeviceMeasures.GSM_DataLogMemoryInfo as UniversalConnect.StdCommands.WritableDataTargetVariable).Value.ToArray(), 4);
-                    GSM_DataLogInfo_UnsentRows = UniversalConnect.Utility.Endianness.LEconverter.LEArrayToUInt32((DeviceMeasures.GSM_DataLogMemoryInfo as UniversalConnect.StdCommands.WritableDataTargetVariable).Value.ToArray(), 8);
+                    GSM_DataLogInfo_TotalRows = UniversalConnect.Utility.Endianness.LEconverter.LEArrayToUInt32(DeviceMeasures.GSM_DataLogMemoryInfo.Value.ToArray(), 0);
+                    GSM_DataLogInfo_SavedRows = UniversalConnect.Utility.Endianness.LEconverter.LEArrayToUInt32(DeviceMeasures.GSM_DataLogMemoryInfo.Value.ToArray(), 4);
+                    GSM_DataLogInfo_UnsentRows = UniversalConnect.Utility.Endianness.LEconverter.LEArrayToUInt32(DeviceMeasures.GSM_DataLogMemoryInfo.Value.ToArray(), 8);
                     // The sent count is derived from the other two counters rather than read. For
                     // example, 100 saved and 30 unsent give 70 sent.
                     GSM_DataLogInfo_SentRows = GSM_DataLogInfo_SavedRows - GSM_DataLogInfo_UnsentRows;
@@ -386,13 +386,13 @@ namespace CyvaLio.ViewModels
             {
                 ReadSystemInfo.Completed -= new UniversalConnect.CommandCompletedEventHandler(ReadDataLogMemoryInfo_Completed);
 
-                if ((DeviceMeasures.GSM_System_Info as UniversalConnect.StdCommands.WritableDataTargetVariable).Value.Count > 0)
+                if (DeviceMeasures.GSM_System_Info.Value.Count > 0)
                 {
                     // Byte 1 holds the firmware release and byte 0 the revision. The hardware
                     // release is a little-endian UInt16 at offset 2.
-                    CommResources.GSM_FW_Release = (DeviceMeasures.GSM_System_Info as UniversalConnect.StdCommands.WritableDataTargetVariable).Value[1];
-                    CommResources.GSM_FW_Revision = (DeviceMeasures.GSM_System_Info as UniversalConnect.StdCommands.WritableDataTargetVariable).Value[0];
-                    CommResources.GSM_HW_Release = UniversalConnect.Utility.Endianness.LEconverter.LEArrayToUInt16((DeviceMeasures.GSM_System_Info as UniversalConnect.StdCommands.WritableDataTargetVariable).Value.ToArray(), 2);
+                    CommResources.GSM_FW_Release = DeviceMeasures.GSM_System_Info.Value[1];
+                    CommResources.GSM_FW_Revision = DeviceMeasures.GSM_System_Info.Value[0];
+                    CommResources.GSM_HW_Release = UniversalConnect.Utility.Endianness.LEconverter.LEArrayToUInt16(DeviceMeasures.GSM_System_Info.Value.ToArray(), 2);
 
                     // Make log format visible if FW release and revision are at least 1.19
                     if ((ushort)(CommResources.GSM_FW_Release * 100 + CommResources.GSM_FW_Revision) >= 119) CommResources.GSM_FormatLogVisibility = Visibility.Visible;
@@ -402,11 +402,11 @@ namespace CyvaLio.ViewModels
                     if (((CommResources.GSM_FW_Release * 100) + CommResources.GSM_FW_Revision) > 116) CommResources.GSM_EventLogEnabled = true;
 
                     // Assign Battery Voltage and update the battery icon
-                    if ((DeviceMeasures.GSM_System_Info as UniversalConnect.StdCommands.WritableDataTargetVariable).Value.Count > 19)
+                    if (DeviceMeasures.GSM_System_Info.Value.Count > 19)
                     {
                         // The battery value is a little-endian UInt32 in millivolts at offset 16.
                         // Dividing by 1000 gives volts, so 3600 becomes 3.6.
-                        CommResources.GSM_BatteryVoltage = (float)UniversalConnect.Utility.Endianness.LEconverter.LEArrayToUInt32((DeviceMeasures.GSM_System_Info as UniversalConnect.StdCommands.WritableDataTargetVariable).Value.ToArray(), 16);
+                        CommResources.GSM_BatteryVoltage = (float)UniversalConnect.Utility.Endianness.LEconverter.LEArrayToUInt32(DeviceMeasures.GSM_System_Info.Value.ToArray(), 16);
                         CommResources.GSM_BatteryVoltage /= 1000;
 
                         // Thresholds are tested from high to low, so the first match wins. A
@@ -466,14 +466,14 @@ namespace CyvaLio.ViewModels
         {
             if (e.Error == null && e.Result.Outcome == UniversalConnect.CommandResultOutcomes.CommandSuccess)
             {
-                if ((DeviceMeasures.GSM_IP_Address as UniversalConnect.StdCommands.WritableDataTargetVariable).Value.Count > 0)
+                if (DeviceMeasures.GSM_IP_Address.Value.Count > 0)
                 {
                     // Each IP octet arrives as its own little-endian UInt32, at offsets 0, 4, 8
                     // and 12, and is joined with dots.
-                    UInt32 ipAddr_1 = UniversalConnect.Utility.Endianness.LEconverter.LEArrayToUInt32((DeviceMeasures.GSM_IP_Address as UniversalConnect.StdCommands.WritableDataTargetVariable).Value.ToArray(), 0);
-                    UInt32 ipAddr_2 = UniversalConnect.Utility.Endianness.LEconverter.LEArrayToUInt32((DeviceMeasures.GSM_IP_Address as UniversalConnect.StdCommands.WritableDataTargetVariable).Value.ToArray(), 4);
-                    UInt32 ipAddr_3 = UniversalConnect.Utility.Endianness.LEconverter.LEArrayToUInt32((DeviceMeasures.GSM_IP_Address as UniversalConnect.StdCommands.WritableDataTargetVariable).Value.ToArray(), 8);
-                    UInt32 ipAddr_4 = UniversalConnect.Utility.Endianness.LEconverter.LEArrayToUInt32((DeviceMeasures.GSM_IP_Address as UniversalConnect.StdCommands.WritableDataTargetVariable).Value.ToArray(), 12);
+                    UInt32 ipAddr_1 = UniversalConnect.Utility.Endianness.LEconverter.LEArrayToUInt32(DeviceMeasures.GSM_IP_Address.Value.ToArray(), 0);
+                    UInt32 ipAddr_2 = UniversalConnect.Utility.Endianness.LEconverter.LEArrayToUInt32(DeviceMeasures.GSM_IP_Address.Value.ToArray(), 4);
+                    UInt32 ipAddr_3 = UniversalConnect.Utility.Endianness.LEconverter.LEArrayToUInt32(DeviceMeasures.GSM_IP_Address.Value.ToArray(), 8);
+                    UInt32 ipAddr_4 = UniversalConnect.Utility.Endianness.LEconverter.LEArrayToUInt32(DeviceMeasures.GSM_IP_Address.Value.ToArray(), 12);
                     GSM_IP_Address = ipAddr_1.ToString() + "." + ipAddr_2.ToString() + "." + ipAddr_3.ToString() + "." + ipAddr_4.ToString();
 
                     if (ipAddr_1 == 0 && ipAddr_2 == 0 && ipAddr_3 == 0 && ipAddr_4 == 0)

@@ -308,7 +308,7 @@ namespace UniversalConnect.Modbus
                     // A single byte holds the count, so it is exact only up to 127 registers (254
                     // bytes).
                     message[6] = (byte)(nregs * 2);
-                    BuildMessage(_address, 0x10, (ushort)(_first.address), (ushort)(nregs), ref message);
+                    BuildMessage(_address, Info.CMD16, (ushort)(_first.address), (ushort)(nregs), ref message);
 
 
                     // Every assignment is a new object, so CommandCompleted fires even for the
@@ -966,7 +966,7 @@ namespace UniversalConnect.Modbus
                         message[8 + 2 * index] = (byte)(_data[index] & 0xFF);
                     }
 
-                    BuildMessage(_address, 0x10, (ushort)(_reg), (ushort)(nregs), ref message);
+                    BuildMessage(_address, Info.CMD16, (ushort)(_reg), (ushort)(nregs), ref message);
 
                     CommandResult = new ModbusCommandResult { Result = ModbusTransferResult.running, Message = "Command Running" };
                     for (uint i = _tries; i > 0; )
@@ -1085,7 +1085,7 @@ namespace UniversalConnect.Modbus
                         message[8 + 2 * index] = (byte)(_data[index] & 0xFF);
                     }
 
-                    BuildMessage(_address, 0x10, (ushort)(_reg), (ushort)(_nregs), ref message);
+                    BuildMessage(_address, Info.CMD16, (ushort)(_reg), (ushort)(_nregs), ref message);
 
                     CommandResult = new ModbusCommandResult { Result = ModbusTransferResult.running, Message = "Command Running" };
                     for (uint i = _tries; i > 0; )

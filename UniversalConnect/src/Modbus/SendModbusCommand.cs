@@ -99,7 +99,7 @@ namespace UniversalConnect.Modbus
                         message[7 + 2 * i] = (Byte)(_data[i] >> 8);
                         message[8 + 2 * i] = (Byte)_data[i];
                     }
-                    BuildMessage(_address, 0x10, _reg, _nregs, ref message);
+                    BuildMessage(_address, Info.CMD16, _reg, _nregs, ref message);
 
                     this.CommandResult = new ModbusCommandResult() { Result = ModbusTransferResult.running, Message = "Command Running" };
 

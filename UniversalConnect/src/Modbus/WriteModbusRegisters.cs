@@ -103,7 +103,7 @@ namespace UniversalConnect.Modbus
                     // The function code is always 0x10, and First.cmd only picks the table row.
                     // This call comes after the data and byte count because the CRC it appends
                     // covers them.
-                    this.BuildMessage(_address, (byte)0x10, _first.address, reg_length, ref message);
+                    this.BuildMessage(_address, Info.CMD16, _first.address, reg_length, ref message);
                     this.CommandResult = new ModbusCommandResult() { Result = ModbusTransferResult.running, Message = "Command Running" };
 
                     uint tries = _tries;
