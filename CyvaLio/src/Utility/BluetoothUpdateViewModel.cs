@@ -359,7 +359,7 @@ namespace CyvaLio.Utility
             }
             // Any status other than zero or oneshot is stopped and closed first, so programming
             // mode is set on an idle link.
-            if (Connection.Status != 0 && Connection.Status != ConnectionManager.ConnectionStatus.oneshot)
+            if (Connection.Status != ConnectionManager.ConnectionStatus.offline && Connection.Status != ConnectionManager.ConnectionStatus.oneshot)
             {
                 Connection.Stop();
                 Connection.Close();

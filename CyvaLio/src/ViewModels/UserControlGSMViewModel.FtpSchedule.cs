@@ -503,7 +503,7 @@ namespace CyvaLio.ViewModels
             CommonResources.Instance.FTP_SchedulerType = 0;
             // These are the preset selections in the shared lists after every init. The interval
             // preset is left exactly as written.
-            CommonResources.Instance.FTP_HourlyInterval = 0xffffff;
+            CommonResources.Instance.FTP_HourlyInterval = (uint)CommonResources.DeviceSchedulerStruct.HourlyInterval.HourlyIntervalWeb_01h;
             CommonResources.Instance.FTP_DayOfWeek = 2;
             CommonResources.Instance.FTP_DayOfMonth = 1;
             CommonResources.Instance.FTP_Hour = 1;
@@ -615,7 +615,7 @@ namespace CyvaLio.ViewModels
                 // Type 2 (Daily) fills every day of the month and every weekday before the hour is
                 // added, so the hour applies to all days. 0x7fffffff sets the low 31 bits and 0x7f
                 // sets the low 7 bits.
-                if (CommonResources.Instance.FTP_SchedulerType == 2)
+                if (CommonResources.Instance.FTP_SchedulerType == (byte)CommonResources.DeviceSchedulerStruct.TypeOfScheduler.DailyAtHour)
                 {
                     Loc_FTP_DayOfMonth = 0x7fffffff;
                     Loc_FTP_DayOfWeek = 0x7f;

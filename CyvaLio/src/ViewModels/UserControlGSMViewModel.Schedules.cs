@@ -70,7 +70,7 @@ namespace CyvaLio.ViewModels
             CommonResources.Instance.EMAIL_DayOfMonthTxt = string.Empty;
             CommonResources.Instance.EMAIL_ScheduleInfoBox = string.Empty;
             CommonResources.Instance.EMAIL_SchedulerType = 0;
-            CommonResources.Instance.EMAIL_HourlyInterval = 0xFFFFFF;
+            CommonResources.Instance.EMAIL_HourlyInterval = (uint)CommonResources.DeviceSchedulerStruct.HourlyInterval.HourlyIntervalWeb_01h;
             CommonResources.Instance.EMAIL_DayOfWeek = 2;
             CommonResources.Instance.EMAIL_DayOfMonth = 1;
             CommonResources.Instance.EMAIL_Hour = 1;
@@ -146,7 +146,7 @@ namespace CyvaLio.ViewModels
             }
             if (CommonResources.Instance.EMAIL_HourTxt != string.Empty)
             {
-                if (CommonResources.Instance.EMAIL_SchedulerType == 2)
+                if (CommonResources.Instance.EMAIL_SchedulerType == (byte)CommonResources.DeviceSchedulerStruct.TypeOfScheduler.DailyAtHour)
                 {
                     Loc_EMAIL_DayOfMonth = 0x7FFFFFFF;
                     Loc_EMAIL_DayOfWeek = 0x7F;
@@ -557,7 +557,7 @@ namespace CyvaLio.ViewModels
             CommonResources.Instance.ELOG_DayOfMonthTxt = string.Empty;
             CommonResources.Instance.ELOG_ScheduleInfoBox = string.Empty;
             CommonResources.Instance.ELOG_SchedulerType = 0;
-            CommonResources.Instance.ELOG_HourlyInterval = 0xFFFFFF;
+            CommonResources.Instance.ELOG_HourlyInterval = (uint)CommonResources.DeviceSchedulerStruct.HourlyInterval.HourlyIntervalWeb_01h;
             CommonResources.Instance.ELOG_DayOfWeek = 2;
             CommonResources.Instance.ELOG_DayOfMonth = 1;
             CommonResources.Instance.ELOG_Hour = 1;
@@ -633,7 +633,7 @@ namespace CyvaLio.ViewModels
             }
             if (CommonResources.Instance.ELOG_HourTxt != string.Empty)
             {
-                if (CommonResources.Instance.ELOG_SchedulerType == 2)
+                if (CommonResources.Instance.ELOG_SchedulerType == (byte)CommonResources.DeviceSchedulerStruct.TypeOfScheduler.DailyAtHour)
                 {
                     Loc_ELOG_DayOfMonth = 0x7FFFFFFF;
                     Loc_ELOG_DayOfWeek = 0x7F;

@@ -139,7 +139,7 @@ namespace CyvaLio.ViewModels
 			// Default picker positions: type 0 is "None", weekday 2 is the Monday bit, and
 			// day-of-month 1 is the day 1 bit.
 			CommonResources.Instance.SMS_SchedulerType = 0;
-			CommonResources.Instance.SMS_HourlyInterval = 0xFFFFFF;
+			CommonResources.Instance.SMS_HourlyInterval = (uint)CommonResources.DeviceSchedulerStruct.HourlyInterval.HourlyIntervalWeb_01h;
 			CommonResources.Instance.SMS_DayOfWeek = 2;
 			CommonResources.Instance.SMS_DayOfMonth = 1;
             CommonResources.Instance.SMS_Hour = 1;
@@ -250,7 +250,7 @@ namespace CyvaLio.ViewModels
             {
                 // The daily type (2) has no day picker. It selects every day of the month and
                 // every weekday before the hour is added.
-                if (CommonResources.Instance.SMS_SchedulerType == 2)
+                if (CommonResources.Instance.SMS_SchedulerType == (byte)CommonResources.DeviceSchedulerStruct.TypeOfScheduler.DailyAtHour)
                 {
                     Loc_SMS_DayOfMonth = 0x7FFFFFFF;
                     Loc_SMS_DayOfWeek = 0x7F;
