@@ -368,7 +368,7 @@ namespace CyvaLio
                 MBCommands.WriteRegistersSend();
             }
         }
-        void UpdateRegisters2()
+        void UpdateFullScaleAndAlarmRegisters()
         {
             if (ModbusRunning)
             {
@@ -379,25 +379,25 @@ namespace CyvaLio
                      Registri_CMD3_16.LOW_FLOW_ALARM,
                      30, UniversalConnect.Modbus.Commands.SendMode.Normal);
 
-                MBCommands.WriteRegistersCompleted += MBCommands_WriteRegistersCompleted2;
+                MBCommands.WriteRegistersCompleted += MBCommands_FullScaleAndAlarmRegistersWritten;
                 MBCommands.WriteRegistersSend();
             }
         }
 
-        private void MBCommands_WriteRegistersCompleted2(object sender, System.ComponentModel.PropertyChangedEventArgs e)
+        private void MBCommands_FullScaleAndAlarmRegistersWritten(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
             var commandsSender = (UniversalConnect.Modbus.Commands)sender;
             // Write handlers advance on success and abort only on failed. A running result leaves
             // the handler attached and the sequence waiting.
             if (commandsSender.WriteRegisters_CommandResult.Result == UniversalConnect.Modbus.Protocol.ModbusTransferResult.success)
             {
-                MBCommands.WriteRegistersCompleted -= MBCommands_WriteRegistersCompleted2;
+                MBCommands.WriteRegistersCompleted -= MBCommands_FullScaleAndAlarmRegistersWritten;
                 UpdateInfoRegisters();
             }
             else if (commandsSender.WriteRegisters_CommandResult.Result == UniversalConnect.Modbus.Protocol.ModbusTransferResult.failed)
             {
                 UserInterface.RefreshData = true;
-                MBCommands.WriteRegistersCompleted -= MBCommands_WriteRegistersCompleted2;
+                MBCommands.WriteRegistersCompleted -= MBCommands_FullScaleAndAlarmRegistersWritten;
                 UpdateParamsRequest = UploadStatus.Fail;
                 MBWorkingTimerStart();
             }
@@ -452,7 +452,7 @@ namespace CyvaLio
             if (commandsSender.WriteRegisters_CommandResult.Result == UniversalConnect.Modbus.Protocol.ModbusTransferResult.success)
             {
                 MBCommands.WriteRegistersCompleted -= MBCommands_WriteRegistersCompleted;
-                UpdateRegisters2();
+                UpdateFullScaleAndAlarmRegisters();
             }
             else if (commandsSender.WriteRegisters_CommandResult.Result == UniversalConnect.Modbus.Protocol.ModbusTransferResult.failed)
             {
