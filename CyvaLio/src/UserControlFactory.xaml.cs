@@ -774,8 +774,8 @@ namespace CyvaLio
         /// </summary>
         private void RemoveButton_Click(object sender, RoutedEventArgs e)
         {
-            var var = CommResources.SelectedGroup;
-            switch (var)
+            var group = CommResources.SelectedGroup;
+            switch (group)
             {
                 case "MidWritableParams":
                     CommResources.MidWritableParams.Remove(DestinationParam);

@@ -155,25 +155,18 @@ namespace CyvaLio.Tools
                                     s.Read(Delimiter, 0, 1);
                                 }
 
-                                string s3 = await reader.ReadLineAsync();
-                                ConverterInfo = s3;
-                                s3 = await reader.ReadLineAsync();
-                                SensorInfo = s3;
-                                s3 = await reader.ReadLineAsync();
-                                FileDateTime = s3;
-                                s3 = await reader.ReadLineAsync();
-                                FileInfo = s3;
+                                ConverterInfo = await reader.ReadLineAsync();
+                                SensorInfo = await reader.ReadLineAsync();
+                                FileDateTime = await reader.ReadLineAsync();
+                                FileInfo = await reader.ReadLineAsync();
                             }
                             else
                             {
                                 Delimiter[0] = ';';
                                 ConverterInfo = TempLine;
-                                string s3 = await reader.ReadLineAsync();
-                                SensorInfo = s3;
-                                s3 = await reader.ReadLineAsync();
-                                FileDateTime = s3;
-                                s3 = await reader.ReadLineAsync();
-                                FileInfo = s3;
+                                SensorInfo = await reader.ReadLineAsync();
+                                FileDateTime = await reader.ReadLineAsync();
+                                FileInfo = await reader.ReadLineAsync();
                             }
 
                             // Only files whose converter line mentions one of these four model
@@ -258,25 +251,18 @@ namespace CyvaLio.Tools
                                 s.Read(Delimiter, 0, 1);
                             }
 
-                            string s3 = await reader.ReadLineAsync();
-                            ConverterInfo = s3;
-                            s3 = await reader.ReadLineAsync();
-                            SensorInfo = s3;
-                            s3 = await reader.ReadLineAsync();
-                            FileDateTime = s3;
-                            s3 = await reader.ReadLineAsync();
-                            FileInfo = s3;
+                            ConverterInfo = await reader.ReadLineAsync();
+                            SensorInfo = await reader.ReadLineAsync();
+                            FileDateTime = await reader.ReadLineAsync();
+                            FileInfo = await reader.ReadLineAsync();
                         }
                         else
                         {
                             Delimiter[0] = ';';
                             ConverterInfo = l;
-                            string s3 = await reader.ReadLineAsync();
-                            SensorInfo = s3;
-                            s3 = await reader.ReadLineAsync();
-                            FileDateTime = s3;
-                            s3 = await reader.ReadLineAsync();
-                            FileInfo = s3;
+                            SensorInfo = await reader.ReadLineAsync();
+                            FileDateTime = await reader.ReadLineAsync();
+                            FileInfo = await reader.ReadLineAsync();
                         }
 
                         if (!ConverterInfo.Contains("608") && !ConverterInfo.Contains("406") && !ConverterInfo.Contains("M10") && !ConverterInfo.Contains("7000"))
