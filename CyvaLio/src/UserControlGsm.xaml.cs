@@ -37,8 +37,7 @@ namespace CyvaLio
             };
             if (dialog.ShowDialog() == true)
             {
-                string dataName = dialog.FileName;
-                LoadCsvData(dataName);
+                LoadCsvData(dialog.FileName);
             }
         }
 
