@@ -231,32 +231,32 @@ namespace CyvaLio
                     cdLogs = new SqliteCommand("SELECT * from " + logsTableName, c);
                 }
 
-                SqliteDataReader queryresLogs = cdLogs.ExecuteReader();
+                SqliteDataReader reader = cdLogs.ExecuteReader();
 
                 int i = 0;
-                while (queryresLogs.Read())
+                while (reader.Read())
                 {
                     newList.Add(new DataLogLine());
-                    newList[i].RowNumber = queryresLogs.GetFieldValue<uint>("RowNumber");
-                    string timestamp = queryresLogs.GetFieldValue<string>("Timestamp");
+                    newList[i].RowNumber = reader.GetFieldValue<uint>("RowNumber");
+                    string timestamp = reader.GetFieldValue<string>("Timestamp");
                     // The parse uses the invariant culture to match what AddLog wrote. Parsing
                     // with the current culture would swap day and month on many systems or fail.
                     // The result always has DateTimeKind.Unspecified.
                     newList[i].Timestamp = DateTime.Parse(timestamp, CultureInfo.InvariantCulture);
 
-                    string errors = queryresLogs.GetFieldValue<string>("Errors");
+                    string errors = reader.GetFieldValue<string>("Errors");
                     newList[i].Errors = StringToDataLogError(errors);
 
-                    newList[i].PCBtemperature = queryresLogs.GetFieldValue<int>("PCBtemperature");
-                    newList[i].BatteryVoltage = queryresLogs.GetFieldValue<float>("BatteryVoltage");
-                    newList[i].Flow = queryresLogs.GetFieldValue<float>("Flow");
-                    newList[i].TotalPositive = queryresLogs.GetFieldValue<float>("TotalPositive");
-                    newList[i].TotalNegative = queryresLogs.GetFieldValue<float>("TotalNegative");
-                    newList[i].BatteryEnergy = queryresLogs.GetFieldValue<int>("BatteryEnergy");
-                    newList[i].AuxFloat1 = queryresLogs.GetFieldValue<float>("AuxFloat1");
-                    newList[i].AuxFloat2 = queryresLogs.GetFieldValue<float>("AuxFloat2");
-                    newList[i].Pressure = queryresLogs.GetFieldValue<float>("Pressure");
-                    string logtype = queryresLogs.GetFieldValue<string>("LogType");
+                    newList[i].PCBtemperature = reader.GetFieldValue<int>("PCBtemperature");
+                    newList[i].BatteryVoltage = reader.GetFieldValue<float>("BatteryVoltage");
+                    newList[i].Flow = reader.GetFieldValue<float>("Flow");
+                    newList[i].TotalPositive = reader.GetFieldValue<float>("TotalPositive");
+                    newList[i].TotalNegative = reader.GetFieldValue<float>("TotalNegative");
+                    newList[i].BatteryEnergy = reader.GetFieldValue<int>("BatteryEnergy");
+                    newList[i].AuxFloat1 = reader.GetFieldValue<float>("AuxFloat1");
+                    newList[i].AuxFloat2 = reader.GetFieldValue<float>("AuxFloat2");
+                    newList[i].Pressure = reader.GetFieldValue<float>("Pressure");
+                    string logtype = reader.GetFieldValue<string>("LogType");
                     newList[i].LogType = StringToDataLogType(logtype);
 
                     i++;
@@ -485,30 +485,30 @@ namespace CyvaLio
                         cdLogs = new SqliteCommand("SELECT * from " + logsTableName, c);
                     }
 
-                    SqliteDataReader queryresLogs = cdLogs.ExecuteReader();
+                    SqliteDataReader reader = cdLogs.ExecuteReader();
 
                     int i = 0;
-                    while (queryresLogs.Read())
+                    while (reader.Read())
                     {
                         newList.Add(new MBDataLogLine());
-                        newList[i].RowNumber = queryresLogs.GetFieldValue<uint>("RowNumber");
-                        string timestamp = queryresLogs.GetFieldValue<string>("Timestamp");
+                        newList[i].RowNumber = reader.GetFieldValue<uint>("RowNumber");
+                        string timestamp = reader.GetFieldValue<string>("Timestamp");
                         newList[i].Timestamp = DateTime.Parse(timestamp, CultureInfo.InvariantCulture);
                         // Errors is a plain string in this line type and is stored and read back
                         // without name decoding.
-                        newList[i].Errors = queryresLogs.GetFieldValue<string>("Errors");
-                        newList[i].PCBtemperature = (float)queryresLogs.GetFieldValue<int>("PCBtemperature");
-                        newList[i].BatteryVoltage = queryresLogs.GetFieldValue<float>("BatteryVoltage");
-                        newList[i].Flow = queryresLogs.GetFieldValue<float>("Flow");
-                        newList[i].TotalPositive = queryresLogs.GetFieldValue<float>("TotalPositive");
-                        newList[i].TotalNegative = queryresLogs.GetFieldValue<float>("TotalNegative");
+                        newList[i].Errors = reader.GetFieldValue<string>("Errors");
+                        newList[i].PCBtemperature = (float)reader.GetFieldValue<int>("PCBtemperature");
+                        newList[i].BatteryVoltage = reader.GetFieldValue<float>("BatteryVoltage");
+                        newList[i].Flow = reader.GetFieldValue<float>("Flow");
+                        newList[i].TotalPositive = reader.GetFieldValue<float>("TotalPositive");
+                        newList[i].TotalNegative = reader.GetFieldValue<float>("TotalNegative");
                         // BatteryEnergy lands in a column declared int, so digit-only text is
                         // stored as an integer. Reading it as a string returns its decimal text.
-                        newList[i].BatteryEnergy = queryresLogs.GetFieldValue<string>("BatteryEnergy");
-                        newList[i].AuxFloat1 = queryresLogs.GetFieldValue<float>("AuxFloat1");
-                        newList[i].AuxFloat2 = queryresLogs.GetFieldValue<float>("AuxFloat2");
-                        newList[i].AuxInt = queryresLogs.GetFieldValue<short>("AuxInt");
-                        newList[i].LogType = queryresLogs.GetFieldValue<byte>("LogType");
+                        newList[i].BatteryEnergy = reader.GetFieldValue<string>("BatteryEnergy");
+                        newList[i].AuxFloat1 = reader.GetFieldValue<float>("AuxFloat1");
+                        newList[i].AuxFloat2 = reader.GetFieldValue<float>("AuxFloat2");
+                        newList[i].AuxInt = reader.GetFieldValue<short>("AuxInt");
+                        newList[i].LogType = reader.GetFieldValue<byte>("LogType");
 
                         i++;
                     }
@@ -653,20 +653,20 @@ namespace CyvaLio
                 }
                 try
                 {
-                    SqliteDataReader queryresLogs = cdLogsDevices.ExecuteReader();
+                    SqliteDataReader reader = cdLogsDevices.ExecuteReader();
 
                     int i = 0;
-                    while (queryresLogs.Read())
+                    while (reader.Read())
                     {
                         newList.Add(new DatabaseDeviceInfo());
-                        newList[i].ConverterID = queryresLogs.GetFieldValue<string>("ConverterID");
-                        newList[i].ConverterModel = queryresLogs.GetFieldValue<string>("ConverterModel");
-                        newList[i].SensorID = queryresLogs.GetFieldValue<string>("SensorID");
-                        newList[i].SensorModel = queryresLogs.GetFieldValue<string>("SensorModel");
-                        newList[i].Tag = queryresLogs.GetFieldValue<string>("Tag");
-                        newList[i].NumRow = queryresLogs.GetFieldValue<uint>("NumRow");
-                        newList[i].DataTable = queryresLogs.GetFieldValue<string>("DataTable");
-                        newList[i].LastUpdated = queryresLogs.GetFieldValue<string>("LastUpdated");
+                        newList[i].ConverterID = reader.GetFieldValue<string>("ConverterID");
+                        newList[i].ConverterModel = reader.GetFieldValue<string>("ConverterModel");
+                        newList[i].SensorID = reader.GetFieldValue<string>("SensorID");
+                        newList[i].SensorModel = reader.GetFieldValue<string>("SensorModel");
+                        newList[i].Tag = reader.GetFieldValue<string>("Tag");
+                        newList[i].NumRow = reader.GetFieldValue<uint>("NumRow");
+                        newList[i].DataTable = reader.GetFieldValue<string>("DataTable");
+                        newList[i].LastUpdated = reader.GetFieldValue<string>("LastUpdated");
 
                         i++;
                     }
@@ -842,34 +842,34 @@ namespace CyvaLio
                 SqliteCommand cdEvents;
                 cdEvents = new SqliteCommand("SELECT * from " + eventsTableName, c);
 
-                SqliteDataReader queryresLogs = cdEvents.ExecuteReader();
+                SqliteDataReader reader = cdEvents.ExecuteReader();
 
                 int i = 0;
-                while (queryresLogs.Read())
+                while (reader.Read())
                 {
                     newList.Add(new EventLogLineFull());
 
                     newList[i].Event = new EventLogLine();
 
-                    newList[i].Converter = queryresLogs.GetFieldValue<string>("ConverterID");
-                    newList[i].Sensor = queryresLogs.GetFieldValue<string>("SensorID");
-                    newList[i].Event.Index = queryresLogs.GetFieldValue<uint>("EventIndex");
-                    string timestamp = queryresLogs.GetFieldValue<string>("Timestamp");
+                    newList[i].Converter = reader.GetFieldValue<string>("ConverterID");
+                    newList[i].Sensor = reader.GetFieldValue<string>("SensorID");
+                    newList[i].Event.Index = reader.GetFieldValue<uint>("EventIndex");
+                    string timestamp = reader.GetFieldValue<string>("Timestamp");
                     newList[i].Event.Timestamp = DateTime.Parse(timestamp, CultureInfo.InvariantCulture);
 
-                    string eventtype = queryresLogs.GetFieldValue<string>("EventType");
+                    string eventtype = reader.GetFieldValue<string>("EventType");
                     newList[i].Event.EventType = StringToEventsType(eventtype);
 
-                    newList[i].Event.NewValName = queryresLogs.GetFieldValue<string>("NewValName");
-                    newList[i].Event.NewValContent = queryresLogs.GetFieldValue<string>("NewValContent");
+                    newList[i].Event.NewValName = reader.GetFieldValue<string>("NewValName");
+                    newList[i].Event.NewValContent = reader.GetFieldValue<string>("NewValContent");
 
-                    string status = queryresLogs.GetFieldValue<string>("Status");
+                    string status = reader.GetFieldValue<string>("Status");
                     newList[i].Event.Status = StringToStatusType(status);
 
-                    string errors = queryresLogs.GetFieldValue<string>("Errors");
+                    string errors = reader.GetFieldValue<string>("Errors");
                     newList[i].Event.Errors = StringToActiveErrors(errors);
 
-                    newList[i].Event.FwRelease = queryresLogs.GetFieldValue<string>("FwRelease");
+                    newList[i].Event.FwRelease = reader.GetFieldValue<string>("FwRelease");
 
                     i++;
                 }
@@ -904,29 +904,29 @@ namespace CyvaLio
                     cdLogs = new SqliteCommand("SELECT * from " + eventsTableName, c);
                 }
 
-                SqliteDataReader queryresLogs = cdLogs.ExecuteReader();
+                SqliteDataReader reader = cdLogs.ExecuteReader();
 
                 int i = 0;
-                while (queryresLogs.Read())
+                while (reader.Read())
                 {
                     newList.Add(new EventLogLine());
-                    newList[i].Index = queryresLogs.GetFieldValue<uint>("EventIndex");
-                    string timestamp = queryresLogs.GetFieldValue<string>("Timestamp");
+                    newList[i].Index = reader.GetFieldValue<uint>("EventIndex");
+                    string timestamp = reader.GetFieldValue<string>("Timestamp");
                     newList[i].Timestamp = DateTime.Parse(timestamp, CultureInfo.InvariantCulture);
 
-                    string eventtype = queryresLogs.GetFieldValue<string>("EventType");
+                    string eventtype = reader.GetFieldValue<string>("EventType");
                     newList[i].EventType = StringToEventsType(eventtype);
 
-                    newList[i].NewValName = queryresLogs.GetFieldValue<string>("NewValName");
-                    newList[i].NewValContent = queryresLogs.GetFieldValue<string>("NewValContent");
+                    newList[i].NewValName = reader.GetFieldValue<string>("NewValName");
+                    newList[i].NewValContent = reader.GetFieldValue<string>("NewValContent");
 
-                    string status = queryresLogs.GetFieldValue<string>("Status");
+                    string status = reader.GetFieldValue<string>("Status");
                     newList[i].Status = StringToStatusType(status);
 
-                    string errors = queryresLogs.GetFieldValue<string>("Errors");
+                    string errors = reader.GetFieldValue<string>("Errors");
                     newList[i].Errors = StringToActiveErrors(errors);
 
-                    newList[i].FwRelease = queryresLogs.GetFieldValue<string>("FwRelease");
+                    newList[i].FwRelease = reader.GetFieldValue<string>("FwRelease");
 
                     i++;
                 }
@@ -1179,25 +1179,25 @@ namespace CyvaLio
                 }
 
 
-                SqliteDataReader queryresLogs = cdBtDevices.ExecuteReader();
+                SqliteDataReader reader = cdBtDevices.ExecuteReader();
 
                 int i = 0;
-                while (queryresLogs.Read())
+                while (reader.Read())
                 {
                     newList.Add(new CommonResources.BackupFile());
-                    newList[i].FileID = queryresLogs.GetFieldValue<string>("FileID");
-                    newList[i].DateTime = queryresLogs.GetFieldValue<string>("DateTime");
-                    newList[i].SaveMode = queryresLogs.GetFieldValue<string>("SaveMode");
-                    newList[i].ConverterID = queryresLogs.GetFieldValue<string>("ConverterID");
-                    newList[i].SensorID = queryresLogs.GetFieldValue<string>("SensorID");
+                    newList[i].FileID = reader.GetFieldValue<string>("FileID");
+                    newList[i].DateTime = reader.GetFieldValue<string>("DateTime");
+                    newList[i].SaveMode = reader.GetFieldValue<string>("SaveMode");
+                    newList[i].ConverterID = reader.GetFieldValue<string>("ConverterID");
+                    newList[i].SensorID = reader.GetFieldValue<string>("SensorID");
 
-                    string runningkey_string = queryresLogs.GetFieldValue<string>("RunningKey");
+                    string runningkey_string = reader.GetFieldValue<string>("RunningKey");
                     // Enum.Parse also accepts numeric text, so a RunningKey stored as digits
                     // parses even when it is not a defined member.
                     RunningKeys runningKey = (RunningKeys)Enum.Parse(typeof(RunningKeys), runningkey_string, true);
 
                     newList[i].RunningKey = runningKey;
-                    newList[i].IsEnabled = queryresLogs.GetFieldValue<bool>("IsEnabled");
+                    newList[i].IsEnabled = reader.GetFieldValue<bool>("IsEnabled");
 
                     i++;
                 }
@@ -1222,10 +1222,10 @@ namespace CyvaLio
                 SqliteCommand cdBtDevices = new SqliteCommand("SELECT * from " + btDevicesTableName + " WHERE FileID LIKE @FileID", c);
                 cdBtDevices.Parameters.AddWithValue("@FileID", _backup.FileID ?? string.Empty);
 
-                SqliteDataReader queryresLogs = cdBtDevices.ExecuteReader();
+                SqliteDataReader reader = cdBtDevices.ExecuteReader();
                 // All matching rows are loaded only to be counted.
                 DataTable dt = new DataTable();
-                dt.Load(queryresLogs);
+                dt.Load(reader);
                 c.Close();
 
                 if (dt.Rows.Count > 0)
@@ -1422,19 +1422,19 @@ namespace CyvaLio
                 }
 
 
-                SqliteDataReader queryresLogs = cdBtDevices.ExecuteReader();
+                SqliteDataReader reader = cdBtDevices.ExecuteReader();
 
                 int i = 0;
-                while (queryresLogs.Read())
+                while (reader.Read())
                 {
                     newList.Add(new BluetoothDevice());
-                    newList[i].Name = queryresLogs.GetFieldValue<string>("Name");
-                    newList[i].Address = queryresLogs.GetFieldValue<string>("Address");
-                    newList[i].AddressVis = queryresLogs.GetFieldValue<string>("AddressVis");
-                    newList[i].RSSI = queryresLogs.GetFieldValue<string>("RSSI");
-                    newList[i].LastPaired = queryresLogs.GetFieldValue<bool>("LastPaired");
-                    newList[i].Password = queryresLogs.GetFieldValue<uint>("Password");
-                    string device_string = queryresLogs.GetFieldValue<string>("Device");
+                    newList[i].Name = reader.GetFieldValue<string>("Name");
+                    newList[i].Address = reader.GetFieldValue<string>("Address");
+                    newList[i].AddressVis = reader.GetFieldValue<string>("AddressVis");
+                    newList[i].RSSI = reader.GetFieldValue<string>("RSSI");
+                    newList[i].LastPaired = reader.GetFieldValue<bool>("LastPaired");
+                    newList[i].Password = reader.GetFieldValue<uint>("Password");
+                    string device_string = reader.GetFieldValue<string>("Device");
                     BluetoothDevice.DeviceTypes device = (BluetoothDevice.DeviceTypes)Enum.Parse(typeof(BluetoothDevice.DeviceTypes), device_string, true);
                     newList[i].Device = device;
 
@@ -1463,9 +1463,9 @@ namespace CyvaLio
                 SqliteCommand cdBtDevices = new SqliteCommand("SELECT * from " + btDevicesTableName + " WHERE Address LIKE @Address", c);
                 cdBtDevices.Parameters.AddWithValue("@Address", _btDevice.Address ?? string.Empty);
 
-                SqliteDataReader queryresLogs = cdBtDevices.ExecuteReader();
+                SqliteDataReader reader = cdBtDevices.ExecuteReader();
                 DataTable dt = new DataTable();
-                dt.Load(queryresLogs);
+                dt.Load(reader);
                 c.Close();
 
                 if (dt.Rows.Count > 0)
@@ -1532,21 +1532,21 @@ namespace CyvaLio
 
                 try
                 {
-                    SqliteDataReader queryresEvents = cdUpdateReg.ExecuteReader();
+                    SqliteDataReader reader = cdUpdateReg.ExecuteReader();
 
                     int i = 0;
-                    while (queryresEvents.Read())
+                    while (reader.Read())
                     {
                         newList.Add(new CommonResources.UpdateRegister());
-                        newList[i].Update_Time = queryresEvents.GetFieldValue<string>("Update_Time");
-                        newList[i].DeviceType = queryresEvents.GetFieldValue<string>("DeviceType");
-                        newList[i].ConverterID = queryresEvents.GetFieldValue<string>("ConverterID");
-                        newList[i].SensorID = queryresEvents.GetFieldValue<string>("SensorID");
-                        newList[i].Old_FW = queryresEvents.GetFieldValue<string>("Old_FW");
-                        newList[i].New_FW = queryresEvents.GetFieldValue<string>("New_FW");
-                        newList[i].New_FW_CRC32 = queryresEvents.GetFieldValue<string>("New_FW_CRC32");
-                        newList[i].PowerMode = queryresEvents.GetFieldValue<string>("PowerMode");
-                        newList[i].Upload_Time = queryresEvents.GetFieldValue<string>("Upload_Time");
+                        newList[i].Update_Time = reader.GetFieldValue<string>("Update_Time");
+                        newList[i].DeviceType = reader.GetFieldValue<string>("DeviceType");
+                        newList[i].ConverterID = reader.GetFieldValue<string>("ConverterID");
+                        newList[i].SensorID = reader.GetFieldValue<string>("SensorID");
+                        newList[i].Old_FW = reader.GetFieldValue<string>("Old_FW");
+                        newList[i].New_FW = reader.GetFieldValue<string>("New_FW");
+                        newList[i].New_FW_CRC32 = reader.GetFieldValue<string>("New_FW_CRC32");
+                        newList[i].PowerMode = reader.GetFieldValue<string>("PowerMode");
+                        newList[i].Upload_Time = reader.GetFieldValue<string>("Upload_Time");
 
                         i++;
                     }
@@ -1693,21 +1693,21 @@ namespace CyvaLio
                     cdEvents = new SqliteCommand("SELECT * from " + gsmeventsTableName, c);
                 }
 
-                SqliteDataReader queryresLogs = cdEvents.ExecuteReader();
+                SqliteDataReader reader = cdEvents.ExecuteReader();
 
                 int i = 0;
-                while (queryresLogs.Read())
+                while (reader.Read())
                 {
                     newList.Add(new GsmEventsLine());
-                    newList[i].Id = queryresLogs.GetFieldValue<UInt16>("EventIndex");
-                    string timestamp = queryresLogs.GetFieldValue<string>("Timestamp");
+                    newList[i].Id = reader.GetFieldValue<UInt16>("EventIndex");
+                    string timestamp = reader.GetFieldValue<string>("Timestamp");
                     newList[i].Timestamp = DateTime.Parse(timestamp, CultureInfo.InvariantCulture);
-                    newList[i].VBatt = queryresLogs.GetFieldValue<float>("VBatt");
+                    newList[i].VBatt = reader.GetFieldValue<float>("VBatt");
 
-                    string eventsource = queryresLogs.GetFieldValue<string>("Source");
+                    string eventsource = reader.GetFieldValue<string>("Source");
                     newList[i].Source = StringToGsmEventsType(eventsource);
 
-                    newList[i].Message = queryresLogs.GetFieldValue<string>("Message");
+                    newList[i].Message = reader.GetFieldValue<string>("Message");
 
                     i++;
                 }
@@ -1734,9 +1734,9 @@ namespace CyvaLio
                 c.Open();
                 SqliteCommand cdEvents = new SqliteCommand("SELECT * from " + gsmeventsTableName + " WHERE Timestamp LIKE '" + eventTimestamp + "'", c);
 
-                SqliteDataReader queryresLogs = cdEvents.ExecuteReader();
+                SqliteDataReader reader = cdEvents.ExecuteReader();
                 DataTable dt = new DataTable();
-                dt.Load(queryresLogs);
+                dt.Load(reader);
                 c.Close();
 
                 if (dt.Rows.Count > 0)
@@ -1887,22 +1887,22 @@ namespace CyvaLio
 
                 SqliteCommand cdLogs = new SqliteCommand("SELECT * from " + networksTableName, c);
 
-                SqliteDataReader queryresLogs = cdLogs.ExecuteReader();
+                SqliteDataReader reader = cdLogs.ExecuteReader();
 
                 int i = 0;
-                while (queryresLogs.Read())
+                while (reader.Read())
                 {
                     newList.Add(new NetworksDataInfo());
-                    newList[i].Mcc = queryresLogs.GetFieldValue<string>("Mcc");
-                    newList[i].Mnc = queryresLogs.GetFieldValue<string>("Mnc");
-                    newList[i].Plmn = queryresLogs.GetFieldValue<uint>("Plmn");
-                    newList[i].Region = queryresLogs.GetFieldValue<string>("Region");
-                    newList[i].Country = queryresLogs.GetFieldValue<string>("Country");
-                    newList[i].ISO = queryresLogs.GetFieldValue<string>("ISO");
-                    newList[i].Operator = queryresLogs.GetFieldValue<string>("Operator");
-                    newList[i].Brand = queryresLogs.GetFieldValue<string>("Brand");
-                    newList[i].Tadig = queryresLogs.GetFieldValue<string>("Tadig");
-                    newList[i].Bands = queryresLogs.GetFieldValue<string>("Bands");
+                    newList[i].Mcc = reader.GetFieldValue<string>("Mcc");
+                    newList[i].Mnc = reader.GetFieldValue<string>("Mnc");
+                    newList[i].Plmn = reader.GetFieldValue<uint>("Plmn");
+                    newList[i].Region = reader.GetFieldValue<string>("Region");
+                    newList[i].Country = reader.GetFieldValue<string>("Country");
+                    newList[i].ISO = reader.GetFieldValue<string>("ISO");
+                    newList[i].Operator = reader.GetFieldValue<string>("Operator");
+                    newList[i].Brand = reader.GetFieldValue<string>("Brand");
+                    newList[i].Tadig = reader.GetFieldValue<string>("Tadig");
+                    newList[i].Bands = reader.GetFieldValue<string>("Bands");
 
                     i++;
                 }
@@ -1930,22 +1930,22 @@ namespace CyvaLio
 
                 SqliteCommand cdLogs = new SqliteCommand("SELECT * from " + networksTableName + " WHERE Plmn LIKE '" + _plmn.ToString() + "'", c);
 
-                SqliteDataReader queryresLogs = cdLogs.ExecuteReader();
+                SqliteDataReader reader = cdLogs.ExecuteReader();
 
                 int i = 0;
-                while (queryresLogs.Read())
+                while (reader.Read())
                 {
                     newList.Add(new NetworksDataInfo());
-                    newList[i].Mcc = queryresLogs.GetFieldValue<string>("Mcc");
-                    newList[i].Mnc = queryresLogs.GetFieldValue<string>("Mnc");
-                    newList[i].Plmn = queryresLogs.GetFieldValue<uint>("Plmn");
-                    newList[i].Region = queryresLogs.GetFieldValue<string>("Region");
-                    newList[i].Country = queryresLogs.GetFieldValue<string>("Country");
-                    newList[i].ISO = queryresLogs.GetFieldValue<string>("ISO");
-                    newList[i].Operator = queryresLogs.GetFieldValue<string>("Operator");
-                    newList[i].Brand = queryresLogs.GetFieldValue<string>("Brand");
-                    newList[i].Tadig = queryresLogs.GetFieldValue<string>("Tadig");
-                    newList[i].Bands = queryresLogs.GetFieldValue<string>("Bands");
+                    newList[i].Mcc = reader.GetFieldValue<string>("Mcc");
+                    newList[i].Mnc = reader.GetFieldValue<string>("Mnc");
+                    newList[i].Plmn = reader.GetFieldValue<uint>("Plmn");
+                    newList[i].Region = reader.GetFieldValue<string>("Region");
+                    newList[i].Country = reader.GetFieldValue<string>("Country");
+                    newList[i].ISO = reader.GetFieldValue<string>("ISO");
+                    newList[i].Operator = reader.GetFieldValue<string>("Operator");
+                    newList[i].Brand = reader.GetFieldValue<string>("Brand");
+                    newList[i].Tadig = reader.GetFieldValue<string>("Tadig");
+                    newList[i].Bands = reader.GetFieldValue<string>("Bands");
 
                     i++;
                 }
@@ -1977,22 +1977,22 @@ namespace CyvaLio
 
                 SqliteCommand cdLogs = new SqliteCommand("SELECT * from " + networksTableName + " WHERE Plmn LIKE '" + _plmn.ToString() + "'", c);
 
-                SqliteDataReader queryresLogs = cdLogs.ExecuteReader();
+                SqliteDataReader reader = cdLogs.ExecuteReader();
 
                 int i = 0;
-                while (queryresLogs.Read())
+                while (reader.Read())
                 {
                     newList.Add(new NetworksDataInfo());
-                    newList[i].Mcc = queryresLogs.GetFieldValue<string>("Mcc");
-                    newList[i].Mnc = queryresLogs.GetFieldValue<string>("Mnc");
-                    newList[i].Plmn = queryresLogs.GetFieldValue<uint>("Plmn");
-                    newList[i].Region = queryresLogs.GetFieldValue<string>("Region");
-                    newList[i].Country = queryresLogs.GetFieldValue<string>("Country");
-                    newList[i].ISO = queryresLogs.GetFieldValue<string>("ISO");
-                    newList[i].Operator = queryresLogs.GetFieldValue<string>("Operator");
-                    newList[i].Brand = queryresLogs.GetFieldValue<string>("Brand");
-                    newList[i].Tadig = queryresLogs.GetFieldValue<string>("Tadig");
-                    newList[i].Bands = queryresLogs.GetFieldValue<string>("Bands");
+                    newList[i].Mcc = reader.GetFieldValue<string>("Mcc");
+                    newList[i].Mnc = reader.GetFieldValue<string>("Mnc");
+                    newList[i].Plmn = reader.GetFieldValue<uint>("Plmn");
+                    newList[i].Region = reader.GetFieldValue<string>("Region");
+                    newList[i].Country = reader.GetFieldValue<string>("Country");
+                    newList[i].ISO = reader.GetFieldValue<string>("ISO");
+                    newList[i].Operator = reader.GetFieldValue<string>("Operator");
+                    newList[i].Brand = reader.GetFieldValue<string>("Brand");
+                    newList[i].Tadig = reader.GetFieldValue<string>("Tadig");
+                    newList[i].Bands = reader.GetFieldValue<string>("Bands");
 
                     i++;
                 }
