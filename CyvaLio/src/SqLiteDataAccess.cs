@@ -1162,24 +1162,24 @@ namespace CyvaLio
         {
             List<CommonResources.BackupFile> newList = new List<CommonResources.BackupFile>();
             string sqLiteDataBasePath = CommonResources.Instance.DataFolder + CommonResources.Instance.CyvaLioDataBaseName;
-            string btDevicesTableName = CommonResources.Instance.BackupTableName;
+            string backupTableName = CommonResources.Instance.BackupTableName;
 
             using (var c = new SqliteConnection("Filename=" + sqLiteDataBasePath))
             {
                 c.Open();
-                SqliteCommand cdBtDevices;
+                SqliteCommand cdBackups;
                 if (_converterID != null)
                 {
-                    cdBtDevices = new SqliteCommand("SELECT * from " + btDevicesTableName + " WHERE ConverterID LIKE @ConverterID", c);
-                    cdBtDevices.Parameters.AddWithValue("@ConverterID", _converterID);
+                    cdBackups = new SqliteCommand("SELECT * from " + backupTableName + " WHERE ConverterID LIKE @ConverterID", c);
+                    cdBackups.Parameters.AddWithValue("@ConverterID", _converterID);
                 }
                 else
                 {
-                    cdBtDevices = new SqliteCommand("SELECT * from " + btDevicesTableName, c);
+                    cdBackups = new SqliteCommand("SELECT * from " + backupTableName, c);
                 }
 
 
-                SqliteDataReader reader = cdBtDevices.ExecuteReader();
+                SqliteDataReader reader = cdBackups.ExecuteReader();
 
                 int i = 0;
                 while (reader.Read())
@@ -1214,15 +1214,15 @@ namespace CyvaLio
         public bool GetBackupPresence(CommonResources.BackupFile _backup)
         {
             string sqLiteDataBasePath = CommResources.DataFolder + CommResources.CyvaLioDataBaseName;
-            string btDevicesTableName = CommResources.BackupTableName;
+            string backupTableName = CommResources.BackupTableName;
 
             using (var c = new SqliteConnection("Filename=" + sqLiteDataBasePath))
             {
                 c.Open();
-                SqliteCommand cdBtDevices = new SqliteCommand("SELECT * from " + btDevicesTableName + " WHERE FileID LIKE @FileID", c);
-                cdBtDevices.Parameters.AddWithValue("@FileID", _backup.FileID ?? string.Empty);
+                SqliteCommand cdBackups = new SqliteCommand("SELECT * from " + backupTableName + " WHERE FileID LIKE @FileID", c);
+                cdBackups.Parameters.AddWithValue("@FileID", _backup.FileID ?? string.Empty);
 
-                SqliteDataReader reader = cdBtDevices.ExecuteReader();
+                SqliteDataReader reader = cdBackups.ExecuteReader();
                 // All matching rows are loaded only to be counted.
                 DataTable dt = new DataTable();
                 dt.Load(reader);
