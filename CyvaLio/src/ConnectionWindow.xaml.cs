@@ -40,7 +40,8 @@ namespace CyvaLio
         private bool NewConnectionTry = false;
         /// <summary>
         /// True while the Abort button is offered during retries; clearing it from BTStartConnect
-        /// makes the next failed attempt end the retry loop.
+        /// makes the next failed attempt end the retry loop. A connect or the end of the retries
+        /// clears it too and gives the button back its Connect label.
         /// </summary>
         private bool ConnectionRunning = false;
         /// <summary>
@@ -479,6 +480,8 @@ namespace CyvaLio
             switch (State)
             {
                 case ConnectionState.Connected:
+                    ConnectionRunning = false;
+                    BTConnect.Content = " Connect ";
                     BTConnect.IsEnabled = false;
                     BTSuspend.IsEnabled = false;
                     BTScan.IsEnabled = true;
@@ -539,6 +542,8 @@ namespace CyvaLio
                     {
                         ScanBar.Visibility = Visibility.Hidden;
                         ConnectionRetryCount = 0;
+                        ConnectionRunning = false;
+                        BTConnect.Content = " Connect ";
                         BTConnect.IsEnabled = true;
                         BTSuspend.IsEnabled = true;
                         BTScan.IsEnabled = true;

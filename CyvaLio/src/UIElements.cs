@@ -378,13 +378,13 @@ namespace CyvaLio
             switch ((FlowUnit608)MC608_Device.FlowUnit.Value)
             {
                 case FlowUnit608.mL:
-                    conversionFactor_vol = 0.0000001F; //mL-->m3
+                    conversionFactor_vol = 0.000001F; //mL-->m3
                     break;
                 case FlowUnit608.cL:
-                    conversionFactor_vol = 0.000001F; //cL-->m3
+                    conversionFactor_vol = 0.00001F; //cL-->m3
                     break;
                 case FlowUnit608.dL:
-                    conversionFactor_vol = 0.00001F; //dL-->m3
+                    conversionFactor_vol = 0.0001F; //dL-->m3
                     break;
                 case FlowUnit608.L:
                     conversionFactor_vol = 0.001F; //L-->m3
@@ -427,7 +427,7 @@ namespace CyvaLio
                     conversionFactor_time = 1; //hour
                     break;
                 case TempUnit.d:
-                    conversionFactor_time = 24; //day
+                    conversionFactor_time = 1F / 24; //day
                     break;
             }
             // From here on, the value is in m³/h. For example, 10 L/s gives 10·0.001·3600 = 36
@@ -547,10 +547,10 @@ namespace CyvaLio
             switch ((FlowUnit608)MC608_Device.PulseOutputTechUnit.Value)
             {
                 case FlowUnit608.mL:
-                    _in_Selected_Unit *= 0.0001; //da ml a L
+                    _in_Selected_Unit *= 0.001; //da ml a L
                     break;
                 case FlowUnit608.cL:
-                    _in_Selected_Unit *= 0.001;
+                    _in_Selected_Unit *= 0.01;
                     break;
                 case FlowUnit608.dL:
                     _in_Selected_Unit *= 0.1;
@@ -565,7 +565,7 @@ namespace CyvaLio
                     _in_Selected_Unit *= 1000;
                     break;
                 case FlowUnit608.ML:
-                    _in_Selected_Unit *= 100000;
+                    _in_Selected_Unit *= 1000000;
                     break;
                 case FlowUnit608.in3:
                     _in_Selected_Unit *= 0.0163871;

@@ -703,6 +703,7 @@ namespace FieldVerificator
 						    // this one is pending. GetFVInfo_Completed restarts it.
 						    VerificatorHandlerTimer.Stop();
 						    PingCounter = 0;
+						    PingRequest = false;
 						    GetFieldVerificatorInfo();
 					    }
 				    }

@@ -197,7 +197,6 @@ namespace CyvaLio.FieldVerificatorTools
 			// Azioni di scrittura
 			XPSwriter.Write(this.PrintableArea);
 			XPSdocument.Close();
-			File.Delete(_fileNamexps);
 		}
 	}
 }

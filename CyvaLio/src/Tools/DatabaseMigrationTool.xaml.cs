@@ -226,6 +226,7 @@ namespace CyvaLio.Tools
             List<UniversalConnect.Modbus.Protocol.MBDataLogLine> MBImportLines = new List<UniversalConnect.Modbus.Protocol.MBDataLogLine>();
             string BackupFolder = CommonResources.Instance.LogsFolder + "\\Backup";
             DateTime StartImportTime = DateTime.Now;
+            FileVersion = 0;
             try
             {
 
@@ -302,10 +303,11 @@ namespace CyvaLio.Tools
                                 {
                                     UniversalConnect.Modbus.Protocol.MBDataLogLine templog = new UniversalConnect.Modbus.Protocol.MBDataLogLine();
 
-                                    // FileVersion is a field and is never reset here. After one
-                                    // timestamp fails the free-form parse, every later row, and
-                                    // every later file in a Save all run, is parsed as "dd/MM/yyyy
-                                    // HH:mm".
+                                    // FileVersion is reset for each file. Once a timestamp is in
+                                    // the day-first "dd/MM/yyyy HH:mm" form, or fails the free-form
+                                    // parse, every later row of the file is parsed in that form.
+                                    if (DateTime.TryParseExact(sector[0], "dd/MM/yyyy HH:mm", CultureInfo.InvariantCulture, DateTimeStyles.None, out _))
+                                        FileVersion = 1;
                                     if (FileVersion == 0)
                                     {
                                         try
@@ -399,6 +401,8 @@ namespace CyvaLio.Tools
                                     if (!sector[0].Contains("01/01/0001"))
                                     {
                                         DataLogLine templog = new DataLogLine();
+                                        if (DateTime.TryParseExact(sector[0], "dd/MM/yyyy HH:mm", CultureInfo.InvariantCulture, DateTimeStyles.None, out _))
+                                            FileVersion = 1;
                                         if (FileVersion == 0)
                                         {
                                             try

@@ -646,7 +646,7 @@ namespace CyvaLio.Tools
                                     }
                                 }
                                 // Only changed parameters are written back. If none changed, the
-                                // message box blocks this tick until it is closed, and the restore
+                                // timer is stopped while the message box is open, and the restore
                                 // is skipped.
                                 if(CommResources.BackupCompareList.Count != 0)
                                 {
@@ -658,8 +658,10 @@ namespace CyvaLio.Tools
                                 else
                                 {
                                     FactoryCfgTestStatus = "";
+                                    TestMachine.Stop();
                                     MessageBox.Show("No Parameters Modified", "Backup Compare", MessageBoxButton.OK, MessageBoxImage.Information);
                                     TestPhase = TestPhases.End;
+                                    TestMachine.Start();
                                 }
                             }
                             break;
@@ -735,7 +737,7 @@ namespace CyvaLio.Tools
                             break;
                         case TestPhases.Process:
                             // StandardDeviation runs only after every sample is collected; a read failure
-                            // sets End and this phase is left.
+                            // sets RestoreStart and this phase is left.
                             if (ReadMSRunningComplete == true)
                             {
                                 DeviazioneStandard = StandardDeviation(ZeroStabSamples);
@@ -778,7 +780,7 @@ namespace CyvaLio.Tools
                             if (CutoffOk == true)
                             {
                                 TestPhase = TestPhases.End;
-                                ZeroStabTestStatus = "Test Completed";
+                                ZeroStabTestStatus = ReadMSRunningComplete ? "Test Completed" : "Read Flow m/s ERROR";
                                 CurrentTest = CurrentTest + 1;
                                 this.Connection.Start();
                             }
@@ -994,8 +996,8 @@ namespace CyvaLio.Tools
                 if (TryCounter > 10)
                 {
                     ZeroStabTestStatus = "Read Flow m/s ERROR";
-                    TestPhase = TestPhases.End;
-                    Connection.Start();
+                    // The saved cutoff is still written back; the Restore phase restarts the link.
+                    TestPhase = TestPhases.RestoreStart;
                 }
                 else
                 {

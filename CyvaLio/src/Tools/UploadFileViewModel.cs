@@ -121,7 +121,8 @@ namespace CyvaLio.Tools
                 case UploadModes.Configuration:
                 {
                     LoadParametersFileInfo(this.UploadFileName);
-                    if (FileInfo.Description.Contains("808"))
+                    // A file that cannot be read, or has no info entry, is refused as a wrong target.
+                    if (FileInfo?.Description.Contains("808") == true)
                     {
                         if (!(DeviceParameters.RunningXmlFile.Contains("MC406")))
                         {
@@ -131,7 +132,7 @@ namespace CyvaLio.Tools
                             return;
                         }
                     }
-                    else if (!(FileInfo.Description.Contains(DeviceParameters.RunningXmlFile)))
+                    else if (!(FileInfo?.Description.Contains(DeviceParameters.RunningXmlFile) == true))
                     {
                             this.UploadInfoVisibility = Visibility.Visible;
                             this.UploadInfo = "Unable To Upload This File\r\nWrong Target Type";
@@ -145,12 +146,13 @@ namespace CyvaLio.Tools
                 case UploadModes.Backup:
                 {
                     LoadParametersFileInfo(UploadFileName);
-                    if (Clone)
+                    // Without the file's info entry, a clone too is refused below.
+                    if (Clone && FileInfo != null)
                     {
                         UploadInfo = "Converter ID:\t" + FileInfo.Name + "\r\nSensor ID:\t" + FileInfo.Description + "\r\nDate:\t" + FileInfo.ValAsString;
                         return;
                     }
-                    if (FileInfo.Name.Contains(UserInterface.ConverterId.ValAsString))
+                    if (FileInfo?.Name.Contains(UserInterface.ConverterId.ValAsString) == true)
                     {
                         UploadInfo = "Converter ID:\t" + FileInfo.Name + "\r\nSensor ID:\t" + FileInfo.Description + "\r\nDate:\t" + FileInfo.ValAsString;
                     }
@@ -642,12 +644,14 @@ namespace CyvaLio.Tools
                     else
                     {
                         ListaFailUpload.Add(_sender.Variable);
-                        if (ListaFailUpload.Count >= 7)
+                        // Seven failed parameters, or a failed last one, end the upload.
+                        if ((ListaFailUpload.Count >= 7) || (UploadCounter >= ListaToUpload.Count - 1))
                         {
                             MessageBox.Show(MessageBoxFailTitle, MessageBoxTitle, MessageBoxButton.OK, MessageBoxImage.Error);
                             UploadProgressVisibility = Visibility.Hidden;
                             ActParamVisibility = Visibility.Hidden;
                             ActParamValVisibility = Visibility.Hidden;
+                            UploadCounter = 0;
                             Connection.Start();
                             UploadBtnIsEnabled = true;
                             return;

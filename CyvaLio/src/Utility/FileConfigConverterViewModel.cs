@@ -1019,8 +1019,10 @@ namespace CyvaLio.Utility
                         tmpPar.Name = GetParameterName(tmp);
                         tmpPar.Description = GetParameterDescription(tmp);
 
-                        // GetParameterName returns null when no device parameter matches. Contains
-                        // on null then throws, and the outer catch ends the run as "Error".
+                        // GetParameterName returns null when no device parameter matches; such a
+                        // parameter is left out of the new file.
+                        if (tmpPar.Name == null)
+                            continue;
                         if (tmpPar.Name.Contains("EE_PASSWORD"))
                         {
                             // A password is kept only when it has 6 characters or fewer. A longer

@@ -297,7 +297,8 @@ public class PortMonitorViewModel : ObservableObject
         
         catch
         {
-
+            // A batch that fails to print is dropped, so that capture goes on.
+            MonitorInBufferLoc?.Clear();
         }            
     }
 
@@ -349,7 +350,7 @@ public class PortMonitorViewModel : ObservableObject
 
         catch
         { 
-
+            MonitorOutBufferLoc?.Clear();
         }             
     }
 

@@ -602,13 +602,13 @@ namespace CyvaLio.ViewModels
             switch ((ConverterCalculatorUtilities.FlowUnit608)MC608_Device.FlowUnit.Value)
             {
                 case ConverterCalculatorUtilities.FlowUnit608.mL:
-                    f1 = 0.0000001f;
-                    break;
-                case ConverterCalculatorUtilities.FlowUnit608.cL:
                     f1 = 0.000001f;
                     break;
-                case ConverterCalculatorUtilities.FlowUnit608.dL:
+                case ConverterCalculatorUtilities.FlowUnit608.cL:
                     f1 = 0.00001f;
+                    break;
+                case ConverterCalculatorUtilities.FlowUnit608.dL:
+                    f1 = 0.0001f;
                     break;
                 case ConverterCalculatorUtilities.FlowUnit608.L:
                     f1 = 0.001f;
@@ -648,7 +648,7 @@ namespace CyvaLio.ViewModels
                     f2 = 1f;
                     break;
                 case ConverterCalculatorUtilities.TempUnit.d:
-                    f2 = 24f;
+                    f2 = 1f / 24;
                     break;
             }
 
@@ -739,13 +739,13 @@ namespace CyvaLio.ViewModels
             {
                 switch ((ConverterCalculatorUtilities.FlowUnit608)MC608_Device.PulseOutputTechUnit.Value)
                 {
-                    case ConverterCalculatorUtilities.FlowUnit608.mL: pulseVol *= 0.0001; break;
-                    case ConverterCalculatorUtilities.FlowUnit608.cL: pulseVol *= 0.001; break;
+                    case ConverterCalculatorUtilities.FlowUnit608.mL: pulseVol *= 0.001; break;
+                    case ConverterCalculatorUtilities.FlowUnit608.cL: pulseVol *= 0.01; break;
                     case ConverterCalculatorUtilities.FlowUnit608.dL: pulseVol *= 0.1; break;
                     case ConverterCalculatorUtilities.FlowUnit608.L: pulseVol *= 1; break;
                     case ConverterCalculatorUtilities.FlowUnit608.hL: pulseVol *= 100; break;
                     case ConverterCalculatorUtilities.FlowUnit608.m3: pulseVol *= 1000; break;
-                    case ConverterCalculatorUtilities.FlowUnit608.ML: pulseVol *= 100000; break;
+                    case ConverterCalculatorUtilities.FlowUnit608.ML: pulseVol *= 1000000; break;
                     case ConverterCalculatorUtilities.FlowUnit608.in3: pulseVol *= 0.0163871; break;
                     case ConverterCalculatorUtilities.FlowUnit608.ft3: pulseVol *= 28.31690879986443; break;
                     case ConverterCalculatorUtilities.FlowUnit608.gal: pulseVol *= 3.785420099981877; break;
