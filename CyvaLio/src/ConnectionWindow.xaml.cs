@@ -205,7 +205,7 @@ namespace CyvaLio
         /// State machine run as async void from BTScan_Click. It loops until ScanRunning is false
         /// and awaits the dongle between steps, so the UI thread stays free. Setting ScanRunning
         /// false from outside, as BTScan_Click and BTDevices_SelectionChanged do, ends the loop at
-        /// its next check and skips the Decode step.
+        /// its next check and skips the Decode step; the scan controls are then restored.
         /// </summary>
         private async void SearchDevices()
         {
@@ -312,6 +312,12 @@ namespace CyvaLio
                         break;
                 }
             }
+            // A scan stopped from outside leaves the loop here, so the UI is restored as on a
+            // timeout.
+            ScanBar.Visibility = Visibility.Hidden;
+            BTDevicesPaired.IsEnabled = true;
+            BTScan.Content = searchMsg;
+            BTScan.IsEnabled = true;
         }
 
         /// <summary>
@@ -816,7 +822,8 @@ namespace CyvaLio
 
         /// <summary>
         /// During a scan, choosing a device whose name contains "MC_" stops the scan and disables
-        /// the button. That ends SearchDevices before Decode, so the scan lists nothing new.
+        /// the button until SearchDevices ends. That ends it before Decode, so the scan lists
+        /// nothing new.
         /// </summary>
         private void BTDevices_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
@@ -826,9 +833,8 @@ namespace CyvaLio
                 {
                     DeviceToPair = (BluetoothDevice)BTDevices.SelectedItem;
 
-                    // Name is read without a null check; when SelectedItem is null this line
-                    // throws.
-                    if (DeviceToPair.Name.Contains("MC_"))
+                    // A cleared selection (SelectedItem null) leaves the scan running.
+                    if (DeviceToPair?.Name.Contains("MC_") == true)
                     {
                         ScanRunning = false;
                         BTScan.IsEnabled = false;

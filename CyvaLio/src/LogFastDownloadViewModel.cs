@@ -678,9 +678,10 @@ namespace CyvaLio
                         AllAsciiData = new string(chars);
 
 
-                        // Lines are split on LF. The Remove below drops each line's last
-                        // character, which for CRLF-terminated text is the CR.
-                        CompleteData = AllAsciiData.Split("\n");
+                        // Lines are split on LF, and the empty piece after a final LF is dropped.
+                        // The Remove below drops each line's last character, which for
+                        // CRLF-terminated text is the CR.
+                        CompleteData = AllAsciiData.Split("\n", StringSplitOptions.RemoveEmptyEntries);
                         DataToDownload = CompleteData.Length;
                         // The file name carries the time only to the minute. A second save within
                         // the same minute overwrites the first, because StreamWriter(path)
@@ -712,6 +713,7 @@ namespace CyvaLio
                     catch
                     {
                         err = 1;
+                        this.DownloadStatusMsg = "Error";
                     }
                     if (err == 1)
                     {

@@ -98,6 +98,8 @@ namespace CyvaLio
         public static float MaxFlowValue;
         public static float MinFlowValue;
         public static float DeltaFlowValue;
+        // False until SetMinMax has seen a value since the last reset.
+        private static bool MinMaxSet;
         
 
         private static bool ImportRunning;
@@ -1268,6 +1270,7 @@ namespace CyvaLio
                         {
                             MaxFlowValue = 0;
                             MinFlowValue = 0;
+                            MinMaxSet = false;
                             string[] HeaderColumns;
                             char[] LineDelimiters;
                             int DateColumn;
@@ -1394,9 +1397,9 @@ namespace CyvaLio
         private void SetMinMax(double _value)
         {
 
-            // Zero means "not set yet". The first nonzero value seeds both limits. For flows 2, 5,
+            // The first value since a reset, zero included, seeds both limits. For flows 2, 5,
             // -1 this gives max 5, min -1, delta 6.
-            if (MaxFlowValue == 0)
+            if (!MinMaxSet)
             {
                 MaxFlowValue = (float)_value;
             }
@@ -1405,9 +1408,10 @@ namespace CyvaLio
                 MaxFlowValue = (float)_value;
             }
 
-            if (MinFlowValue == 0)
+            if (!MinMaxSet)
             {
                 MinFlowValue = (float)_value;
+                MinMaxSet = true;
             }
 
             if (MinFlowValue > (float)_value)
@@ -1443,6 +1447,7 @@ namespace CyvaLio
             MaxFlowValue = 0;
             MinFlowValue = 0;
             DeltaFlowValue = 0;
+            MinMaxSet = false;
             RefreshOn = true;
             UpdateGraph();
         }

@@ -352,10 +352,10 @@ namespace CyvaLio
                 flowPERCCurve.AddPoint(TimeXDate, MC608.Instance.FlowPerc.Value); 
 
                 //Get min & max
-                if (MaxFlowValue == 0) { MaxFlowValue = flowrate_value; CommResources.FlowMaxStr = MaxFlowValue.ToString("F3", CultureInfo.InvariantCulture); }
+                if (MaxFlow.NPts == 0) { MaxFlowValue = flowrate_value; CommResources.FlowMaxStr = MaxFlowValue.ToString("F3", CultureInfo.InvariantCulture); }
                 if (MaxFlowValue < flowrate_value) { MaxFlowValue = flowrate_value; CommResources.FlowMaxStr = MaxFlowValue.ToString("F3", CultureInfo.InvariantCulture); }
                 MaxFlow.AddPoint(TimeXDate, MaxFlowValue);
-                if (MinFlowValue == 0) { MinFlowValue = flowrate_value; CommResources.FlowMinStr = MinFlowValue.ToString("F3", CultureInfo.InvariantCulture); }
+                if (MinFlow.NPts == 0) { MinFlowValue = flowrate_value; CommResources.FlowMinStr = MinFlowValue.ToString("F3", CultureInfo.InvariantCulture); }
                 if (MinFlowValue > flowrate_value) { MinFlowValue = flowrate_value; CommResources.FlowMinStr = MinFlowValue.ToString("F3", CultureInfo.InvariantCulture); }
                 MinFlow.AddPoint(TimeXDate, MinFlowValue);
 
@@ -559,10 +559,10 @@ namespace CyvaLio
 
                 
                 //Get min & max
-                if (MaxFlowValue == 0) { MaxFlowValue = (float)TestFlowRate; CommResources.FlowMaxStr = MaxFlowValue.ToString("F3", CultureInfo.InvariantCulture); }
+                if (MaxFlow.NPts == 0) { MaxFlowValue = (float)TestFlowRate; CommResources.FlowMaxStr = MaxFlowValue.ToString("F3", CultureInfo.InvariantCulture); }
                 if (MaxFlowValue < TestFlowRate) { MaxFlowValue = (float)TestFlowRate; CommResources.FlowMaxStr = MaxFlowValue.ToString("F3", CultureInfo.InvariantCulture); }
                 MaxFlow.AddPoint(TimeXDate, MaxFlowValue);
-                if (MinFlowValue == 0) { MinFlowValue = (float)TestFlowRate; CommResources.FlowMinStr = MinFlowValue.ToString("F3", CultureInfo.InvariantCulture); }
+                if (MinFlow.NPts == 0) { MinFlowValue = (float)TestFlowRate; CommResources.FlowMinStr = MinFlowValue.ToString("F3", CultureInfo.InvariantCulture); }
                 if (MinFlowValue > TestFlowRate) { MinFlowValue = (float)TestFlowRate; CommResources.FlowMinStr = MinFlowValue.ToString("F3", CultureInfo.InvariantCulture); }
                 MinFlow.AddPoint(TimeXDate, MinFlowValue);
                 DeltaFlowValue = MaxFlowValue - MinFlowValue;
@@ -700,7 +700,7 @@ namespace CyvaLio
         // Buttons Events
         private void ResetMaxMin_Click(object sender, RoutedEventArgs e)
         {
-            // Clearing the values back to 0 makes the next reading seed both max and min.
+            // Clearing the curves makes the next reading seed both max and min.
             MaxFlowValue = 0;
             MaxFlow.Clear();
             MinFlowValue = 0;
@@ -1012,12 +1012,13 @@ namespace CyvaLio
 
                                 //Get min & max
                                 string FlowValueStr = FlowValue.ToString(CultureInfo.InvariantCulture);
-                                // Same seeding rule as the live path: 0 means not set. Max and min
-                                // are kept as float while the curve keeps the double.
-                                if (MaxFlowValue == 0) { MaxFlowValue = (float)FlowValue; CommResources.FlowMaxStr = FlowValueStr; }
+                                // Same seeding rule as the live path: an empty max or min curve means
+                                // not set. Max and min are kept as float while the curve keeps the
+                                // double.
+                                if (MaxFlow.NPts == 0) { MaxFlowValue = (float)FlowValue; CommResources.FlowMaxStr = FlowValueStr; }
                                 if (MaxFlowValue < (float)FlowValue) { MaxFlowValue = (float)FlowValue; CommResources.FlowMaxStr = FlowValueStr; }
                                 MaxFlow.AddPoint((double)MyXDate, MaxFlowValue);
-                                if (MinFlowValue == 0) { MinFlowValue = (float)FlowValue; CommResources.FlowMinStr = FlowValueStr; }
+                                if (MinFlow.NPts == 0) { MinFlowValue = (float)FlowValue; CommResources.FlowMinStr = FlowValueStr; }
                                 if (MinFlowValue > (float)FlowValue) { MinFlowValue = (float)FlowValue; CommResources.FlowMinStr = FlowValueStr; }
                                 MinFlow.AddPoint((double)MyXDate, MinFlowValue);
                                 DeltaFlowValue = MaxFlowValue - MinFlowValue;
@@ -1152,10 +1153,10 @@ namespace CyvaLio
 
                                         //Get min & max
                                         string FlowValueStr = FlowValue.ToString(CultureInfo.InvariantCulture);
-                                        if (MaxFlowValue == 0) { MaxFlowValue = (float)FlowValue; CommResources.FlowMaxStr = FlowValueStr; }
+                                        if (MaxFlow.NPts == 0) { MaxFlowValue = (float)FlowValue; CommResources.FlowMaxStr = FlowValueStr; }
                                         if (MaxFlowValue < (float)FlowValue) { MaxFlowValue = (float)FlowValue; CommResources.FlowMaxStr = FlowValueStr; }
                                         MaxFlow.AddPoint((double)MyXDate, MaxFlowValue);
-                                        if (MinFlowValue == 0) { MinFlowValue = (float)FlowValue; CommResources.FlowMinStr = FlowValueStr; }
+                                        if (MinFlow.NPts == 0) { MinFlowValue = (float)FlowValue; CommResources.FlowMinStr = FlowValueStr; }
                                         if (MinFlowValue > (float)FlowValue) { MinFlowValue = (float)FlowValue; CommResources.FlowMinStr = FlowValueStr; }
                                         MinFlow.AddPoint((double)MyXDate, MinFlowValue);
                                         DeltaFlowValue = MaxFlowValue - MinFlowValue;
@@ -1696,10 +1697,10 @@ namespace CyvaLio
                                 }
 
                                 //Get min & max
-                                if (MaxFlowValue == 0) { MaxFlowValue = (float)FlowValue; }
+                                if (MaxFlowPoints.Count == 0) { MaxFlowValue = (float)FlowValue; }
                                 if (MaxFlowValue < (float)FlowValue) { MaxFlowValue = (float)FlowValue; }
                                 MaxFlowPoints.Add(new GraphPoint { Date = MyXDate, Point = MaxFlowValue });
-                                if (MinFlowValue == 0) { MinFlowValue = (float)FlowValue; }
+                                if (MinFlowPoints.Count == 0) { MinFlowValue = (float)FlowValue; }
                                 if (MinFlowValue > (float)FlowValue) { MinFlowValue = (float)FlowValue; }
                                 MinFlowPoints.Add(new GraphPoint { Date = MyXDate, Point = MinFlowValue });
                                 DeltaFlowValue = MaxFlowValue - MinFlowValue;

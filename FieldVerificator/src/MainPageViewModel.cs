@@ -828,10 +828,11 @@ namespace FieldVerificator
 
         public void GetFieldVerificatorInfo()
         {
-            // The port handler is created once, on the first info request, with the port chosen at
-            // that moment and a fixed 115200 baud. Later requests reuse it, so picking another
-            // port in FvCommPort does not rebuild it.
-            portHandler ??= new commPortHandler(FvCommPort, 115200);
+            // The port handler is made again on each connect, with the port chosen at that moment
+            // and a fixed 115200 baud. The periodic re-check while online reuses it, so picking
+            // another port in FvCommPort takes effect at the next connect.
+            if (!FieldVerificatorShared.VerificatorOnline)
+                portHandler = new commPortHandler(FvCommPort, 115200);
 
             GetFVInfo GetFVInfo = new GetFVInfo(portHandler);
             GetFVInfo.Completed += GetFVInfo_Completed;
@@ -2142,8 +2143,12 @@ namespace FieldVerificator
                 FileCrypt.Instance.EncryptFile(tempFile, FileName);
                 File.Delete(tempFile);
             }
-            catch
+            catch (Exception ex)
             {
+                // A failed save is reported and leaves no plain-text copy behind.
+                if (File.Exists(tempFile))
+                    File.Delete(tempFile);
+                MessageBox.Show(ex.Message);
             }
         }
         #endregion

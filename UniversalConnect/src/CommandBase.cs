@@ -365,6 +365,7 @@ namespace UniversalConnect
             {
                 reset();
                 error = null;
+                sendedBytes.Clear();
 
                 //send our data in the form of a command frame first
                 ICommunicationFrame frame = getCommandFrame();
@@ -482,8 +483,7 @@ namespace UniversalConnect
 
         protected void sendDataBytes(List<byte> outBuff)
         {
-            // Collects every frame sent through the first send pass, across runs, since nothing
-            // here clears it.
+            // Collects the frames of this run's first send pass; go clears it at each start.
             sendedBytes.AddRange(outBuff);
         }
 

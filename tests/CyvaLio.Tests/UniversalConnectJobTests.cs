@@ -33,10 +33,12 @@ public class UniversalConnectJobTests(DeviceFixture device)
         Assert.Equal(CommandResultOutcomes.CommandSuccess, (await Run(errors)).Result.Outcome);
         Assert.Equal(5u, errors.Params.RawBits);
         Assert.Equal(new[] { "Excitation Failure", "Flow Max" }, errors.Params.ErrorCodeList.Select(c => c.Description));
+        int frame = errors.sendedBytes.Count;
 
         Assert.Equal(CommandResultOutcomes.CommandSuccess, (await Run(new ErrorsReset(Port()))).Result.Outcome);
         await Run(errors);
         Assert.Equal(0u, errors.Params.RawBits);
+        Assert.Equal(frame, errors.sendedBytes.Count);
 
         var speeds = new GetLast10SpeedMeas(Port());
         Assert.Equal(CommandResultOutcomes.CommandSuccess, (await Run(speeds)).Result.Outcome);
@@ -87,8 +89,9 @@ public class UniversalConnectJobTests(DeviceFixture device)
         mb.WriteRegisters(port, table, 1, Reg(10, 12, Info.CMD3), Reg(12, 12, Info.CMD3), 3, Commands.SendMode.Normal);
         Assert.Equal(Protocol.ModbusTransferResult.success, (await Finished(() => mb.WriteRegisters_CommandResult, mb.WriteRegistersSend)).Result);
 
+        // Read back through its own object; the data log below then leaves that mode in place.
         ushort[,] back = new ushort[5, 100];
-        mb.ReadRegisters(port, back, 1, Reg(10, 12, Info.CMD3), Reg(12, 12, Info.CMD3), 3, Commands.SendMode.Normal);
+        mb.ReadRegisters(port, back, 1, Reg(10, 12, Info.CMD3), Reg(12, 12, Info.CMD3), 3, Commands.SendMode.Istance);
         Assert.Equal(Protocol.ModbusTransferResult.success, (await Finished(() => mb.ReadRegisters_CommandResult, mb.ReadRegistersSend)).Result);
         Assert.Equal(new ushort[] { 11, 22, 33 }, new[] { back[3, 10], back[3, 11], back[3, 12] });
 

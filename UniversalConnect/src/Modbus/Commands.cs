@@ -71,13 +71,12 @@ namespace UniversalConnect.Modbus
             }
         }
         /// <summary>
-        /// The branch follows _sendMode as it is when the event fires, not as it was at send time.
-        /// A configure call for another operation before completion changes where the result is
-        /// read from.
+        /// The branch follows the sender, so the result is read from the object that completed,
+        /// whatever a later configure call left in _sendMode.
         /// </summary>
         private void ReadRegisters_CommandCompleted(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
-            switch(_sendMode)
+            switch(sender is Protocol ? SendMode.Normal : SendMode.Istance)
             {
                 case SendMode.Normal:
                     {
@@ -86,8 +85,8 @@ namespace UniversalConnect.Modbus
                     break;
                 case SendMode.Istance:
                     {
-                        // In Istance mode the sender is the object built in ReadRegistersSend, so
-                        // the cast yields it.
+                        // Any other sender is the object built in ReadRegistersSend, so the cast
+                        // yields it.
                         var o = sender as ReadModbusRegisters;
                         ReadRegisters_CommandResult = o.CommandResult;
                     }
@@ -156,7 +155,7 @@ namespace UniversalConnect.Modbus
         }
         private void WriteRegisters_CommandCompleted(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
-            switch (_sendMode)
+            switch (sender is Protocol ? SendMode.Normal : SendMode.Istance)
             {
                 case SendMode.Normal:
                     {
@@ -276,7 +275,7 @@ namespace UniversalConnect.Modbus
         }
         private void SendFunction_CommandCompleted(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
-            switch(_sendMode)
+            switch(sender is Protocol ? SendMode.Normal : SendMode.Istance)
             {
                 case SendMode.Normal:
                     {
@@ -355,7 +354,7 @@ namespace UniversalConnect.Modbus
         }
         private void SendCommand_CommandCompleted(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
-            switch (_sendMode)
+            switch (sender is Protocol ? SendMode.Normal : SendMode.Istance)
             {
                 case SendMode.Normal:
                     {
